@@ -1,0 +1,29 @@
+namespace SchoolApp
+{
+    using SchoolApp.controls;
+    using System;
+    using Xamarin.Forms;
+    using Xamarin.Forms.Xaml;
+
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AS0104 : AsContentPage
+    {
+        public AS0104()
+        {
+            InitializeComponent ();
+        }
+
+        public AS0104 (string Msg)
+        {
+            InitializeComponent ();
+            // Replaces the "..." placeholder set in XAML; only the parameterless constructor keeps
+            // it.
+            Label1.Text = Msg;
+        }
+
+        void Button_back(object sender, EventArgs e)
+        {
+            Navigation.PopAsync();
+        }
+    }
+}

@@ -1,0 +1,26 @@
+namespace SchoolApp.Base.Helpers
+{
+	public class SchoolHelper
+	{
+		/// <summary>
+		/// SchoolId starts equal to AppId, so both read 37 unless SchoolId is reassigned.
+		/// </summary>
+		public static int AppId = 37;
+		public static int? SchoolId = AppId;
+		public static string OneSignalAppID = "<onesignal-app-id>";
+		public SchoolHelper() { }
+		/// <summary>
+		/// Every StoreAzureHelper instance connects to storage with this connection string.
+		/// </summary>
+		public static string StorageConnectionString = "DefaultEndpointsProtocol=https;AccountName=<storage-account-name>;AccountKey=<storage-account-key>;EndpointSuffix=core.windows.net";
+		
+		//For BlobCache
+		public static string BlobCacheDBName = "schoolelsavan.db";
+		public static string BlobCacheApplicationName = "SchoolAppElsavan";
+
+		//Language File
+		public static string DefaultLocale = "uk";
+		
+		public static bool IsBranded = true;
+	}
+}

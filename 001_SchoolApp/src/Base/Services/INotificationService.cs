@@ -1,0 +1,10 @@
+namespace SchoolApp.Base.Services
+{
+    /// <summary>
+    /// Resets the app's notification number.
+    /// </summary>
+    public interface INotificationService
+    {
+        void ResetNotificationNumber();
+    }
+}

@@ -1,0 +1,27 @@
+using SchoolApp.Base.RestService;
+using SchoolApp.Shared.Models;
+using System.Threading.Tasks;
+
+namespace SchoolApp.Base.Session
+{
+    /// <summary>
+    /// Holds the school, OneSignal and school data of the current session.
+    /// </summary>
+    public interface ISession
+    {
+        SchoolSession School { get; set; }
+        OneSignalSession OneSignal { get; set; }
+        SchoolDataModel SchoolDataModel { get; set; }
+
+        /// <summary>
+        /// fetchDayLimits, the missing-connection behaviour and showUrgentMessage are passed on to
+        /// the refresh of notification counts.
+        /// </summary>
+        void UpdateNotificationNumbers(bool fetchDayLimits = false, ConnectionMissingAction action = ConnectionMissingAction.InternetConnectionPage, bool showUrgentMessage = false);
+        Task Initialize();
+        /// <summary>
+        /// With fromCache true, cached school data may be used instead of a fresh fetch.
+        /// </summary>
+        Task InitializeSchool(bool fromCache = true);
+    }
+}

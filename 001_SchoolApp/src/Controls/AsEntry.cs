@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+
+namespace SchoolApp.controls
+{
+    public class AsEntry : Entry
+    {
+        public AsEntry()
+        {
+            
+        }
+
+      
+    }
+}

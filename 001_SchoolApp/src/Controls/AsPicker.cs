@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace SchoolApp.controls
+{
+    public class AsPicker : Picker
+    {
+        public AsPicker()
+        {
+            
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using SchoolApp.Base.WebManagementService.Pupil;
+using SchoolApp.Shared.Helpers;
+
+namespace SchoolApp.Models;
+
+/// <summary>
+/// A SimpleInfo that also keeps OriginalName alongside the inherited data.
+/// </summary>
+public class CoursesLesson : SimpleInfo
+{
+    public string OriginalName { get; set; }
+}

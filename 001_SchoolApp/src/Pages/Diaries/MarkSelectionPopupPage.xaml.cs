@@ -1,0 +1,23 @@
+namespace SchoolApp.Pages.Diaries;
+
+using Microsoft.Maui.Graphics;
+using SchoolApp.Base.Interfaces;
+using SchoolApp.Base.Models;
+using SchoolApp.Base.Popups;
+using SchoolApp.Base.Resources;
+using SchoolApp.Resx;
+using Syncfusion.Maui.Buttons;
+using Syncfusion.Maui.Scheduler;
+
+[XamlCompilation(XamlCompilationOptions.Compile)]
+public partial class MarkSelectionPopupPage : BasePopupPage
+{
+    /// <summary>
+    /// Code-behind only loads the XAML; mark, clear and colour behaviour all come from the
+    /// BindingContext set elsewhere.
+    /// </summary>
+    public MarkSelectionPopupPage()
+    {
+        InitializeComponent();
+    }
+}

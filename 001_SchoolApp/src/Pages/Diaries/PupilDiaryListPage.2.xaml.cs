@@ -1,0 +1,141 @@
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Graphics;
+using SchoolApp.Base.Page;
+
+namespace SchoolApp.Pages.Diaries;
+
+public partial class PupilDiaryListPage : BasePage
+{
+    /// <summary>
+    /// Builds one list row: three star columns in a 3:2:2 ratio, e.g. 700 units of width minus two
+    /// 10-unit gaps split as 300/200/200. The binding paths must match the row item's property
+    /// names.
+    /// </summary>
+    private ViewCell CreateDisciplineCell()
+    {
+        // A missing key or a non-Color resource makes "as Color" yield null rather than throw.
+        var disciplineLabel = new Label
+        {
+            FontSize = 12d,
+            FontFamily = "MediumFontFamily",
+            TextColor = GetResource("Neutral900Color") as Color,
+            VerticalOptions = LayoutOptions.Center,
+            Margin = new Thickness(8d)
+        };
+        disciplineLabel.SetBinding(Label.TextProperty, "DisciplineName");
+
+        var disciplineStack = new StackLayout
+        {
+            VerticalOptions = LayoutOptions.Center
+        };
+        disciplineStack.Children.Add(disciplineLabel);
+
+        var disciplineGrid = new Grid();
+        // Column indexes are set before the grids join contentGrid; the order of Children.Add does
+        // not decide placement.
+        Grid.SetColumn(disciplineGrid, 0);
+        disciplineGrid.Children.Add(disciplineStack);
+
+        var averageMarkLabel = new Label
+        {
+            FontSize = 12d,
+            TextColor = GetResource("Neutral900Color") as Color,
+            VerticalOptions = LayoutOptions.Center,
+            Margin = new Thickness(8d)
+        };
+        averageMarkLabel.SetBinding(Label.TextProperty, "AverageMark");
+
+        var marksTap = new TapGestureRecognizer();
+        marksTap.SetBinding(TapGestureRecognizer.CommandProperty, "ShowMarksCommand");
+
+        var marksGrid = new Grid
+        {
+            Padding = new Thickness(0d),
+            VerticalOptions = LayoutOptions.Fill,
+            HorizontalOptions = LayoutOptions.Fill
+        };
+        Grid.SetColumn(marksGrid, 1);
+        // The recognizer sits on the Fill-aligned grid, not the label, so taps anywhere in the
+        // cell open the marks.
+        marksGrid.GestureRecognizers.Add(marksTap);
+        marksGrid.Children.Add(averageMarkLabel);
+
+        var presenceTap = new TapGestureRecognizer();
+        presenceTap.SetBinding(TapGestureRecognizer.CommandProperty, "ShowPresenceCommand");
+
+        var presenceProgress = new ProgressBar
+        {
+            ProgressColor = GetResource("Neutral400Color") as Color,
+            Margin = new Thickness(8d, 8d, 8d, 0d)
+        };
+        Grid.SetRow(presenceProgress, 0);
+        // ProgressBar expects a value from 0 to 1, so PresenceProgress should be a fraction, not a
+        // percentage.
+        presenceProgress.SetBinding(ProgressBar.ProgressProperty, "PresenceProgress");
+
+        var presenceLabel = new Label
+        {
+            FontSize = 9d,
+            TextColor = GetResource("Neutral900Color") as Color,
+            Margin = new Thickness(8d, -5d, 8d, 8d),
+            HorizontalOptions = LayoutOptions.Center
+        };
+        Grid.SetRow(presenceLabel, 1);
+        presenceLabel.SetBinding(Label.TextProperty, "Presence");
+
+        var presenceGrid = new Grid
+        {
+            Padding = new Thickness(0d),
+            VerticalOptions = LayoutOptions.Fill,
+            HorizontalOptions = LayoutOptions.Fill,
+            RowSpacing = 0d
+        };
+        Grid.SetColumn(presenceGrid, 2);
+        presenceGrid.GestureRecognizers.Add(presenceTap);
+        // Two Auto rows keep the bar and its text stacked at their natural heights.
+        presenceGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+        presenceGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+        presenceGrid.Children.Add(presenceProgress);
+        presenceGrid.Children.Add(presenceLabel);
+
+        var contentGrid = new Grid
+        {
+            RowSpacing = 0d,
+            ColumnSpacing = 10d
+        };
+        contentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(3d, GridUnitType.Star) });
+        contentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(2d, GridUnitType.Star) });
+        contentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(2d, GridUnitType.Star) });
+        contentGrid.Children.Add(disciplineGrid);
+        contentGrid.Children.Add(marksGrid);
+        contentGrid.Children.Add(presenceGrid);
+
+        var border = new Border
+        {
+            Padding = new Thickness(0d),
+            Margin = new Thickness(8d, 4d),
+            BackgroundColor = Colors.White,
+            Style = GetResource("MainBorderStyle") as Style,
+            Content = contentGrid
+        };
+
+        return new ViewCell
+        {
+            View = border
+        };
+    }
+
+    /// <summary>
+    /// Looks in the page's resources first, then the application's, so a page-level key overrides
+    /// an app-wide one. Returns null when neither has the key.
+    /// </summary>
+    private object GetResource(string key)
+    {
+        if (Resources != null && Resources.TryGetValue(key, out var value))
+            return value;
+        if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out value))
+            return value;
+        return null;
+    }
+}

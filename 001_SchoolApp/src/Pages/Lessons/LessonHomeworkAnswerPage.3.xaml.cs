@@ -1,0 +1,10 @@
+using SchoolApp.Base.Page;
+
+namespace SchoolApp.Pages.Lessons;
+
+public partial class LessonHomeworkAnswerPage : BasePage
+{
+    #region Constructors
+
+    #endregion
+}

@@ -1,0 +1,14 @@
+using SchoolApp.Base.Controls;
+using SchoolApp.Models.ChatModule;
+
+namespace SchoolApp.Pages.Messages.Templates
+{
+    public partial class IncomingFileTemplate : ViewCell
+    {
+        public IncomingFileTemplate()
+        {
+            // Builds the XAML layout; bindings resolve against each message item.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,163 @@
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Internals;
+using SchoolApp.Base.Behaviours;
+using SchoolApp.Base.Controls;
+using SchoolApp.Base.Converters;
+using SchoolApp.Base.Page;
+using SchoolApp.Pages.PupilDaybook.PupilDaybookLessonDetail;
+using SchoolApp.Pages.StudentDaybook.Front.Style;
+using SchoolApp.Resx;
+using SchoolApp.Shared.Pupils;
+using SchoolApp.Shared.Subject;
+using SchoolApp.Shared.SubjectScedule;
+
+namespace SchoolApp.Pages.PupilDaybook;
+
+public partial class PupilDaybookPage: BasePage
+{
+    PupilDaybookPage Page = null!;
+    Grid GridHeader = null!;
+    Grid GridDay = null!;
+    Syncfusion.Maui.ListView.SfListView listView = null!;
+
+    public PupilDaybookPage()
+    {
+        InitializeComponent();
+    }
+
+    /// <summary>
+    /// Builds the view in code: registers named elements, then the header, then the lesson list.
+    /// </summary>
+    void InitializeComponent()
+    {
+        INameScope nameScope = NameScope.GetNameScope(this) ?? new NameScope();
+        NameScope.SetNameScope(this, nameScope);
+
+        Page = this;
+        GridHeader = new Grid();
+        GridDay = new Grid();
+        listView = new Syncfusion.Maui.ListView.SfListView();
+        RegisterName(nameScope, "Page", this);
+        RegisterName(nameScope, "GridHeader", GridHeader);
+        RegisterName(nameScope, "GridDay", GridDay);
+        RegisterName(nameScope, "listView", listView);
+
+        Resources = new ResourceDictionary
+        {
+            { "LessonIsPresentToIcon", new LessonIsPresentToIconConverter() },
+            { "LessonIsPresentToColor", new LessonIsPresentToColorConverter() }
+        };
+
+        SetValue(PageHeaderImageSourceProperty, FindResource("TopBarImage"));
+        SetBinding(FilterModelProperty, "FilterModel");
+        SetBinding(IsBusyProperty, "IsBusy");
+        SetValue(PageHeaderProperty, ResourceStrings.Daybook);
+
+        GridHeader.ColumnSpacing = 0;
+        GridHeader.RowSpacing = 0;
+        GridHeader.SetValue(VisualElement.BackgroundColorProperty, FindResource("Neutral25Color"));
+
+        GridDay.ColumnSpacing = 0;
+        GridDay.RowSpacing = 0;
+        GridDay.Children.Add(CreateDayButton("back.png", LayoutOptions.Start, "PreviousDayCommand"));
+
+        var dayStack = new StackLayout
+        {
+            Spacing = 0,
+            HorizontalOptions = LayoutOptions.Center,
+            VerticalOptions = LayoutOptions.Center
+        };
+
+        var dayLabel = new Label { FontSize = 20, HorizontalOptions = LayoutOptions.Center };
+        dayLabel.SetBinding(Label.TextProperty, new Binding("SelectedDate", stringFormat: "{0:dddd}"));
+        dayLabel.SetValue(Label.TextColorProperty, FindResource("Neutral900Color"));
+        dayStack.Children.Add(dayLabel);
+
+        var datePicker = new CustomDatePicker
+        {
+            Format = "d MMMM",
+            FontSize = 14,
+            HorizontalOptions = LayoutOptions.Center,
+            Background = Brush.Transparent,
+            Margin = new Thickness(0, -10, 0, 0)
+        };
+        datePicker.SetBinding(DatePicker.DateProperty, "SelectedDate");
+        datePicker.SetValue(DatePicker.TextColorProperty, FindResource("Neutral900Color"));
+        dayStack.Children.Add(datePicker);
+
+        GridDay.Children.Add(dayStack);
+        GridDay.Children.Add(CreateDayButton("forward.png", LayoutOptions.End, "NextDayCommand"));
+        GridHeader.Children.Add(GridDay);
+        HeaderInnerContent = GridHeader;
+
+        listView.SetValue(VisualElement.BackgroundColorProperty, FindResource("PageBackgroundColor"));
+        listView.SetBinding(Syncfusion.Maui.ListView.SfListView.ItemsSourceProperty, "Items");
+        listView.AutoFitMode = Syncfusion.Maui.ListView.AutoFitMode.Height;
+        listView.Margin = new Thickness(0);
+        listView.ItemTapped += ListView_ItemTapped;
+        listView.SelectionMode = Syncfusion.Maui.ListView.SelectionMode.None;
+        listView.SelectionBackground = Brush.Transparent;
+        listView.CachingStrategy = Syncfusion.Maui.ListView.CachingStrategy.RecycleTemplate;
+        listView.ItemTemplate = new DataTemplate(LoadLessonTemplate);
+        InnerContent = listView;
+    }
+
+    /// <summary>
+    /// Builds a tappable image whose Tap event runs the binding-context command at commandPath; the
+    /// same builder serves the previous and next day buttons.
+    /// </summary>
+    ViewGestures CreateDayButton(string imageFile, LayoutOptions horizontalOptions, string commandPath)
+    {
+        var behavior = new VGEventToCommandBehavior();
+        behavior.SetValue(EventToCommandBehavior.EventNameProperty, "Tap");
+        behavior.SetBinding(EventToCommandBehavior.CommandProperty, commandPath);
+
+        var image = new CustomImage
+        {
+            Source = ImageSource.FromFile(imageFile),
+            HorizontalOptions = LayoutOptions.FillAndExpand,
+            VerticalOptions = LayoutOptions.FillAndExpand
+        };
+        image.SetValue(CustomImage.ForegroundProperty, FindResource("Neutral400Color"));
+
+        var button = new ViewGestures
+        {
+            HorizontalOptions = horizontalOptions,
+            VerticalOptions = LayoutOptions.Center
+        };
+        button.Behaviors.Add(behavior);
+        button.Content = image;
+        return button;
+    }
+
+    /// <summary>
+    /// Registers the element for name lookup and sets StyleId to the name only when none is already
+    /// set.
+    /// </summary>
+    static void RegisterName(INameScope nameScope, string name, Element element)
+    {
+        nameScope.RegisterName(name, element);
+        if (element.StyleId == null)
+            element.StyleId = name;
+    }
+
+    /// <summary>
+    /// Looks in the page's own Resources first, then the application's, so the page's converters
+    /// override app-wide keys; returns null when neither has the key.
+    /// </summary>
+    object? FindResource(string key)
+    {
+        if (Resources.TryGetValue(key, out var value)) return value;
+        return Application.Current != null && Application.Current.Resources.TryGetValue(key, out value) ? value : null;
+    }
+
+    void ListView_ItemTapped(object? sender, Syncfusion.Maui.ListView.ItemTappedEventArgs e)
+    {
+        // Ignores taps on items that are not PupilDayBookLessons, so only lessons open the detail
+        // page.
+        if (e.DataItem is not PupilDayBookLessons lesson) return;
+        var daybookStudentDetailPage = new PupilDaybookLessonDetailPage(lesson);
+        Navigation.PushAsync(daybookStudentDetailPage);
+    }
+}

@@ -1,0 +1,22 @@
+namespace SchoolApp.Synchronization
+{
+    /// <summary>
+    /// Values beyond plain Online and Offline describe server reachability separately.
+    /// </summary>
+    public enum AppNetworkStatus
+    {
+        /// <summary>
+        /// Есть интернет, сервер доступен
+        /// </summary>
+        Online,
+
+        /// <summary>
+        /// Офлайн
+        /// </summary>
+        Offline,
+
+        ServerOnline,
+
+        ServerOffline
+    }
+}

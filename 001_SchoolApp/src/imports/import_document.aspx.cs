@@ -1,0 +1,12 @@
+using MySql.Data.MySqlClient;
+using System.Web.UI;
+
+namespace SchoolApp.imports
+{
+    public class Dashboard
+    {
+        public Dashboard()
+        {
+        }
+    }
+}

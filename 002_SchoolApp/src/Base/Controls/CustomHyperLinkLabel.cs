@@ -1,0 +1,7 @@
+namespace SchoolApp.Base.Controls
+{
+	public class CustomHyperLinkLabel : CustomLabel
+	{
+        public CustomHyperLinkLabel() { }
+    }
+}

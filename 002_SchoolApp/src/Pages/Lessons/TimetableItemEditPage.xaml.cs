@@ -1,0 +1,78 @@
+using Acr.UserDialogs;
+using Com.Android.DeskClock;
+using Plugin.Permissions;
+using Plugin.Permissions.Abstractions;
+using SchoolApp.Base.Controls;
+using SchoolApp.Base.Controls.TabControl;
+using SchoolApp.Base.Page;
+using SchoolApp.Pages.Messages;
+using SchoolApp.Supporting;
+using System;
+using TimetableEntities.Data;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SchoolApp.Pages.Lessons
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class TimetableItemEditPage : BasePage
+    {
+        int margin;
+
+        public TimetableItemEditPage()
+        {
+            InitializeComponent();
+            // Integer division: on a 1080-wide screen margin is 72, so the editor margins are 72
+            // and 18 and the button corner radius is 4.
+            margin = App.ScreenWidth / 15;
+            editorTopic.Margin = new Thickness(margin, margin / 4, margin, margin / 4);
+            editorTopic.Padding = new Thickness(margin / 4);
+            editorNotes.Margin = new Thickness(margin, margin / 4, margin, margin / 4);
+            editorNotes.Padding = new Thickness(margin / 4);
+            int size = App.ScreenWidth / 40;
+            // Every child is cast to TabControlButton to set Padding; any other child type would
+            // throw here.
+            foreach (var item in TabControlButtons.Children)
+            {
+
+                item.HeightRequest = size * 4;
+                item.Margin = new Thickness(size, size, 0, size);
+                (item as TabControlButton).Padding = new Thickness(size, 0);
+            }
+            // The carousel height is eight margins, 576 on a 1080-wide screen.
+            CorouselImage.HeightRequest = margin * 8;
+            CorouselFrame.Margin = new Thickness(margin / 4, 0, margin / 4, 0);
+            ButtonSelect.Margin = new Thickness(margin / 2, margin / 2, margin / 4, 8);
+            ButtonSelect.CornerRadius = margin / 15;
+            ButtonSelect.HeightRequest = size * 4;
+            ButtonTake.Margin = new Thickness(margin / 4, margin / 2, margin / 2, 8);
+            ButtonTake.CornerRadius = margin / 15;
+            ButtonTake.HeightRequest = size * 4;
+            ImageDelete.WidthRequest = margin;
+            ImageDelete.HeightRequest = margin;
+            ImageDelete.Margin = margin / 4;
+        }
+
+        /// <summary>
+        /// Raised by each arrow image's MeasureInvalidated, so it can run many times per row;
+        /// setting the size again after the first run is harmless. The parent row grid is set to
+        /// twice the arrow height, so every mark row is the same height.
+        /// </summary>
+        private void CustomImage_SizeChanged(object sender, EventArgs e)
+        {
+            int size = App.ScreenWidth / 15;
+            (sender as CustomImage).WidthRequest = size;
+            (sender as CustomImage).HeightRequest = size;
+            (sender as CustomImage).Margin = new Thickness(size / 2, size / 4, size / 2, size / 4);
+            (((sender as CustomImage).Parent as Grid)).HeightRequest = size * 2;
+        }
+
+        private void LabelMark_SizeChanged(object sender, EventArgs e)
+        {
+            // The mark label is one and a half arrow widths wide, so a number of any length keeps
+            // the arrows at fixed positions.
+            int size = App.ScreenWidth / 15;
+            (sender as CustomLabel).WidthRequest = size * 1.5;
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+using SchoolApp.Base.Page;
+using SchoolApp.Base.Controls;
+
+namespace SchoolApp.Pages.Users
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class UserSignInPage : BasePage
+	{
+		public UserSignInPage()
+		{
+			InitializeComponent();
+
+            // One fifteenth of the screen width is the spacing unit; e.g. a 360-wide screen gives
+            // 24, so the button is 48 high with a 12 gap below.
+            var margin = App.ScreenWidth / 15;
+
+            LoginButton.Margin = new Thickness(margin, 0, margin, margin / 2);
+            LoginButton.HeightRequest = margin * 2;
+
+            ForgotPasswordLabel.Margin = new Thickness(margin, margin / 2, margin, margin / 2);
+            RegisterNewLabel.Margin = new Thickness(margin, 0, margin, 0);
+        }
+
+        /// <summary>
+        /// Mirrors the sender's height onto LoginButton; a sender that is not a GeneralButton makes
+        /// button null and throws.
+        /// </summary>
+        private void GeneralButton_SizeChanged(object sender, EventArgs e)
+        {
+            var button = sender as GeneralButton;
+
+            LoginButton.HeightRequest = button.Height;
+        }
+	}
+}

@@ -1,0 +1,3 @@
+namespace SchoolApp.Shared.Models.App.Page
+{
+}

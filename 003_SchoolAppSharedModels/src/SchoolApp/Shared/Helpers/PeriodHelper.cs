@@ -1,0 +1,9 @@
+namespace SchoolApp.Shared.Helpers
+{
+    /// <summary>
+    /// Declares no members.
+    /// </summary>
+    public class PeriodHelper
+    {
+    }
+}
