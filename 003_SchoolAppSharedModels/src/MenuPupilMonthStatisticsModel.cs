@@ -1,4 +1,3 @@
-using SchoolApp.Shared.Objects;
 using System;
 using System.Collections.Generic;
 

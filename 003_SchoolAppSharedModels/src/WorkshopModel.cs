@@ -82,4 +82,38 @@ namespace SchoolApp.Shared.Models
     {
 
     }
+
+    /// <summary>
+    /// One weekly slot of a workshop. DayOfWeek is the day's number as DatetimeHelper counts it.
+    /// </summary>
+    public class WorkshopTimeModel
+    {
+        public int DayOfWeek { get; set; }
+        public System.TimeSpan StartTime { get; set; }
+        public System.TimeSpan EndTime { get; set; }
+    }
+
+    /// <summary>
+    /// One weekly slot with the workshops a pupil can choose in it.
+    /// </summary>
+    public class WorkshopSelectModel
+    {
+        public System.DayOfWeek DayOfWeek { get; set; }
+        public System.TimeSpan StartTime { get; set; }
+        public System.TimeSpan EndTime { get; set; }
+        public List<WorkshopSelectWorkshopModel> Workshops { get; set; }
+    }
+
+    /// <summary>
+    /// One session of a workshop on a day, with its teachers and pupils.
+    /// </summary>
+    public class WorkshopClassModel
+    {
+        public int WorkshopID { get; set; }
+        public string WorkshopName { get; set; }
+        public System.TimeSpan StartTime { get; set; }
+        public System.TimeSpan EndTime { get; set; }
+        public List<WorkshopClassTeacherModel> Teachers { get; set; }
+        public List<WorkshopClassPupilModel> Pupils { get; set; }
+    }
 }

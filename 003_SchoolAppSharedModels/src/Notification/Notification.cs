@@ -118,4 +118,18 @@ namespace SchoolApp.Shared.Models.Notification
         public UserIdentity identity { get; set; }
     }
 
+    public class Properties
+    {
+        public Tags tags { get; set; }
+        public string language { get; set; }
+        public string timezone_id { get; set; }
+    }
+
+    public class Subscription
+    {
+        public string id { get; set; }
+        public string type { get; set; }
+        public string token { get; set; }
+        public bool enabled { get; set; }
+    }
 }

@@ -84,25 +84,6 @@ namespace SchoolApp.Shared.Models.App.Page
     }
 
     /// <summary>
-    /// Values 0 to 4 are content widgets and 11 upward are data feeds; 5 to 10 are unused, keep new
-    /// widgets within their group.
-    /// </summary>
-    public enum WidgetType
-    {
-        Buttons = 0,
-        Text = 1,
-        News = 2,
-        ParentNotification = 3,
-        LoyaltyPoints = 4,
-
-        Timetable = 11,
-        Homeworks = 12,
-        Events = 13,
-        Workshops = 14,
-        Payment = 15,
-    }
-
-    /// <summary>
     /// Each value is one less than the number of cells in the row, so cells = value + 1, for
     /// example ThreeCells = 2 gives three cells.
     /// </summary>
