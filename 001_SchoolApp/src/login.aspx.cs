@@ -58,7 +58,7 @@ namespace SchoolApp
                                 // Login success
                                 UpdateLoginStatus(loginCode, true);
                                 StoreUserSessionData(loginCode); // Store user data in session
-                                Response.Redirect("dashboard/dashboard.aspx");
+                                Response.Redirect("Dashboard/Dashboard.aspx");
                             }
                             else
                             {

@@ -40,7 +40,7 @@ namespace SchoolApp.system
         protected void btnViewSchools_Command(object sender, CommandEventArgs e)
         {
             int districtId = Convert.ToInt32(e.CommandArgument);
-            Response.Redirect($"SchoolsList.aspx?districtId={districtId}");
+            Response.Redirect($"schoolsList.aspx?districtId={districtId}");
         }
 
         protected void btnAddDistrict_Click(object sender, EventArgs e)

@@ -51,6 +51,7 @@ namespace SchoolApp.system
                 int levelId = Convert.ToInt32(e.CommandArgument);
                 DeleteLevel(levelId);
                 LoadLevels();
+                Response.Redirect("LevelList.aspx"); // ends the request: the rebound grid has no row left for its own Delete command
             }
         }
 

@@ -29,7 +29,7 @@ namespace SchoolApp.system
                 }
             }
 
-            Response.Redirect("LevelsList.aspx");
+            Response.Redirect("LevelList.aspx");
         }
 
     }

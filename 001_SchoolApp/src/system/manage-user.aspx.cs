@@ -58,8 +58,8 @@ namespace SchoolApp.system
 
         protected void btnAddUser_Click(object sender, EventArgs e)
         {
-            // Redirect to Add_new_user.aspx with schoolId in the query string
-            Response.Redirect("Add_new_user.aspx?schoolId=" + Request.QueryString["schoolId"]);
+            // Redirect to Add-new-user.aspx with schoolId in the query string
+            Response.Redirect("Add-new-user.aspx?schoolId=" + Request.QueryString["schoolId"]);
         }
 
         protected void btnEdit_Command(object sender, CommandEventArgs e)

@@ -61,7 +61,7 @@ namespace SchoolApp.Dashboard.user
             }
             else
             {
-                Response.Redirect("../dashboard.aspx");
+                Response.Redirect("../Dashboard.aspx");
             }
         }
 
@@ -74,7 +74,7 @@ namespace SchoolApp.Dashboard.user
         protected void btnBack_Click(object sender, EventArgs e)
         {
             // Go back to the previous page
-            Response.Redirect("../dashboard.aspx");
+            Response.Redirect("../Dashboard.aspx");
         }
 
         // Connection string from Web.config
