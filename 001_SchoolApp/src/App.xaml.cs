@@ -10,7 +10,6 @@ using SchoolApp.Synchronization;
 using SchoolApp.Base.Properties;
 using OneSignalSDK.DotNet;
 using OneSignalSDK.DotNet.Core.Debug;
-using SchoolApp.Base.Wrappers;
 using SchoolApp.Base.Services;
 using Microsoft.Maui.Layouts;
 using Microsoft.Maui.Devices;

@@ -25,18 +25,12 @@ using SchoolApp.Pages.News;
 using SchoolApp.Pages.PupilDaybook;
 using SchoolApp.Pages.PupilPayment;
 using SchoolApp.Pages.PupilPayment2;
-using SchoolApp.Pages.PupilPoint;
 using SchoolApp.Pages.PupilPresence;
 using SchoolApp.Pages.PupilReport;
 using SchoolApp.Pages.Pupils;
 using SchoolApp.Pages.Users;
 using SchoolApp.Pages.Polls;
-using SchoolApp.Pages.SchoolServices;
 using SchoolApp.Pages.Teachers;
-using SchoolApp.Pages.UserTasks;
-using SchoolApp.Platforms.Effects;
-using SchoolApp.Platforms.Handlers;
-using SchoolApp.Platforms.Renderers;
 using SchoolApp.Platforms.Services;
 using SchoolApp.RestService;
 using SchoolApp.ViewModels.Chat;
@@ -74,11 +68,33 @@ using Syncfusion.Maui.Core.Hosting;
 using Syncfusion.Licensing;
 using Sentry;
 using Sentry.Maui;
+using Mopups;
 
 namespace SchoolApp;
 
 public static class MauiProgram
 {
+	public static MauiApp CreateMauiApp()
+	{
+		var builder = MauiApp.CreateBuilder();
+		builder
+			.UseMauiApp<App>()
+			.UseMauiCommunityToolkit()
+			.ConfigureSyncfusionCore()
+			.ConfigureMopups()
+			.UseBarcodeReader()
+			// The code names no DSN, so error reporting stays switched off.
+			.UseSentry(options => options.Dsn = string.Empty)
+			.RegisterServices()
+			.RegisterViewModels()
+			.RegisterViews();
+
+		var app = builder.Build();
+		// Before App is created: its constructor already resolves services through ServiceHelper.
+		ServiceHelper.Initialize(app.Services);
+		return app;
+	}
+
 	public static MauiAppBuilder RegisterServices(this MauiAppBuilder mauiAppBuilder)
 	{
 		mauiAppBuilder.Services.AddSingleton<IFileService, FileService>();

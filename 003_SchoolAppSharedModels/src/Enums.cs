@@ -22,6 +22,14 @@ namespace SchoolApp.Shared.Models
         Lesson = 1,
         Workshop = 2,
         Meal = 3,
+
+        // The app's names: Workshops and Subject for the kinds above; events, substitutions and
+        // conferences have no number of their own yet.
+        Workshops = Workshop,
+        Subject = Lesson,
+        Event = 4,
+        Substitution = 5,
+        Conference = 6,
     }
 
     /// <summary>
@@ -34,6 +42,18 @@ namespace SchoolApp.Shared.Models
         Photo = 1, //Image
         Video = 2,
         File = 3, //File
+
+        // The app's names for the same kinds: a text message, images, video and media, files
+        // and documents; None is a reply without a file, shown as text.
+        Message = Text,
+        None = Text,
+        Image = Photo,
+        Images = Photo,
+        Videos = Video,
+        Media = Video,
+        Files = File,
+        Document = File,
+        Audio = 4,
     }
 
     /// <summary>
@@ -87,6 +107,18 @@ namespace SchoolApp.Shared.Models
         RegularLesson = 0,
         CourseLesson = 1,
         WorkshopLesson = 2,
+
+        // The app's names for the same kinds: a class, subject or timetable lesson; a course or
+        // online lesson; a workshop. Plan and exam lessons have no number of their own yet.
+        Class = RegularLesson,
+        Lesson = RegularLesson,
+        Discipline = RegularLesson,
+        Course = CourseLesson,
+        Online = CourseLesson,
+        Workshop = WorkshopLesson,
+        Workshops = WorkshopLesson,
+        Plan = 3,
+        Exam = 4,
     }
 
     /// <summary>
@@ -105,6 +137,13 @@ namespace SchoolApp.Shared.Models
         Manual = 0,
         External = 1,
         ManualConnect = 2,
+
+        // The names the app uses for the same values: a sign-in with identifier and password
+        // (Normal, Teacher, Identifier) and one acting as a connected user.
+        Normal = Manual,
+        Teacher = Manual,
+        Identifier = Manual,
+        UserActingAsAnotherUser = ManualConnect,
     }
 
     public enum PhotoEditingType
@@ -112,6 +151,12 @@ namespace SchoolApp.Shared.Models
         All = 0,
         ExceptPupil = 1,
         None = 2,
+
+        // The app's names: pupils and parents may edit (All), only parents (ExceptPupil), nobody.
+        Allow = All,
+        PupilAndParent = All,
+        ForParentsOnly = ExceptPupil,
+        NoEdit = None,
     }
 
     public enum PupilPaymentType
@@ -125,6 +170,9 @@ namespace SchoolApp.Shared.Models
         LessonMissingPresence = 0,
         RewriteAllLessonsPresence = 1,
         RewriteFutureLessonsPresence = 2,
+
+        // Saves only the selected day's presence and rewrites no lesson.
+        OnlySelected = 3,
     }
 
     /// <summary>
@@ -153,6 +201,20 @@ namespace SchoolApp.Shared.Models
         LoyaltyPoints = 17,
         Homework = 18,
         Library = 19,
+
+        SchoolDocument = 20,
+        TodoTask = 21,
+        ParentNotificationCall = 22,
+
+        // The names the notification settings use for the kinds above.
+        UnreadMessage = Message,
+        General = News,
+        PollQuestion = Poll,
+        CalendarEvent = Calendar,
+        Report = PupilReport,
+        InvoiceCreated = PupilPayment,
+        Presence = PresenceChanged,
+        LibraryItem = Library,
     }
 
     public enum NotificationDataType
@@ -241,6 +303,32 @@ namespace SchoolApp.Shared.Models
         ChangePassword = 52,
         StopDaysView = 53,
 
+        TimetableLimitPupils = 54,
+
+        // The names the screens use for the rights above.
+        ClassRecordCreate = ClassWallEdit,
+        ClassRecordDelete = ClassWallDelete,
+        CourseRead = PupilCourse,
+        CompletedWorkFullInformation = PupilCourse,
+        CreateMeeting = MeetingEdit,
+        EventsStatistics = StopDaysView,
+        TakingTest = TestPupil,
+        HomeworkTests = TestPupil,
+        HomeworkView = TimetableItemView,
+        TimetableLessonRead = TimetableItemView,
+        ShowTimetableItem = TimetableItemView,
+        TimetableEdit = TimetableItemEdit,
+        TimetableLesson = TimetableItemEdit,
+        RegisterTimetableItem = TimetableItemEdit,
+        MenuEditParent = MenuPupilEdit,
+        MenuEditStudent = MenuPupilEdit,
+        MenuEditTeacher = MenuTeacherEdit,
+        PupilPoints = PupilPointEdit,
+        PupilReportAdd = PupilReportEdit,
+        SendSchoolApp = NewsSend,
+        ShowAnotherSendNotMenu = AnonymousMessage,
+        ShowChangePasswordMenu = ChangePassword,
+
         /// <summary>
         /// The last digit of these licence rights matches LicenseType values 4 and 8
         /// (LearningMaterial, LearningMaterialProTest).
@@ -261,6 +349,22 @@ namespace SchoolApp.Shared.Models
         Regular = 4,
         Pupil = 5,
         Client = 9,
+        Assistant = 10,
+        Carer = 11,
+        Director = 12,
+        Educator = 13,
+        Employee = 14,
+        ParentContact = 15,
+        StudentApprove = 16,
+        SupportWorker = 17,
+        Tutor = 18,
+
+        // The names the screens use for the groups above; Pupil3 and Pupil5 carry the numbers of
+        // Parent and Pupil.
+        Administrator = SuperAdmin,
+        Student = Pupil,
+        Pupil3 = Parent,
+        Pupil5 = Pupil,
     }
 
     public enum LessonTestStatus
@@ -270,6 +374,22 @@ namespace SchoolApp.Shared.Models
         AvailableNotOpen = 2,
         CompletedOpen = 3,
         CompletedNotOpen = 4,
+
+        // The statuses the test lists name; which of the five above each one stands for is not
+        // known, so they have numbers of their own.
+        Available = 5,
+        Future = 6,
+        ReadyForReview = 7,
+        Completed = 8,
+        Reviewed = 9,
+        Test = 10,
+        Warned = 11,
+        Graded = 12,
+        New = 13,
+        InProgress = 14,
+        Waiting = 15,
+        NotCheckedFilled = 16,
+        Late = 17,
     }
 
     /// <summary>
@@ -286,6 +406,9 @@ namespace SchoolApp.Shared.Models
     {
         NotPublished = 0,
         Published = 1,
+
+        // A published message counts as sent.
+        Sent = Published,
     }
 
     public enum ClassPupilGetType
@@ -343,6 +466,12 @@ namespace SchoolApp.Shared.Models
         NotSent = 0,
         Sent = 1,
         Received = 2,
+
+        // The names the message and chat screens use for the same states.
+        Send = Sent,
+        Read = Received,
+        Seen = Received,
+        Viewed = Received,
     }
 
     /// <summary>
@@ -403,6 +532,14 @@ namespace SchoolApp.Shared.Models
         InProgress = 1,
         Done = 2,
         Accepted = 3,
+
+        // The names the task screens use: None (Incative) is accepted, then begun (InProcess) and
+        // finished (Completed); the task list calls the accepted step New.
+        None = NotStarted,
+        Incative = NotStarted,
+        New = Accepted,
+        InProcess = InProgress,
+        Completed = Done,
     }
 
     public enum MobileUserTaskPriority
@@ -423,12 +560,18 @@ namespace SchoolApp.Shared.Models
     {
         NotReviewed = 0,
         Reviewed = 1,
+
+        // A reviewed homework is done and marked.
+        Done = Reviewed,
+        Marked = Reviewed,
     }
 
     public enum RatingType
     {
         Lesson = 0,
         Workshop = 1,
+        LessonDiary = 2,
+        Workshops = Workshop,
     }
 
     public enum LibraryResourceStatus
@@ -460,6 +603,13 @@ namespace SchoolApp.Shared.Models
         LibraryResourceConfirm = 3,
         LibrarianTake = 4,
         LibrarianReturnAndConfirm = 5,
+        MyLibraryDisplay = 6,
+
+        // The names the profile's QR scan uses for the actions above.
+        MyLibraryTake = LibraryResourceTake,
+        MyLibraryReturn = LibraryResourceReturn,
+        BorrowedResourcesConfirm = LibraryResourceConfirm,
+        BorrowedResourcesReturn = LibrarianReturnAndConfirm,
     }
 
     public enum SchoolServiceSelectionType

@@ -15,5 +15,12 @@ namespace SchoolApp.Shared.Models
 
         public string ParentFullName { get; set; }
         public string PupilFullName { get; set; }
+
+        /// <summary>
+        /// For the app's count messages (Session.NOTIFICATION_NUMBER): the page the count belongs
+        /// to, and the count.
+        /// </summary>
+        public SchoolApp.Shared.Models.App.Page.AppPageType AppPageType { get; set; }
+        public int Number { get; set; }
     }
 }

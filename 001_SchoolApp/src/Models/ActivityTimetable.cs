@@ -1,7 +1,5 @@
 using System;
 using SchoolApp.Base.ViewModels;
-using SchoolApp.ViewModels.PersonalTimetable;
-
 namespace SchoolApp.Models;
 
 /// <summary>

@@ -1,6 +1,4 @@
 using SchoolApp.Base.ViewModels;
-using SchoolApp.ViewModels.PersonalTimetable;
-
 namespace SchoolApp.Models;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using SchoolApp.Base.WebManagementService.Pupil;
 using SchoolApp.Shared.Helpers;
 
 namespace SchoolApp.Models;

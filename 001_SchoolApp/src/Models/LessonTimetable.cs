@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SchoolApp.Base.Extensions;
 using SchoolApp.Shared.Models;
 
 namespace SchoolApp.Models

@@ -5,13 +5,10 @@ using System.Windows.Input;
 using Microsoft.Maui.Controls;
 using SchoolApp.Base.Locks;
 using SchoolApp.Base.Page;
-using SchoolApp.Pages.Base.Namespaces;
 using SchoolApp.Pages.Library;
 using SchoolApp.Pages.Library.Views;
-using SchoolApp.Shared.Enums;
 using SchoolApp.Shared.Extensions;
 using SchoolApp.Shared.Models;
-using SchoolApp.Shared.Namespaces;
 using SchoolApp.ViewModels.Library;
 
 namespace SchoolApp.Models

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using SchoolApp.Utils.Entities.Model;
-
 namespace SchoolApp.Models
 {
     /// <summary>

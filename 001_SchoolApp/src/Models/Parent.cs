@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using SchoolApp.Base.Page;
 using SchoolApp.Base.RestService;
 using SchoolApp.Base.ViewModels;
-using SchoolApp.Pages.Settings;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Controls;
 

@@ -4,7 +4,6 @@ using System.Windows.Input;
 using SchoolApp.Base.Page;
 using SchoolApp.Base.RestService;
 using SchoolApp.Base.ViewModels;
-using SchoolApp.Pages.Settings;
 using Microsoft.Maui.Graphics;
 using SchoolApp.Shared.Helpers;
 using Microsoft.Maui.Controls;

@@ -904,7 +904,7 @@ namespace SchoolApp.Models
             {
                 // The popup opens only when the connection check passes. Otherwise the check
                 // reports the missing connection itself.
-                if (RestServiceClient.VerifyConnection(ConnectionMissingAction.ConnectionMessage, showExceptionMessage: true, methodName: "OnShowLessonView"))
+                if (RestServiceClient.VerifyConnection(ConnectionMissingAction.ConnectionMessage, true, "OnShowLessonView"))
                     await PopupPageNavigation.NavigateAsync(new Base.Popups.WebViewPopupPage(new Base.Popups.WebViewViewModel
                     {
                         HeaderText = ResourceStrings.Lesson,

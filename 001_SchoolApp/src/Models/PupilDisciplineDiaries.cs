@@ -2,7 +2,6 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using SchoolApp.Base.Controls;
 using SchoolApp.Base.Popups;
-using SchoolApp.Base.Utils;
 using SchoolApp.Base.ViewModels;
 using SchoolApp.Pages.Diaries;
 using SchoolApp.Shared.Models;

@@ -1,8 +1,6 @@
 using System;
 using System.Windows.Input;
-using SchoolApp.Base.Exchange;
 using SchoolApp.Base.ViewModels;
-using SchoolApp.Exchange.Exchanges.Pupils.Lessons;
 using SchoolApp.Shared.Models;
 
 namespace SchoolApp.Models

@@ -1,7 +1,4 @@
-using SchoolApp.Base.Exchange;
 using SchoolApp.Base.ViewModels;
-using SchoolApp.Exchange.Exchanges.Schools;
-
 namespace SchoolApp.Models
 {
     /// <summary>

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using SchoolApp.Base.Exchange;
 using SchoolApp.Base.Locks;
 using SchoolApp.Base.Page;
 using SchoolApp.Base.RestService;

@@ -1,5 +1,3 @@
-using SchoolApp.Base.Models;
-
 namespace SchoolApp.Models
 {
     /// <summary>

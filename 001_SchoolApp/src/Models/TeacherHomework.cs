@@ -13,7 +13,6 @@ using SchoolApp.Shared.Helpers;
 using System.Net.Http;
 using Newtonsoft.Json;
 using SchoolApp.Shared.Models;
-using SchoolApp.Base.Exceptions;
 using Microsoft.Maui.Storage;
 using Syncfusion.Maui.Buttons;
 

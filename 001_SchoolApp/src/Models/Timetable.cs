@@ -1,6 +1,5 @@
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.ViewModels;
-using SchoolApp.Base.WebManagementService.Pupil;
 using SchoolApp.Shared.Models;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using SchoolApp.Base.ViewModels;
-using SchoolApp.Base.WebManagementService.Pupil;
 using SchoolApp.Shared.Models;
 
 namespace SchoolApp.Models

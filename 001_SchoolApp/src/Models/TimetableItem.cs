@@ -1,12 +1,9 @@
 using SchoolApp.Base;
-using SchoolApp.Base.Config;
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.RestService;
 using SchoolApp.Base.Session;
 using SchoolApp.Base.ViewModels;
-using SchoolApp.Base.WebManagementService.Pupil;
 using SchoolApp.Resx;
-using SchoolApp.Shared.Enums;
 using SchoolApp.Shared.Models;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SchoolApp.Base.Models;
 using SchoolApp.Base.ViewModels;
 
 namespace SchoolApp.Models

@@ -1,5 +1,4 @@
 using SchoolApp.Base.ViewModels;
-using SchoolApp.Base.WebManagementService.Pupil;
 using SchoolApp.Shared.Helpers;
 using SchoolApp.Shared.Models;
 using System;

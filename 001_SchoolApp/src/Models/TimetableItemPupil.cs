@@ -1,8 +1,7 @@
 using SchoolApp.Base;
-using SchoolApp.Base.Config;
+using SchoolApp.Base.Session;
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.ViewModels;
-using SchoolApp.Base.WebManagementService.Pupil;
 using SchoolApp.Shared.Models;
 using System;
 using System.Collections.Generic;

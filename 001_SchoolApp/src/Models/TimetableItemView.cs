@@ -1,7 +1,6 @@
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.Session;
 using SchoolApp.Base.ViewModels;
-using SchoolApp.Base.WebManagementService.Pupil;
 using SchoolApp.Resx;
 using SchoolApp.Shared.Models;
 using System;

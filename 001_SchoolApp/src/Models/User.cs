@@ -1,4 +1,3 @@
-using SchoolApp.Base.Models;
 using SchoolApp.Base.ViewModels;
 
 namespace SchoolApp.Models

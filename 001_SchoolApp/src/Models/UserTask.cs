@@ -3,7 +3,6 @@ using System.Linq;
 using Microsoft.Maui;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Storage;
-using SchoolApp.Base.Repository;
 using SchoolApp.Base.ViewModels;
 using SchoolApp.Resx;
 using SchoolApp.Shared.Models;

@@ -1,5 +1,4 @@
 using SchoolApp.Base.Helpers;
-using SchoolApp.Base.Models;
 using SchoolApp.Base.ViewModels;
 using System;
 using System.Collections.Generic;

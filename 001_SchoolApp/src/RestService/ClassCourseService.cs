@@ -1,5 +1,4 @@
 using SchoolApp.Base.RestService;
-using SchoolApp.Shared.Data;
 using SchoolApp.Shared.Models;
 using SchoolApp.Synchronization;
 

@@ -1,4 +1,5 @@
 using Akavache;
+using System.Reactive.Linq;
 using SchoolApp.Base.RestService;
 using SchoolApp.Shared.Models;
 using SchoolApp.Synchronization;

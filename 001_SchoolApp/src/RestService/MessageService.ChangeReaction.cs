@@ -1,6 +1,6 @@
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.RestService;
-using SchoolApp.Base.RestService.Eventing;
+using System.Reactive.Linq;
 using SchoolApp.Shared.Models;
 using SchoolApp.Synchronization;
 namespace SchoolApp.RestService;
@@ -28,7 +28,7 @@ public partial class MessageService
             // Matches both first-page keys and paged keys; paged keys begin with
             // "GetAdditionalMessageGroupMessages|" and still carry "GetMessageGroupMessages|", so
             // both prefixes are needed.
-            var keys = (await CacheManager.Instance.Cache.Value.GetAllKeys().ConfigureAwait(false)).ToList()
+            var keys = (await CacheManager.Instance.Cache.Value.GetAllKeys()).ToList()
                 .Where(x => x.StartsWith("MessageService|GetMessageGroupMessages|") || x.StartsWith("GetAdditionalMessageGroupMessages|GetMessageGroupMessages|"));
 
             foreach (var key in keys)

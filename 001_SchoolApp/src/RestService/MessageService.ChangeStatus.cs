@@ -1,5 +1,6 @@
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.RestService;
+using System.Reactive.Linq;
 using SchoolApp.Shared.Models;
 using SchoolApp.Synchronization;
 namespace SchoolApp.RestService;
@@ -27,7 +28,7 @@ public partial class MessageService
         {
             // Contains rather than StartsWith, so keys for both values of
             // includeMessageGroupFilter are updated.
-            var keys = (await CacheManager.Instance.Cache.Value.GetAllKeys().ConfigureAwait(false)).ToList()
+            var keys = (await CacheManager.Instance.Cache.Value.GetAllKeys()).ToList()
                 .Where(x => x.Contains("MessageService|GetMessageGroupData"));
 
             foreach (var key in keys)

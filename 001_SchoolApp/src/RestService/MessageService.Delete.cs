@@ -1,5 +1,6 @@
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.RestService;
+using System.Reactive.Linq;
 using SchoolApp.Shared.Models;
 using SchoolApp.Synchronization;
 namespace SchoolApp.RestService;
@@ -27,7 +28,7 @@ public partial class MessageService
         {
             // Contains matches both first-page and paged keys, so the flag is set wherever the
             // message is cached.
-            var keys = (await CacheManager.Instance.Cache.Value.GetAllKeys().ConfigureAwait(false)).ToList()
+            var keys = (await CacheManager.Instance.Cache.Value.GetAllKeys()).ToList()
                 .Where(x => x.Contains("GetMessageGroupMessages"));
 
             foreach (var key in keys)

@@ -1,5 +1,6 @@
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.RestService;
+using System.Reactive.Linq;
 using SchoolApp.Shared.Models;
 using SchoolApp.Synchronization;
 namespace SchoolApp.RestService;
@@ -52,7 +53,7 @@ public partial class MessageService
             // Key order is to-group then from-group, as in GetMessageGroupMessages(selected,
             // sender). Contains without a trailing separator can also match keys whose from-ID
             // starts with the same digits, such as 1 and 12.
-            var keys = (await CacheManager.Instance.Cache.Value.GetAllKeys().ConfigureAwait(false)).ToList()
+            var keys = (await CacheManager.Instance.Cache.Value.GetAllKeys()).ToList()
                 .Where(x => x.Contains($"MessageService|GetMessageGroupMessages|{model.MessageGroupoToID}|{model.MessageGroupFromID}"));
 
             foreach (var key in keys)
@@ -99,7 +100,7 @@ public partial class MessageService
         {
             // Same key pattern as text messages; only first-page lists get the new message, not
             // paged ones.
-            var keys = (await CacheManager.Instance.Cache.Value.GetAllKeys().ConfigureAwait(false)).ToList()
+            var keys = (await CacheManager.Instance.Cache.Value.GetAllKeys()).ToList()
                 .Where(x => x.Contains($"MessageService|GetMessageGroupMessages|{model.MessageGroupoToID}|{model.MessageGroupFromID}"));
 
             foreach (var key in keys)
@@ -144,7 +145,7 @@ public partial class MessageService
     {
         try
         {
-            var keys = (await CacheManager.Instance.Cache.Value.GetAllKeys().ConfigureAwait(false)).ToList()
+            var keys = (await CacheManager.Instance.Cache.Value.GetAllKeys()).ToList()
                 .Where(x => x.Contains("GetMessageGroupMessages"));
 
             foreach (var key in keys)

@@ -1,5 +1,4 @@
 using SchoolApp.Base.RestService;
-using SchoolApp.Base.RestService.Eventing;
 using SchoolApp.Shared.Models;
 using SchoolApp.Synchronization;
 namespace SchoolApp.RestService;

@@ -1,4 +1,5 @@
 using SchoolApp.Base.RestService;
+using System.Reactive.Linq;
 using SchoolApp.Shared.Models;
 using SchoolApp.Synchronization;
 

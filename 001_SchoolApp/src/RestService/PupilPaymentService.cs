@@ -1,4 +1,5 @@
 using SchoolApp.Synchronization;
+using System.Reactive.Linq;
 using SchoolApp.Base.RestService;
 using SchoolApp.Shared.Models;
 namespace SchoolApp.RestService;

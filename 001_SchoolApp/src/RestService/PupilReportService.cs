@@ -1,8 +1,8 @@
 namespace SchoolApp.RestService
 {
     using Akavache;
+    using System.Reactive.Linq;
     using Newtonsoft.Json;
-    using SchoolApp.Base.Extensions;
     using SchoolApp.Base.RestService;
     using SchoolApp.Shared.Models;
     using SchoolApp.Synchronization;

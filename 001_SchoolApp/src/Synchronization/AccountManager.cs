@@ -7,9 +7,6 @@ using SchoolApp.Base.Session;
 using SchoolApp.RestService;
 using SchoolApp.Resx;
 using SchoolApp.Shared.Models;
-using SchoolApp.Shared.Models.Domain.SchoolModels;
-using SchoolApp.Shared.Models.Messages;
-using SchoolApp.Shared.Models.School;
 using SchoolApp.ViewModels;
 using Acr.UserDialogs;
 using System;
@@ -660,7 +657,7 @@ namespace SchoolApp.Synchronization
                             }
 
                             SentrySdk.AddBreadcrumb($"Auto-SignIn-Start", "Event", "Custom", level: BreadcrumbLevel.Info);
-                            if (SyncManager.Instance.NetworkStatus == NetworkStatus.AccessToInternet && RestServiceClient.GetNetworkAndServerState() == NetworkStatus.AccessToInternet)
+                            if (SyncManager.Instance.NetworkStatus == NetworkStatus.Online && RestServiceClient.GetNetworkAndServerState() == ServerState.OK)
                             {
                                 if (SchoolHelper.SchoolId != null)
                                 {

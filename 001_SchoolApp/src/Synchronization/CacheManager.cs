@@ -6,7 +6,6 @@ using System.Net;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using SchoolApp.Base.RestService;
-using SchoolApp.Base.Selections.Timeline;
 
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Devices;

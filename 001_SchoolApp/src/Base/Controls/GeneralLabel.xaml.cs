@@ -1,7 +1,4 @@
-using Xamarin.Essentials;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-
+using Microsoft.Maui.Controls.Xaml;
 namespace SchoolApp.Base.Controls
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]

@@ -9,7 +9,7 @@ namespace SchoolApp.Base.Helpers
         /// </summary>
         /// <param name="page">Current page.</param>
         /// <returns>The current page.</returns>
-        public static Page GetCurrentPage(this NavigationPage page)
+        public static Microsoft.Maui.Controls.Page GetCurrentPage(this NavigationPage page)
         {
             return page.CurrentPage is NavigationPage navigationPage ? navigationPage.GetCurrentPage() : page.CurrentPage;
         }
@@ -19,7 +19,7 @@ namespace SchoolApp.Base.Helpers
         /// </summary>
         /// <param name="page">Navigation page.</param>
         /// <returns>The root page.</returns>
-        public static Page GetRootPage(this NavigationPage page)
+        public static Microsoft.Maui.Controls.Page GetRootPage(this NavigationPage page)
         {
             return page.RootPage is NavigationPage navigationPage ? navigationPage.GetRootPage() : page.RootPage;
         }

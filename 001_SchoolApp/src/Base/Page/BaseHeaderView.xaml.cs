@@ -16,6 +16,41 @@ namespace SchoolApp.Base.Page
         /// </summary>
         PreventMultipleOpenLock _PreventMultipleOpenLock;
 
+        #region Property
+
+        public static readonly BindableProperty IsCustomHeaderProperty =
+            BindableProperty.Create(nameof(IsCustomHeader), typeof(bool), typeof(BaseHeaderView), false);
+
+        public static readonly BindableProperty IsSubHeaderVisibleProperty =
+            BindableProperty.Create(nameof(IsSubHeaderVisible), typeof(bool), typeof(BaseHeaderView), true);
+
+        public static readonly BindableProperty HideHeaderBackgroundImageProperty =
+            BindableProperty.Create(nameof(HideHeaderBackgroundImage), typeof(bool), typeof(BaseHeaderView), false);
+
+        public static readonly BindableProperty ShowBackButtonProperty =
+            BindableProperty.Create(nameof(ShowBackButton), typeof(bool), typeof(BaseHeaderView), false);
+
+        public static readonly BindableProperty PageHeaderProperty =
+            BindableProperty.Create(nameof(PageHeader), typeof(string), typeof(BaseHeaderView));
+
+        public static readonly BindableProperty TopMenuCommandsProperty =
+            BindableProperty.Create(nameof(TopMenuCommands), typeof(List<TopMenuCommand>), typeof(BaseHeaderView), null, propertyChanged: (bindable, oldValue, newValue) =>
+            {
+                var baseHeader = (BaseHeaderView)bindable;
+                if (newValue is List<TopMenuCommand> commands && commands.Count > 0)
+                {
+                    baseHeader.MenuToolbar.IsVisible = true;
+                }
+            });
+
+        public static readonly BindableProperty FilterModelProperty =
+            BindableProperty.Create(nameof(FilterModel), typeof(Models.PickerModels.BaseFilterPickerModel), typeof(BaseHeaderView));
+
+        public static readonly BindableProperty IsBusyProperty =
+            BindableProperty.Create(nameof(IsBusy), typeof(bool), typeof(BaseHeaderView), false, defaultBindingMode: BindingMode.TwoWay);
+
+        #endregion
+
         /// <summary>
         /// Initializes a new instance of the <see cref="BaseHeaderView"/> class.
         /// </summary>

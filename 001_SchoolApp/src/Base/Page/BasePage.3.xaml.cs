@@ -1,11 +1,6 @@
-using CommunityToolkit.Maui.Extensions;
 using SchoolApp.Base.Controls;
-using SchoolApp.Base.Models;
 using SchoolApp.Base.Popups;
-using SchoolApp.Models.Common;
 using SchoolApp.Resx;
-using SchoolApp.Services.Connection;
-using SchoolApp.Views.Messages;
 
 namespace SchoolApp.Base.Page
 {

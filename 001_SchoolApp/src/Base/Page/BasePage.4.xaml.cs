@@ -1,20 +1,9 @@
 #nullable enable
 using System.Reactive;
 using System.Runtime.CompilerServices;
-using AkavacheHttpHelper;
-using SchoolApp.Base.Icons;
-using SchoolApp.Managers;
-using ReactiveUI;
-using SchoolApp.Base.Controls.Cards;
 using SchoolApp.Base.Controls.Network;
-using SchoolApp.Base.Extensions;
-using SchoolApp.Controls;
-using SchoolApp.Extensions;
-using SchoolApp.Localizations;
-using SchoolApp.Utils;
 using Syncfusion.Maui.Core;
 using Color = Microsoft.Maui.Graphics.Color;
-using Common = BarikoiAPI.Common;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Graphics;

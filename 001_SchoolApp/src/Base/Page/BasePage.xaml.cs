@@ -1,5 +1,4 @@
 using SchoolApp.Base.ViewModels;
-using SchoolApp.Constants;
 using SchoolApp.Models.PickerModels;
 using SchoolApp.Resx;
 using SchoolApp.Base.Helpers;
@@ -46,6 +45,51 @@ public partial class BasePage : ContentPage, INavigatePage
         get => HeaderContainer.Content;
         set => HeaderContainer.Content = value;
     }
+
+    #endregion
+
+    #region Bindable Properties
+
+    public static readonly BindableProperty PageHeaderProperty = BindableProperty.Create(
+        nameof(PageHeader),
+        typeof(string),
+        typeof(BasePage),
+        null,
+        BindingMode.OneWay);
+
+    public static readonly BindableProperty PageHeaderLabelProperty = BindableProperty.Create(
+        nameof(PageHeaderLabel),
+        typeof(string),
+        typeof(BasePage),
+        null,
+        BindingMode.OneWay);
+
+    public static readonly BindableProperty PageHeaderImageSourceProperty = BindableProperty.Create(
+        nameof(PageHeaderImageSource),
+        typeof(string),
+        typeof(BasePage),
+        null,
+        BindingMode.OneWay);
+
+    public static readonly BindableProperty ShowBackButtonProperty =
+        BindableProperty.Create(nameof(ShowBackButton), typeof(bool), typeof(BasePage), false);
+
+    // The toolbar starts hidden; it shows once commands are set.
+    public static readonly BindableProperty TopMenuCommandsProperty =
+        BindableProperty.Create(nameof(TopMenuCommands), typeof(List<TopMenuCommand>), typeof(BasePage), null, propertyChanged: (bindable, oldValue, newValue) =>
+        {
+            var basePage = (BasePage)bindable;
+            if (newValue is List<TopMenuCommand> commands && commands.Count > 0)
+            {
+                basePage.MenuToolbar.IsVisible = true;
+            }
+        });
+
+    public static readonly BindableProperty FilterModelProperty =
+        BindableProperty.Create(nameof(FilterModel), typeof(BaseFilterPickerModel), typeof(BasePage));
+
+    public static readonly BindableProperty IsBusyProperty =
+        BindableProperty.Create(nameof(IsBusy), typeof(bool), typeof(BasePage), false, defaultBindingMode: BindingMode.TwoWay);
 
     #endregion
 
@@ -152,8 +196,10 @@ public partial class BasePage : ContentPage, INavigatePage
 
         // AdjustResize is set on the current activity window, so it affects every page shown in
         // it, not only this one.
+#if ANDROID
         if (DeviceInfo.Platform == DevicePlatform.Android)
             Microsoft.Maui.ApplicationModel.Platform.CurrentActivity.Window.SetSoftInputMode(Android.Views.SoftInput.AdjustResize);
+#endif
 
     }
     #endregion

@@ -2,14 +2,10 @@ using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific;
 using Microsoft.Maui.Graphics;
-using SchoolApp.Base.Connection;
 using System;
 using SchoolApp.Base.Controls;
 using SchoolApp.Base.Controls.Buttons;
 using SchoolApp.Base.Controls.Network;
-using SchoolApp.Base.View;
-using SchoolApp.Base.ViewModel;
-using SchoolApp.Base.Views;
 using SchoolApp.Resx;
 using Syncfusion.Maui.Buttons;
 using Syncfusion.Maui.Core;
@@ -113,7 +109,7 @@ namespace SchoolApp.Base.Page
             MenuToolbar.SetValue(StackLayout.OrientationProperty, StackOrientation.Horizontal);
             MenuToolbar.SetBinding(RepeaterView.ItemsSourceProperty, "TopMenuCommands");
             MenuToolbar.SetValue(StackBase.SpacingProperty, 0d);
-            MenuToolbar.SetValue(RepeaterView.ItemTemplateProperty, new DataTemplate(LoadMenuToolbarItemTemplate));
+            MenuToolbar.SetValue(RepeaterView.ItemTemplateProperty, CreateHeaderButtonTemplate());
             TopLayout.Children.Add(MenuToolbar);
 
             var busyIndicator = new SfBusyIndicator
@@ -163,7 +159,7 @@ namespace SchoolApp.Base.Page
             };
             filterButton.SetBinding(SfButton.CommandProperty, "ChangeHeaderFilterCommand");
             filterButton.SetBinding(VisualElement.IsVisibleProperty, new Binding("FilterModel", converter: (IValueConverter)GetStaticResource("AvailabilityToBool")));
-            filterButton.SetValue(SfButton.ContentProperty, new DataTemplate(LoadHeaderFilterTemplate));
+            filterButton.SetValue(SfButton.ContentProperty, new DataTemplate(new FilterTitleTemplate().LoadDataTemplate));
             filterGrid.Children.Add(filterButton);
             StackHeaderLabel.Children.Add(filterGrid);
             GridHeaderBase.Children.Add(StackHeaderLabel);

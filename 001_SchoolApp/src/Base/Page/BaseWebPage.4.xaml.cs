@@ -1,9 +1,4 @@
-using SchoolApp.Base.BackHandler;
 using SchoolApp.Base.Controls.Network;
-using SchoolApp.Base.Utils;
-using SchoolApp.Main.Service;
-using SchoolApp.Main.Service.Properteis;
-using SchoolApp.Platforms.Android;
 using SchoolApp.Resx;
 
 namespace SchoolApp.Base.Page;

@@ -220,6 +220,32 @@ namespace SchoolApp.Base.Page
             this.lbNoInternetConnection.IsVisible = true;
         }
 
+        public static readonly BindableProperty PageHeaderProperty =
+            BindableProperty.Create(nameof(PageHeader), typeof(string), typeof(BaseWebPage), null, BindingMode.OneWay);
+
+        public static readonly BindableProperty PageHeaderLabelProperty =
+            BindableProperty.Create(nameof(PageHeaderLabel), typeof(string), typeof(BaseWebPage), null, BindingMode.OneWay);
+
+        // The toolbar starts hidden; it shows once commands are set.
+        public static readonly BindableProperty TopMenuCommandsProperty =
+            BindableProperty.Create(nameof(TopMenuCommands), typeof(List<TopMenuCommand>), typeof(BaseWebPage), null, propertyChanged: (bindable, oldValue, newValue) =>
+            {
+                var basePage = (BaseWebPage)bindable;
+                if (newValue is List<TopMenuCommand> commands && commands.Count > 0)
+                {
+                    basePage.MenuToolbar.IsVisible = true;
+                }
+            });
+
+        public static readonly BindableProperty PageHeaderImageSourceProperty =
+            BindableProperty.Create(nameof(PageHeaderImageSource), typeof(string), typeof(BaseWebPage), null, BindingMode.OneWay);
+
+        public static readonly BindableProperty ShowBackButtonProperty =
+            BindableProperty.Create(nameof(ShowBackButton), typeof(bool), typeof(BaseWebPage), false);
+
+        public static readonly BindableProperty FilterModelProperty =
+            BindableProperty.Create(nameof(FilterModel), typeof(BaseFilterPickerModel), typeof(BaseWebPage));
+
         public string PageHeader
         {
             get { return (string)GetValue(PageHeaderProperty); }

@@ -11,6 +11,19 @@ namespace SchoolApp.Base.Page
 {
 	public partial class BasePage
 	{
+		private Grid PageGrid;
+		private Grid GridHeaderBase;
+		private Grid TopLayout;
+		private IconButton BackButton;
+		private RepeaterView MenuToolbar;
+		private StackLayout StackHeaderLabel;
+		private ContentView HeaderContainer;
+		private ScrollView scrollBase;
+		private ContentView BackgroundContainer;
+		private ContentView ContentContainer;
+		private SfButton saveActionButton;
+		private global::SchoolApp.Base.Controls.Network.NetworkView NetworkView;
+
 		/// <summary>
 		/// Builds the frame in code; the MemberNotNull list holds only because every named field is
 		/// assigned at the top, so a new named element must be created there too. While IsBusy is
@@ -103,9 +116,7 @@ namespace SchoolApp.Base.Page
 			MenuToolbar.VerticalOptions = LayoutOptions.Center;
 			MenuToolbar.SetBinding(RepeaterView.ItemsSourceProperty, new Binding("TopMenuCommands"));
 			MenuToolbar.SetValue(StackBase.SpacingProperty, 0d);
-			var menuToolbarItemTemplate = new DataTemplate();
-			var menuToolbarItemLoader = new MenuToolbarItemTemplateLoader { root = this };
-			menuToolbarItemTemplate.LoadTemplate = menuToolbarItemLoader.LoadDataTemplate;
+			var menuToolbarItemTemplate = new DataTemplate(CreateHeaderButton);
 			MenuToolbar.SetValue(RepeaterView.ItemTemplateProperty, menuToolbarItemTemplate);
 			TopLayout.Children.Add(MenuToolbar);
 
@@ -152,9 +163,7 @@ namespace SchoolApp.Base.Page
 			var filterButtonStates = new VisualStateGroup();
 			filterButtonStates.States.Add(disabledState);
 			VisualStateManager.GetVisualStateGroups(filterButton).Add(filterButtonStates);
-			var filterButtonContentTemplate = new DataTemplate();
-			var filterButtonContentLoader = new FilterButtonContentLoader { root = this };
-			filterButtonContentTemplate.LoadTemplate = filterButtonContentLoader.LoadDataTemplate;
+			var filterButtonContentTemplate = CreateFilterHeaderTemplate();
 			filterButton.SetValue(SfButton.ContentProperty, filterButtonContentTemplate);
 			StackHeaderLabel.Children.Add(filterButton);
 			GridHeaderBase.Children.Add(StackHeaderLabel);
@@ -225,9 +234,7 @@ namespace SchoolApp.Base.Page
 			saveActionButton.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsSaveEnabled"));
 			saveActionButton.SetBinding(global::Syncfusion.Maui.Core.ButtonBase.CommandProperty, new Binding("SaveCommand"));
 			saveActionButton.SetBinding(VisualElement.OpacityProperty, new Binding("IsSaveEnabled", converter: (IValueConverter)GetStaticResource("VisibilityOpacity")));
-			var saveButtonContentTemplate = new DataTemplate();
-			var saveButtonContentLoader = new SaveButtonContentLoader { root = this };
-			saveButtonContentTemplate.LoadTemplate = saveButtonContentLoader.LoadDataTemplate;
+			var saveButtonContentTemplate = CreateCheckIconTemplate();
 			saveActionButton.SetValue(SfButton.ContentProperty, saveButtonContentTemplate);
 			PageGrid.Children.Add(saveActionButton);
 
@@ -236,7 +243,9 @@ namespace SchoolApp.Base.Page
 			NetworkView.VerticalOptions = LayoutOptions.Start;
 			PageGrid.Children.Add(NetworkView);
 
-			Content = PageGrid;
+			// base.Content: BasePage's own Content property puts a view into ContentContainer,
+			// which lies inside PageGrid.
+			base.Content = PageGrid;
 		}
 
 		/// <summary>

@@ -1,7 +1,6 @@
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.ViewModels;
 using SchoolApp.Models;
-using SchoolApp.Resources.Localization;
 using SchoolApp.Synchronization;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,14 +2,7 @@ using Acr.UserDialogs;
 using Mopups.Pages;
 using Mopups.Services;
 using SchoolApp.Base.ViewModels;
-using static System.Net.Mobile.Core.ModelClasses.SchoolAPIEnum;
-using static System.Net.Mobile.Core.ModelClasses.SchoolConstants;
 using SchoolApp.Resx;
-using System.Net.Mobile.Core;
-using System.Net.Mobile.Core.ModelClasses;
-using System.Net.Mobile.Core.Utilites;
-using static System.Net.Mobile.Core.ModelClasses.SchoolGeneralModelClass;
-using static System.Net.Mobile.Core.ModelClasses.STaff;
 using System.Windows.Input;
 
 namespace SchoolApp.Base.Popups;

@@ -1,4 +1,3 @@
-using SchoolApp.Core.ViewModels.Popups;
 
 namespace SchoolApp.Base.Popups
 {

@@ -1,4 +1,3 @@
-using SchoolApp.Shared.DTOs.Notification;
 
 namespace SchoolApp.Base.Popups;
 

@@ -2,6 +2,7 @@ namespace SchoolApp.Base.PushNotifications;
 
 using Base.Popups;
 using Base.PushNotifications.Messages;
+using SchoolApp.Base.PushNotifications.Configuration;
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.Page;
 using SchoolApp.Base.RestService;
@@ -10,7 +11,6 @@ using SchoolApp.Pages.AppMain;
 using SchoolApp.Shared;
 using SchoolApp.Synchronization;
 using CommunityToolkit.Maui.Markup;
-using FormsShell.Podcasts;
 using Sentry;
 
 /// <summary>

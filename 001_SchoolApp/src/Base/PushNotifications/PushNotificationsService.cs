@@ -2,7 +2,6 @@ using System.Diagnostics;
 using Sentry;
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.PushNotifications.Messages;
-using SchoolApp.Main.Services;
 using SchoolApp.Resx;
 using SchoolApp.Shared;
 using SchoolApp.Synchronization;

@@ -3,6 +3,20 @@ using System.Net.Http;
 
 namespace SchoolApp.Base.RestService;
 
+/// <summary>
+/// Exception is never set by the shown code, which always passes null.
+/// </summary>
+public class ExchangeResult
+{
+    public HttpRequestMessage Request { get; set; }
+
+    public HttpResponseMessage Response { get; set; }
+
+    public List<Cookie> Cookies { get; set; }
+
+    public Exception Exception { get; set; }
+}
+
 public class ExchangeResult<T> : ExchangeResult
 {
     public T? Content { get; set; }

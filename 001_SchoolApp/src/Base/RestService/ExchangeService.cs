@@ -1,21 +1,16 @@
 using SchoolApp.Base.Session;
 using System.Net.Http;
 using System.Threading.Tasks;
-using SchoolApp.Services;
 using System.Net.Http.Headers;
-using SchoolApp.Work;
 using System.Net.WebSockets;
 using SchoolApp.Base.Services;
 using Sentry.Infrastructure;
 using SchoolApp.RestService;
 using Newtonsoft.Json;
-using SchoolApp.Helpers;
 using SchoolApp.Models;
 using SchoolApp.Base.ViewModels;
 using SchoolApp.Pages;
 using System.Net.Http.Json;
-using SchoolApp.Layout;
-using SchoolApp.Infrastructure;
 using Microsoft.Maui.Networking;
 
 namespace SchoolApp.Base.RestService
@@ -37,15 +32,15 @@ namespace SchoolApp.Base.RestService
     public interface IExchangeService
     {
         /// <summary>
-        /// ignoreConnectionCheck skips the connection check before sending; retryCount defaults to
-        /// 1.
+        /// ignoreConnectionCheck skips the connection check before sending; connectionMissingAction
+        /// defaults to InternetConnectionPage and retryCount to 1.
         /// </summary>
-        Task<ExchangeResult<T>> Get<T>(string resource, object data, ConnectionMissingAction connectionMissingAction, bool ignoreConnectionCheck = false, int retryCount = 1);
-        Task<ExchangeResult<T>> Post<T>(string resource, object data, ConnectionMissingAction connectionMissingAction, bool ignoreConnectionCheck = false, int retryCount = 1);
+        Task<ExchangeResult<T>> Get<T>(string resource, object data, ConnectionMissingAction connectionMissingAction = ConnectionMissingAction.InternetConnectionPage, bool ignoreConnectionCheck = false, int retryCount = 1);
+        Task<ExchangeResult<T>> Post<T>(string resource, object data, ConnectionMissingAction connectionMissingAction = ConnectionMissingAction.InternetConnectionPage, bool ignoreConnectionCheck = false, int retryCount = 1);
         /// <summary>
         /// Unlike Post, sends the data object as parameters rather than as a body.
         /// </summary>
-        Task<ExchangeResult<T>> PostAsParams<T>(string resource, object data, ConnectionMissingAction connectionMissingAction, bool ignoreConnectionCheck = false, int retryCount = 1);
+        Task<ExchangeResult<T>> PostAsParams<T>(string resource, object data, ConnectionMissingAction connectionMissingAction = ConnectionMissingAction.InternetConnectionPage, bool ignoreConnectionCheck = false, int retryCount = 1);
 
         /// <summary>
         /// Sets the school id used by later requests.

@@ -33,6 +33,15 @@ public abstract class FormsAuthenticationExchangeService : BaseExchangeService, 
     }
 
     /// <summary>
+    /// Clears only the stored login; the cookie already held by this client's container is still
+    /// sent until the server drops it.
+    /// </summary>
+    public void SignOut()
+    {
+        TokenCookie = null;
+    }
+
+    /// <summary>
     /// Keeps the latest sign-in and culture cookies from each response so later requests reuse the
     /// session; a response without them leaves the stored cookies unchanged.
     /// </summary>

@@ -1,12 +1,10 @@
 using System.Diagnostics;
 using System.Net;
 using Microsoft.Maui.ApplicationModel;
-using SchoolApp.Main.Services;
 using SchoolApp.Pages.AppMain;
 using SchoolApp.Resx;
 using SchoolApp.RestService;
 using SchoolApp.Shared.Models;
-using SchoolApp.Utilities;
 using SchoolApp.ViewModels.Connection;
 using SchoolApp.Synchronization;
 using System.Text;
@@ -20,14 +18,20 @@ namespace SchoolApp.Base.RestService;
 public class RestServiceClient : FormsAuthenticationExchangeService, IRestServiceClient
 {
     /// <summary>
+    /// When the environment variable SCHOOLAPP_SERVER_URL is set, its address replaces the server
+    /// addresses below (for tests and the phone host, which run a local server).
+    /// </summary>
+    private static readonly string ServerURLOverride = Environment.GetEnvironmentVariable("SCHOOLAPP_SERVER_URL");
+
+    /// <summary>
     /// Servers are tried in this order by GetAvailableServerAsync; the first one that answers
     /// becomes RestServerURL.
     /// </summary>
-    private static string[] RestServerURLs = new[] {
+    private static string[] RestServerURLs = ServerURLOverride != null ? new[] { ServerURLOverride } : new[] {
             "https://portal.example",
             "https://portal-backup.example"
         };
-    private static string RestServerURL = "https://portal.example";
+    private static string RestServerURL = ServerURLOverride ?? "https://portal.example";
     static readonly string AvailabilityQuery = "/api/Init/Availability";
     static readonly string OpenPageQuery = "/Account/OpenPage?p=";
     
@@ -238,7 +242,7 @@ public class RestServiceClient : FormsAuthenticationExchangeService, IRestServic
     /// </summary>
     public static string GetOriginalSiteURL()
     {
-        return "https://portal.example";
+        return ServerURLOverride ?? "https://portal.example";
     }
 
     public static async Task OpenVideoConferenceLink(string videoConferenceLink)

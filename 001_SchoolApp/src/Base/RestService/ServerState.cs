@@ -6,6 +6,10 @@ namespace SchoolApp.Base.RestService
     public enum ServerState
     {
         OK,
+        /// <summary>
+        /// Same value as OK, under the spelling LoadingViewModel uses.
+        /// </summary>
+        Ok = OK,
         InternetConnectionMising,
         ServerNotReachable
     }

@@ -17,11 +17,12 @@ namespace SchoolApp.Base.Session
         /// fetchDayLimits, the missing-connection behaviour and showUrgentMessage are passed on to
         /// the refresh of notification counts.
         /// </summary>
-        void UpdateNotificationNumbers(bool fetchDayLimits = false, ConnectionMissingAction action = ConnectionMissingAction.InternetConnectionPage, bool showUrgentMessage = false);
+        Task UpdateNotificationNumbers(bool fetchDayLimits = false, ConnectionMissingAction action = ConnectionMissingAction.InternetConnectionPage, bool showUrgentMessage = false);
         Task Initialize();
         /// <summary>
-        /// With fromCache true, cached school data may be used instead of a fresh fetch.
+        /// With initialize true (the start), cached school data may be used instead of a fresh
+        /// fetch.
         /// </summary>
-        Task InitializeSchool(bool fromCache = true);
+        Task InitializeSchool(bool initialize = true);
     }
 }

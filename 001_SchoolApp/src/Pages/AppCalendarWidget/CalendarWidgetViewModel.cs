@@ -1,11 +1,9 @@
 using Microsoft.Maui.Controls;
 using SchoolApp.Base.Helpers;
-using SchoolApp.Base.Implementations;
 using SchoolApp.Base.RestService;
 using SchoolApp.Base.Services;
 using SchoolApp.Base.Session;
 using SchoolApp.Base.ViewModels;
-using SchoolApp.Extensions;
 using SchoolApp.Models;
 using SchoolApp.Pages.Lessons;
 using SchoolApp.Resx;

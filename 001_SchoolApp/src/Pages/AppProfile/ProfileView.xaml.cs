@@ -13,16 +13,7 @@ using Plugin.Media.Abstractions;
 
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.Session;
-using SchoolApp.Extentions;
-using SchoolApp.Pages.AppStyle;
-using SchoolApp.Pages.Dialogs;
-using SchoolApp.Pages.Home;
-using SchoolApp.Pages.User;
-using SchoolApp.Services.Data;
-using SchoolApp.Shared.Api.Models.Responses.BaseResponses;
-using SchoolApp.Shared.Enums;
 using SchoolApp.Shared.Models;
-using SchoolApp.ViewModels.User;
 using SchoolApp.ViewModels.Users;
 
 using Syncfusion.Maui.Buttons;

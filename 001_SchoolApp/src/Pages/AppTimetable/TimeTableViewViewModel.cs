@@ -1,13 +1,8 @@
-using SchoolApp.Abstractions;
 using SchoolApp.Base;
-using SchoolApp.Base.Extensions;
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.RestService;
 using SchoolApp.Base.Services;
 using SchoolApp.Base.Session;
-using SchoolApp.Controls.Sliders;
-using SchoolApp.Extensions;
-using SchoolApp.Helpers;
 using SchoolApp.Models;
 using SchoolApp.Pages.Lessons;
 using SchoolApp.Resx;

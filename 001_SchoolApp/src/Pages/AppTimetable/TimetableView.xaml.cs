@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using SchoolApp.Base.Controls.CalendarView;
-using SchoolApp.Base.Extensions;
 using SchoolApp.Base.Page;
 using SchoolApp.Models;
 using Syncfusion.Maui.DataSource;

@@ -7,6 +7,11 @@ namespace SchoolApp.Pages.AppWidgets
     {
         NotAnswered,
         NotReviewed,
-        Reviewed
+        Reviewed,
+
+        // The widget's names for the same states.
+        Waiting = NotAnswered,
+        Completed = NotReviewed,
+        Marked = Reviewed
     }
 }

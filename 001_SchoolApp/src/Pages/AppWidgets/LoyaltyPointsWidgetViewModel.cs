@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using SchoolApp.Base.Helpers;
-using SchoolApp.Base.Mobile.Helpers;
 using SchoolApp.Base.Page;
 using SchoolApp.Base.ViewModels;
 using SchoolApp.RestService;

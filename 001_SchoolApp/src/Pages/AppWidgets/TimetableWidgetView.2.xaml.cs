@@ -2,14 +2,7 @@ namespace SchoolApp.Pages.AppWidgets;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
-using SchoolApp.Base;
-using SchoolApp.Base.Extensions;
-using SchoolApp.Base.Firebase;
-using SchoolApp.Behaviors;
-using SchoolApp.Base.Managers;
-using SchoolApp.Base.Models;
 using SchoolApp.Pages.AppWidget;
-using SchoolApp.Pages.CalendarWidget;
 using SchoolApp.Resx;
 using Syncfusion.Maui.Buttons;
 using Syncfusion.Maui.ListView;
@@ -20,13 +13,8 @@ using Syncfusion.Maui.ListView;
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class TimetableWidgetView : ContentView, IWidgetView
 {
-	/// <summary>
-	/// Initializes a new instance of the <see cref="TimetableWidgetView"/> class.
-	/// </summary>
-	public TimetableWidgetView()
-	{
-		this.InitializeComponent();
-	}
+	private RowDefinition ListRow;
+	private SfListView listView;
 
 	private static object GetResource(string key)
 	{
@@ -83,7 +71,7 @@ public partial class TimetableWidgetView : ContentView, IWidgetView
 			AutoFitMode = AutoFitMode.DynamicHeight,
 			SelectionMode = Syncfusion.Maui.ListView.SelectionMode.Multiple,
 			SelectionBackground = Brush.Transparent,
-			ItemTemplate = new DataTemplate(this.LoadItemTemplate),
+			ItemTemplate = new DataTemplate(this.CreateItemView),
 		};
 		this.listView.SetBinding(SfListView.ItemsSourceProperty, "Items");
 		Grid.SetRow(this.listView, 1);

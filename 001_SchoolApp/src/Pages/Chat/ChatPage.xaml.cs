@@ -11,11 +11,8 @@ using Color = Microsoft.Maui.Graphics.Color;
 
 namespace SchoolApp.Pages.Chat;
 
-[global::Microsoft.Maui.Controls.Xaml.XamlFilePathAttribute("Pages\\Chat\\ChatPage.xaml")]
 public partial class ChatPage : global::SchoolApp.Base.Page.BasePage
 {
-    [global::System.CodeDom.Compiler.GeneratedCode("Microsoft.Maui.Controls.SourceGen", "1.0.0.0")]
-    private global::Syncfusion.Maui.ListView.SfListView listView;
 
     private int maximumAutoMessageSize = 720;
     public bool isScrolled;
@@ -433,7 +430,7 @@ public partial class ChatPage : global::SchoolApp.Base.Page.BasePage
         }
     }
 
-    private void ListView_ItemTapped(object sender, ItemTappedEventArgs e)
+    private void ListView_ItemTapped(object sender, Syncfusion.Maui.ListView.ItemTappedEventArgs e)
     {
         ClosePopup();
     }

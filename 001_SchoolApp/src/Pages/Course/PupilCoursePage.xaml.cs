@@ -1,6 +1,5 @@
 using OneSignalSDK.DotNet;
 using OneSignalSDK.DotNet.Core;
-using SchoolApp.Base.View;
 
 namespace SchoolApp.Pages.Course;
 

@@ -2,7 +2,6 @@ using Acr.UserDialogs;
 using SchoolApp.Base.Behaviours;
 using SchoolApp.Base.Controls;
 using SchoolApp.Base.Helpers;
-using SchoolApp.Base.Models;
 using SchoolApp.Base.Popups;
 using SchoolApp.Base.Session;
 using SchoolApp.Models;

@@ -1,9 +1,7 @@
 using Microsoft.Maui.Controls;
 using Mopups.Services;
-using SchoolApp.Base.Core;
 using SchoolApp.Base.Popups;
 using SchoolApp.Base.ViewModels;
-using SchoolApp.Controls;
 using SchoolApp.Models;
 using SchoolApp.Resx;
 using System;
@@ -13,7 +11,6 @@ using System.Windows.Input;
 
 namespace SchoolApp.Pages.Diaries
 {
-    [XamlFilePath("Pages\\Diaries\\MarkSelectionPopupPage.xaml")]
     public partial class MarkSelectionPopupPage : BasePopupPage
     {
         public MarkSelectionPopupPage(Action<MarkSelectionItemModel> applyAction, Action<MarkTextItemModel> applyTextAction, List<MarkTypeValue> markTypeValues, List<MarkClassCharacteristic> classCharacteristics, string caption, string markColor)

@@ -1,10 +1,7 @@
 namespace SchoolApp.Pages.Diaries;
 
 using Microsoft.Maui.Graphics;
-using SchoolApp.Base.Interfaces;
-using SchoolApp.Base.Models;
 using SchoolApp.Base.Popups;
-using SchoolApp.Base.Resources;
 using SchoolApp.Resx;
 using Syncfusion.Maui.Buttons;
 using Syncfusion.Maui.Scheduler;

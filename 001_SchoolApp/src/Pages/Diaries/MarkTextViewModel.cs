@@ -1,7 +1,6 @@
 using System.Windows.Input;
 using CommunityToolkit.Maui;
 using SchoolApp.Base.ViewModels;
-using SchoolApp.Controls;
 using SchoolApp.Models;
 
 namespace SchoolApp.Pages.Diaries;

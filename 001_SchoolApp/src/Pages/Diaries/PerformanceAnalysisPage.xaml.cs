@@ -5,9 +5,6 @@ using CommunityToolkit.Maui.Behaviors;
 using Newtonsoft.Json;
 
 using SchoolApp.Models;
-using SchoolApp.Models.Dictionaries;
-using SchoolApp.Models.Enums;
-using SchoolApp.Services;
 using SchoolApp.Shared;
 using SchoolApp.Shared.Helpers;
 

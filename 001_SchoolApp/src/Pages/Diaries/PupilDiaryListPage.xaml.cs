@@ -6,8 +6,6 @@ using SchoolApp.Base.Behaviours;
 using SchoolApp.Base.Controls;
 using SchoolApp.Base.Page;
 using SchoolApp.Models;
-using SchoolApp.Models.Base;
-using SchoolApp.Models.Filtering;
 using SchoolApp.Resx;
 using Syncfusion.Maui.TabView;
 

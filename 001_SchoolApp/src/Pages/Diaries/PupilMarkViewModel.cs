@@ -1,16 +1,12 @@
 using Newtonsoft.Json;
 using SchoolApp.Models;
-using SchoolApp.Models.Profiles;
 using SchoolApp.Resx;
-using SchoolApp.Services;
 using SchoolApp.Shared.Models;
 using Acr.UserDialogs;
 using System.Collections.Generic;
 using System.Linq;
 using Syncfusion.Maui.DataSource;
 using Syncfusion.Maui.Scheduler;
-using SchoolApp.Reports;
-using SchoolApp.Helper.Marks;
 using Microsoft.Maui.Controls;
 
 namespace SchoolApp.Pages.Diaries

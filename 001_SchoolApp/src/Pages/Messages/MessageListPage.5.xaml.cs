@@ -1,13 +1,7 @@
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 
-using SchoolApp.Base.Extensions;
-using SchoolApp.Base.Factories;
-using SchoolApp.Base.Navigation;
-using SchoolApp.Class;
-using SchoolApp.Pages.FileViewer;
 using SchoolApp.Pages.Messages.Templates;
-using SchoolApp.Pages.MessageSystem.Components.RestrictedMessageSystem;
 
 namespace SchoolApp.Pages.Messages;
 

@@ -8,7 +8,6 @@ using SchoolApp.Base.Page;
 using SchoolApp.Models;
 using SchoolApp.Resx;
 using SchoolApp.Shared.Models;
-using SchoolApp.Shared.Services;
 using SchoolApp.ViewModels.Messages;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
@@ -493,7 +492,7 @@ namespace SchoolApp.Pages.Messages
             }
         }
 
-        private void ListView_ItemTapped(object sender, ItemTappedEventArgs e)
+        private void ListView_ItemTapped(object sender, Syncfusion.Maui.ListView.ItemTappedEventArgs e)
         {
             ClosePopup();
         }

@@ -8,7 +8,6 @@ using SchoolApp.Base.Popups;
 using SchoolApp.Base.ViewModels;
 using SchoolApp.Models;
 using SchoolApp.Models.PickerModels;
-using SchoolApp.ViewModels.Additional;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 

@@ -1,9 +1,6 @@
 using Akavache;
 using Newtonsoft.Json;
-using SchoolApp.Base.Models.Dto.Person;
-using SchoolApp.Base.Models.Incos.Kernel;
 using SchoolApp.Base.Popups;
-using SchoolApp.Services.CacheData;
 using Syncfusion.Maui.ListView;
 using Syncfusion.Maui.ListView.Helpers;
 using Syncfusion.Maui.TabView;

@@ -10,7 +10,6 @@ using Syncfusion.Maui.Buttons;
 
 namespace SchoolApp.Pages.News;
 
-[XamlFilePath("Pages/News/NewsPage.xaml")]
 public partial class NewsPage : BasePage
 {
     public NewsPage()

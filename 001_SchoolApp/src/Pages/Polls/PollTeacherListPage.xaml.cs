@@ -1,8 +1,6 @@
 using SchoolApp.Base.Controls.ListView;
 using SchoolApp.Base.Page;
-using SchoolApp.Domain.Backend.Model.PollSystem;
 using SchoolApp.Resx;
-using SchoolApp.Services.Poll;
 using Syncfusion.Maui.ListView;
 using Page = SchoolApp.Base.Page.BasePage;
 

@@ -5,12 +5,7 @@ using SchoolApp.Base.Behaviours;
 using SchoolApp.Base.Controls;
 using SchoolApp.Base.Converters;
 using SchoolApp.Base.Page;
-using SchoolApp.Pages.PupilDaybook.PupilDaybookLessonDetail;
-using SchoolApp.Pages.StudentDaybook.Front.Style;
 using SchoolApp.Resx;
-using SchoolApp.Shared.Pupils;
-using SchoolApp.Shared.Subject;
-using SchoolApp.Shared.SubjectScedule;
 
 namespace SchoolApp.Pages.PupilDaybook;
 
@@ -20,11 +15,6 @@ public partial class PupilDaybookPage: BasePage
     Grid GridHeader = null!;
     Grid GridDay = null!;
     Syncfusion.Maui.ListView.SfListView listView = null!;
-
-    public PupilDaybookPage()
-    {
-        InitializeComponent();
-    }
 
     /// <summary>
     /// Builds the view in code: registers named elements, then the header, then the lesson list.
@@ -150,14 +140,5 @@ public partial class PupilDaybookPage: BasePage
     {
         if (Resources.TryGetValue(key, out var value)) return value;
         return Application.Current != null && Application.Current.Resources.TryGetValue(key, out value) ? value : null;
-    }
-
-    void ListView_ItemTapped(object? sender, Syncfusion.Maui.ListView.ItemTappedEventArgs e)
-    {
-        // Ignores taps on items that are not PupilDayBookLessons, so only lessons open the detail
-        // page.
-        if (e.DataItem is not PupilDayBookLessons lesson) return;
-        var daybookStudentDetailPage = new PupilDaybookLessonDetailPage(lesson);
-        Navigation.PushAsync(daybookStudentDetailPage);
     }
 }

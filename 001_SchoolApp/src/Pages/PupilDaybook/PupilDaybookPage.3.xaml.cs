@@ -1,6 +1,5 @@
 #nullable disable
 using SchoolApp.Base.Page;
-using SchoolApp.Services;
 
 namespace SchoolApp.Pages.PupilDaybook;
 

@@ -1,9 +1,6 @@
 using SchoolApp.Base.Controls;
 using SchoolApp.Base.Page;
 using SchoolApp.Models;
-using SchoolApp.Services;
-using SchoolApp.Services.Client;
-using SchoolApp.Utils;
 
 namespace SchoolApp.Pages.PupilDaybook
 {

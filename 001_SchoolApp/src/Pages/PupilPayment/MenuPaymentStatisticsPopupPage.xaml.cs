@@ -2,8 +2,6 @@ using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using SchoolApp.Base.Popups;
 using SchoolApp.Base.Services;
-using SchoolApp.Helpers;
-using SchoolApp.Models.PupilAppModel.Payment;
 using Syncfusion.Maui.Inputs;
 using System.Diagnostics.CodeAnalysis;
 

@@ -8,11 +8,9 @@ using Microsoft.Maui.Storage;
 using Syncfusion.Maui.Picker;
 using Syncfusion.Maui.DataSource.Extensions;
 using SchoolApp.ViewModels.PupilPayment;
-using SchoolApp.Storage;
 using SchoolApp.ViewModels;
 using SchoolApp.Models;
 using Microsoft.Maui.ApplicationModel;
-using SchoolApp.Base.Data;
 using Microsoft.Maui.Controls.Shapes;
 using SchoolApp.Resx;
 

@@ -8,11 +8,7 @@ using SchoolApp.Base.Behaviours;
 using SchoolApp.Base.Controls;
 using SchoolApp.Base.Effects;
 using SchoolApp.Base.Page;
-using SchoolApp.Entities;
-using SchoolApp.Mappers;
-using SchoolApp.Services;
 using SchoolApp.ViewModels;
-using SchoolApp.WebClients;
 using Syncfusion.Maui.ListView;
 
 namespace SchoolApp.Pages.PupilReport

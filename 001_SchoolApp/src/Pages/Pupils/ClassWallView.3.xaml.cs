@@ -1,17 +1,9 @@
-using SchoolApp.Base.Listview;
-using SchoolApp.Clients;
-using SchoolApp.Helpers;
-using SchoolApp.Models.Rest.Common;
-using SchoolApp.Models.Rest.Pupils;
-using SchoolApp.Pages.Footers;
 using FFImageLoading.Maui;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Layouts;
 #pragma warning disable XFO001
 
-using SchoolApp.Essentials.RestClients;
-using SchoolApp.Models.Data.Offline.Common;
 using static Microsoft.Maui.Controls.StackLayout;
 
 namespace SchoolApp.Pages.Pupils

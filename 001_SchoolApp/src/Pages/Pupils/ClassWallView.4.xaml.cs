@@ -5,7 +5,6 @@ using SchoolApp.Base.Icons;
 using SchoolApp.Base.Localization;
 using SchoolApp.Base.Page;
 
-using SchoolApp.Pages.Pupils.ForumPages;
 using SchoolApp.ViewModels.Pupils;
 using Syncfusion.Maui.ListView;
 

@@ -4,7 +4,6 @@ using SchoolApp.Base.Controls;
 using SchoolApp.Base.Localization;
 using SchoolApp.Base.Page;
 using SchoolApp.Base.ViewModels;
-using SchoolApp.Enums;
 using SchoolApp.Resx;
 using SchoolApp.ViewModels.Pupils;
 using Syncfusion.Maui.Buttons;

@@ -1,7 +1,5 @@
 #pragma warning disable CS0105
 using SchoolApp.Base.Page;
-using SchoolApp.Models.Users;
-using SchoolApp.Pages.Datas;
 using SchoolApp.Resx;
 using Syncfusion.Maui.ListView;
 using Syncfusion.Maui.ListView.Helpers;

@@ -1,5 +1,4 @@
 using SchoolApp.Base.Page;
-using SchoolApp.Constants;
 using SchoolApp.Resx;
 using Syncfusion.Maui.Buttons;
 

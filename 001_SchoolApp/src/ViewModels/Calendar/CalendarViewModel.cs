@@ -230,7 +230,7 @@ namespace SchoolApp.ViewModels.Calendar
                             }
                         }
                     },
-                        ResourceStrings.EditMeeting, ResourceStrings.TimetableItemEditPage_Notes, string.Empty, meeting.Notes, isSingleLine: true)));
+                        ResourceStrings.EditMeeting, ResourceStrings.TimetableItemEditPage_Notes, string.Empty, meeting.Notes, limitHeight: true)));
             }
         }
 

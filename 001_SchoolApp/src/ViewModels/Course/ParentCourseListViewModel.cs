@@ -1,6 +1,5 @@
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.ViewModels;
-using SchoolApp.Linq;
 using SchoolApp.Models;
 using SchoolApp.RestService;
 using SchoolApp.Resx;

@@ -1,5 +1,4 @@
 using CommunityToolkit.Maui.Core.Extensions;
-using SchoolApp.Base.Exceptions;
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.Page;
 using SchoolApp.Base.Popups;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Microsoft.Maui.Controls;
-using SchoolApp.Base.Exceptions;
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.Localization;
 using SchoolApp.Base.Page;

@@ -20,12 +20,9 @@ using SchoolApp.ViewModels.Popups;
 using DatetimeHelper = SchoolApp.Base.Helpers.DatetimeHelper;
 
 using System.Globalization;
-using SchoolApp.Base.Extensions;
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.Localization;
 using SchoolApp.Base.Session;
-using SchoolApp.Shared.Enums;
-
 namespace SchoolApp.ViewModels.Diaries
 {
     public class PupilDiaryListViewModel : BasePupilPageModel

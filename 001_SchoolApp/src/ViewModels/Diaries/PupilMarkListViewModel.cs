@@ -11,9 +11,6 @@ using SchoolApp.Base.Popups;
 using SchoolApp.ViewModels.Popups;
 using SchoolApp.Models.PickerModels;
 using SchoolApp.Resx;
-using SchoolApp.Linq;
-
-
 namespace SchoolApp.ViewModels.Diaries
 {
     /// <summary>

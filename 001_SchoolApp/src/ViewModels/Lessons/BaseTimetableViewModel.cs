@@ -12,7 +12,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using SchoolApp.Enums;
 using SchoolApp.Synchronization;
 using System.Windows.Input;
 using Microsoft.Maui.Controls;

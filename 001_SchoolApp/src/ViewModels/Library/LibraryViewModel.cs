@@ -9,18 +9,14 @@ using SchoolApp.Base.Helpers;
 using SchoolApp.Base.Locks;
 using SchoolApp.Base.Page;
 using SchoolApp.Base.Popups;
-using SchoolApp.Base.Services.Message;
 using SchoolApp.Base.ViewModels;
 using SchoolApp.Models;
 using SchoolApp.Models.PickerModels;
-using SchoolApp.Pages.Adds;
 using SchoolApp.Pages.Library.Popups;
-using SchoolApp.Popups;
 using SchoolApp.Resx;
 using SchoolApp.RestService;
 using SchoolApp.Shared.Models;
 using SchoolApp.Synchronization;
-using SchoolApp.Synchronization.Exception;
 using System.Collections.ObjectModel;
 
 namespace SchoolApp.ViewModels.Library
@@ -133,8 +129,7 @@ namespace SchoolApp.ViewModels.Library
                         {
                             await PopupPageNavigation.NavigateAsync<InformationPopupPage>(new InformationPopupPage(new InformationViewModel(
                                 ResourceStrings.BooksToBeReturned,
-                                $"{ResourceStrings.BooksForWhichTheDeadlineForReadingHasExpired} {string.Join("; ", bookNamesToReturn)}",
-                                autoClose: true)));
+                                $"{ResourceStrings.BooksForWhichTheDeadlineForReadingHasExpired} {string.Join("; ", bookNamesToReturn)}")));
                         });
                     }
                 });
@@ -251,11 +246,11 @@ namespace SchoolApp.ViewModels.Library
                 await PopupPageNavigation.NavigateAsync(new LibraryFilterPopupPage(
                     new LibraryFilterViewModel(
                         libraryTags: _LibraryTags,
-                        selectedTagIDs: _SelectedLibraryTagIDs,
-                        strategy: _FilterTagStrategy,
-                        libraryCategoryList: libraryCategoryList,
-                        selectedLibraryCategoryID: _LibraryCategoryID,
-                        libraryResourceTypeList: libraryResourceTypeList,
+                        selectedLibraryTagIDs: _SelectedLibraryTagIDs,
+                        filterTagStrategy: _FilterTagStrategy,
+                        libraryCategories: libraryCategoryList,
+                        selectedCategoryID: _LibraryCategoryID,
+                        libraryResourceTypes: libraryResourceTypeList,
                         selectedLibraryResourceTypeID: _LibraryResourceTypeID,
                         onSelectedChanged: OnSelectedChanged)));
             });

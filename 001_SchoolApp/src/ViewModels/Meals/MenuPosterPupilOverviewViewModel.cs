@@ -114,8 +114,8 @@ namespace SchoolApp.ViewModels.Meals
                 (SelectedDate < LastFilteredWeekStart || SelectedDate > LastFilteredWeekEnd))
             {
                 using (new BusyHelper(
-                    viewModel: this,
-                    busyText: Resx.ResourceStrings.Downloading))
+                    model: this,
+                    message: Resx.ResourceStrings.Downloading))
                 {
                     await filterList(false);
                 }
@@ -127,8 +127,8 @@ namespace SchoolApp.ViewModels.Meals
             int pupilID = SelectedFilter.SelectedType == FilterType.Pupil ? SelectedFilter.SelectedID : 0;
             await ServiceHelper.GetService<IMealService>().GetMenuPosterPupil(
                 pupilId: pupilID,
-                dateTime: SelectedDate,
-                onSuccess: menuList =>
+                date: SelectedDate,
+                resultMethod: menuList =>
                 {
                     _MenuPosterPupilModel = menuList;
 

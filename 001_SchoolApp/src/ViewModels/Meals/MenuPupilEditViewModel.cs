@@ -345,7 +345,7 @@ public class MenuPupilEditViewModel : BasePupilPageModel
 		if (SelectedFilter.SelectedType == FilterType.Pupil || SelectedFilter.SelectedType == FilterType.CurrentUser)
 		{
 			int pupilId2 = SelectedFilter.SelectedType == FilterType.Pupil ? SelectedFilter.SelectedID : 0;
-			await ServiceHelper.GetService<IMealService>().GetMenuPupilForEdit(pupilId2, SelectedDate, viewAllMenu: false, delegate(MenuPupilSelectedModel menuList)
+			await ServiceHelper.GetService<IMealService>().GetMenuPupilForEdit(pupilId2, SelectedDate, getLimit: false, delegate(MenuPupilSelectedModel menuList)
 			{
 				if (menuList != null)
 				{

@@ -1,7 +1,6 @@
 using Microsoft.Maui.Controls;
 using SchoolApp.Base;
 using SchoolApp.Base.Helpers;
-using SchoolApp.Base.Helpers.Resources;
 using SchoolApp.Base.Localization;
 using SchoolApp.Base.Page;
 using SchoolApp.Base.Popups;
@@ -13,7 +12,6 @@ using SchoolApp.Pages.Meals;
 using SchoolApp.Pages.Menu;
 using SchoolApp.Resx;
 using SchoolApp.RestService;
-using SchoolApp.Services.Utils;
 using SchoolApp.Shared.Extensions;
 using SchoolApp.Shared.Models;
 using SchoolApp.Synchronization;
@@ -298,7 +296,7 @@ namespace SchoolApp.ViewModels.Meals
 
         public async void OnMenuEdit()
         {
-            if (RestServiceClient.VerifyConnection(ConnectionMissingAction.ConnectionMessage, true))
+            if (RestServiceClient.VerifyConnection(ConnectionMissingAction.ConnectionMessage, true, "OnMenuEdit"))
             {
                 PreviouslySelectedDate = SelectedDate;
                 // Opens editing on the week currently shown, falling back to the selected date

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using Acr.UserDialogs;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
-using SchoolApp.Base.Extensions;
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.Locks;
 using SchoolApp.Base.Page;

@@ -8,7 +8,6 @@ using SchoolApp.Models.Period;
 using SchoolApp.Pages.PupilPoint.Popups;
 using SchoolApp.Resx;
 using SchoolApp.RestService;
-using SchoolApp.Services;
 using SchoolApp.Shared.Models;
 using SchoolApp.Synchronization;
 using System.Collections.ObjectModel;

@@ -12,7 +12,6 @@ using SchoolApp.Base.Session;
 using SchoolApp.Base.ViewModels;
 using SchoolApp.Models;
 using SchoolApp.Models.PickerModels;
-using SchoolApp.Pages.PupilPresence.Popups;
 using SchoolApp.Resx;
 using SchoolApp.RestService;
 using SchoolApp.Shared.Models;

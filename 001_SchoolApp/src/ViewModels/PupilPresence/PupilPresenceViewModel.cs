@@ -12,6 +12,7 @@ using SchoolApp.Resx;
 using SchoolApp.RestService;
 using SchoolApp.Shared.Models;
 using SchoolApp.Synchronization;
+using PickerModels = SchoolApp.Models.PickerModels;
 
 namespace SchoolApp.ViewModels.PupilPresence;
 

@@ -206,7 +206,7 @@ namespace SchoolApp.ViewModels.Pupils
         {
             get
             {
-                return new Command<ClassMessageReaction>(OnReaction);
+                return new Command<MessageReaction>(OnReaction);
             }
         }
 
@@ -220,7 +220,7 @@ namespace SchoolApp.ViewModels.Pupils
 
         public ICommand SelectReactionCommand
         {
-            get => new Command<ClassMessageReaction>(async messageReaction => await SelectReaction(messageReaction));
+            get => new Command<MessageReaction>(async messageReaction => await SelectReaction(messageReaction));
         }
 
         public ICommand LikeButtonPressedCommand
@@ -454,7 +454,7 @@ namespace SchoolApp.ViewModels.Pupils
                                 ? reactionMaximum.ReactionName
                                 : "\uF004",
                             Reactions = x.Reactions?
-                                .Select(r => new ClassMessageReaction
+                                .Select(r => new MessageReaction
                                 {
                                     MessageID = x.ID,
                                     ReactionID = r.ReactionID,
@@ -462,7 +462,7 @@ namespace SchoolApp.ViewModels.Pupils
                                     UserList = r.SelectedUsers,
                                     Count = r.SelectedUsers.Count,
                                     Index = x.Reactions.IndexOf(r)
-                                }).ToList() ?? new List<ClassMessageReaction>(),
+                                }).ToList() ?? new List<MessageReaction>(),
                             ReationsTotalIndex = x.Reactions?.Sum(r => r.SelectedUsers.Count) > 0
                                 ? x.Reactions?.Sum(r => r.SelectedUsers.Count)
                                 : null,
@@ -1074,13 +1074,13 @@ namespace SchoolApp.ViewModels.Pupils
                 tappedItem = null;
         }
 
-        private async Task SelectReaction(ClassMessageReaction messageReaction)
+        private async Task SelectReaction(MessageReaction messageReaction)
         {
             OnReaction(messageReaction);
             IsReactionPopupOpen = false;
         }
 
-        private async void OnReaction(ClassMessageReaction messageReaction)
+        private async void OnReaction(MessageReaction messageReaction)
         {
             if (messageReaction != null)
             {
@@ -1108,7 +1108,7 @@ namespace SchoolApp.ViewModels.Pupils
                             var item = Messages.FirstOrDefault(x => x.Id == messageReaction.MessageID);
                             if (item != null)
                             {
-                                var currentReactionList = item.Reactions ?? new List<ClassMessageReaction>();
+                                var currentReactionList = item.Reactions ?? new List<MessageReaction>();
 
                                 // The server returns per-reaction changes, so counts are adjusted
                                 // locally rather than reloaded. Switching reactions can bring a

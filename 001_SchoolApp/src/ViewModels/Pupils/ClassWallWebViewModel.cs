@@ -1,7 +1,6 @@
 using Command = Microsoft.Maui.Controls.Command;
 using SchoolApp.Base.ViewModels;
 using SchoolApp.Base.Helpers;
-using SchoolApp.Base.Extensions;
 using SchoolApp.Models.PickerModels;
 using SchoolApp.RestService;
 using SchoolApp.Shared.Models;

@@ -1,6 +1,5 @@
 using Acr.UserDialogs;
 using Command = Microsoft.Maui.Controls.Command;
-using SchoolApp.Base.Extensions;
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.Page;
 using SchoolApp.Base.Popups;

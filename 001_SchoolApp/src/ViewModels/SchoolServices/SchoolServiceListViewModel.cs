@@ -1,4 +1,10 @@
 using Syncfusion.Maui.Buttons;
+using System.Collections.ObjectModel;
+using System.Windows.Input;
+using SchoolApp.Base.ViewModels;
+using SchoolApp.Models;
+using SchoolApp.Shared.Models;
+using SchoolApp.Synchronization;
 using ServiceHelper = SchoolApp.Base.Helpers.ServiceHelper;
 
 namespace SchoolApp.ViewModels.SchoolServices;

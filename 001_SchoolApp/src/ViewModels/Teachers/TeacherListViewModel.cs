@@ -1,3 +1,9 @@
+using System.Collections.ObjectModel;
+using System.Windows.Input;
+using SchoolApp.Base.ViewModels;
+using SchoolApp.Models;
+using SchoolApp.Shared.Models;
+using SchoolApp.Synchronization;
 using ServiceHelper = SchoolApp.Base.Helpers.ServiceHelper;
 using Syncfusion.Maui.DataSource.Extensions;
 

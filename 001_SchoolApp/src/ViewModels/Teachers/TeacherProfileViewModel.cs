@@ -1,3 +1,6 @@
+using System.Windows.Input;
+using SchoolApp.Base.ViewModels;
+
 namespace SchoolApp.ViewModels.Teachers;
 
 /// <summary>

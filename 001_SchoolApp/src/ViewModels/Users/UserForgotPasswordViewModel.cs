@@ -9,7 +9,6 @@ using SchoolApp.RestService;
 using SchoolApp.Shared.Models;
 using SchoolApp.Base.Helpers;
 using Microsoft.Maui.Controls;
-using SchoolApp.Utils.Services;
 using SchoolApp.Shared;
 using SchoolApp.Synchronization;
 using SchoolApp.Base.Page;

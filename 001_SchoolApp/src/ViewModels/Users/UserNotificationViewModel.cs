@@ -4,7 +4,6 @@ using System.Linq;
 using SchoolApp.Base.ViewModels;
 using Microsoft.Maui.Controls;
 using SchoolApp.Base;
-using SchoolApp.Utils.Services;
 using System.Threading.Tasks;
 using SchoolApp.Base.Page;
 using SchoolApp.Base.Helpers;

@@ -10,7 +10,6 @@ using Microsoft.Maui.Storage;
 using Newtonsoft.Json;
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.Localization;
-using SchoolApp.Base.Models;
 using SchoolApp.Base.Page;
 using SchoolApp.Base.Popups;
 using SchoolApp.Base.RestService;
@@ -848,12 +847,12 @@ class UserProfileViewModel : BasePageModel
                         {
                             // Take, Return and Display open MyLibraryPage. The two Borrowed
                             // actions open BorrowedLibraryPage, and only Return passes the code's
-                            // Parameter as returnCode.
+                            // Parameter, as the user ID of the return.
                             await PageNavigation.NavigateAsync(new MyLibraryPage(qrCode.ID, action: ToLibraryResourceInfoAction(qrCode.QRCodeReturnAction)));
                         }
                         else if (qrCode.QRCodeReturnAction == QRCodeReturnAction.BorrowedResourcesReturn)
                         {
-                            await PageNavigation.NavigateAsync(new BorrowedLibraryPage(qrCode.ID, returnCode: qrCode.Parameter, action: ToLibraryResourceInfoAction(qrCode.QRCodeReturnAction)));
+                            await PageNavigation.NavigateAsync(new BorrowedLibraryPage(qrCode.ID, userID: qrCode.Parameter, action: ToLibraryResourceInfoAction(qrCode.QRCodeReturnAction)));
                         }
                         else if (qrCode.QRCodeReturnAction == QRCodeReturnAction.MyLibraryReturn ||
                             qrCode.QRCodeReturnAction == QRCodeReturnAction.MyLibraryDisplay)

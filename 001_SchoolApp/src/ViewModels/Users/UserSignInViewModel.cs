@@ -13,15 +13,15 @@ class UserSignInViewModel : Base.ViewModels.BasePageModel
 {
 	private string _AppVersion;
 	private bool _IsPolicyAccepted;
-	private ValidatableStringObject _Email;
-	private ValidatableStringObject _Password;
+	private ValidatableObject<string> _Email;
+	private ValidatableObject<string> _Password;
 
 	#region Contructors
 
 	public UserSignInViewModel()
 	{
-		Email = new ValidatableStringObject();
-		Password = new ValidatableStringObject();
+		Email = new ValidatableObject<string>();
+		Password = new ValidatableObject<string>();
 
 		AppVersion = App.AppVersion;
 		IsPolicyAccepted = false;
@@ -61,7 +61,7 @@ class UserSignInViewModel : Base.ViewModels.BasePageModel
 		}
     }
 
-    public ValidatableStringObject Email
+    public ValidatableObject<string> Email
 	{
 		get { return _Email; }
 		set
@@ -71,7 +71,7 @@ class UserSignInViewModel : Base.ViewModels.BasePageModel
 		}
 	}
 
-	public ValidatableStringObject Password
+	public ValidatableObject<string> Password
 	{
 		get { return _Password; }
 		set

@@ -12,17 +12,17 @@ namespace SchoolApp.ViewModels.Users;
 class UserSignUpViewModel : Base.ViewModels.BasePageModel
 {
 	private bool _IsPolicyAccepted;
-	private ValidatableStringObject _Email;
-	private ValidatableStringObject _Password;
-	private ValidatableStringObject _Code;
+	private ValidatableObject<string> _Email;
+	private ValidatableObject<string> _Password;
+	private ValidatableObject<string> _Code;
 
 	#region Contructors
 
 	public UserSignUpViewModel()
 	{
-		Email = new ValidatableStringObject();
-		Password = new ValidatableStringObject();
-		Code = new ValidatableStringObject();
+		Email = new ValidatableObject<string>();
+		Password = new ValidatableObject<string>();
+		Code = new ValidatableObject<string>();
 
 		IsPolicyAccepted = false;
 		AddValidations();
@@ -48,7 +48,7 @@ class UserSignUpViewModel : Base.ViewModels.BasePageModel
 			RaisePropertyChanged(nameof(IsPolicyAccepted));
 		}
 	}
-	public ValidatableStringObject Email
+	public ValidatableObject<string> Email
 	{
 		get { return _Email; }
 		set
@@ -58,7 +58,7 @@ class UserSignUpViewModel : Base.ViewModels.BasePageModel
 		}
 	}
 
-	public ValidatableStringObject Password
+	public ValidatableObject<string> Password
 	{
 		get { return _Password; }
 		set
@@ -68,7 +68,7 @@ class UserSignUpViewModel : Base.ViewModels.BasePageModel
 		}
 	}
 
-	public ValidatableStringObject Code
+	public ValidatableObject<string> Code
 	{
 		get { return _Code; }
 		set

@@ -6,7 +6,6 @@ using SchoolApp.Synchronization;
 using SchoolApp.Models;
 using Acr.UserDialogs;
 using System.Collections.ObjectModel;
-using SchoolApp.Shared.Enums;
 using SchoolApp.Shared.Models;
 
 

@@ -14,6 +14,11 @@ public class WorkshopTimeTableViewModel : BaseTimeTableViewModel
 {
     protected override List<FilterType> FetchTypes => new List<FilterType>();
 
+    protected override async Task onPupilChanged(bool initial)
+    {
+        await filterTimetableList(initial);
+    }
+
     public override async void ViewIsAppearing(object sender, EventArgs e)
     {
         base.ViewIsAppearing(sender, e);

@@ -1,16 +1,13 @@
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-
 namespace SchoolApp.Base.Controls
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class GeneralImageLabel : ContentView
     {
         /// <summary>
         /// Two-way by default, so the label's Text binding can also push back into this property.
         /// </summary>
         public static BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(GeneralImageLabel), null, BindingMode.TwoWay);
-        public static BindableProperty FontSizeSPProperty = BindableProperty.Create(nameof(FontSizeSP), typeof(int), typeof(GeneralImageLabel), 16, BindingMode.OneWay);
+        public static BindableProperty FontSizeProperty = BindableProperty.Create(nameof(FontSize), typeof(double), typeof(GeneralImageLabel), 16d, BindingMode.OneWay);
+        public static BindableProperty IsSmallProperty = BindableProperty.Create(nameof(IsSmall), typeof(bool), typeof(GeneralImageLabel), false, BindingMode.OneWay);
         public static BindableProperty FontFamilyProperty = BindableProperty.Create(nameof(FontFamily), typeof(string), typeof(GeneralImageLabel), null, BindingMode.OneWay);
         public static BindableProperty ImageSourceProperty = BindableProperty.Create(nameof(ImageSource), typeof(string), typeof(GeneralImageLabel), null, BindingMode.OneWay);
 
@@ -35,10 +32,19 @@ namespace SchoolApp.Base.Controls
             set { SetValue(TextProperty, value); }
         }
 
-        public int FontSizeSP
+        public double FontSize
         {
-            get { return (int)GetValue(FontSizeSPProperty); }
-            set { SetValue(FontSizeSPProperty, value); }
+            get { return (double)GetValue(FontSizeProperty); }
+            set { SetValue(FontSizeProperty, value); }
+        }
+
+        /// <summary>
+        /// Set by the MAUI lists for their compact rows; kept as given.
+        /// </summary>
+        public bool IsSmall
+        {
+            get { return (bool)GetValue(IsSmallProperty); }
+            set { SetValue(IsSmallProperty, value); }
         }
 
         public string FontFamily

@@ -7,10 +7,12 @@ using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using Plugin.Settings;
-using Microsoft.AppCenter.Crashes;
+using Microsoft.Maui.Storage;
+using Sentry;
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.Localization;
+using SchoolApp.Resx;
+using SchoolApp.Synchronization;
 using System.IO;
 using System.Reflection;
 using System.Globalization;
@@ -24,14 +26,12 @@ namespace SchoolApp.Base.RestService
     /// </summary>
     public abstract class BaseExchangeService : IExchangeService
     {
-        private ICurrentLocaleProvider _CurrentLocaleProvider;
         private HttpClientHandler ClientHandler;
         private HttpClient Client;
 
         /// <param name="restServerURL">example => protocol://host:port/path/</param>
-        public BaseExchangeService(ICurrentLocaleProvider localizationService, string restServerURL)
+        public BaseExchangeService(string restServerURL)
         {
-            _CurrentLocaleProvider = localizationService;
             BaseAddress = new Uri(restServerURL);
 
             CookieContainer cookieContainer = new CookieContainer();
@@ -47,21 +47,9 @@ namespace SchoolApp.Base.RestService
                 BaseAddress = BaseAddress
             };
 
-            // Cookies saved in settings from an earlier session are put back into the new
+            // Cookies saved in the cache from an earlier session are put back into the new
             // container here, so a stored login and culture are sent from the first request on.
-            if (FormsAuthentication != null)
-            {
-                var uri = new Uri(Client.BaseAddress.OriginalString);
-
-                cookieContainer.Add(uri, new Cookie(FormsAuthentication.Name, FormsAuthentication.Value));
-            }
-
-            if (CultureCookie != null)
-            {
-                var uri = new Uri(Client.BaseAddress.OriginalString);
-
-                cookieContainer.Add(uri, new Cookie(CultureCookie.Name, CultureCookie.Value));
-            }
+            AddStoredCookies();
 
             // A school cookie is added only for a positive id; zero or a negative id sends no
             // school cookie.
@@ -74,86 +62,70 @@ namespace SchoolApp.Base.RestService
         }
 
         /// <summary>
-        /// Stored in app settings under three keys; the Exists flag decides whether a cookie is
-        /// returned, so a stored name or value alone is never read.
+        /// Puts the login, culture and time zone cookies kept in the cache into the container.
+        /// Called again before each request, because the cache may be read after this client was
+        /// built; a cookie that is not stored is left as the container has it.
         /// </summary>
-        public static System.Net.Cookie FormsAuthentication
+        private void AddStoredCookies()
         {
-            get
-            {
-                if (CrossSettings.Current.GetValueOrDefault("AuthenticationCookie.Exists", false))
-                {
-                    return new Cookie()
-                    {
-                        Name = CrossSettings.Current.GetValueOrDefault("AuthenticationCookie.Name", (string)null),
-                        Value = CrossSettings.Current.GetValueOrDefault("AuthenticationCookie.Value", (string)null)
-                    };
-                }
+            var uri = new Uri(Client.BaseAddress.OriginalString);
 
-                return null;
-            }
-            set
+            foreach (var cookie in new[] { TokenCookie, CultureCookie, TimeZoneCookie })
             {
-                // Setting null clears all three keys, which is how SignOut drops the stored login.
-                if (value is null)
+                if (cookie != null)
                 {
-                    CrossSettings.Current.AddOrUpdateValue("AuthenticationCookie.Exists", false);
-                    CrossSettings.Current.AddOrUpdateValue("AuthenticationCookie.Name", (string)null);
-                    CrossSettings.Current.AddOrUpdateValue("AuthenticationCookie.Value", (string)null);
-                }
-                else
-                {
-                    CrossSettings.Current.AddOrUpdateValue("AuthenticationCookie.Exists", true);
-                    CrossSettings.Current.AddOrUpdateValue("AuthenticationCookie.Name", value.Name);
-                    CrossSettings.Current.AddOrUpdateValue("AuthenticationCookie.Value", value.Value);
+                    ClientHandler.CookieContainer.Add(uri, new Cookie(cookie.Name, cookie.Value));
                 }
             }
         }
 
         /// <summary>
-        /// Same storage rule as FormsAuthentication, under the CultureCookie keys.
+        /// Sends the school id as the "school" cookie from the next request on.
+        /// </summary>
+        public void SetSchoolID(int schoolID)
+        {
+            var uri = new Uri(Client.BaseAddress.OriginalString);
+
+            ClientHandler.CookieContainer.Add(uri, new Cookie("school", schoolID.ToString()));
+        }
+
+        /// <summary>
+        /// The sign-in cookie, kept in the secure cache (CacheManager); setting null drops the
+        /// stored login.
+        /// </summary>
+        public static System.Net.Cookie TokenCookie
+        {
+            get { return CacheManager.Instance.TokenCookie; }
+            set { CacheManager.Instance.TokenCookie = value; }
+        }
+
+        /// <summary>
+        /// The culture cookie, kept in the secure cache like TokenCookie.
         /// </summary>
         public static System.Net.Cookie CultureCookie
         {
-            get
-            {
-                if (CrossSettings.Current.GetValueOrDefault("CultureCookie.Exists", false))
-                {
-                    return new Cookie()
-                    {
-                        Name = CrossSettings.Current.GetValueOrDefault("CultureCookie.Name", (string)null),
-                        Value = CrossSettings.Current.GetValueOrDefault("CultureCookie.Value", (string)null)
-                    };
-                }
+            get { return CacheManager.Instance.CultureCookie; }
+            set { CacheManager.Instance.CultureCookie = value; }
+        }
 
-                return null;
-            }
-            set
-            {
-                if (value is null)
-                {
-                    CrossSettings.Current.AddOrUpdateValue("CultureCookie.Exists", false);
-                    CrossSettings.Current.AddOrUpdateValue("CultureCookie.Name", (string)null);
-                    CrossSettings.Current.AddOrUpdateValue("CultureCookie.Value", (string)null);
-                }
-                else
-                {
-                    CrossSettings.Current.AddOrUpdateValue("CultureCookie.Exists", true);
-                    CrossSettings.Current.AddOrUpdateValue("CultureCookie.Name", value.Name);
-                    CrossSettings.Current.AddOrUpdateValue("CultureCookie.Value", value.Value);
-                }
-            }
+        /// <summary>
+        /// The time zone cookie, kept in the secure cache like TokenCookie.
+        /// </summary>
+        public static System.Net.Cookie TimeZoneCookie
+        {
+            get { return CacheManager.Instance.TimeZoneCookie; }
+            set { CacheManager.Instance.TimeZoneCookie = value; }
         }
 
         public static bool RememberMe
         {
             get
             {
-                return CrossSettings.Current.GetValueOrDefault("LoginSettings.RememberMe", false);
+                return Preferences.Default.Get("LoginSettings.RememberMe", false);
             }
             set
             {
-                CrossSettings.Current.AddOrUpdateValue("LoginSettings.RememberMe", value);
+                Preferences.Default.Set("LoginSettings.RememberMe", value);
             }
         }
 
@@ -233,16 +205,16 @@ namespace SchoolApp.Base.RestService
         /// A GET sends data only in the query string, and a culture given here replaces the current
         /// one for this call only.
         /// </summary>
-        public virtual async Task<ExchangeResult<T>> Get<T>(string resource, object data = null, TimeSpan? timeoutOverride = null, CultureInfo requestedCulture = null, int maxRetries = 3)
+        public virtual async Task<ExchangeResult<T>> Get<T>(string resource, object data, ConnectionMissingAction connectionMissingAction = ConnectionMissingAction.InternetConnectionPage, bool ignoreConnectionCheck = false, int retryCount = 1)
         {
             using (var stopwatch = new StopwatchDebugger(nameof(BaseExchangeService), nameof(Get), $"{BaseAddress}{resource}{GetQueryString(data)}"))
             {
 
                 var originalRequest = new HttpRequestMessage(HttpMethod.Get, $"{resource}{GetQueryString(data)}");
 
-                AddRequestedLocale(originalRequest, requestedCulture);
+                AddRequestedLocale(originalRequest, null);
 
-                var response = await HandleRequest<T>(originalRequest, false, timeoutOverride, maxRetries);
+                var response = await HandleRequest<T>(originalRequest, false, null, retryCount);
 
                 if (response.Exception != null)
                 {
@@ -258,15 +230,15 @@ namespace SchoolApp.Base.RestService
         /// <summary>
         /// Sends a POST with data in the query string and no body.
         /// </summary>
-        public virtual async Task<ExchangeResult<T>> PostAsParams<T>(string resource, object data = null, TimeSpan? timeoutOverride = null, CultureInfo requestedCulture = null, int maxRetries = 3)
+        public virtual async Task<ExchangeResult<T>> PostAsParams<T>(string resource, object data, ConnectionMissingAction connectionMissingAction = ConnectionMissingAction.InternetConnectionPage, bool ignoreConnectionCheck = false, int retryCount = 1)
         {
             using (var stopwatch = new StopwatchDebugger(nameof(BaseExchangeService), nameof(PostAsParams), $"{BaseAddress}{resource}{GetQueryString(data)}"))
             {
                 var originalRequest = new HttpRequestMessage(HttpMethod.Post, $"{resource}{GetQueryString(data)}");
 
-                AddRequestedLocale(originalRequest, requestedCulture);
+                AddRequestedLocale(originalRequest, null);
 
-                var response = await HandleRequest<T>(originalRequest, false, timeoutOverride, maxRetries);
+                var response = await HandleRequest<T>(originalRequest, false, null, retryCount);
 
                 if (response.Exception != null)
                 {
@@ -282,20 +254,20 @@ namespace SchoolApp.Base.RestService
         /// <summary>
         /// Sends a POST with data as a JSON body, leaving the URL as given.
         /// </summary>
-        public virtual async Task<ExchangeResult<T>> Post<T>(string resource, object data = null, TimeSpan? timeoutOverride = null, CultureInfo requestedCulture = null, int maxRetries = 3)
+        public virtual async Task<ExchangeResult<T>> Post<T>(string resource, object data, ConnectionMissingAction connectionMissingAction = ConnectionMissingAction.InternetConnectionPage, bool ignoreConnectionCheck = false, int retryCount = 1)
         {
             using (var stopwatch = new StopwatchDebugger(nameof(BaseExchangeService), nameof(Post), $"{BaseAddress}{resource}"))
             {
                 var originalRequest = new HttpRequestMessage(HttpMethod.Post, $"{resource}");
 
-                AddRequestedLocale(originalRequest, requestedCulture);
+                AddRequestedLocale(originalRequest, null);
 
                 if (data != null)
                 {
                     originalRequest.Content = GetStringContent(data);
                 }
 
-                var response = await HandleRequest<T>(originalRequest, false, timeoutOverride, maxRetries);
+                var response = await HandleRequest<T>(originalRequest, false, null, retryCount);
 
                 if (response.Exception != null)
                 {
@@ -347,6 +319,8 @@ namespace SchoolApp.Base.RestService
 
             try
             {
+                AddStoredCookies();
+
                 response = await Client.SendAsync(request);
 
                 jsonContent = await response.Content.ReadAsStringAsync();
@@ -372,7 +346,7 @@ namespace SchoolApp.Base.RestService
             {
                 var properties = new Dictionary<string, string>();
                 properties.Add("Place", "_HandleRequest");
-                Crashes.TrackError(ex, properties);
+                TrackError(ex, properties);
 
                 response = new HttpResponseMessage();
             }
@@ -439,7 +413,7 @@ namespace SchoolApp.Base.RestService
 
         /// <summary>
         /// Content is deserialized only for success codes; other codes give default(T) with the
-        /// response kept for the caller. Deserialize errors are logged to App Center and also give
+        /// response kept for the caller. Deserialize errors are reported to Sentry and also give
         /// default(T), so a null Content does not prove the call failed.
         /// </summary>
         protected virtual async Task<ExchangeResult<T>> HandleStatusCode<T>(HttpResponseMessage response, string jsonContent, List<Cookie> cookies, HttpRequestMessage request, HttpRequestMessage originalRequest, bool hasRedirected = false, TimeSpan? timeoutOverride = null, int maxRetries = 3)
@@ -458,7 +432,7 @@ namespace SchoolApp.Base.RestService
                     properties.Add("jsonContent", jsonContent ?? "null");
                     // Stack traces longer than 150 characters are cut to their first 149.
                     properties.Add("stacktrace", ex.StackTrace.Length > 150 ? ex.StackTrace.Substring(0, 149) : ex.StackTrace);
-                    Crashes.TrackError(ex, properties);
+                    TrackError(ex, properties);
 
                     return new ExchangeResult<T>(default(T), request, response, cookies, null);
                 }
@@ -468,7 +442,7 @@ namespace SchoolApp.Base.RestService
                     properties.Add("type", nameof(JsonReaderException));
                     properties.Add("jsonContent", jsonContent ?? "null");
                     properties.Add("stacktrace", ex.StackTrace.Length > 150 ? ex.StackTrace.Substring(0, 149) : ex.StackTrace);
-                    Crashes.TrackError(ex, properties);
+                    TrackError(ex, properties);
 
                     return new ExchangeResult<T>(default(T), request, response, cookies, null);
                 }
@@ -478,7 +452,7 @@ namespace SchoolApp.Base.RestService
                     properties.Add("type", nameof(Exception));
                     properties.Add("jsonContent", jsonContent ?? "null");
                     properties.Add("stacktrace", ex.StackTrace.Length > 150 ? ex.StackTrace.Substring(0, 149) : ex.StackTrace);
-                    Crashes.TrackError(ex, properties);
+                    TrackError(ex, properties);
 
                     return new ExchangeResult<T>(default(T), request, response, cookies, null);
                 }
@@ -487,6 +461,20 @@ namespace SchoolApp.Base.RestService
             {
                 return new ExchangeResult<T>(default(T), request, response, cookies, null);
             }
+        }
+
+        /// <summary>
+        /// Sends the error to Sentry with the properties as extras.
+        /// </summary>
+        private static void TrackError(Exception ex, Dictionary<string, string> properties)
+        {
+            SentrySdk.CaptureException(ex, scope =>
+            {
+                foreach (var property in properties)
+                {
+                    scope.SetExtra(property.Key, property.Value);
+                }
+            });
         }
 
         /// <summary>
@@ -514,19 +502,14 @@ namespace SchoolApp.Base.RestService
         }
 
         /// <summary>
-        /// Adds a "locale" header with the culture name, such as "en-US". A missing provider
-        /// throws, but a provider returning null only leaves the header out.
+        /// Adds a "locale" header with the culture name, such as "en-US": the requested culture,
+        /// else the app's culture (ResourceStrings.Culture), else the current UI culture.
         /// </summary>
         private void AddRequestedLocale(HttpRequestMessage message, CultureInfo requestedCulture)
         {
-            if (_CurrentLocaleProvider == null)
-            {
-                throw new NullReferenceException($"Type {this.GetType().FullName} inheriting from {nameof(BaseExchangeService)} has {nameof(_CurrentLocaleProvider)} property with null value");
-            }
-
             if (requestedCulture == null)
             {
-                requestedCulture = _CurrentLocaleProvider.GetCurrentCultureInfo();
+                requestedCulture = ResourceStrings.Culture ?? CultureInfo.CurrentUICulture;
             }
 
             if (requestedCulture != null)

@@ -1,21 +1,24 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using FreshMvvm;
-using Xamarin.Forms;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using Microsoft.Maui.Controls;
 using System.Windows.Input;
 using SchoolApp.Base.Validations;
 using System.Reflection;
 using SchoolApp.Base.Page;
-using SchoolApp.Base.Session;
+using SchoolApp.Models.PickerModels;
+using SchoolApp.Synchronization;
 
 namespace SchoolApp.Base.ViewModels
 {
     /// <summary>
-    /// Base for FreshMvvm page models: header filters and commands, busy and save flags, rights
-    /// lookups and validation of ValidatableObject properties.
+    /// Base for page models: the page, its header commands and filter, busy and save flags, rights
+    /// lookups and validation of ValidatableObject properties. PageNavigation sets CurrentPage,
+    /// calls Init and WireEvents, then binds the page to the model.
     /// </summary>
-    public class BasePageModel : FreshBasePageModel
+    public class BasePageModel : PropertyChangedBase
     {
         protected BasePageModel()
         {
@@ -36,28 +39,30 @@ namespace SchoolApp.Base.ViewModels
 
         #region Properties
 
-        private IPageHeaderFilter _PageHeaderFilterSelected;
-        public IPageHeaderFilter PageHeaderFilterSelected
+        /// <summary>
+        /// The page shown for this model, set by PageNavigation before Init.
+        /// </summary>
+        public Microsoft.Maui.Controls.Page CurrentPage { get; set; }
+
+        private List<TopMenuCommand> _TopMenuCommands;
+        public List<TopMenuCommand> TopMenuCommands
         {
-            get { return _PageHeaderFilterSelected; }
+            get { return _TopMenuCommands; }
             set
             {
-                // The filter hook runs after the change notice, on every assignment, including the
-                // same value again.
-                _PageHeaderFilterSelected = value;
-                RaisePropertyChanged("PageHeaderFilterSelected");
-                FilterChanged();
+                _TopMenuCommands = value;
+                RaisePropertyChanged("TopMenuCommands");
             }
         }
 
-        private List<IPageHeaderFilter> _PageHeaderFilterList;
-        public List<IPageHeaderFilter> PageHeaderFilterList
+        private BaseFilterPickerModel _FilterModel;
+        public BaseFilterPickerModel FilterModel
         {
-            get { return _PageHeaderFilterList; }
+            get { return _FilterModel; }
             set
             {
-                _PageHeaderFilterList = value;
-                RaisePropertyChanged("PageHeaderFilterList");
+                _FilterModel = value;
+                RaisePropertyChanged("FilterModel");
             }
         }
 
@@ -94,6 +99,45 @@ namespace SchoolApp.Base.ViewModels
             }
         }
         #endregion
+
+        /// <summary>
+        /// Receives the data the page was opened with.
+        /// </summary>
+        public virtual void Init(object initData = null)
+        {
+        }
+
+        /// <summary>
+        /// Forwards the page's Appearing and Disappearing events to ViewIsAppearing and
+        /// ViewIsDisappearing.
+        /// </summary>
+        public void WireEvents(Microsoft.Maui.Controls.Page page)
+        {
+            page.Appearing += ViewIsAppearing;
+            page.Disappearing += ViewIsDisappearing;
+        }
+
+        public virtual void ViewIsAppearing(object sender, EventArgs e)
+        {
+        }
+
+        public virtual void ViewIsDisappearing(object sender, EventArgs e)
+        {
+        }
+
+        /// <summary>
+        /// Opens TPage bound to a new TPageModel initialised with data, through PageNavigation.
+        /// </summary>
+        public Task PushPageModel<TPageModel, TPage>(object data = null)
+            where TPageModel : BasePageModel where TPage : Microsoft.Maui.Controls.Page
+        {
+            return PageNavigation.NavigateAsync<TPageModel, TPage>(data);
+        }
+
+        protected void RaisePropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            OnPropertyChanged(propertyName);
+        }
 
         private List<PropertyInfo> _ValidationProperties;
         /// <summary>
@@ -152,7 +196,7 @@ namespace SchoolApp.Base.ViewModels
         public void ShowValidationError(string message)
         {
             // The alert task is not awaited, so Validate returns before the user dismisses it.
-            CoreMethods.DisplayAlert("Валідація", message, "ОК");
+            CurrentPage?.DisplayAlert("Валідація", message, "ОК");
         }
 
         protected virtual void FilterChanged()
@@ -160,12 +204,11 @@ namespace SchoolApp.Base.ViewModels
         }
 
         /// <summary>
-        /// The session is resolved from the FreshIOC container on each call. An unregistered
-        /// ISession, or a null Account, throws.
+        /// Asks the account manager on each call, so it follows the signed-in user.
         /// </summary>
         protected bool HasRight(SchoolApp.Shared.Models.Right right)
         {
-            return FreshMvvm.FreshIOC.Container.Resolve<ISession>().Account.HasRight(right);
+            return AccountManager.Instance.HasRight(right);
         }
 
         protected virtual void OnSave()
@@ -173,8 +216,9 @@ namespace SchoolApp.Base.ViewModels
         }
 
         /// <summary>
-        /// Resolved on every access, so it follows the current session's user.
+        /// Read on every access, so it follows the signed-in user. With no user signed in it
+        /// throws.
         /// </summary>
-        protected SchoolApp.Shared.Models.UserGroupType UserGroup => FreshMvvm.FreshIOC.Container.Resolve<ISession>().Account.CurrentUser.UserType;
+        protected SchoolApp.Shared.Models.UserGroupType UserGroup => AccountManager.Instance.CurrentUser.UserType;
     }
 }

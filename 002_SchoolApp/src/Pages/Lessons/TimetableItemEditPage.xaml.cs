@@ -1,20 +1,9 @@
-using Acr.UserDialogs;
-using Com.Android.DeskClock;
-using Plugin.Permissions;
-using Plugin.Permissions.Abstractions;
 using SchoolApp.Base.Controls;
-using SchoolApp.Base.Controls.TabControl;
 using SchoolApp.Base.Page;
-using SchoolApp.Pages.Messages;
-using SchoolApp.Supporting;
 using System;
-using TimetableEntities.Data;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SchoolApp.Pages.Lessons
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TimetableItemEditPage : BasePage
     {
         int margin;
@@ -30,15 +19,6 @@ namespace SchoolApp.Pages.Lessons
             editorNotes.Margin = new Thickness(margin, margin / 4, margin, margin / 4);
             editorNotes.Padding = new Thickness(margin / 4);
             int size = App.ScreenWidth / 40;
-            // Every child is cast to TabControlButton to set Padding; any other child type would
-            // throw here.
-            foreach (var item in TabControlButtons.Children)
-            {
-
-                item.HeightRequest = size * 4;
-                item.Margin = new Thickness(size, size, 0, size);
-                (item as TabControlButton).Padding = new Thickness(size, 0);
-            }
             // The carousel height is eight margins, 576 on a 1080-wide screen.
             CorouselImage.HeightRequest = margin * 8;
             CorouselFrame.Margin = new Thickness(margin / 4, 0, margin / 4, 0);
@@ -72,7 +52,7 @@ namespace SchoolApp.Pages.Lessons
             // The mark label is one and a half arrow widths wide, so a number of any length keeps
             // the arrows at fixed positions.
             int size = App.ScreenWidth / 15;
-            (sender as CustomLabel).WidthRequest = size * 1.5;
+            (sender as Label).WidthRequest = size * 1.5;
         }
     }
 }

@@ -1,15 +1,10 @@
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.Page;
-using SchoolApp.Models.Menu;
-using SchoolApp.Models.Pupil;
 using System;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SchoolApp.Pages.Menu
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class MenuClassDayOverviewPage : BaseListPage
+    public partial class MenuClassDayOverviewPage : BasePage
     {
         public MenuClassDayOverviewPage()
         {
@@ -29,7 +24,7 @@ namespace SchoolApp.Pages.Menu
             // Labels get a quarter of the same 1/15 step, half the card margin: 1080 gives 18 per
             // side.
             int padding = App.ScreenWidth / 15;
-            (sender as Base.Controls.CustomLabel).Margin = new Thickness(padding / 4, padding / 4, padding / 4, padding / 4);
+            (sender as Label).Margin = new Thickness(padding / 4, padding / 4, padding / 4, padding / 4);
         }
     }
 }

@@ -1,10 +1,7 @@
 namespace SchoolApp.Pages.Messages
 {
     using SchoolApp.Base.Page;
-    using Xamarin.Forms;
-    using Xamarin.Forms.Xaml;
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MessageMainListPage : BasePage
     {
         public MessageMainListPage()

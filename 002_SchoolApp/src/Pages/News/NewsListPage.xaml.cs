@@ -1,10 +1,7 @@
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SchoolApp.Pages.News
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class NewsListPage : Base.Page.BaseListPage
+    public partial class NewsListPage : Base.Page.BasePage
     {
         public NewsListPage()
         {

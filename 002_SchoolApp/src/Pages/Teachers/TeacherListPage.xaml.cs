@@ -1,11 +1,8 @@
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using SchoolApp.Base.Page;
 
 namespace SchoolApp.Pages.Teachers
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class TeacherListPage : BaseListPage
+    public partial class TeacherListPage : BasePage
     {
         public TeacherListPage()
         {

@@ -1,13 +1,9 @@
 using System;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 using SchoolApp.Base.Page;
-using SchoolApp.Base.Controls;
 
 namespace SchoolApp.Pages.Users
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class UserSignInPage : BasePage
 	{
 		public UserSignInPage()
@@ -25,15 +21,5 @@ namespace SchoolApp.Pages.Users
             RegisterNewLabel.Margin = new Thickness(margin, 0, margin, 0);
         }
 
-        /// <summary>
-        /// Mirrors the sender's height onto LoginButton; a sender that is not a GeneralButton makes
-        /// button null and throws.
-        /// </summary>
-        private void GeneralButton_SizeChanged(object sender, EventArgs e)
-        {
-            var button = sender as GeneralButton;
-
-            LoginButton.HeightRequest = button.Height;
-        }
 	}
 }

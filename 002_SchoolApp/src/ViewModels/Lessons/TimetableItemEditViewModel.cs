@@ -6,13 +6,14 @@ using SchoolApp.Models;
 using SchoolApp.RestService;
 using SchoolApp.Shared.Models;
 using Acr.UserDialogs;
-using FreshMvvm;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
-using Xamarin.Forms;
+using Microsoft.Maui.Controls;
+using SchoolApp.Base.Page;
+using SchoolApp.Synchronization;
 
 namespace SchoolApp.ViewModels.Lessons
 {
@@ -62,11 +63,25 @@ namespace SchoolApp.ViewModels.Lessons
         private Plugin.Media.Abstractions.MediaFile file;
         private List<string> ImageForRemoving = new List<string>();
 
+        /// <summary>
+        /// Callers pass either the lesson itself or TimetableItemEditInitData with the lesson and a
+        /// callback for the saved model.
+        /// </summary>
         public override void Init(object initData)
         {
             base.Init(initData);
-            TimetableItem = initData as TimetableItem;
+            if (initData is TimetableItemEditInitData data)
+            {
+                TimetableItem = data.TimetableItem;
+                _OnSuccessfulSave = data.OnSuccessfulSave;
+            }
+            else
+            {
+                TimetableItem = initData as TimetableItem;
+            }
         }
+
+        private Action<TimetableItemModel> _OnSuccessfulSave;
 
         public ICommand SelectPhotoCommand
         {
@@ -83,19 +98,19 @@ namespace SchoolApp.ViewModels.Lessons
             get { return new Command(OnDeletePhoto); }
         }
 
-        protected async override void ViewIsAppearing(object sender, EventArgs e)
+        public async override void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
             // Skips reloading when returning from the photo picker or camera, which would
             // otherwise replace unsaved edits and new photos.
-            if (FreshIOC.Container.Resolve<ISession>().IsExternalToolOpened)
+            if (ServiceHelper.GetService<ISession>().IsExternalToolOpened)
                 return;
 
             using (UserDialogs.Instance.Loading("Завантаження"))
             {
                 PageHeaderFilterSelected = new PageHeaderFilter() { Name = "12-12" };
                 TimetableImages = new List<TimetableImage>();
-                var service = FreshIOC.Container.Resolve<ITimetableItemService>();
+                var service = ServiceHelper.GetService<ITimetableItemService>();
                 var result = await service.EditTimetableItem(TimetableItem.Id, TimetableItem.Type);
 
                 var timetableModel = result.Content;
@@ -170,7 +185,7 @@ namespace SchoolApp.ViewModels.Lessons
                 {
                     // The saving user is the signed-in account, not the teacher picked on the
                     // page.
-                    var teacherID = FreshIOC.Container.Resolve<ISession>().Account.CurrentUser.ID;
+                    var teacherID = AccountManager.Instance.CurrentUser?.ID;
 
                     var model = new TimetableItemModel()
                     {
@@ -189,7 +204,7 @@ namespace SchoolApp.ViewModels.Lessons
                         Images = TimetableImages.Select(x => x.Name).ToList()
                 };
 
-                    var response = await FreshIOC.Container.Resolve<ITimetableItemService>().SaveTimetableItem(model);
+                    var response = await ServiceHelper.GetService<ITimetableItemService>().SaveTimetableItem(model);
 
                     // Stored images are deleted only after the save request, so removed photos
                     // stay in storage until the teacher saves.
@@ -198,8 +213,11 @@ namespace SchoolApp.ViewModels.Lessons
                         await new StoreImagesHelper().DeleteImage(TimetableItem.Type == TimetableType.Lesson ? StoreImageType.Photo : StoreImageType.Home, TimetableItem.Id.ToString(), img);
                     }
 
-                    // Deletions run regardless of the response content.
-                    await CoreMethods.PopPageModel(false, true);
+                    // Deletions run regardless of the response content; the caller hears of the
+                    // save only when the server confirms it.
+                    if (response?.Content == true)
+                        _OnSuccessfulSave?.Invoke(model);
+                    await PageNavigation.BackAsync();
                 }
                 else
                 {
@@ -221,12 +239,12 @@ namespace SchoolApp.ViewModels.Lessons
                 IsBusy = true;
                 if (!Plugin.Media.CrossMedia.Current.IsPickPhotoSupported)
                 {
-                    await CoreMethods.DisplayAlert("Фото не підтримуються", ":( Не надано прав на фото.", "OK");
+                    await DisplayAlert("Фото не підтримуються", ":( Не надано прав на фото.", "OK");
                     return;
                 }
                 // Set before the picker opens so ViewIsAppearing does not reload when the page
                 // shows again; cleared in finally.
-                FreshIOC.Container.Resolve<ISession>().IsExternalToolOpened = true;
+                ServiceHelper.GetService<ISession>().IsExternalToolOpened = true;
 
                 file = await Plugin.Media.CrossMedia.Current.PickPhotoAsync(new Plugin.Media.Abstractions.PickMediaOptions
                 {
@@ -255,7 +273,7 @@ namespace SchoolApp.ViewModels.Lessons
             }
             finally
             {
-                FreshIOC.Container.Resolve<ISession>().IsExternalToolOpened = false;
+                ServiceHelper.GetService<ISession>().IsExternalToolOpened = false;
                 IsBusy = false;
             }
         }
@@ -272,10 +290,10 @@ namespace SchoolApp.ViewModels.Lessons
                 IsBusy = true;
                 if (!Plugin.Media.CrossMedia.Current.IsCameraAvailable || !Plugin.Media.CrossMedia.Current.IsTakePhotoSupported)
                 {
-                    await CoreMethods.DisplayAlert("Нема камери", ":( Немає доступної камери.", "OK");
+                    await DisplayAlert("Нема камери", ":( Немає доступної камери.", "OK");
                     return;
                 }
-                FreshIOC.Container.Resolve<ISession>().IsExternalToolOpened = true;
+                ServiceHelper.GetService<ISession>().IsExternalToolOpened = true;
 
                 file = await Plugin.Media.CrossMedia.Current.TakePhotoAsync(new Plugin.Media.Abstractions.StoreCameraMediaOptions
                 {
@@ -304,7 +322,7 @@ namespace SchoolApp.ViewModels.Lessons
             }
             finally
             {
-                FreshIOC.Container.Resolve<ISession>().IsExternalToolOpened = false;
+                ServiceHelper.GetService<ISession>().IsExternalToolOpened = false;
                 IsBusy = false;
             }
         }

@@ -15,6 +15,20 @@ namespace SchoolApp.Shared.Models.App.Page
         Timetable = 15,
         Workshops = 16,
         Homeworks = 17,
-        Events = 18
+        Events = 18,
+
+        //Names the app uses for the same widgets (same values)
+        Notification = ParentNotification,
+        RedeemablePoints = LoyaltyPoints,
+        WidgetTimetable = Timetable,
+        WidgetWorkshops = Workshops,
+        WidgetHomeworks = Homeworks,
+        WidgetEvents = Events,
+
+        /// <summary>
+        /// Forum widget, checked by the app before it starts the notification hub; the next free
+        /// value.
+        /// </summary>
+        Forum = 19
     }
 }

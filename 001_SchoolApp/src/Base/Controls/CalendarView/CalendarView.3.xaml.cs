@@ -1,4 +1,3 @@
-using SchoolApp.Base.Models;
 using Syncfusion.Maui.Scheduler;
 
 namespace SchoolApp.Base.Controls.CalendarView;

@@ -15,6 +15,15 @@ namespace SchoolApp.Base.Controls.CalendarView;
 
 public partial class CalendarView : ContentView
 {
+    #region Bindable Properties
+
+    public static readonly BindableProperty FilterModelProperty = BindableProperty.Create(nameof(FilterModel), typeof(BaseFilterPickerModel), typeof(CalendarView), null);
+
+    // taken from CalendarView.2.xaml.cs (left out), with false as the default of a bool
+    public static readonly BindableProperty IsBusyProperty = BindableProperty.Create(nameof(IsBusy), typeof(bool), typeof(CalendarView), false);
+
+    #endregion
+
     #region Properties
 
     public View BodyContent

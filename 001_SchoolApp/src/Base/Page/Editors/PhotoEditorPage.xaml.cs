@@ -16,7 +16,7 @@ public partial class PhotoEditorPage : BasePage
     /// Runs as async void because it is an event handler, so an exception thrown while opening the
     /// viewer is not returned to the list view.
     /// </summary>
-    private async void ListView_ItemTapped(object sender, ItemTappedEventArgs e)
+    private async void ListView_ItemTapped(object sender, Syncfusion.Maui.ListView.ItemTappedEventArgs e)
     {
         if (BindingContext is PhotoEditorViewModel viewModel)
         {

@@ -46,8 +46,6 @@ using Microsoft.Maui.Controls;
 using OneSignalSDK.DotNet;
 using Mopups.Pages;
 using Mopups.Services;
-using SchoolApp.Synchronization.Managers;
-using SchoolApp.Pages.Communication;
 
 
 namespace SchoolApp.Base.PushNotifications.Messages

@@ -9,15 +9,10 @@ using SchoolApp.Base.Page;
 using SchoolApp.Base.Popups;
 using SchoolApp.Pages.AppMain;
 using SchoolApp.Resx;
-using SchoolApp.Services;
 using SchoolApp.Synchronization;
 using SchoolApp.ViewModels;
 using SchoolApp.ViewModels.Messages;
 using SchoolApp.ViewModels.News;
-using SchoolApp.Views.Messages;
-using SchoolApp.Views.PopupPages;
-using SchoolApp.Views.SelectionPopupPages;
-using static SchoolApp.Messages.EventCalendarMessages;
 
 namespace SchoolApp.Base.PushNotifications.Messages;
 

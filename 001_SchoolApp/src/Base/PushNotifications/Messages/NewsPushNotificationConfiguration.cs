@@ -9,14 +9,10 @@ using SchoolApp.Base.Controls;
 using SchoolApp.Base.Page;
 using SchoolApp.Base.Popups;
 using SchoolApp.Pages.AppMain;
-using SchoolApp.Pages.Events.RegistrationForms.SelectForms;
 using SchoolApp.Resx;
-using SchoolApp.Services;
 using SchoolApp.Synchronization;
 using SchoolApp.ViewModels;
 using SchoolApp.ViewModels.News;
-using SchoolApp.Views.PopupPages;
-using static SchoolApp.Messages.EventCalendarMessages;
 
 namespace SchoolApp.Base.PushNotifications.Messages;
 

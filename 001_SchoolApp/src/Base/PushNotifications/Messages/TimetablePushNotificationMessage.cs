@@ -1,7 +1,5 @@
 using OneSignalSDK.DotNet.Core.Notifications;
 using Mopups.Services;
-using SchoolApp.ViewModels.Timetables;
-using SchoolApp.Pages.Timetables;
 using SchoolApp.Base.Page;
 using SchoolApp.Base.Popups;
 using PushNotification = SchoolApp.Base.PushNotifications.Messages;

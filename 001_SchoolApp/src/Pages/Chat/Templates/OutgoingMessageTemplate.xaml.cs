@@ -4,7 +4,6 @@ using Microsoft.Maui.Controls.Xaml;
 using Microsoft.Maui.Graphics;
 using SchoolApp.Base.Controls;
 using SchoolApp.Base.Icons;
-using SchoolApp.Pages.Chat.ReactionView;
 using SchoolApp.Pages.Chat.ReplyView;
 
 namespace SchoolApp.Pages.Chat.Templates

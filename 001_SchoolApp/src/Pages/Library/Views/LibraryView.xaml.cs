@@ -1,5 +1,4 @@
 using SchoolApp.Models;
-using SchoolApp.Pages.Library.ViewModels;
 
 namespace SchoolApp.Pages.Library.Views;
 

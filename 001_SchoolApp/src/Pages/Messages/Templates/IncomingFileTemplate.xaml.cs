@@ -1,5 +1,4 @@
 using SchoolApp.Base.Controls;
-using SchoolApp.Models.ChatModule;
 
 namespace SchoolApp.Pages.Messages.Templates
 {

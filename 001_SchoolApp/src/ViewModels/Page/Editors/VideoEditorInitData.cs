@@ -4,8 +4,6 @@ using SchoolApp.Models;
 using SchoolApp.Base.Page;
 using Syncfusion.Maui.Popup;
 using SchoolApp.Shared.Helpers;
-using SchoolApp.Base.Extensions;
-
 namespace SchoolApp.ViewModels.Page.Editors;
 
 /// <summary>

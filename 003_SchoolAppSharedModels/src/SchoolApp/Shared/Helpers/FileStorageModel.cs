@@ -115,6 +115,10 @@ namespace SchoolApp.Shared.Helpers
         Default = 0,
         Photo = 1,
         Video = 2,
-        File =3
+        File =3,
+        InDB = 4,
+        InFS = 5,
+        News = 6,
+        Image = Photo
     }
 }

@@ -28,6 +28,14 @@ namespace SchoolApp.Shared.Helpers
         Manual_File = 20,
         Poll_Image = 21,
         Audio = 22,
-        WorkshopTimetablePupil_File = 23
+        WorkshopTimetablePupil_File = 23,
+        ClassMessage = 24,
+        PupilReport = 25,
+
+        // The names the app uses for the types above.
+        Message = Message_File,
+        ChatMessageAttachment = Message_File,
+        News = SchoolNews_Image,
+        ServiceRequestAttachment = Request
     }
 }

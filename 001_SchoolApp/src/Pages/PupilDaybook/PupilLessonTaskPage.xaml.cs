@@ -1,0 +1,14 @@
+using SchoolApp.Base.Page;
+
+namespace SchoolApp.Pages.PupilDaybook;
+
+/// <summary>
+/// Plain list page of its view model: the rows' main texts and the commands as buttons.
+/// </summary>
+public partial class PupilLessonTaskPage : BasePage
+{
+    public PupilLessonTaskPage()
+    {
+        InitializeComponent();
+    }
+}

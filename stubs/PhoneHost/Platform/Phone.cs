@@ -1,0 +1,289 @@
+// Stand-in for the phone itself: starts a MAUI app on the phone's UI thread with the phone's
+// Essentials, opens the app's window and works its current page as a finger would.
+using System.Diagnostics;
+using System.Reflection;
+using Microsoft.Maui.Controls.Internals;
+using Microsoft.Maui.Dispatching;
+
+namespace PhoneHost.Platform;
+
+public sealed class Phone
+{
+	int _requests;
+	readonly ActivityListener _http;
+
+	Phone(string dataFolder, bool online)
+	{
+		Ui = new UiThread();
+		Device = new Essentials(dataFolder, online);
+		// Requests in flight keep the phone from counting as settled.
+		_http = new ActivityListener
+		{
+			ShouldListenTo = source => source.Name == "System.Net.Http",
+			Sample = (ref ActivityCreationOptions<ActivityContext> _) => ActivitySamplingResult.PropagationData,
+			ActivityStarted = _ => Interlocked.Increment(ref _requests),
+			ActivityStopped = _ => Interlocked.Decrement(ref _requests),
+		};
+		ActivitySource.AddActivityListener(_http);
+	}
+
+	public UiThread Ui { get; }
+	public Essentials Device { get; }
+	public MauiApp MauiApp { get; private set; }
+	public Application App { get; private set; }
+	public Window Window { get; private set; }
+
+	/// <summary>Every page the window has shown, in order.</summary>
+	public List<Page> Shown { get; } = new();
+
+	/// <summary>Starts the app the way the platform does: MauiProgram, then the application, then its window.</summary>
+	public static async Task<Phone> StartAsync(Func<MauiApp> createMauiApp, string dataFolder, bool online = true)
+	{
+		var phone = new Phone(dataFolder, online);
+		await phone.Ui.Invoke(() =>
+		{
+			DispatcherProvider.SetCurrent(phone.Ui);
+			phone.Device.Install(phone.Ui);
+			phone.MauiApp = createMauiApp();
+			phone.App = (Application)phone.MauiApp.Services.GetRequiredService<IApplication>();
+			var context = new MauiContext(new PhoneServices(phone.MauiApp.Services, phone));
+			var window = ((IApplication)phone.App).CreateWindow(new ActivationState(context));
+			phone.Window = (Window)window;
+			phone.SubscribeDialogs(context);
+			window.Created();
+			window.Activated();
+		});
+		await phone.SettleAsync();
+		return phone;
+	}
+
+	/// <summary>Waits until the UI thread has been idle and no request has been in flight for a moment.</summary>
+	public async Task SettleAsync(int quietMilliseconds = 300, int maxMilliseconds = 20000)
+	{
+		var watch = Stopwatch.StartNew();
+		while (watch.ElapsedMilliseconds < maxMilliseconds)
+		{
+			await Task.Delay(50);
+			if (!Ui.Busy && Volatile.Read(ref _requests) <= 0 && (DateTime.UtcNow - Ui.LastWork).TotalMilliseconds >= quietMilliseconds)
+				return;
+		}
+	}
+
+	/// <summary>The page on top: the last modal page, else the window's page, down through navigation, tabs and flyout.</summary>
+	public Page CurrentPage
+	{
+		get
+		{
+			var root = Window?.Page;
+			var page = root?.Navigation.ModalStack.LastOrDefault() ?? root;
+			while (true)
+			{
+				var inner = page switch
+				{
+					NavigationPage navigation => navigation.CurrentPage,
+					TabbedPage tabs => tabs.CurrentPage,
+					FlyoutPage flyout => flyout.Detail,
+					Shell shell => shell.CurrentPage,
+					_ => null,
+				};
+				if (inner == null || inner == page) return page;
+				page = inner;
+			}
+		}
+	}
+
+	/// <summary>An open alert, action sheet or prompt: it covers the page until one of its buttons is tapped.</summary>
+	sealed record Dialog(string Title, string Message, string[] Buttons, Action<string> Answer, bool Prompt)
+	{
+		public string Text { get; set; }
+
+		public override string ToString() =>
+			"-- " + Title + " --\n" + (string.IsNullOrEmpty(Message) ? "" : Message + "\n")
+			+ (Prompt ? "<" + Text + ">\n" : "") + string.Join(" ", Buttons.Select(b => "[" + b + "]")) + "\n";
+	}
+
+	Dialog _dialog;
+
+	/// <summary>The window's alert manager subscribes when a platform window appears; here it takes the phone's dialogs.</summary>
+	void SubscribeDialogs(IMauiContext context)
+	{
+		const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
+		var manager = typeof(Window).GetProperty("AlertManager", all)!.GetValue(Window);
+		var subscription = manager.GetType().GetMethod("TryCreateDelegateSubscription", all)!.Invoke(manager, new object[] { context });
+		manager.GetType().GetField("_subscription", all)!.SetValue(manager, subscription);
+		// A page asks for its dialogs only once the platform shows it.
+		var enabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", all)!;
+		void Show(Element element)
+		{
+			if (element is not Page page) return;
+			enabled.SetValue(page, true);
+			Shown.Add(page);
+		}
+		Window.DescendantAdded += (_, e) => Show(e.Element);
+		foreach (var page in Window.Page is null ? [] : ((IElementController)Window.Page).Descendants().Prepend(Window.Page))
+			Show(page);
+	}
+
+	Task<T> Open<T>(Func<TaskCompletionSource<T>, Dialog> dialog)
+	{
+		var result = new TaskCompletionSource<T>();
+		_dialog = dialog(result);
+		return result.Task;
+	}
+
+	void Answer(string button)
+	{
+		var dialog = _dialog;
+		_dialog = null;
+		dialog.Answer(button);
+	}
+
+	internal Task<bool> Alert(Page page, AlertArguments a) =>
+		Open<bool>(r => new Dialog(a.Title, a.Message, new[] { a.Accept, a.Cancel }.Where(b => b != null).ToArray(), b => r.SetResult(b != null && b == a.Accept), false));
+
+	internal Task<string> ActionSheet(Page page, ActionSheetArguments a) =>
+		Open<string>(r => new Dialog(a.Title, null, (a.Buttons ?? []).Append(a.Destruction).Append(a.Cancel).Where(b => b != null).ToArray(), r.SetResult, false));
+
+	internal Task<string> Prompt(Page page, PromptArguments a) =>
+		Open<string>(r =>
+		{
+			Dialog dialog = null;
+			dialog = new Dialog(a.Title, a.Message, new[] { a.Accept, a.Cancel }, b => r.SetResult(b == a.Accept ? dialog.Text : null), true) { Text = a.InitialValue };
+			return dialog;
+		});
+
+	Task<T> OnScreen<T>(Func<Page, Screen, T> work) => Ui.Invoke(() =>
+	{
+		var page = CurrentPage;
+		return work(page, page == null ? null : new Screen(page));
+	});
+
+	public Task<string> ShowAsync() => OnScreen((page, screen) => (screen?.ToString() ?? "(no page)\n") + _dialog);
+
+	public async Task<string> TapAsync(string text)
+	{
+		var result = await OnScreen((page, screen) =>
+		{
+			if (_dialog != null)
+			{
+				var button = _dialog.Buttons.FirstOrDefault(b => string.Equals(b, text, StringComparison.OrdinalIgnoreCase));
+				if (button == null) return "the dialog is open: tap one of its buttons";
+				Answer(button);
+				return null;
+			}
+			return screen?.Find(text) is { } item && Screen.Tap(item.Element) ? null : "nothing to tap: " + text;
+		});
+		await SettleAsync();
+		return result;
+	}
+
+	public async Task<string> TypeAsync(string entry, string text)
+	{
+		var result = await OnScreen((page, screen) =>
+		{
+			if (_dialog is { Prompt: true })
+			{
+				_dialog.Text = text;
+				return null;
+			}
+			var inputs = screen?.Items.Where(i => i.Element is InputView).ToList() ?? new();
+			var target = int.TryParse(entry, out var n) && n >= 1 && n <= inputs.Count ? inputs[n - 1]
+				: inputs.FirstOrDefault(i => ((InputView)i.Element).AutomationId == entry || i.Element.StyleId == entry)
+				?? screen?.Find(entry, i => i.Element is InputView);
+			if (target == null) return "no entry: " + entry;
+			((InputView)target.Element).Text = text;
+			(target.Element as Entry)?.SendCompleted();
+			return null;
+		});
+		await SettleAsync();
+		return result;
+	}
+
+	public async Task<string> PickAsync(int row)
+	{
+		var result = await OnScreen((page, screen) => screen != null && screen.Pick(row) ? null : "no row " + row);
+		await SettleAsync();
+		return result;
+	}
+
+	/// <summary>The back key: closes a modal page, else lets the page handle it, else leaves the page.</summary>
+	public async Task<string> BackAsync()
+	{
+		var result = await Ui.Invoke(async () =>
+		{
+			if (_dialog != null)
+			{
+				Answer(_dialog.Prompt ? null : _dialog.Buttons.Last());
+				return null;
+			}
+			var root = Window?.Page;
+			if (root == null) return "(no page)";
+			if (root.Navigation.ModalStack.Count > 0)
+			{
+				var top = root.Navigation.ModalStack[^1];
+				if (top.SendBackButtonPressed()) return null;
+				// A popup leaves through its popup service, which keeps its own stack.
+				if (top is Mopups.Pages.PopupPage popup) await Mopups.Services.MopupService.Instance.RemovePageAsync(popup);
+				else await root.Navigation.PopModalAsync();
+				return null;
+			}
+			var page = CurrentPage;
+			if (page != root && page.SendBackButtonPressed()) return null;
+			if (page.Navigation.NavigationStack.Count > 1)
+			{
+				await page.Navigation.PopAsync();
+				return null;
+			}
+			return "nothing to go back to";
+		});
+		await SettleAsync();
+		return result;
+	}
+
+	/// <summary>Runs one command line (show, tap, type, pick, back, net on|off) and returns what the phone shows then.</summary>
+	public async Task<string> DoAsync(string line)
+	{
+		var words = Words(line);
+		var rest = words.Skip(1).ToArray();
+		string Arg(int i) => i < rest.Length ? rest[i] : "";
+		var error = words.FirstOrDefault()?.ToLowerInvariant() switch
+		{
+			null or "" or "show" => null,
+			"tap" => await TapAsync(string.Join(" ", rest)),
+			"type" => await TypeAsync(Arg(0), string.Join(" ", rest.Skip(1))),
+			"pick" => int.TryParse(Arg(0), out var row) ? await PickAsync(row) : "pick <row number>",
+			"back" => await BackAsync(),
+			"net" => SetNetwork(Arg(0)),
+			_ => "commands: show, tap <text>, type <entry> <text>, pick <row>, back, net on|off, quit",
+		};
+		return (error == null ? "" : "! " + error + "\n") + await ShowAsync();
+	}
+
+	string SetNetwork(string state)
+	{
+		Ui.Invoke(() => Device.Online = state != "off").Wait();
+		return "network " + (Device.Online ? "on" : "off");
+	}
+
+	/// <summary>Splits a command line into words; "quoted words" stay one.</summary>
+	static List<string> Words(string line) =>
+		System.Text.RegularExpressions.Regex.Matches(line ?? "", "\"([^\"]*)\"|(\\S+)")
+			.Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value).ToList();
+}
+
+/// <summary>The app's services, plus the phone's own answers to MAUI's alert, action sheet and prompt requests.</summary>
+sealed class PhoneServices(IServiceProvider services, Phone phone) : IKeyedServiceProvider
+{
+	public object GetService(Type serviceType) => services.GetService(serviceType);
+
+	public object GetKeyedService(Type serviceType, object serviceKey) => serviceKey switch
+	{
+		"Microsoft.Maui.Controls.DisplayAlert" => new Func<Page, AlertArguments, Task<bool>>(phone.Alert),
+		"Microsoft.Maui.Controls.DisplayActionSheet" => new Func<Page, ActionSheetArguments, Task<string>>(phone.ActionSheet),
+		"Microsoft.Maui.Controls.DisplayPrompt" => new Func<Page, PromptArguments, Task<string>>(phone.Prompt),
+		_ => (services as IKeyedServiceProvider)?.GetKeyedService(serviceType, serviceKey),
+	};
+
+	public object GetRequiredKeyedService(Type serviceType, object serviceKey) =>
+		GetKeyedService(serviceType, serviceKey) ?? throw new InvalidOperationException("No service " + serviceType + " for " + serviceKey);
+}

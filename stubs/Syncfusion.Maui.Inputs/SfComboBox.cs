@@ -1,0 +1,69 @@
+// Stand-in for Syncfusion.Maui.Inputs' SfComboBox: a Picker over ItemsSource that shows DisplayMemberPath
+// and raises SelectionChanged when the pick changes.
+using System.Collections;
+using Microsoft.Maui.Controls;
+
+namespace Syncfusion.Maui.Inputs
+{
+    public class SelectionChangedEventArgs : EventArgs
+    {
+        public IList<object> AddedItems { get; internal set; }
+
+        public IList<object> RemovedItems { get; internal set; }
+    }
+
+    public class SfComboBox : Picker
+    {
+        public static readonly BindableProperty DisplayMemberPathProperty =
+            BindableProperty.Create(nameof(DisplayMemberPath), typeof(string), typeof(SfComboBox), null,
+                propertyChanged: (b, o, n) => ((Picker)b).ItemDisplayBinding = string.IsNullOrEmpty((string)n) ? null : new Binding((string)n));
+
+        public static readonly BindableProperty IsEditableProperty =
+            BindableProperty.Create(nameof(IsEditable), typeof(bool), typeof(SfComboBox), false);
+
+        public static readonly BindableProperty IsClearButtonVisibleProperty =
+            BindableProperty.Create(nameof(IsClearButtonVisible), typeof(bool), typeof(SfComboBox), true);
+
+        public static readonly BindableProperty MaxDropDownHeightProperty =
+            BindableProperty.Create(nameof(MaxDropDownHeight), typeof(double), typeof(SfComboBox), 400d);
+
+        public static readonly BindableProperty DropDownItemFontFamilyProperty =
+            BindableProperty.Create(nameof(DropDownItemFontFamily), typeof(string), typeof(SfComboBox), null);
+
+        public static readonly BindableProperty DropDownBackgroundProperty =
+            BindableProperty.Create(nameof(DropDownBackground), typeof(Brush), typeof(SfComboBox), null);
+
+        object lastSelected;
+
+        public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
+
+        public SfComboBox()
+        {
+            SelectedIndexChanged += (s, e) =>
+            {
+                var added = SelectedItem;
+                if (Equals(added, lastSelected))
+                    return;
+                var args = new SelectionChangedEventArgs
+                {
+                    AddedItems = added == null ? new List<object>() : new List<object> { added },
+                    RemovedItems = lastSelected == null ? new List<object>() : new List<object> { lastSelected },
+                };
+                lastSelected = added;
+                SelectionChanged?.Invoke(this, args);
+            };
+        }
+
+        public string DisplayMemberPath { get => (string)GetValue(DisplayMemberPathProperty); set => SetValue(DisplayMemberPathProperty, value); }
+
+        public bool IsEditable { get => (bool)GetValue(IsEditableProperty); set => SetValue(IsEditableProperty, value); }
+
+        public bool IsClearButtonVisible { get => (bool)GetValue(IsClearButtonVisibleProperty); set => SetValue(IsClearButtonVisibleProperty, value); }
+
+        public double MaxDropDownHeight { get => (double)GetValue(MaxDropDownHeightProperty); set => SetValue(MaxDropDownHeightProperty, value); }
+
+        public Brush DropDownBackground { get => (Brush)GetValue(DropDownBackgroundProperty); set => SetValue(DropDownBackgroundProperty, value); }
+
+        public string DropDownItemFontFamily { get => (string)GetValue(DropDownItemFontFamilyProperty); set => SetValue(DropDownItemFontFamilyProperty, value); }
+    }
+}
