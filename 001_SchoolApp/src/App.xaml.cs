@@ -16,6 +16,7 @@ using Microsoft.Maui.Devices;
 using System.Net;
 using SchoolApp.Pages;
 using Syncfusion.Licensing;
+using System.Reactive.Linq;
 
 namespace SchoolApp
 {

@@ -84,6 +84,19 @@ namespace SchoolApp.Shared.Models
         DiaryRemark = 20,
         MyLibrary = 21,
         PupilPoint = 22,
+        Events = 23,
+        Note = 24,
+
+        // The names the push notifications use for the lists above.
+        Messages = Message,
+        MealResignation = Menu,
+        WorkshopHoursGroup = WorkshopTimetable,
+        PupilEvaluationReport = DisciplineEvaluation,
+        CalendarDay = Calendar,
+        Loyalty = LoyaltyPoints,
+        PupilLessonTask = Homework,
+        UserTasks = UserTask,
+        Library = MyLibrary,
     }
 
     public enum RecipientType
@@ -100,6 +113,13 @@ namespace SchoolApp.Shared.Models
         Twelve = 0,
         Number = 1,
         Values = 2,
+        String = 3,
+
+        // The names the mark editors use: a number typed in, or one picked from the values.
+        Numeric = Number,
+        Int = Number,
+        Category = Values,
+        Select = Values,
     }
 
     public enum LessonType
@@ -130,6 +150,12 @@ namespace SchoolApp.Shared.Models
         EmailNotFound = 1,
         EmailOrCodeNotFound = 2,
         Ok = 3,
+
+        // The names the sign-up and the external sign-in use for the statuses above.
+        UserCouldBeAdded = Ok,
+        UserWithTokenNotFound = EmailNotFound,
+        EmailIsAlreadyInUse = EmailOrCodeNotFound,
+        UserWithConflicts = NotOk,
     }
 
     public enum LoginType
@@ -328,6 +354,10 @@ namespace SchoolApp.Shared.Models
         SendSchoolApp = NewsSend,
         ShowAnotherSendNotMenu = AnonymousMessage,
         ShowChangePasswordMenu = ChangePassword,
+        ViewPupilScheduleList = TimetableItemView,
+        EditPupilScheduleList = TimetableItemEdit,
+        ViewCourses = TimetableItemView,
+        SetCourse = TimetableItemEdit,
 
         /// <summary>
         /// The last digit of these licence rights matches LicenseType values 4 and 8
@@ -400,6 +430,10 @@ namespace SchoolApp.Shared.Models
         OK = 1,
         CodeNotFound = 2,
         EmailExists = 3,
+        CannotTransfer = 4,
+
+        // The name the sign-up uses for OK.
+        Correct = OK,
     }
 
     public enum ClassMessageStatus
@@ -416,6 +450,15 @@ namespace SchoolApp.Shared.Models
         Regular = 0,
         ClassWall = 1,
         ClassAndTimetable = 2,
+        All = 3,
+        SelectedPupil = 4,
+        Parent = 5,
+        WithPupils = 6,
+
+        // The names the pupil lists use for the kinds above.
+        Default = Regular,
+        Teacher = ClassWall,
+        Both = ClassAndTimetable,
     }
 
     /// <summary>
@@ -459,6 +502,7 @@ namespace SchoolApp.Shared.Models
         ImportantNews = 33,
         SchoolService = 34,
         ParentCourseView = 35,
+        TeachersMessage = 36,
     }
 
     public enum MessageStatus
@@ -495,6 +539,10 @@ namespace SchoolApp.Shared.Models
         Loyalty = 13,
         Poster = 14,
         STVideoConference = 15,
+        Management = 16,
+
+        // The name the notification settings use for the payment licence.
+        Fees = Payment,
     }
 
     public enum TeacherFillingLessonsType
@@ -508,6 +556,11 @@ namespace SchoolApp.Shared.Models
         ClassLesson = 0,
         ClassGroupLesson = 1,
         ClassCourseLesson = 2,
+
+        // The names the diary list uses for the same kinds.
+        ClassLessonTimetable = ClassLesson,
+        ClassGroupLessonTimetable = ClassGroupLesson,
+        ClassCourseTimetable = ClassCourseLesson,
     }
 
     /// <summary>
@@ -579,6 +632,10 @@ namespace SchoolApp.Shared.Models
         Available = 0,
         Borrowed = 1,
         AwaitingConfirmation = 2,
+
+        // The names my library uses for the same states.
+        Taken = Borrowed,
+        Awaiting = AwaitingConfirmation,
     }
 
     public enum ReportTypeType
@@ -628,6 +685,9 @@ namespace SchoolApp.Shared.Models
         Negative = 1,
         Neutral = 2,
         Positive = 3,
+        WellDone = 4,
+        Appreciation = 5,
+        Congratulation = 6,
     }
 
     public enum VideoConferenceType

@@ -9,9 +9,11 @@
 using System.Net;
 using System.Security.Claims;
 using System.Security.Cryptography;
+using System.Xml.Linq;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authentication.Cookies;
-using Microsoft.AspNetCore.DataProtection;
+using Microsoft.AspNetCore.DataProtection.KeyManagement;
+using Microsoft.AspNetCore.DataProtection.Repositories;
 using Newtonsoft.Json;
 using SchoolApp.Shared.Models;
 using SchoolServer;
@@ -28,8 +30,10 @@ var store = Store.Load(seedPath);
 var builder = WebApplication.CreateBuilder();
 builder.WebHost.ConfigureKestrel(o => o.Listen(IPAddress.Loopback, port));
 builder.Logging.SetMinimumLevel(LogLevel.Warning);
-// The keys live as long as the data: a restarted server forgets both.
-builder.Services.AddDataProtection().UseEphemeralDataProtectionProvider();
+// The keys that sign the cookie are kept in memory, like the data: a restarted server forgets
+// both (and does not warn that they are unencrypted).
+builder.Services.Configure<KeyManagementOptions>(o => o.XmlRepository = new MemoryKeyRepository());
+builder.Logging.AddFilter("Microsoft.AspNetCore.DataProtection", LogLevel.Error);
 builder.Services.AddAuthorization();
 builder.Services.AddAuthentication(CookieAuthenticationDefaults.AuthenticationScheme)
     .AddCookie(o =>
@@ -301,13 +305,15 @@ app.MapPost("api/Security/CreateUserWithSecurity", async (HttpContext c) =>
         UserSaveResult result;
         if (login.LoginType == LoginType.External)
         {
-            // A Google, Microsoft or Apple sign-in joins the account with the same e-mail.
+            // A Google, Microsoft or Apple sign-in (one the sign-in service gave out) joins the
+            // account with the same e-mail.
             var user = store.FindUserByEmail(email);
+            var issued = store.ExternalAccounts.Any(x => string.Equals(x.Scheme, login.LoginProvider, StringComparison.OrdinalIgnoreCase) && string.Equals(x.Email, email, StringComparison.OrdinalIgnoreCase) && x.Key == login.Token);
             if (user == null)
             {
                 result = new UserSaveResult { Status = UserSaveResultStatus.EmailNotFound };
             }
-            else if (user.ExternalLogins.Any(x => string.Equals(x.Provider, login.LoginProvider, StringComparison.OrdinalIgnoreCase) && x.Key != login.Token))
+            else if (!issued || user.ExternalLogins.Any(x => string.Equals(x.Provider, login.LoginProvider, StringComparison.OrdinalIgnoreCase) && x.Key != login.Token))
             {
                 result = new UserSaveResult { UserId = user.ID, Status = UserSaveResultStatus.NotOk };
             }
@@ -506,3 +512,27 @@ app.MapGet("api/General/GetAuthToken", (HttpContext c) =>
 Console.WriteLine($"SchoolServer: {store.School.Name}, listening on http://127.0.0.1:{port}");
 app.Run();
 return 0;
+
+/// <summary>
+/// Keeps the data-protection keys that sign the cookie in memory instead of on disk.
+/// </summary>
+class MemoryKeyRepository : IXmlRepository
+{
+    private readonly List<XElement> _Elements = new();
+
+    public IReadOnlyCollection<XElement> GetAllElements()
+    {
+        lock (_Elements)
+        {
+            return _Elements.ToList();
+        }
+    }
+
+    public void StoreElement(XElement element, string friendlyName)
+    {
+        lock (_Elements)
+        {
+            _Elements.Add(element);
+        }
+    }
+}

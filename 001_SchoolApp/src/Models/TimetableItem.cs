@@ -56,6 +56,16 @@ namespace SchoolApp.Models
             set { SetField(ref _Notes, value, nameof(Notes)); }
         }
 
+        /// <summary>
+        /// The teacher is optional. TeacherId and Teacher are set separately.
+        /// </summary>
+        private int? _TeacherId;
+        public int? TeacherId
+        {
+            get { return _TeacherId; }
+            set { SetField(ref _TeacherId, value, nameof(TeacherId)); }
+        }
+
         private Teacher _Teacher;
         public Teacher Teacher
         {

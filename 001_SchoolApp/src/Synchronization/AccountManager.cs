@@ -258,7 +258,7 @@ namespace SchoolApp.Synchronization
         {
             var result = new ExecuteResult { Success = false };
             UserLoginModel login = new UserLoginModel() { LoginType = loginType, Identifier = emailOrPhone, Token = password };
-            var resultLogin = await ServiceHelper.GetService<ISecurityService>().SignIn(login);
+            var resultLogin = await ServiceHelper.GetService<ISecurityService>().SignIn(login, false);
             if (resultLogin.Success)
             {
                 CurrentUserAuthentication = new UserLoginModel { Identifier = emailOrPhone, LoginType = loginType, Token = password, UserId = resultLogin.UserId };
@@ -624,9 +624,8 @@ namespace SchoolApp.Synchronization
 
         public void VerifyAuthentication()
         {
-            // Queued on the sync manager so the refresh runs with other sync jobs. The job fires
-            // its event even if nothing was loaded.
-            SyncManager.Instance.AddSync(new SyncJob("Authenticate", async () => { await authenticateUser(); }), fireEventEvenIfNoDataWasLoaded: true);
+            // Queued on the sync manager so the refresh runs with other sync jobs.
+            SyncManager.Instance.AddSync(new SyncJob("Authenticate", async () => { await authenticateUser(); }));
         }
 
         public async Task AuthenticateUserNow()

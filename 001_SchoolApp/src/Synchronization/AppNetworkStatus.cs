@@ -17,6 +17,9 @@ namespace SchoolApp.Synchronization
 
         ServerOnline,
 
-        ServerOffline
+        ServerOffline,
+
+        // The name the network banner uses for Online: the connection is back, so it hides.
+        Connecting = Online
     }
 }

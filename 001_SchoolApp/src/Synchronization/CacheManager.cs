@@ -196,7 +196,7 @@ namespace SchoolApp.Synchronization
                 // session.
                 if (SyncManager.Instance.NetworkStatus == NetworkStatus.Offline
                 || (waitOnAuthentication && !AccountManager.Instance.IsAuthenticated) || AccountManager.Instance.IsAuthenticating)
-                    _ = SyncManager.Instance.AddSync(new SyncJob(cacheKey, async () =>
+                    SyncManager.Instance.AddSync(new SyncJob(cacheKey, async () =>
                     {
                         await CallServiceMethodWithoutEmptyCache(cacheKey, cacheValue, serviceMethodCall, postResultMethod);
                     }), false);
@@ -213,7 +213,7 @@ namespace SchoolApp.Synchronization
                 if (SyncManager.Instance.NetworkStatus == NetworkStatus.Offline
                 || (waitOnAuthentication && !AccountManager.Instance.IsAuthenticated) || AccountManager.Instance.IsAuthenticating)
                 {
-                    _ = SyncManager.Instance.AddSync(new SyncJob(cacheKey, async () =>
+                    SyncManager.Instance.AddSync(new SyncJob(cacheKey, async () =>
                     {
                         await CallServiceMethodWithEmptyCache(cacheKey, serviceMethodCall, postResultMethod);
                     }), false);
@@ -271,7 +271,7 @@ namespace SchoolApp.Synchronization
 
                 if (SyncManager.Instance.NetworkStatus == NetworkStatus.Offline
                     || (waitOnAuthentication && !AccountManager.Instance.IsAuthenticated) || AccountManager.Instance.IsAuthenticating)
-                    _ = SyncManager.Instance.AddSync(new SyncJob(cacheKey, async () =>
+                    SyncManager.Instance.AddSync(new SyncJob(cacheKey, async () =>
                     {
                         await CallServiceMethodWithoutEmptyCache(cacheKey, cacheValue, serviceMethodCall, null, expiration);
                     }), false);

@@ -25,6 +25,9 @@ using SchoolApp.Models;
 
 namespace SchoolApp.Base.Helpers
 {
+    // The namespace SchoolApp.Base.Share would hide MAUI's Share class here.
+    using Share = Microsoft.Maui.ApplicationModel.DataTransfer.Share;
+
     public static class FileHelper
     {
         public static async Task ShareFile(ExtendedFileStorageModel model)

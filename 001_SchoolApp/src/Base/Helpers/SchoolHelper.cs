@@ -13,6 +13,10 @@ namespace SchoolApp.Base.Helpers
 		/// Every StoreAzureHelper instance connects to storage with this connection string.
 		/// </summary>
 		public static string StorageConnectionString = "DefaultEndpointsProtocol=https;AccountName=<storage-account-name>;AccountKey=<storage-account-key>;EndpointSuffix=core.windows.net";
+		/// <summary>
+		/// Bucket of the lesson and workshop photos (StoreImagesHelper).
+		/// </summary>
+		public static string FirebaseStorageURL = "images-bucket.example";
 		
 		//For BlobCache
 		public static string BlobCacheDBName = "schoolelsavan.db";

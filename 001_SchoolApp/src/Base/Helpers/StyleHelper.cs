@@ -81,8 +81,8 @@ public static class StyleHelper
                 }
             }
 
-            // The box border is shown only for the light app style.
-            Application.Current.Resources["IsBoxBorderVisible"] = model.AppStyleType == AppStyleType.Light;
+            // The box border is shown only for the flat app style.
+            Application.Current.Resources["IsBoxBorderVisible"] = model.AppStyleType == AppStyleType.Flat;
             TextTransform appStyleTextTransform = ToTextTransform(model.HeaderFontTextTransformType);
             ApplyTextTransformStyle("TextButtonStyle", appStyleTextTransform);
             ApplyTextTransformStyle("IconTextButtonStyle", appStyleTextTransform);
@@ -113,7 +113,7 @@ public static class StyleHelper
     }
 
     /// <summary>
-    /// Only the FontFamily setter is touched; Bold selects the bold family and every other font
+    /// Only the FontFamily setter is touched; HeaderFont selects the bold family and every other font
     /// type falls back to medium.
     /// </summary>
     private static void ApplyButtonStyle(string buttonStyleName, ButtonTextFontType fontType)
@@ -127,7 +127,7 @@ public static class StyleHelper
                 {
                     // These are resource names of font families, not literal font files, so they
                     // must match fonts registered by the app.
-                    setter.Value = fontType == ButtonTextFontType.Bold ? "BoldFontFamily" : "MediumFontFamily";
+                    setter.Value = fontType == ButtonTextFontType.HeaderFont ? "BoldFontFamily" : "MediumFontFamily";
                 }
             }
         }

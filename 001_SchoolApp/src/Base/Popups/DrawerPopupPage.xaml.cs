@@ -13,7 +13,6 @@ namespace SchoolApp.Base.Popups;
 /// <summary>
 /// Popup page that slides up from the bottom as a navigation drawer.
 /// </summary>
-[XamlFilePath("Base\\Popups\\DrawerPopupPage.xaml")]
 public partial class DrawerPopupPage : PopupPage
 {
     /// <summary>

@@ -10,6 +10,10 @@ namespace SchoolApp.Base.RestService
         /// Same value as OK, under the spelling LoadingViewModel uses.
         /// </summary>
         Ok = OK,
+        /// <summary>
+        /// Same value as OK, under the name InternetConnectionViewModel uses.
+        /// </summary>
+        Success = OK,
         InternetConnectionMising,
         ServerNotReachable
     }

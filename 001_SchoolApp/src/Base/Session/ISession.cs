@@ -9,6 +9,10 @@ namespace SchoolApp.Base.Session
     /// </summary>
     public interface ISession
     {
+        /// <summary>
+        /// Set while the camera or photo picker is open, so the page does not reload on return.
+        /// </summary>
+        bool IsExternalToolOpened { get; set; }
         SchoolSession School { get; set; }
         OneSignalSession OneSignal { get; set; }
         SchoolDataModel SchoolDataModel { get; set; }

@@ -5,6 +5,7 @@ namespace SchoolApp.Base.ViewModels
     using Models.PickerModels;
     using Page;
     using RestService;
+    using SchoolApp.RestService;
     using Synchronization;
     using System;
     using System.Linq;

@@ -2,6 +2,7 @@ using SchoolApp.Base.ViewModels;
 using SchoolApp.Shared.Models;
 using SchoolApp.Models;
 using System.Collections.Generic;
+using CalendarModel = SchoolApp.Shared.Models.CalendarModel;
 
 namespace SchoolApp.Pages.AppCalendarWidget;
 

@@ -7,6 +7,9 @@ namespace SchoolApp.Pages.AppCalendarWidget
     {
         Timetable,
         Daybook,
-        Calendar
+        Calendar,
+
+        // The name the workshops widget uses for Timetable, the fetch type it registers.
+        TimetableItems = Timetable
     }
 }

@@ -22,6 +22,8 @@ using FetchType = SchoolApp.Synchronization.FilterType;
 using TimeSpan = System.TimeSpan;
 using DateTime = System.DateTime;
 using CalendarData = SchoolApp.Shared.Models.CalendarData;
+using CalendarModel = SchoolApp.Shared.Models.CalendarModel;
+using TimetableItemViewModel = SchoolApp.ViewModels.Lessons.TimetableItemViewModel;
 
 namespace SchoolApp.Pages.AppCalendarWidget;
 

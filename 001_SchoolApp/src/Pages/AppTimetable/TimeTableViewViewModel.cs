@@ -15,6 +15,7 @@ using SchoolApp.ViewModels.Lessons;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Windows.Input;
+using TimetableItemViewModel = SchoolApp.ViewModels.Lessons.TimetableItemViewModel;
 
 namespace SchoolApp.Pages.AppTimetable
 {

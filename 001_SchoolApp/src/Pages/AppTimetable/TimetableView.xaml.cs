@@ -6,7 +6,6 @@ using Syncfusion.Maui.DataSource;
 using Syncfusion.Maui.ListView;
 
 namespace SchoolApp.Pages.AppTimetable;
-using Base.StaticResources;
 
 public partial class TimetableView
 {

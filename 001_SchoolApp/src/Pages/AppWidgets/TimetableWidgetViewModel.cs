@@ -16,6 +16,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Acr.UserDialogs;
+using TimetableItemViewModel = SchoolApp.ViewModels.Lessons.TimetableItemViewModel;
 
 namespace SchoolApp.Pages.AppWidgets
 {

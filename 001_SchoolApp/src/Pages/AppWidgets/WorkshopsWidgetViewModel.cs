@@ -17,6 +17,7 @@ using SchoolApp.Resx;
 using SchoolApp.Shared.Models;
 using SchoolApp.Synchronization;
 using SchoolApp.ViewModels.Lessons;
+using TimetableItemViewModel = SchoolApp.ViewModels.Lessons.TimetableItemViewModel;
 
 namespace SchoolApp.Pages.AppWidgets
 {

@@ -119,7 +119,7 @@ public partial class DisciplineClassDiaryEditPage : SchoolApp.Base.Page.BasePage
                 string pupilName = ViewModel.ShowPupilNumbering ? $"{row + 1}. {pupil.FullName}" : pupil.FullName;
                 // The full name is passed only when a photo record exists for the pupil. Otherwise
                 // null is passed and only the numbered title is available.
-                var Avatar = Models.Avatar.GetAvatar(pupilPhoto != null ? pupil.FullName : null, previewUrl: pupilPhoto?.Photo?.PreviewStorageURL, originUrl: pupilPhoto?.Photo?.StorageURL, title: pupilName);
+                var Avatar = Models.Avatar.GetAvatar(pupilPhoto != null ? pupil.FullName : null, pupilPhoto?.Photo?.PreviewStorageURL, pupilPhoto?.Photo?.StorageURL, pupilName);
 
                 if (!ViewModel.ShowPupilPhoto)
                     Avatar = Avatar.HidePhoto();
@@ -243,7 +243,7 @@ public partial class DisciplineClassDiaryEditPage : SchoolApp.Base.Page.BasePage
                 Content = grid
             };
 
-            var border = new Border()
+            var gridBorder = new Border()
             {
                 Content = sv,
                 BackgroundColor = Colors.White,
@@ -251,7 +251,7 @@ public partial class DisciplineClassDiaryEditPage : SchoolApp.Base.Page.BasePage
                 Padding = new Thickness(8)
             };
 
-            MarksLayout.Children.Add(border);
+            MarksLayout.Children.Add(gridBorder);
 
         });
     }

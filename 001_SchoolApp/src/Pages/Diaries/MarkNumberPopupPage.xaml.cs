@@ -11,7 +11,7 @@ public partial class MarkNumberPopupPage : SchoolApp.Base.Popups.BasePopupPage
     private MarkNumberPopupPage Page;
     private Border MainLayout;
 
-    public MarkNumberPopupPage(MarkNumberPopupViewModel vm)
+    public MarkNumberPopupPage(MarkNumberViewModel vm)
     {
         // The layout is built before the view model is assigned, so all bindings resolve against
         // it.
@@ -90,6 +90,70 @@ public partial class MarkNumberPopupPage : SchoolApp.Base.Popups.BasePopupPage
 
         Page = this;
         Content = MainLayout;
+    }
+
+    private object LoadOneContent() => CreateKeyLabel("1");
+    private object LoadTwoContent() => CreateKeyLabel("2");
+    private object LoadThreeContent() => CreateKeyLabel("3");
+    private object LoadFourContent() => CreateKeyLabel("4");
+    private object LoadFiveContent() => CreateKeyLabel("5");
+    private object LoadSixContent() => CreateKeyLabel("6");
+    private object LoadSevenContent() => CreateKeyLabel("7");
+    private object LoadEightContent() => CreateKeyLabel("8");
+    private object LoadNineContent() => CreateKeyLabel("9");
+    private object LoadZeroContent() => CreateKeyLabel("0");
+
+    /// <summary>
+    /// The remove key shows the delete-left glyph in white on its dark background.
+    /// </summary>
+    private object LoadRemoveContent()
+    {
+        var label = CreateKeyLabel("\uF55A");
+        label.FontFamily = "FASolidFontFamily";
+        label.TextColor = Colors.White;
+        return label;
+    }
+
+    private object LoadCompleteContent() => OkLabelTemplate.CreateContent();
+
+    private Label CreateKeyLabel(string text)
+    {
+        return new Label
+        {
+            Text = text,
+            FontSize = 18,
+            TextColor = (Color)Application.Current.Resources["Neutral900Color"],
+            HorizontalOptions = LayoutOptions.Center,
+            VerticalOptions = LayoutOptions.Center
+        };
+    }
+
+    /// <summary>
+    /// One class characteristic: a tick box image and its name; a tap toggles IsSelected through
+    /// the item's SelectCommand.
+    /// </summary>
+    private object LoadCharacteristicTemplate()
+    {
+        var grid = new Grid
+        {
+            Margin = new Thickness(0, 8),
+            ColumnDefinitions = { new ColumnDefinition(GridLength.Auto), new ColumnDefinition(GridLength.Star) }
+        };
+        var tap = new TapGestureRecognizer();
+        tap.SetBinding(TapGestureRecognizer.CommandProperty, "SelectCommand");
+        grid.GestureRecognizers.Add(tap);
+
+        var image = new CustomImage { Margin = new Thickness(8, 0), VerticalOptions = LayoutOptions.Start, Source = "unchecked_checkbox" };
+        image.SetValue(CustomImage.ForegroundProperty, Application.Current.Resources["Neutral400Color"]);
+        var selectedTrigger = new DataTrigger(typeof(CustomImage)) { Binding = new Binding("IsSelected"), Value = true };
+        selectedTrigger.Setters.Add(new Setter { Property = Image.SourceProperty, Value = ImageSource.FromFile("checked_checkbox") });
+        image.Triggers.Add(selectedTrigger);
+        grid.Add(image, 0, 0);
+
+        var nameLabel = new Label { FontSize = 12, Margin = new Thickness(0, 0, 8, 0), TextColor = (Color)Application.Current.Resources["Neutral900Color"] };
+        nameLabel.SetBinding(Label.TextProperty, "Name");
+        grid.Add(nameLabel, 1, 0);
+        return grid;
     }
 
     /// <summary>

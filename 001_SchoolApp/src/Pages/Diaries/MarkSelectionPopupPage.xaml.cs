@@ -17,4 +17,9 @@ public partial class MarkSelectionPopupPage : BasePopupPage
     {
         InitializeComponent();
     }
+
+    public MarkSelectionPopupPage(MarkSelectionViewModel vm) : this()
+    {
+        BindingContext = vm;
+    }
 }

@@ -127,6 +127,75 @@ public partial class PupilDiaryListPage : BasePage
     }
 
     /// <summary>
+    /// Builds one row of the week tab: the discipline name over the marks of the week, wrapped in
+    /// rows whose height MarksHeightConverter works out from the number of marks.
+    /// </summary>
+    private View CreateWeekItemView()
+    {
+        var disciplineLabel = new Label
+        {
+            FontSize = 14d,
+            FontFamily = "MediumFontFamily",
+            TextColor = GetResource("Neutral900Color") as Color,
+            Margin = new Thickness(8d, 8d, 8d, 0d)
+        };
+        disciplineLabel.SetBinding(Label.TextProperty, "DisciplineName");
+
+        var marksLayout = new FlexLayout
+        {
+            Wrap = Microsoft.Maui.Layouts.FlexWrap.Wrap,
+            Direction = Microsoft.Maui.Layouts.FlexDirection.Row,
+            Margin = new Thickness(8d, 0d)
+        };
+        marksLayout.SetBinding(VisualElement.HeightRequestProperty, new Binding("Marks", converter: GetResource("MarksHeightConverter") as IValueConverter));
+        marksLayout.SetBinding(BindableLayout.ItemsSourceProperty, "Marks");
+        BindableLayout.SetItemTemplate(marksLayout, new DataTemplate(CreateWeekMarkView));
+
+        var stack = new StackLayout { Spacing = 0d };
+        stack.Children.Add(disciplineLabel);
+        stack.Children.Add(marksLayout);
+
+        return new Border
+        {
+            Padding = new Thickness(0d),
+            Margin = new Thickness(8d, 4d),
+            BackgroundColor = Colors.White,
+            Style = GetResource("MainBorderStyle") as Style,
+            Content = stack
+        };
+    }
+
+    /// <summary>
+    /// One mark of the week: the mark on its mark colour, sized as MarksHeightConverter counts it
+    /// (a fortieth of the screen width, four wide and three high).
+    /// </summary>
+    private View CreateWeekMarkView()
+    {
+        var markWidth = App.ScreenWidth / 40;
+        var markLabel = new Label
+        {
+            FontSize = 14d,
+            FontFamily = "BoldFontFamily",
+            TextColor = Colors.White,
+            HorizontalOptions = LayoutOptions.Center,
+            VerticalOptions = LayoutOptions.Center
+        };
+        markLabel.SetBinding(Label.TextProperty, "Mark");
+
+        var markBorder = new Border
+        {
+            WidthRequest = markWidth * 4,
+            HeightRequest = markWidth * 3,
+            Margin = new Thickness(0d, 8d, 8d, 8d),
+            Padding = new Thickness(0d),
+            StrokeThickness = 0,
+            Content = markLabel
+        };
+        markBorder.SetBinding(VisualElement.BackgroundColorProperty, "MarkColor");
+        return markBorder;
+    }
+
+    /// <summary>
     /// Looks in the page's resources first, then the application's, so a page-level key overrides
     /// an app-wide one. Returns null when neither has the key.
     /// </summary>

@@ -37,9 +37,9 @@ public partial class PupilDiaryListPage : BasePage
         };
 
         SetValue(PageHeaderImageSourceProperty, StaticResource("TopBarImage"));
-        SetBinding(FilterModelProperty, "FilterModel");
-        SetBinding(IsBusyProperty, "IsBusy");
-        SetBinding(TopMenuCommandsProperty, "TopMenuCommands");
+        this.SetBinding(FilterModelProperty, "FilterModel");
+        this.SetBinding(IsBusyProperty, "IsBusy");
+        this.SetBinding(TopMenuCommandsProperty, "TopMenuCommands");
         SetValue(PageHeaderProperty, ResourceStrings.PupilDiary);
 
         var tabView = new SfTabView
@@ -257,7 +257,7 @@ public partial class PupilDiaryListPage : BasePage
             Spacing = 0
         };
         periodItems.SetBinding(RepeaterView.ItemsSourceProperty, "ItemsPeriod");
-        periodItems.SetValue(RepeaterView.ItemTemplateProperty, new DataTemplate(CreatePeriodItemView));
+        periodItems.SetValue(RepeaterView.ItemTemplateProperty, new DataTemplate(CreateDisciplineCell));
         periodScroll.Content = periodItems;
         periodGrid.Children.Add(periodScroll);
 

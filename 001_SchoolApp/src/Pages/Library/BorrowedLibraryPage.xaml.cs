@@ -1,6 +1,7 @@
 using CommunityToolkit.Maui.Core.Extensions;
 using Microsoft.Maui.Controls.PlatformConfiguration;
 using Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific;
+using NavigationPage = Microsoft.Maui.Controls.NavigationPage;
 using SchoolApp.Models;
 using SchoolApp.Pages.Library.Views;
 using SchoolApp.Resx;

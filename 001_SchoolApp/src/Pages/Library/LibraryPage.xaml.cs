@@ -1,6 +1,7 @@
 using System;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific;
+using NavigationPage = Microsoft.Maui.Controls.NavigationPage;
 using SchoolApp.Pages.Library.Views;
 using SchoolApp.Resx;
 using SchoolApp.ViewModels.Library;

@@ -17,6 +17,24 @@ using Syncfusion.Maui.Inputs;
 public partial class MenuPupilEditPage : BasePage
 {
     /// <summary>
+    /// Group header of the day list: the group key on a light band.
+    /// </summary>
+    private View LoadGroupHeaderTemplate()
+    {
+        var grid = new Grid { BackgroundColor = (Color)LookupResource("Neutral25Color") };
+        var label = new Label
+        {
+            TextColor = (Color)LookupResource("Primary400Color"),
+            FontSize = 16,
+            Padding = new Thickness(8, 12),
+            BackgroundColor = (Color)LookupResource("Neutral25Color")
+        };
+        label.SetBinding(Label.TextProperty, "Key");
+        grid.Children.Add(label);
+        return grid;
+    }
+
+    /// <summary>
     /// Builds one menu row by hand. A header grid holds the tick box, the dish name and the
     /// quantity picker. Below it, a details grid holds info, ingredients and price on the left and
     /// the photo on the right. Every binding path resolves against the row's binding context.

@@ -184,7 +184,7 @@ namespace SchoolApp.Pages.Meals
             dataSource.GroupDescriptors.Add(new Syncfusion.Maui.DataSource.GroupDescriptor { PropertyName = "Header" });
             list.DataSource = dataSource;
             list.GroupHeaderTemplate = new DataTemplate(LoadGroupHeaderTemplate);
-            list.ItemTemplate = new DataTemplate(LoadDayItemTemplate);
+            list.ItemTemplate = new DataTemplate(CreateMenuItemView);
             contentGrid.Children.Add(list);
 
             // Save panel

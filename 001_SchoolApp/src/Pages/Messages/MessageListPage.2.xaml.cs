@@ -39,7 +39,7 @@ namespace SchoolApp.Pages.Messages
             listView.SetValue(SfListView.HeaderTemplateProperty, new DataTemplate(() =>
             {
                 var grid = new Grid();
-                grid.SetValue(Layout.PaddingProperty, new Thickness(0d, 1d, 0d, 0d));
+                grid.SetValue(Microsoft.Maui.Controls.Layout.PaddingProperty, new Thickness(0d, 1d, 0d, 0d));
 
                 var loadMoreIndicator = new ListViewLoadMoreIndicator();
                 loadMoreIndicator.SetValue(ActivityIndicator.ColorProperty, FindStaticResource("Neutral400Color"));
@@ -50,7 +50,7 @@ namespace SchoolApp.Pages.Messages
                 return new ViewCell { View = grid };
             }));
 
-            listView.SetValue(SfListView.FooterTemplateProperty, new DataTemplate(LoadFooterTemplate));
+            listView.SetValue(SfListView.FooterTemplateProperty, new DataTemplate(CreateMessageComposerView));
 
             InnerContent = listView;
         }

@@ -3,6 +3,7 @@ using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using SchoolApp.Base.Page;
+using SchoolApp.Base.TriggerAction;
 using SchoolApp.Resx;
 using Syncfusion.Maui.Buttons;
 using System;
@@ -340,6 +341,31 @@ namespace SchoolApp.Pages.Messages
             button.SetBinding(SfButton.CommandProperty, commandPath);
             button.SetValue(SfButton.ContentProperty, new DataTemplate(loadContent));
             return button;
+        }
+
+        private View CreateTakePhotoButtonContent() => CreateAttachmentIcon("\uF030", 21);
+
+        private View CreateSendPhotoButtonContent() => (View)CreateImagesIconTemplate().CreateContent();
+
+        private View CreateSendVideoButtonContent() => CreateAttachmentIcon("\uF03D", 21);
+
+        private View CreateSendFileButtonContent() => CreateAttachmentIcon("\uF15B", 19);
+
+        /// <summary>
+        /// One attachment icon: a FontAwesome glyph in the neutral colour, centred in its button.
+        /// </summary>
+        private Label CreateAttachmentIcon(string glyph, double fontSize)
+        {
+            return new Label
+            {
+                LineHeight = 1.5,
+                TextColor = (Color)FindComposerResource("Neutral400Color"),
+                FontSize = fontSize,
+                VerticalOptions = LayoutOptions.Center,
+                HorizontalOptions = LayoutOptions.Center,
+                FontFamily = "FASolidFontFamily",
+                Text = glyph
+            };
         }
 
         /// <summary>

@@ -26,12 +26,14 @@ using Thickness = Microsoft.Maui.Thickness;
 using ZXing;
 using ScrollOrientation = Microsoft.Maui.ScrollOrientation;
 using VisualElement = Microsoft.Maui.Controls.VisualElement;
+using MessageListViewModel = SchoolApp.ViewModels.Messages.MessageListViewModel;
 
 
 namespace SchoolApp.Pages.Messages
 {
     public partial class MessageListPage : BasePage
     {
+        private SfListView listView;
         public bool isLoaded;
         private ListViewHeaderItem headerItem;
         private VisualContainer visualContainer;
@@ -98,6 +100,18 @@ namespace SchoolApp.Pages.Messages
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
+        }
+
+        /// <summary>
+        /// Runs after a full refresh or an edit: brings the newest message, the last row, into view.
+        /// </summary>
+        private void OnItemsRefreshed()
+        {
+            var count = this.listView.DataSource.DisplayItems.Count;
+            if (count > 0)
+            {
+                this.listView.ScrollTo(this.listView.DataSource.DisplayItems[count - 1], ScrollToPosition.End, false);
+            }
         }
 
         private void ListView_Loaded(object sender, ListViewLoadedEventArgs e)

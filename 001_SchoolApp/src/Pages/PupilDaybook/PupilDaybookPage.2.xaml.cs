@@ -1,6 +1,7 @@
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Internals;
+using Microsoft.Maui.Graphics;
 using SchoolApp.Base.Behaviours;
 using SchoolApp.Base.Controls;
 using SchoolApp.Base.Converters;
@@ -40,8 +41,8 @@ public partial class PupilDaybookPage: BasePage
         };
 
         SetValue(PageHeaderImageSourceProperty, FindResource("TopBarImage"));
-        SetBinding(FilterModelProperty, "FilterModel");
-        SetBinding(IsBusyProperty, "IsBusy");
+        this.SetBinding(FilterModelProperty, "FilterModel");
+        this.SetBinding(IsBusyProperty, "IsBusy");
         SetValue(PageHeaderProperty, ResourceStrings.Daybook);
 
         GridHeader.ColumnSpacing = 0;
@@ -91,6 +92,87 @@ public partial class PupilDaybookPage: BasePage
         listView.CachingStrategy = Syncfusion.Maui.ListView.CachingStrategy.RecycleTemplate;
         listView.ItemTemplate = new DataTemplate(LoadLessonTemplate);
         InnerContent = listView;
+    }
+
+    /// <summary>
+    /// Builds one lesson row: time and presence icon, discipline, teacher and room, topic and the
+    /// lesson's marks; notes, comment, lateness and the video link show once the row is tapped
+    /// (IsDetailVisible).
+    /// </summary>
+    View LoadLessonTemplate()
+    {
+        var availabilityToBool = FindResource("AvailabilityToBool") as IValueConverter;
+        var stack = new StackLayout { Spacing = 4, Padding = new Thickness(12, 8), BackgroundColor = Colors.White };
+
+        var topGrid = new Grid { ColumnDefinitions = { new ColumnDefinition(GridLength.Star), new ColumnDefinition(GridLength.Auto) } };
+        var timeLabel = new Label { FontSize = 12 };
+        timeLabel.SetBinding(Label.TextProperty, "Time");
+        timeLabel.SetValue(Label.TextColorProperty, FindResource("Neutral400Color"));
+        topGrid.Add(timeLabel, 0, 0);
+        var presenceLabel = new Label { FontFamily = "FASolidFontFamily", FontSize = 18 };
+        presenceLabel.SetBinding(Label.TextProperty, new Binding(".", converter: (IValueConverter)FindResource("LessonIsPresentToIcon")));
+        presenceLabel.SetBinding(Label.TextColorProperty, new Binding(".", converter: (IValueConverter)FindResource("LessonIsPresentToColor")));
+        topGrid.Add(presenceLabel, 1, 0);
+        stack.Children.Add(topGrid);
+
+        var disciplineLabel = new Label { FontSize = 16, FontFamily = "MediumFontFamily" };
+        disciplineLabel.SetBinding(Label.TextProperty, "DisciplineName");
+        disciplineLabel.SetValue(Label.TextColorProperty, FindResource("Neutral900Color"));
+        stack.Children.Add(disciplineLabel);
+        stack.Children.Add(CreateLessonLine("TeacherFullName", availabilityToBool));
+        stack.Children.Add(CreateLessonLine("ClassroomName", availabilityToBool));
+        stack.Children.Add(CreateLessonLine("Topic", availabilityToBool));
+
+        var marks = new HorizontalStackLayout { Spacing = 4 };
+        marks.SetBinding(BindableLayout.ItemsSourceProperty, "Marks");
+        BindableLayout.SetItemTemplate(marks, new DataTemplate(() =>
+        {
+            var markLabel = new Label { FontSize = 9, HorizontalOptions = LayoutOptions.Center, VerticalOptions = LayoutOptions.Center, VerticalTextAlignment = TextAlignment.Center };
+            markLabel.SetBinding(Label.TextProperty, "Mark");
+            markLabel.SetBinding(Label.TextColorProperty, "MarkColor");
+            var markBorder = new Border
+            {
+                StrokeThickness = 1,
+                StrokeShape = new Microsoft.Maui.Controls.Shapes.RoundRectangle { CornerRadius = new CornerRadius(5) },
+                Content = markLabel
+            };
+            markBorder.SetBinding(Border.StrokeProperty, "MarkColor");
+            markBorder.MeasureInvalidated += SfBorderMark_MeasureInvalidated;
+            return markBorder;
+        }));
+        stack.Children.Add(marks);
+
+        var details = new StackLayout { Spacing = 4 };
+        details.SetBinding(VisualElement.IsVisibleProperty, "IsDetailVisible");
+        details.Children.Add(CreateLessonLine("Notes", availabilityToBool));
+        details.Children.Add(CreateLessonLine("Comment", availabilityToBool));
+        details.Children.Add(CreateLessonLine("LatenessTimeString", availabilityToBool));
+        var videoButton = new Button { Text = "\uF03D", FontFamily = "FASolidFontFamily", BackgroundColor = Colors.Transparent, HorizontalOptions = LayoutOptions.Start };
+        videoButton.SetValue(Button.TextColorProperty, FindResource("Primary400Color"));
+        videoButton.SetBinding(Button.CommandProperty, "VideoConferenceLinkCommand");
+        videoButton.SetBinding(VisualElement.IsVisibleProperty, new Binding("VideoConferenceLink", converter: availabilityToBool));
+        details.Children.Add(videoButton);
+        stack.Children.Add(details);
+
+        return new Border
+        {
+            Margin = new Thickness(8, 4),
+            Padding = new Thickness(0),
+            Style = FindResource("MainBorderStyle") as Style,
+            Content = stack
+        };
+    }
+
+    /// <summary>
+    /// A label bound to one text of the lesson, hidden while that text is empty.
+    /// </summary>
+    Label CreateLessonLine(string path, IValueConverter? availabilityToBool)
+    {
+        var label = new Label { FontSize = 14 };
+        label.SetBinding(Label.TextProperty, path);
+        label.SetBinding(VisualElement.IsVisibleProperty, new Binding(path, converter: availabilityToBool));
+        label.SetValue(Label.TextColorProperty, FindResource("Neutral900Color"));
+        return label;
     }
 
     /// <summary>

@@ -50,7 +50,7 @@ public partial class PupilPaymentView : Base.Page.BaseHeaderView
             Margin = new Thickness(0),
             SelectionMode = Syncfusion.Maui.ListView.SelectionMode.None,
             SelectionBackground = Brush.Transparent,
-            HeaderTemplate = new DataTemplate(LoadHeaderTemplate),
+            HeaderTemplate = CreateBalanceHeaderTemplate(),
             ItemTemplate = new DataTemplate(LoadItemTemplate),
         };
 

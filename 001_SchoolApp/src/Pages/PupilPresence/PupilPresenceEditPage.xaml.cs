@@ -10,6 +10,11 @@ namespace SchoolApp.Pages.PupilPresence;
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class PupilPresenceEditPage : BasePage
 {
+    public PupilPresenceEditPage()
+    {
+        InitializeComponent();
+    }
+
     /// <summary>
     /// Builds each pupil row: a 3:2:auto grid with the pupil, absence picker and comment button on
     /// the first row and the comment text spanning all three columns below.

@@ -13,6 +13,14 @@ namespace SchoolApp.Pages.PupilReport;
 
 public partial class ProgressCertificatePage : BasePage
 {
+    private ProgressCertificatePage ProgressCertificatePageName;
+    private SfTabView mainTabView;
+
+    public ProgressCertificatePage()
+    {
+        InitializeComponent();
+    }
+
     /// <summary>
     /// Builds the tab page in code; each tab shows only while its certificate section binds to a
     /// value passing the AvailabilityToBool converter.
@@ -118,7 +126,7 @@ public partial class ProgressCertificatePage : BasePage
         progressTypesList.SetValue(SfListView.SelectionModeProperty, Syncfusion.Maui.ListView.SelectionMode.Multiple);
         progressTypesList.SetValue(SfListView.SelectionBackgroundProperty, Brush.Transparent);
         progressTypesList.SetValue(SfListView.HeaderTemplateProperty, new DataTemplate(LoadProgressTypeHeaderTemplate));
-        progressTypesList.SetValue(SfListView.ItemTemplateProperty, new DataTemplate(LoadProgressTypeItemTemplate));
+        progressTypesList.SetValue(SfListView.ItemTemplateProperty, CreateProgressTypeTemplate());
         progressTypesList.SetValue(SfListView.FooterTemplateProperty, new DataTemplate(LoadProgressTypeFooterTemplate));
 
         skillsTab.SetValue(ContentView.ContentProperty, progressTypesList);
@@ -133,7 +141,7 @@ public partial class ProgressCertificatePage : BasePage
         disciplinesList.SetValue(SfListView.AutoFitModeProperty, AutoFitMode.DynamicHeight);
         disciplinesList.SetValue(SfListView.SelectionModeProperty, Syncfusion.Maui.ListView.SelectionMode.Multiple);
         disciplinesList.SetValue(SfListView.SelectionBackgroundProperty, Brush.Transparent);
-        disciplinesList.SetValue(SfListView.ItemTemplateProperty, new DataTemplate(LoadDisciplineItemTemplate));
+        disciplinesList.SetValue(SfListView.ItemTemplateProperty, new DataTemplate(LoadDisciplineTemplate));
 
         disciplinesTab.SetValue(ContentView.ContentProperty, disciplinesList);
         tabView.Items.Add(disciplinesTab);

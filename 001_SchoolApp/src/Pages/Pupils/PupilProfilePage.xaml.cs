@@ -12,6 +12,8 @@ namespace SchoolApp.Pages.Pupils;
 
 public partial class PupilProfilePage : BasePage
 {
+    private RepeaterView ItemRepeater;
+
     /// <summary>
     /// Builds the pupil profile view in code; bindings resolve against the page's BindingContext,
     /// expected to expose Pupil and the command properties.
@@ -66,9 +68,9 @@ public partial class PupilProfilePage : BasePage
         resources.Add("IconRightProfileLabel", iconRightProfileLabel);
 
         SetValue(PageHeaderImageSourceProperty, AppResource("TopBarImage"));
-        SetBinding(IsBusyProperty, "IsBusy");
+        this.SetBinding(IsBusyProperty, "IsBusy");
         SetValue(PageHeaderProperty, LocalizationHelper.PupilProfile);
-        SetBinding(TopMenuCommandsProperty, "TopMenuCommands");
+        this.SetBinding(TopMenuCommandsProperty, "TopMenuCommands");
 
         var content = new StackLayout();
 

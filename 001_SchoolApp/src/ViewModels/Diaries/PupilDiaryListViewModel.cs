@@ -465,7 +465,7 @@ namespace SchoolApp.ViewModels.Diaries
             {
                 SchoolPeriodModel selectedPeriod = _PupilDiaryData?.SchoolPeriodList?.FirstOrDefault(x => x.PeriodID == this._PeriodID);
 
-                int previousClassID = GetCurrentClassID();
+                int? previousClassID = GetCurrentClassID();
 
                 // Only summary rows for the selected period are taken. Each row carries its marks,
                 // its used mark types, its missed lessons and its attendance values.

@@ -72,7 +72,7 @@ namespace SchoolApp.ViewModels.Diaries
             base.Init(initData);
             TopMenuCommands = new()
             {
-                new(Resx.FontAwesomeIcons.Filter, new Command(async () => await OnFilterOpen()))
+                new(Base.Icons.FontAwesomeIcons.Filter, new Command(async () => await OnFilterOpen()))
             };
         }
 

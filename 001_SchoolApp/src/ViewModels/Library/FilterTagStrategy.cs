@@ -13,6 +13,9 @@ namespace SchoolApp.ViewModels.Library
         /// <summary>
         /// Содержит все теги из фильтра
         /// </summary>
-        ContainsAll = 1
+        ContainsAll = 1,
+
+        // The name the library list uses for ContainsAtLeastOne.
+        Or = ContainsAtLeastOne
     }
 }

@@ -12,7 +12,6 @@ using SchoolApp.Pages.Meals;
 using SchoolApp.Pages.Menu;
 using SchoolApp.Resx;
 using SchoolApp.RestService;
-using SchoolApp.Shared.Extensions;
 using SchoolApp.Shared.Models;
 using SchoolApp.Synchronization;
 using SchoolApp.ViewModels.Menu;
@@ -597,7 +596,7 @@ namespace SchoolApp.ViewModels.Meals
             }
 
             // The first editable menu day is computed from today using a 15:00 cut-off.
-            var selectedDate = DateTime.Today.GetMenuFirstEditableDay(new TimeSpan(15, 0, 0), true, true, TimetableSettings.TimetableLastDay, TimetableSettings.WorkDays);
+            var selectedDate = Shared.Extensions.DatetimeHelper.GetMenuFirstEditableDay(DateTime.Today, new TimeSpan(15, 0, 0), true, true, TimetableSettings.TimetableLastDay, TimetableSettings.WorkDays);
             // If that day is past the timetable's last day of its week, the view starts on the
             // next Monday instead.
             if (selectedDate.DayOfWeek.ToInt() > TimetableSettings.GetTimetableLastDay(selectedDate))

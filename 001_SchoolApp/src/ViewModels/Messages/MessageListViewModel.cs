@@ -885,7 +885,7 @@ namespace SchoolApp.ViewModels.Messages
 
         private async Task OnSendPhoto()
         {
-            await FileHelper.Pick(ProcessPhotos, MediaFileType.Image);
+            await FileHelper.Pick(ProcessPhotos, MediaFileType.Image, false);
         }
 
         private async Task ProcessPhotos(List<IMediaFile> images)

@@ -16,6 +16,7 @@ using SchoolApp.Models;
 using SchoolApp.Pages.News;
 using SchoolApp.RestService;
 using SchoolApp.Resx;
+using SchoolApp.Shared.Helpers;
 using SchoolApp.Shared.Models;
 
 namespace SchoolApp.ViewModels.News;

@@ -464,7 +464,7 @@ namespace SchoolApp.ViewModels.PupilPresence
                         {
                             IsPresent = liter.All(x => x.IsPresent),
                             PupilId = -1,
-                            Avatar = Avatar.GetAvatar(LocalizationHelper.AllClass).HidePhoto(),
+                            Avatar = Avatar.GetAvatar(LocalizationHelper.AllClass, null, null).HidePhoto(),
                             PupilFullName = LocalizationHelper.AllClass,
                         };
                         // Holds the whole-class row's last applied value. The row pushes its value

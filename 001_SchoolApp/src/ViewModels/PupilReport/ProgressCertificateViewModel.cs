@@ -21,7 +21,7 @@ public class ProgressCertificateViewModel: BasePageModel
         _certificateId = (int) initData;
         // Marks column width is measured from a sample mark "10.99" so marks line up, plus 8 of
         // padding.
-        var measure = ServiceHelper.GetService<ITextMeterService>().MeasureTextSize("10.99", App.ScreenWidth);
+        var measure = ServiceHelper.GetService<ITextMeterService>().MeasureTextSize("10.99", App.ScreenWidth, 14, "BoldFontFamily");
         MarkWidth = measure.Width + 8;
     }
         private ProgressCertificate _ProgressCertificate;

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Windows.Input;
 using SchoolApp.Base.ViewModels;
 using SchoolApp.Models;
+using SchoolApp.RestService;
 using SchoolApp.Shared.Models;
 using SchoolApp.Synchronization;
 using ServiceHelper = SchoolApp.Base.Helpers.ServiceHelper;
@@ -47,7 +48,7 @@ public class SchoolServiceListViewModel : BasePupilPageModel
     public List<Models.SchoolService> _AllItems;
 
     protected override List<FilterType> FetchTypes =>
-        new() { FilterType.Pupil };
+        new() { Synchronization.FilterType.Pupil };
     #endregion
 
     #region init
@@ -79,7 +80,7 @@ public class SchoolServiceListViewModel : BasePupilPageModel
 
     async Task filterList(bool initial)
     {
-        if (SelectedFilter.SelectedType == FilterType.Pupil)
+        if (SelectedFilter.SelectedType == Synchronization.FilterType.Pupil)
         {
             await ServiceHelper.GetService<ISchoolServiceService>().GetSchoolServiceList(SelectedFilter.SelectedID, schoolServiceData =>
             {

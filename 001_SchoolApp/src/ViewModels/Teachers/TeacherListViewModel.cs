@@ -1,7 +1,13 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
+using SchoolApp.Base.Page;
+using SchoolApp.Base.Session;
 using SchoolApp.Base.ViewModels;
 using SchoolApp.Models;
+using SchoolApp.Pages.Messages;
+using SchoolApp.Pages.Teachers;
+using SchoolApp.RestService;
+using SchoolApp.ViewModels.Messages;
 using SchoolApp.Shared.Models;
 using SchoolApp.Synchronization;
 using ServiceHelper = SchoolApp.Base.Helpers.ServiceHelper;
@@ -208,7 +214,7 @@ public class TeacherListViewModel : BasePupilPageModel
             var messageModel = messageGroup.MessageModels.FirstOrDefault(x => x.MessageGroupToID == teacher.MessageGroupId.Value);
 
             //push message list
-            await PageNavigation.NavigateAsync<MessageListViewModel, MessageListPage>(new MessageListViewModelInitData
+            await PageNavigation.NavigateAsync<Messages.MessageListViewModel, MessageListPage>(new MessageListViewModelInitData
             {
                 MessageModel = messageModel ?? new MessageModel { MessageGroupToID = teacher.MessageGroupId.Value, IsReceived = false },
                 MessageGroupModel = messageGroup,

@@ -92,7 +92,7 @@ internal class UserChangePasswordViewModel : BasePageModel
                         // saved session keeps working after the change.
                         AccountManager.Instance.CurrentUserAuthentication.Token = model.Password;
 
-                        await AccountManager.Instance.SaveUserToSession();
+                        await AccountManager.Instance.SaveUserToSession(false);
                     }
 
                     // Navigates back even when the update failed.

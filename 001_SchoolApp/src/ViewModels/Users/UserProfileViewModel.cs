@@ -108,7 +108,7 @@ class UserProfileViewModel : BasePageModel
         // SelectedLanguageName unset.
         switch (saveLocale)
         {
-            case SchoolHelper.DefaultLocale:
+            case var locale when locale == SchoolHelper.DefaultLocale:
                 SelectedLanguageName = _Languages.FirstOrDefault(x => x.Id == 1).Name;
                 break;
             case "uk":
@@ -225,7 +225,7 @@ class UserProfileViewModel : BasePageModel
 
             if (AccountManager.Instance.CurrentUser.UserType == UserGroupType.Parent)
             {
-                var allPupil = await ServiceHelper.GetService<IPupilService>().GetAllByUser();
+                var allPupil = await ServiceHelper.GetService<IPupilService>().GetAllByUser(false, ClassPupilGetType.Default);
                 // A null or empty pupil result leaves the previous Pupils list unchanged.
                 if (allPupil != null && allPupil.Any())
                 {
@@ -456,7 +456,7 @@ class UserProfileViewModel : BasePageModel
         ItemModel currentItem;
         switch (Preferences.Default.Get(AccountManager.LOCALE_KEY, SchoolHelper.DefaultLocale))
         {
-            case SchoolHelper.DefaultLocale:
+            case var locale when locale == SchoolHelper.DefaultLocale:
                 currentItem = languages.FirstOrDefault(x => x.ItemID == 1);
                 break;
             case "ru":

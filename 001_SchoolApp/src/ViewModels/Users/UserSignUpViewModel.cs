@@ -132,7 +132,7 @@ class UserSignUpViewModel : Base.ViewModels.BasePageModel
 			// wrong school can see it.
 			if (!SchoolHelper.IsBranded)
 			{
-                var schoolData = await CacheManager.Instance.GetSecureValue<SchoolData>(Session.Session.SCHOOL_KEY);
+                var schoolData = await CacheManager.Instance.GetSecureValue<SchoolData>(Base.Session.Session.SCHOOL_KEY);
                 if (schoolData is not null)
                 {
                     // Example: "Invalid code" becomes "Invalid code", a blank line, then the

@@ -3,10 +3,11 @@ namespace SchoolApp.Base.Helpers
     public enum StoreImageType
     {
         /// <summary>
-        /// Numbering starts at 1, so the default value 0 matches no member.
+        /// Numbering starts at 1, so the default value 0 matches no member. Photo holds lesson
+        /// photos and Home workshop photos, the names the timetable item pages read.
         /// </summary>
-        Lesson = 1,
-        Workshop = 2,
+        Photo = 1,
+        Home = 2,
         News = 3,
     }
 }

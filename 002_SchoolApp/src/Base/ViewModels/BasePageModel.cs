@@ -10,6 +10,7 @@ using System.Reflection;
 using SchoolApp.Base.Page;
 using SchoolApp.Models.PickerModels;
 using SchoolApp.Synchronization;
+using SchoolApp.Resx;
 
 namespace SchoolApp.Base.ViewModels
 {
@@ -43,6 +44,20 @@ namespace SchoolApp.Base.ViewModels
         /// The page shown for this model, set by PageNavigation before Init.
         /// </summary>
         public Microsoft.Maui.Controls.Page CurrentPage { get; set; }
+
+        private IPageHeaderFilter _PageHeaderFilterSelected;
+        public IPageHeaderFilter PageHeaderFilterSelected
+        {
+            get { return _PageHeaderFilterSelected; }
+            set
+            {
+                // The filter hook runs after the change notice, on every assignment, including the
+                // same value again.
+                _PageHeaderFilterSelected = value;
+                RaisePropertyChanged("PageHeaderFilterSelected");
+                FilterChanged();
+            }
+        }
 
         private List<TopMenuCommand> _TopMenuCommands;
         public List<TopMenuCommand> TopMenuCommands
@@ -96,6 +111,74 @@ namespace SchoolApp.Base.ViewModels
             {
                 _IsSaveEnabled = value;
                 RaisePropertyChanged("IsSaveEnabled");
+            }
+        }
+
+        /// <summary>
+        /// Set by pages once they hold unsaved changes; the page asks before going back while this
+        /// or IsSaveEnabled is set.
+        /// </summary>
+        private bool _IsSaveButtonEnabled;
+        public bool IsSaveButtonEnabled
+        {
+            get { return _IsSaveButtonEnabled; }
+            set
+            {
+                _IsSaveButtonEnabled = value;
+                RaisePropertyChanged("IsSaveButtonEnabled");
+            }
+        }
+
+        /// <summary>
+        /// The page shows IsEmptyText in place of its list while this is set.
+        /// </summary>
+        private bool _IsEmpty;
+        public bool IsEmpty
+        {
+            get { return _IsEmpty; }
+            set
+            {
+                _IsEmpty = value;
+                RaisePropertyChanged("IsEmpty");
+            }
+        }
+
+        private string _IsEmptyText;
+        public string IsEmptyText
+        {
+            get { return _IsEmptyText; }
+            set
+            {
+                _IsEmptyText = value;
+                RaisePropertyChanged("IsEmptyText");
+            }
+        }
+
+        /// <summary>
+        /// Shows the page's notice that the pupil has no paid subscription.
+        /// </summary>
+        private bool _NoPupilSubscription;
+        public bool NoPupilSubscription
+        {
+            get { return _NoPupilSubscription; }
+            set
+            {
+                _NoPupilSubscription = value;
+                RaisePropertyChanged("NoPupilSubscription");
+            }
+        }
+
+        /// <summary>
+        /// Shows the page's notice that the parent has no paid subscription for the pupil.
+        /// </summary>
+        private bool _NoParentSubscription;
+        public bool NoParentSubscription
+        {
+            get { return _NoParentSubscription; }
+            set
+            {
+                _NoParentSubscription = value;
+                RaisePropertyChanged("NoParentSubscription");
             }
         }
         #endregion
@@ -197,6 +280,25 @@ namespace SchoolApp.Base.ViewModels
         {
             // The alert task is not awaited, so Validate returns before the user dismisses it.
             CurrentPage?.DisplayAlert("Валідація", message, "ОК");
+        }
+
+        /// <summary>
+        /// Alerts on the model's page: with one button, and with accept and cancel, where true
+        /// means accept. A message alone gets no title and the OK button.
+        /// </summary>
+        public Task DisplayAlert(string title, string message, string cancel)
+        {
+            return CurrentPage.DisplayAlert(title, message, cancel);
+        }
+
+        public Task<bool> DisplayAlert(string title, string message, string accept, string cancel)
+        {
+            return CurrentPage.DisplayAlert(title, message, accept, cancel);
+        }
+
+        public Task DisplayAlert(string message)
+        {
+            return CurrentPage.DisplayAlert(string.Empty, message, ResourceStrings.OK);
         }
 
         protected virtual void FilterChanged()

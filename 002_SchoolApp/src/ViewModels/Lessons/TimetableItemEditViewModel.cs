@@ -131,7 +131,7 @@ namespace SchoolApp.ViewModels.Lessons
 
                     // Images without a URL are left out of TimetableImages, so they are also
                     // dropped from the list sent on save.
-                    foreach (var imageName in timetableModel.TimetableItemModel.Images)
+                    foreach (var imageName in timetableModel.TimetableItemModel.ImageList.Select(x => x.Name))
                     {
                         var storeHelper = new StoreImagesHelper();
                         var url = await storeHelper.GetImageURL(TimetableItem.Type == TimetableType.Lesson ? StoreImageType.Photo : StoreImageType.Home, TimetableItem.Id.ToString(), imageName);
@@ -201,7 +201,7 @@ namespace SchoolApp.ViewModels.Lessons
                         Topic = TimetableItem.Topic,
                         Type = TimetableItem.Type,
                         UserID = teacherID,
-                        Images = TimetableImages.Select(x => x.Name).ToList()
+                        ImageList = TimetableImages.Select(x => new Shared.Helpers.FileStorageModel { Name = x.Name }).ToList()
                 };
 
                     var response = await ServiceHelper.GetService<ITimetableItemService>().SaveTimetableItem(model);

@@ -2,7 +2,7 @@ namespace SchoolApp.Shared.Models.App.Page
 {
     /// <summary>
     /// Zero is the common page shared by all users; only Pupil and Teacher have their own widget
-    /// pages.
+    /// pages. CalendarWidget marks a calendar-widget page, which fetches for the supervised pupils.
     /// </summary>
     public enum WidgetPageType
     {
@@ -11,7 +11,10 @@ namespace SchoolApp.Shared.Models.App.Page
 
         //User
         Pupil = 1,
-        Teacher = 2
+        Teacher = 2,
+
+        //Calendar widget page
+        CalendarWidget = 3
     }
 
     /// <summary>
@@ -115,6 +118,9 @@ namespace SchoolApp.Shared.Models.App.Page
         Header = 0,
         SubHeader = 1,
         Body = 2,
+
+        // The name the calendar widget page uses for Body.
+        WidgetPlacementBody = Body,
     }
 
     /// <summary>
@@ -126,5 +132,10 @@ namespace SchoolApp.Shared.Models.App.Page
         OneCell = 0,
         TwoCells = 1,
         ThreeCells = 2,
+
+        // The names the buttons widget uses for the rows above.
+        Type1 = OneCell,
+        Type2 = TwoCells,
+        Type3 = ThreeCells,
     }
 }

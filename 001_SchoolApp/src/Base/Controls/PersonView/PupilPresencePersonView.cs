@@ -12,9 +12,17 @@ namespace SchoolApp.Base.Controls.PersonView;
 /// </summary>
 public class PupilPresencePersonView : ContentView
 {
+    // The page's EditCommentCommand, read here and handed to the comment button's behaviour,
+    // because a behaviour takes no relative binding.
+    private static readonly BindableProperty EditCommentCommandProperty =
+        BindableProperty.Create("EditCommentCommand", typeof(System.Windows.Input.ICommand), typeof(PupilPresencePersonView), null,
+            propertyChanged: (bindable, oldValue, newValue) => ((PupilPresencePersonView)bindable).tapBehavior.Command = (System.Windows.Input.ICommand)newValue);
+
+    private readonly VGEventToCommandBehavior tapBehavior;
+
     public PupilPresencePersonView()
     {
-        var page = new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(Microsoft.Maui.Controls.Page));
+        var page = new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(Microsoft.Maui.Controls.Page));
 
         var grid = new Grid
         {
@@ -36,7 +44,7 @@ public class PupilPresencePersonView : ContentView
         var personView = new CheckboxPersonView { FontSize = 12 };
         personView.SetBinding(CheckboxPersonView.AvatarProperty, new Binding("Avatar"));
         personView.SetBinding(CheckboxPersonView.IsSelectedProperty, new Binding("IsPresent", BindingMode.TwoWay));
-        personView.SetBinding(CheckboxPersonView.IsReadonlyProperty, new Binding("IsEditable", converter: new BoolInverseValueConverter(), source: page));
+        personView.SetBinding(CheckboxPersonView.IsReadonlyProperty, new Binding("BindingContext.IsEditable", converter: new BoolInverseValueConverter(), source: page));
         grid.Add(personView, 0, 0);
 
         var absenceTypeComboBox = new SfComboBox
@@ -45,8 +53,8 @@ public class PupilPresencePersonView : ContentView
             IsClearButtonVisible = false,
             MaxDropDownHeight = 200
         };
-        absenceTypeComboBox.SetBinding(IsEnabledProperty, new Binding("IsEditable", source: page));
-        absenceTypeComboBox.SetBinding(SfComboBox.ItemsSourceProperty, new Binding("AbsenceTypes", source: page));
+        absenceTypeComboBox.SetBinding(IsEnabledProperty, new Binding("BindingContext.IsEditable", source: page));
+        absenceTypeComboBox.SetBinding(SfComboBox.ItemsSourceProperty, new Binding("BindingContext.AbsenceTypes", source: page));
         absenceTypeComboBox.SetBinding(SfComboBox.SelectedItemProperty, new Binding("AbsenceType"));
         absenceTypeComboBox.Triggers.Add(HideForWholeClassRow(typeof(SfComboBox)));
         grid.Add(absenceTypeComboBox, 1, 0);
@@ -66,11 +74,11 @@ public class PupilPresencePersonView : ContentView
             }
         };
         commentButton.Content.SetDynamicResource(Label.TextColorProperty, "Neutral900Color");
-        var tapBehavior = new VGEventToCommandBehavior { EventName = "Tap" };
-        tapBehavior.SetBinding(EventToCommandBehavior.CommandProperty, new Binding("EditCommentCommand", source: page));
+        tapBehavior = new VGEventToCommandBehavior { EventName = "Tap" };
+        SetBinding(EditCommentCommandProperty, new Binding("BindingContext.EditCommentCommand", source: page));
         tapBehavior.SetBinding(EventToCommandBehavior.CommandParameterProperty, new Binding("."));
         commentButton.Behaviors.Add(tapBehavior);
-        commentButton.SetBinding(IsVisibleProperty, new Binding("IsEditable", source: page));
+        commentButton.SetBinding(IsVisibleProperty, new Binding("BindingContext.IsEditable", source: page));
         commentButton.Triggers.Add(HideForWholeClassRow(typeof(ViewGestures)));
         grid.Add(commentButton, 2, 0);
 

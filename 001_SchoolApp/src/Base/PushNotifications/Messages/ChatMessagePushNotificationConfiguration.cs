@@ -2,6 +2,7 @@ namespace SchoolApp.Base.PushNotifications.Messages;
 
 using CommunityToolkit.Maui.Behaviors;
 using SchoolApp.Base.Popups;
+using SchoolApp.Base.Page;
 using SchoolApp.Base.Session;
 using SchoolApp.Base.RestService;
 using SchoolApp.Base.Helpers;

@@ -46,6 +46,7 @@ using Microsoft.Maui.Controls;
 using OneSignalSDK.DotNet;
 using Mopups.Pages;
 using Mopups.Services;
+using MessageListViewModel = SchoolApp.ViewModels.Messages.MessageListViewModel;
 
 
 namespace SchoolApp.Base.PushNotifications.Messages

@@ -45,7 +45,7 @@ namespace SchoolApp.Base.PushNotifications.Messages
     public class MenuPupilOverviewPushNotificationConfiguration : BasePushNotificationConfiguration<MenuPupilOverviewPushNotificationMessage>
     {
         public MenuPupilOverviewPushNotificationConfiguration()
-            : base(PushNotificationMessageType.MenuPupilOverviewMessage)
+            : base(PushNotificationMessageType.MenuPupilOverview)
         {
         }
 

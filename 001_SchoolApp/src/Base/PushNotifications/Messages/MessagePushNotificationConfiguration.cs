@@ -22,7 +22,7 @@ namespace SchoolApp.Base.PushNotifications.Messages;
 /// </summary>
 public class MessagePushNotificationConfiguration : BasePushNotificationConfiguration<MessagePushNotificationMessage>
 {
-    public MessagePushNotificationConfiguration():base(Shared.PushNotificationMessageType.Message)
+    public MessagePushNotificationConfiguration():base(Shared.PushNotificationMessageType.UserMessage)
     {
     }
 

@@ -38,7 +38,7 @@ public class NewsPushNotificationMessage : PushNotificationMessage
 
 public class NewsPushNotificationConfiguration : BasePushNotificationConfiguration<NewsPushNotificationMessage>
 {
-    public NewsPushNotificationConfiguration() : base(Shared.PushNotificationMessageType.News)
+    public NewsPushNotificationConfiguration() : base(Shared.PushNotificationMessageType.SchoolNews)
     {
     }
 

@@ -19,7 +19,7 @@ namespace SchoolApp.Base.PushNotifications.Messages
     /// </summary>
     public class PollPushNotificationConfiguration : BasePushNotificationConfiguration<PollPushNotificationMessage>
     {
-        public PollPushNotificationConfiguration() : base(PushNotificationMessageType.Polls)
+        public PollPushNotificationConfiguration() : base(PushNotificationMessageType.SchoolPoll)
         {
         }
 

@@ -31,12 +31,12 @@ namespace SchoolApp.Base.PushNotifications.Messages
     }
 
     /// <summary>
-    /// Registered under the DailyReport message type. Every role goes to the same pupil report
+    /// Registered under the PupilReport message type. Every role goes to the same pupil report
     /// list.
     /// </summary>
     public class PupilReportPushNotificationConfiguration : BasePushNotificationConfiguration<PupilReportPushNotificationMessage>
     {
-        public PupilReportPushNotificationConfiguration() : base(PushNotificationMessageType.DailyReport)
+        public PupilReportPushNotificationConfiguration() : base(PushNotificationMessageType.PupilReport)
         {
         }
 

@@ -19,7 +19,7 @@ using SchoolApp.Base.Page;
 
 public class TimetablePushNotificationConfiguration : BasePushNotificationConfiguration<TimetablePushNotificationMessage>
 {
-	public TimetablePushNotificationConfiguration() : base(PushNotificationMessageType.TimetablePushNotification)
+	public TimetablePushNotificationConfiguration() : base(PushNotificationMessageType.Timetable)
 	{
 	}
 

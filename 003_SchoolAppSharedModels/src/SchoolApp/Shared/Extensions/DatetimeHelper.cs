@@ -71,7 +71,7 @@ namespace SchoolApp.Shared.Extensions
         /// deadline: with a 14-hour shift, Tuesday 13:00 counts as Monday and gives Wednesday. The
         /// timetable week comes from the unshifted date.
         /// </summary>
-        public static DateTime GetMenuFirstEditableDay(DateTime date, TimeSpan shiftTime, bool allowSelectionOnSaturday, bool allowSelectionOnSunday, int timetableLastDay, List<DateTime> workDays)
+        public static DateTime GetMenuFirstEditableDay(this DateTime date, TimeSpan shiftTime, bool allowSelectionOnSaturday, bool allowSelectionOnSunday, int timetableLastDay, List<DateTime> workDays)
         {
             //with timetable
             timetableLastDay = GetTimetableLastDay(date, timetableLastDay, workDays);

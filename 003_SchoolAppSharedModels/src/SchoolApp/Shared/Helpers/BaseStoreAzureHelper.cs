@@ -70,6 +70,10 @@ namespace SchoolApp.Shared.Helpers
                     return SchoolId + "-" + "pollimage";
                 case StoreFileType.Audio:
                     return SchoolId + "-" + "audio";
+                case StoreFileType.ClassMessage:
+                    return SchoolId + "-" + "classmessage";
+                case StoreFileType.PupilReport:
+                    return SchoolId + "-" + "pupilreport";
                 default:
                     return "temp";
             }
@@ -106,6 +110,8 @@ namespace SchoolApp.Shared.Helpers
                 case StoreFileType.Manual_File:
                 case StoreFileType.Poll_Image:
                 case StoreFileType.Audio:
+                case StoreFileType.ClassMessage:
+                case StoreFileType.PupilReport:
                     return true;
                 default:
                     return false;
