@@ -824,7 +824,17 @@ namespace SchoolApp.Shared.Models
     {
         public string DisciplineName { get; set; }
 
-        public int DisciplineType { get; set; }
+        public PupilTeacherDisciplineType DisciplineType { get; set; }
+    }
+
+    /// <summary>
+    /// What a teacher is to a pupil, as the teacher list groups it; sent as its number.
+    /// </summary>
+    public enum PupilTeacherDisciplineType
+    {
+        ClassTeacher = 0,
+        Discipline = 1,
+        Other = 2,
     }
 
     public class TeacherProfileModel

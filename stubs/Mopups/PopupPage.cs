@@ -23,6 +23,9 @@ namespace Mopups.Pages
             set => SetValue(CloseWhenBackgroundIsClickedProperty, value);
         }
 
+        /// <summary>Whether the popup asks for its animation when shown and closed.</summary>
+        public bool IsAnimationEnabled { get; set; } = true;
+
         /// <summary>Raised when the background outside the content is tapped.</summary>
         public event EventHandler BackgroundClicked;
 

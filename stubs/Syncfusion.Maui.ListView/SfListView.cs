@@ -276,7 +276,7 @@ namespace Syncfusion.Maui.ListView
         }
 
         /// <summary>Builds the rows of the display items from startIndex to endIndex again from their template.</summary>
-        public void RefreshItem(int startIndex, int endIndex)
+        public void RefreshItem(int startIndex, int endIndex, bool canReload = false)
         {
             for (int i = Math.Max(0, startIndex); i <= endIndex && i < DataSource.DisplayItems.Count; i++)
             {
@@ -315,7 +315,7 @@ namespace Syncfusion.Maui.ListView
                 item.Background = IsSelected(item.DataItem) ? SelectionBackground : null;
         }
 
-        public void ScrollTo(object item, ScrollToPosition position, bool animated)
+        public void ScrollTo(object item, ScrollToPosition position, bool animated = true)
         {
             var row = Container.Children.OfType<ListViewItem>().FirstOrDefault(i => i.ItemType == ItemType.Record && Equals(i.DataItem, item));
             if (row != null)

@@ -6,6 +6,7 @@ namespace SchoolApp.Base.Icons
     public static class FontAwesomeIcons
     {
         public const string ArrowLeft = "\uf060";
+        public const string Filter = "\uf0b0";
     }
 
     public static class FontAwesomeSolidIcon

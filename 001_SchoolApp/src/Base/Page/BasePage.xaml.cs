@@ -8,6 +8,8 @@ using SchoolApp.Base.Controls.Network;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls.PlatformConfiguration;
 using Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific;
+using Application = Microsoft.Maui.Controls.Application;
+using NavigationPage = Microsoft.Maui.Controls.NavigationPage;
 using Mopups;
 using Mopups.Services;
 using Command = Microsoft.Maui.Controls.Command;

@@ -1,6 +1,8 @@
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific;
+using Application = Microsoft.Maui.Controls.Application;
+using VisualElement = Microsoft.Maui.Controls.VisualElement;
 using Microsoft.Maui.Graphics;
 using System;
 using SchoolApp.Base.Controls;

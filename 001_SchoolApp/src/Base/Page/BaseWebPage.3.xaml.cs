@@ -1,7 +1,6 @@
 using SchoolApp.Base.ViewModels;
 using SchoolApp.Base.Controls.Buttons;
 using Syncfusion.Maui.Buttons;
-using Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific;
 using Microsoft.Maui.Graphics.Text;
 using SchoolApp.Base.Controls.Network;
 using SchoolApp.Base.Controls;

@@ -1,7 +1,10 @@
 using Acr.UserDialogs;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.PlatformConfiguration;
 using Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific;
+using Application = Microsoft.Maui.Controls.Application;
+using NavigationPage = Microsoft.Maui.Controls.NavigationPage;
 using SchoolApp.Base.Controls;
 using SchoolApp.Base.Controls.Buttons;
 using SchoolApp.Base.Controls.Network;
@@ -85,7 +88,7 @@ namespace SchoolApp.Base.Page
 
             // If the device is already offline when the page is built, the web view is hidden at
             // once instead of waiting for a failed load.
-            if (!RestServiceClient.VerifyConnection(ConnectionMissingAction.ConnectionMessage, showOfflineMessage: true, logContext: "BaseWebPage"))
+            if (!RestServiceClient.VerifyConnection(ConnectionMissingAction.ConnectionMessage, alwaysShowMessage: true, resource: "BaseWebPage"))
             {
                 OnNoInternetConnection();
             }

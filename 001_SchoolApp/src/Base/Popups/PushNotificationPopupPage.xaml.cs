@@ -26,7 +26,7 @@ public partial class PushNotificationPopupPage : BasePopupPage
     {
         InitializeComponent();
 
-        SetBinding(ActionButtonsProperty, nameof(PushNotificationPopupViewModel.ActionButtons));
+        this.SetBinding(ActionButtonsProperty, nameof(PushNotificationPopupViewModel.ActionButtons));
     }
 
     /// <summary>

@@ -63,11 +63,11 @@ namespace SchoolApp.Pages.AppCalendarWidget
         {
             base.PreparePage();
 
-            // Calendar-widget pages fetch in Supervisor mode. Every other configuration fetches in
-            // Self mode.
-            _ViewModel.FetchType = PageConfiguration is WidgetPageConfiguration {WidgetPageType: WidgetPageType.CalendarWidget}
-                ? Supervisor
-                : Self;
+            // The teacher calendar page fetches the teacher's data. Every other configuration
+            // fetches the selected pupil's.
+            _ViewModel.FetchType = PageConfiguration?.PageType == AppPageType.TeacherCalendarWidgetPage
+                ? FilterType.Teacher
+                : FilterType.Pupil;
 
             // PreparePage also triggers the first widget build, so the widgets exist before
             // OnAppearing runs.

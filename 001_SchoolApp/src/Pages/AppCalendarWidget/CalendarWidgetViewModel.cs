@@ -8,7 +8,6 @@ using SchoolApp.Models;
 using SchoolApp.Pages.Lessons;
 using SchoolApp.Resx;
 using SchoolApp.RestService;
-using SchoolApp.Shared.Extensions;
 using SchoolApp.Shared.Models;
 using SchoolApp.Synchronization;
 using SchoolApp.ViewModels.Lessons;

@@ -188,6 +188,7 @@ namespace SchoolApp.Pages.AppMain
                     // between them from the page configuration.
                     case AppPageType.Calendar:
                     case AppPageType.CalendarWidget:
+                    case AppPageType.TeacherCalendarWidgetPage:
                         {
                             CalendarWidgetView view = new CalendarWidgetView();
                             view.Initialize(extendedPage.PageConfiguration);
@@ -222,7 +223,7 @@ namespace SchoolApp.Pages.AppMain
                             return view;
                         }
 
-                    case AppPageType.Class:
+                    case AppPageType.ClassWall:
                         {
                             ClassWallView view = new();
                             view.Initialize(extendedPage.PageConfiguration);

@@ -10,6 +10,7 @@ using SchoolApp.Models;
 using SchoolApp.Pages.PupilPayment;
 using SchoolApp.Pages.PupilPayment2;
 using SchoolApp.Resx;
+using SchoolApp.Shared.Models;
 using SchoolApp.Shared.Models.App.Page;
 using SchoolApp.Synchronization;
 using SchoolApp.ViewModels.PupilPayment;

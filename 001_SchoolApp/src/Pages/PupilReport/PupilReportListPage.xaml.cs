@@ -78,7 +78,7 @@ namespace SchoolApp.Pages.PupilReport
             Grid.SetColumnSpan(nameLabel, 2);
             grid.Children.Add(nameLabel);
 
-            var summaryLabel = new HyperLinkLabel
+            var summaryLabel = new CustomMessagesHyperLinkLabel
             {
                 FontSize = 12,
                 TextColor = (Color)GetResource("Neutral900Color"),
@@ -86,7 +86,7 @@ namespace SchoolApp.Pages.PupilReport
                 VerticalOptions = LayoutOptions.Center,
                 Margin = new Thickness(8, 0, 8, 8)
             };
-            summaryLabel.SetBinding(HyperLinkLabel.TextLinksProperty, "Summary");
+            summaryLabel.SetBinding(CustomMessagesHyperLinkLabel.AutoParseTextProperty, "Summary");
             Grid.SetRow(summaryLabel, 2);
             Grid.SetColumn(summaryLabel, 0);
             grid.Children.Add(summaryLabel);
@@ -269,6 +269,38 @@ namespace SchoolApp.Pages.PupilReport
             image.SetBinding(FileStorageEffect.ClickCommandParameterProperty, photoPath);
             image.Effects.Add(new FileStorageEffect());
             return image;
+        }
+
+        /// <summary>
+        /// One attached file: the file icon in a circle and the file name, opening the file through
+        /// the page's ShowFileCommand, as in the page's file list.
+        /// </summary>
+        private object LoadFileItemTemplate()
+        {
+            var layout = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.Start };
+            layout.SetBinding(FileStorageEffect.FileStorageProperty, "FileStorageModel");
+            layout.SetBinding(FileStorageEffect.ClickCommandProperty, new Binding("BindingContext.ShowFileCommand", source: this));
+            layout.SetBinding(FileStorageEffect.ClickCommandParameterProperty, ".");
+            layout.Effects.Add(new FileStorageEffect());
+
+            layout.Children.Add(new Label
+            {
+                Text = "\uf15b",
+                FontFamily = "FASolidFontFamily",
+                FontSize = 12,
+                TextColor = (Color)GetResource("Primary400Color"),
+                VerticalOptions = LayoutOptions.Center
+            });
+            var nameLabel = new Label
+            {
+                VerticalOptions = LayoutOptions.Center,
+                FontSize = 16,
+                LineHeight = 1.5,
+                Margin = new Thickness(8, 0, 0, 0)
+            };
+            nameLabel.SetBinding(Label.TextProperty, "FileStorageModel.Name");
+            layout.Children.Add(nameLabel);
+            return layout;
         }
 
         private object GetResource(string key)

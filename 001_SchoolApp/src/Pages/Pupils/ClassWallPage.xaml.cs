@@ -11,6 +11,7 @@ public partial class ClassWallPage : ContentPage
 		InitializeComponent();
 		NavigationPage.SetHasNavigationBar(this, false);
 		View.Initialize(null);
+		BindingContext = View.BindingContext;
 	}
 
 	protected override bool OnBackButtonPressed()

@@ -29,6 +29,60 @@ public partial class PupilProfilePage : BasePage
     private static object AppResource(string key) => Application.Current.Resources[key];
 
     /// <summary>
+    /// Content of the photo button: the pupil's photo, round like the button.
+    /// </summary>
+    private object LoadPhotoTemplate()
+    {
+        var image = new Image
+        {
+            Aspect = Aspect.AspectFill,
+            HeightRequest = 116,
+            WidthRequest = 116,
+            Clip = new Microsoft.Maui.Controls.Shapes.EllipseGeometry { Center = new Point(58, 58), RadiusX = 58, RadiusY = 58 }
+        };
+        image.SetBinding(Image.SourceProperty, "Pupil.Photo.StorageURL");
+        return image;
+    }
+
+    /// <summary>
+    /// One custom data line of the pupil: its name over its value.
+    /// </summary>
+    private object LoadCustomDataTemplate()
+    {
+        var nameLabel = new Label { FontSize = 12, TextColor = (Color)AppResource("Neutral400Color") };
+        nameLabel.SetBinding(Label.TextProperty, "Name");
+        var valueLabel = new Label { Style = (Style)Resources["ProfileLabel"] };
+        valueLabel.SetBinding(Label.TextProperty, "Value");
+        var stack = new StackLayout { Spacing = 2, Padding = new Thickness(16, 8) };
+        stack.Children.Add(nameLabel);
+        stack.Children.Add(valueLabel);
+        return stack;
+    }
+
+    /// <summary>
+    /// One document of the pupil: file icon, name as a link and the arrow; a tap opens it through
+    /// the document's DownloadCommand.
+    /// </summary>
+    private object LoadDocumentTemplate()
+    {
+        var grid = new Grid
+        {
+            Padding = new Thickness(16, 8),
+            ColumnSpacing = 8,
+            ColumnDefinitions = { new ColumnDefinition(GridLength.Auto), new ColumnDefinition(GridLength.Star), new ColumnDefinition(GridLength.Auto) }
+        };
+        var tap = new TapGestureRecognizer();
+        tap.SetBinding(TapGestureRecognizer.CommandProperty, "DownloadCommand");
+        grid.GestureRecognizers.Add(tap);
+        grid.Add(new Label { Style = (Style)Resources["IconProfileLabel"], FontFamily = "FASolidFontFamily", Text = "\uf15b" }, 0, 0);
+        var nameLabel = new Label { Style = (Style)Resources["ProfileLinkLabel"] };
+        nameLabel.SetBinding(Label.TextProperty, "Name");
+        grid.Add(nameLabel, 1, 0);
+        grid.Add(new Label { Style = (Style)Resources["IconRightProfileLabel"] }, 2, 0);
+        return grid;
+    }
+
+    /// <summary>
     /// Assigns ItemRepeater, letting nullable analysis treat it as set once the constructor
     /// returns.
     /// </summary>

@@ -30,6 +30,31 @@ namespace SchoolApp.Pages.Users
             base.OnAppearing();
         }
 
+        /// <summary>
+        /// Finds the list's header row once the list is built and watches it, so reaching the top loads
+        /// older messages.
+        /// </summary>
+        private void ListView_Loaded(object sender, ListViewLoadedEventArgs e)
+        {
+            headerItem = visualContainer.Children.FirstOrDefault(obj => obj.GetType() == typeof(ListViewHeaderItem)) as ListViewHeaderItem;
+            if (headerItem != null)
+            {
+                headerItem.PropertyChanged += HeaderItem_PropertyChanged;
+            }
+        }
+
+        /// <summary>
+        /// Runs after a full refresh: brings the newest message, the last row, into view.
+        /// </summary>
+        private void OnItemsRefreshed()
+        {
+            var count = listView.DataSource.DisplayItems.Count;
+            if (count > 0)
+            {
+                listView.ScrollTo(listView.DataSource.DisplayItems[count - 1], ScrollToPosition.End, false);
+            }
+        }
+
         async void HeaderItem_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "Visibility")

@@ -11,4 +11,12 @@ public partial class WorkshopClassPage : BasePage
     {
         InitializeComponent();
     }
+
+    /// <summary>
+    /// Called by the view model from its Init, so the page binds to it.
+    /// </summary>
+    public void Init(SchoolApp.ViewModels.Workshops.WorkshopClassViewModel viewModel)
+    {
+        BindingContext = viewModel;
+    }
 }

@@ -301,6 +301,15 @@ namespace SchoolApp.Base.ViewModels
             return CurrentPage.DisplayAlert(string.Empty, message, ResourceStrings.OK);
         }
 
+        /// <summary>
+        /// Tells the user the server did not answer the request, with the same text the REST
+        /// client uses for an unreachable server.
+        /// </summary>
+        public Task DisplayServerError()
+        {
+            return DisplayAlert(ResourceStrings.Error, ResourceStrings.ServerIsTemporarilyUnavailableDueToScheduledMaintenancePleaseTryAgainLater, ResourceStrings.OK);
+        }
+
         protected virtual void FilterChanged()
         {
         }

@@ -1,6 +1,6 @@
 using Syncfusion.Maui.Inputs;
 using Syncfusion.Maui.NavigationDrawer;
-using Resources = SchoolApp.Resx.ResourceStrings;
+using SchoolApp.Resx;
 
 namespace SchoolApp.Base.Controls.Input;
 
@@ -12,7 +12,7 @@ public partial class DateView : ContentView
 
     [System.Diagnostics.CodeAnalysis.SuppressMessage("CodeQuality", "IDE0079:Remove unnecessary suppression", Justification = "Ignore parsing error")]
     [System.Diagnostics.CodeAnalysis.SuppressMessage("CodeQuality", "IDE1006:Naming Styles", Justification = "Maui Normal. Call from XAML")]
-    public static BindableProperty HeaderTextProperty = BindableProperty.Create(nameof(HeaderText), typeof(string), typeof(DateView), defaultValue: Resources.PleaseSelect);
+    public static BindableProperty HeaderTextProperty = BindableProperty.Create(nameof(HeaderText), typeof(string), typeof(DateView), defaultValue: ResourceStrings.PleaseSelect);
 
     [System.Diagnostics.CodeAnalysis.SuppressMessage("CodeQuality", "IDE0079:Remove unnecessary suppression", Justification = "Ignore parsing error")]
     [System.Diagnostics.CodeAnalysis.SuppressMessage("CodeQuality", "IDE1006:Naming Styles", Justification = "Maui Normal. Call from XAML")]

@@ -101,7 +101,7 @@ internal static class InputViewLayout
 
         var titleLabel = new Label { FontFamily = "MediumFontFamily", FontSize = 14 };
         titleLabel.SetBinding(Label.TextProperty, "Title");
-        titleLabel.SetBinding(IsVisibleProperty, new Binding("Title", converter: new Converters.AvailabilityToBoolValueConverter()));
+        titleLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("Title", converter: new Converters.AvailabilityToBoolValueConverter()));
         layout.Children.Add(titleLabel);
         layout.Children.Add(input);
         return layout;

@@ -1,5 +1,6 @@
 using SchoolApp.Models;
 using SchoolApp.Shared.Models;
+using SchoolApp.Pages.Messages.Templates;
 
 namespace SchoolApp.Pages.Chat.Templates;
 
