@@ -28,4 +28,15 @@ namespace Mopups.Animations
         public double ScaleIn { get; set; } = 0.8;
         public double ScaleOut { get; set; } = 0.8;
     }
+
+    public class MoveAnimation : IPopupAnimation
+    {
+        public uint DurationIn { get; set; } = 300;
+        public uint DurationOut { get; set; } = 300;
+        public Easing EasingIn { get; set; } = Easing.Linear;
+        public Easing EasingOut { get; set; } = Easing.Linear;
+        public bool HasBackgroundAnimation { get; set; } = true;
+        public MoveAnimationOptions PositionIn { get; set; } = MoveAnimationOptions.Bottom;
+        public MoveAnimationOptions PositionOut { get; set; } = MoveAnimationOptions.Bottom;
+    }
 }

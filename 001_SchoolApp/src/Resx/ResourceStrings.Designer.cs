@@ -5108,5 +5108,9 @@ namespace SchoolApp.Resx {
         internal static string Reply => ResourceManager.GetString("Reply", resourceCulture);
         
         internal static string ReplyTo => ResourceManager.GetString("ReplyTo", resourceCulture);
+        
+        internal static string RemoveMark => ResourceManager.GetString("RemoveMark", resourceCulture);
+        
+        internal static string NoRecordsFound => ResourceManager.GetString("NoRecordsFound", resourceCulture);
     }
 }

@@ -36,12 +36,12 @@ public sealed class Screen
 		if (element == null || element is VisualElement { IsVisible: false }) return;
 		string line = element switch
 		{
+			Label label when string.IsNullOrWhiteSpace(LabelText(label)) => null,
 			Label label => Tappable(label) ? "[" + LabelText(label) + "]" : LabelText(label),
 			Button button => "[" + button.Text + "]",
 			ImageButton image => "[" + (image.AutomationId ?? image.Source?.ToString()) + "]",
-			Entry entry => "<" + entry.Placeholder + ": " + (entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text) + ">",
-			Editor editor => "<" + editor.Placeholder + ": " + editor.Text + ">",
-			SearchBar search => "<" + search.Placeholder + ": " + search.Text + ">",
+			Entry entry => Input(entry, entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text),
+			InputView input => Input(input, input.Text),
 			Picker picker => "<" + picker.Title + ": " + picker.SelectedItem + ">",
 			DatePicker date => "<date: " + date.Date?.ToString("d") + ">",
 			TimePicker time => "<time: " + time.Time + ">",
@@ -78,6 +78,11 @@ public sealed class Screen
 		foreach (var child in children.ToList())
 			Walk(child, row, rowItem);
 	}
+
+	int _inputs;
+
+	/// <summary>An entry shows its number (for "type"), its placeholder and its text.</summary>
+	string Input(InputView input, string text) => "<" + ++_inputs + ". " + input.Placeholder + ": " + text + ">";
 
 	static string LabelText(Label label) =>
 		label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text;
