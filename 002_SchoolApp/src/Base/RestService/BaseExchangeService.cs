@@ -313,15 +313,15 @@ namespace SchoolApp.Base.RestService
             HttpResponseMessage response = null;
             string jsonContent = null;
 
-            // The timeout is set on the shared client before every send, 20 seconds unless
-            // overridden, so it applies to the whole client and not only to this call.
-            Client.Timeout = timeoutOverride ?? TimeSpan.FromSeconds(20.0);
+            // Each send has its own timeout, 20 seconds unless overridden (a shared client's
+            // Timeout can't be changed once it has sent a request).
+            using var timeout = new CancellationTokenSource(timeoutOverride ?? TimeSpan.FromSeconds(20.0));
 
             try
             {
                 AddStoredCookies();
 
-                response = await Client.SendAsync(request);
+                response = await Client.SendAsync(request, timeout.Token);
 
                 jsonContent = await response.Content.ReadAsStringAsync();
             }
