@@ -1,3 +1,4 @@
+using SchoolApp.Base.Helpers;
 using CommunityToolkit.Maui.Media;
 using MediaManager;
 using SchoolApp.Models;
@@ -103,14 +104,7 @@ public partial class ChatPage : global::SchoolApp.Base.Page.BasePage
     /// <summary>
     /// Runs after a full refresh: brings the newest message, the last row, into view.
     /// </summary>
-    private void OnItemsRefreshed()
-    {
-        var count = listView.DataSource.DisplayItems.Count;
-        if (count > 0)
-        {
-            listView.ScrollTo(listView.DataSource.DisplayItems[count - 1], ScrollToPosition.End, false);
-        }
-    }
+    private void OnItemsRefreshed() => listView.ScrollToLastItem();
 
     /// <summary>
     /// async void is required to match the PropertyChanged event signature.

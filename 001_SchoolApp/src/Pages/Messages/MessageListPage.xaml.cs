@@ -105,14 +105,7 @@ namespace SchoolApp.Pages.Messages
         /// <summary>
         /// Runs after a full refresh or an edit: brings the newest message, the last row, into view.
         /// </summary>
-        private void OnItemsRefreshed()
-        {
-            var count = this.listView.DataSource.DisplayItems.Count;
-            if (count > 0)
-            {
-                this.listView.ScrollTo(this.listView.DataSource.DisplayItems[count - 1], ScrollToPosition.End, false);
-            }
-        }
+        private void OnItemsRefreshed() => listView.ScrollToLastItem();
 
         private void ListView_Loaded(object sender, ListViewLoadedEventArgs e)
         {

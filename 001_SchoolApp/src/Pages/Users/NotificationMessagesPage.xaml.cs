@@ -1,3 +1,4 @@
+using SchoolApp.Base.Helpers;
 using SchoolApp.Base.Page;
 using SchoolApp.ViewModels.Users;
 using Syncfusion.Maui.ListView;
@@ -46,14 +47,7 @@ namespace SchoolApp.Pages.Users
         /// <summary>
         /// Runs after a full refresh: brings the newest message, the last row, into view.
         /// </summary>
-        private void OnItemsRefreshed()
-        {
-            var count = listView.DataSource.DisplayItems.Count;
-            if (count > 0)
-            {
-                listView.ScrollTo(listView.DataSource.DisplayItems[count - 1], ScrollToPosition.End, false);
-            }
-        }
+        private void OnItemsRefreshed() => listView.ScrollToLastItem();
 
         async void HeaderItem_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
