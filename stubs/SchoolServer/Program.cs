@@ -17,6 +17,7 @@ using Microsoft.AspNetCore.DataProtection.Repositories;
 using Newtonsoft.Json;
 using SchoolApp.Shared.Models;
 using SchoolServer;
+using static SchoolServer.Api;
 
 if (args.Length < 1 || !int.TryParse(args[0], out var port))
 {
@@ -64,25 +65,10 @@ app.UseAuthorization();
 
 #region Helpers
 
-IResult Json(object value) => Results.Text(JsonConvert.SerializeObject(value), "application/json");
-
-async Task<T> Body<T>(HttpRequest request)
-{
-    using var reader = new StreamReader(request.Body);
-    try
-    {
-        return JsonConvert.DeserializeObject<T>(await reader.ReadToEndAsync());
-    }
-    catch (JsonException)
-    {
-        return default;
-    }
-}
-
 // The account signed in (its credentials are the stored ones) and the account it acts as (a linked
 // account chosen in ConnectUsersPage, otherwise itself).
-UserRecord SignedInUser(HttpContext c) => store.FindUser(c.User.FindFirstValue(ClaimTypes.NameIdentifier));
-UserRecord ActingUser(HttpContext c) => store.FindUser(c.User.FindFirstValue("acting"));
+UserRecord SignedInUser(HttpContext c) => store.SignedInUser(c);
+UserRecord ActingUser(HttpContext c) => store.ActingUser(c);
 int? SessionLocation(HttpContext c) => int.TryParse(c.User.FindFirstValue("location"), out var id) ? id : null;
 
 string NewToken() => Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
@@ -506,6 +492,17 @@ app.MapGet("api/General/GetAuthToken", (HttpContext c) =>
         return Json(new AuthTokenModel { Token = token.Token });
     }
 }).RequireAuthorization();
+
+#endregion
+
+#region The areas' endpoints (Areas/*.cs)
+
+ProfileApi.Map(app, store);
+TimetableApi.Map(app, store);
+MarksApi.Map(app, store);
+NewsApi.Map(app, store);
+MessagesApi.Map(app, store);
+ServicesApi.Map(app, store);
 
 #endregion
 

@@ -2,13 +2,14 @@
 // loaded once at start from seed.json beside the program; what the app saves changes it until the
 // server stops. The shapes here are the server's own records; the answers built from them use the
 // app's shared models (SchoolApp.Shared).
+using System.Security.Claims;
 using Newtonsoft.Json;
 using SchoolApp.Shared.Models;
 using SchoolApp.Shared.Models.App;
 
 namespace SchoolServer;
 
-public class Store
+public partial class Store
 {
     /// <summary>
     /// One lock for every read and write: the data is small and the requests are few.
@@ -27,13 +28,6 @@ public class Store
     public List<RoleRecord> Roles { get; set; } = new();
     public List<ExternalAccountRecord> ExternalAccounts { get; set; } = new();
 
-    public List<NewsRecord> News { get; set; } = new();
-    public List<MessageRecord> Messages { get; set; } = new();
-    public List<ChatRecord> Chats { get; set; } = new();
-    public List<ClassMessageRecord> ClassMessages { get; set; } = new();
-    public List<PollRecord> Polls { get; set; } = new();
-    public List<PaymentRecord> PupilPayments { get; set; } = new();
-    public List<SchoolServiceRecord> SchoolServices { get; set; } = new();
 
     /// <summary>
     /// Filled while the server runs: password resets asked for and one-off browser tokens.
@@ -41,9 +35,18 @@ public class Store
     [JsonIgnore] public List<PasswordResetRecord> PasswordResets { get; } = new();
     [JsonIgnore] public List<AuthTokenRecord> AuthTokens { get; } = new();
 
+    /// <summary>
+    /// Reads seed.json, then each seed.*.json beside it (one per area), whose lists add to the ones read before.
+    /// </summary>
     public static Store Load(string path)
     {
-        return JsonConvert.DeserializeObject<Store>(File.ReadAllText(path));
+        var store = JsonConvert.DeserializeObject<Store>(File.ReadAllText(path));
+        var folder = Path.GetDirectoryName(Path.GetFullPath(path));
+        foreach (var area in Directory.GetFiles(folder, Path.GetFileNameWithoutExtension(path) + ".*.json").OrderBy(x => x))
+        {
+            JsonConvert.PopulateObject(File.ReadAllText(area), store);
+        }
+        return store;
     }
 
     #region Look-ups
@@ -68,6 +71,22 @@ public class Store
             _ => Staff,
         };
         return list.FirstOrDefault(x => x.ID == id);
+    }
+
+    /// <summary>
+    /// The account signed in (its credentials are the stored ones).
+    /// </summary>
+    public UserRecord SignedInUser(HttpContext c)
+    {
+        return FindUser(c.User.FindFirstValue(ClaimTypes.NameIdentifier));
+    }
+
+    /// <summary>
+    /// The account the signed-in one acts as (a linked account chosen in ConnectUsersPage, otherwise itself).
+    /// </summary>
+    public UserRecord ActingUser(HttpContext c)
+    {
+        return FindUser(c.User.FindFirstValue("acting"));
     }
 
     public string FullName(UserRecord user)
@@ -254,89 +273,3 @@ public class AuthTokenRecord
     public string UserID { get; set; }
     public DateTime Expires { get; set; }
 }
-
-#region Records the badge counts are computed from
-
-public class NewsRecord
-{
-    public int ID { get; set; }
-    public string Title { get; set; }
-    public string Text { get; set; }
-    public DateTime Date { get; set; }
-    /// <summary>
-    /// Empty for news to the whole school.
-    /// </summary>
-    public List<int> ClassIDs { get; set; } = new();
-    public List<string> ReadBy { get; set; } = new();
-}
-
-public class MessageRecord
-{
-    public int ID { get; set; }
-    public string FromUserID { get; set; }
-    public List<string> ToUserIDs { get; set; } = new();
-    public string Subject { get; set; }
-    public string Text { get; set; }
-    public DateTime Date { get; set; }
-    public List<string> ReadBy { get; set; } = new();
-}
-
-public class ChatRecord
-{
-    public int ID { get; set; }
-    public string Name { get; set; }
-    public List<string> MemberUserIDs { get; set; } = new();
-    public List<ChatMessageRecord> Messages { get; set; } = new();
-}
-
-public class ChatMessageRecord
-{
-    public int ID { get; set; }
-    public string FromUserID { get; set; }
-    public string Text { get; set; }
-    public DateTime Date { get; set; }
-    public List<string> ReadBy { get; set; } = new();
-}
-
-public class ClassMessageRecord
-{
-    public int ID { get; set; }
-    public int ClassID { get; set; }
-    public string FromUserID { get; set; }
-    public string Text { get; set; }
-    public DateTime Date { get; set; }
-    public List<string> ReadBy { get; set; } = new();
-}
-
-public class PollRecord
-{
-    public int ID { get; set; }
-    public string Title { get; set; }
-    /// <summary>
-    /// Empty for all classes and all kinds of user.
-    /// </summary>
-    public List<int> ClassIDs { get; set; } = new();
-    public List<UserGroupType> UserTypes { get; set; } = new();
-    public bool Required { get; set; }
-    public List<string> CompletedBy { get; set; } = new();
-}
-
-public class PaymentRecord
-{
-    public int ID { get; set; }
-    public int PupilID { get; set; }
-    public decimal Amount { get; set; }
-    public DateTime Date { get; set; }
-    public string Description { get; set; }
-    public List<string> ViewedBy { get; set; } = new();
-}
-
-public class SchoolServiceRecord
-{
-    public int ID { get; set; }
-    public string Name { get; set; }
-    public List<int> ClassIDs { get; set; } = new();
-    public List<string> ViewedBy { get; set; } = new();
-}
-
-#endregion
