@@ -503,6 +503,7 @@ MarksApi.Map(app, store);
 NewsApi.Map(app, store);
 MessagesApi.Map(app, store);
 ServicesApi.Map(app, store);
+CalendarApi.Map(app, store);
 
 #endregion
 

@@ -1,4 +1,4 @@
-// Stand-in for the school web API the app calls: calendar, polls, tasks, meals, school services and payments.
+// Stand-in for the school web API the app calls: meals, school services and payments.
 // The records below are this area's part of the server's data (Store), read from seed.json and
 // seed.services.json; Map adds the area's endpoints.
 using Newtonsoft.Json;
@@ -9,7 +9,6 @@ namespace SchoolServer;
 
 public partial class Store
 {
-    public List<PollRecord> Polls { get; set; } = new();
     public List<PaymentRecord> PupilPayments { get; set; } = new();
     public List<SchoolServiceRecord> SchoolServices { get; set; } = new();
 }
@@ -19,19 +18,6 @@ public static class ServicesApi
     public static void Map(WebApplication app, Store store)
     {
     }
-}
-
-public class PollRecord
-{
-    public int ID { get; set; }
-    public string Title { get; set; }
-    /// <summary>
-    /// Empty for all classes and all kinds of user.
-    /// </summary>
-    public List<int> ClassIDs { get; set; } = new();
-    public List<UserGroupType> UserTypes { get; set; } = new();
-    public bool Required { get; set; }
-    public List<string> CompletedBy { get; set; } = new();
 }
 
 public class PaymentRecord
