@@ -3,13 +3,9 @@ using System.CodeDom.Compiler;
 using System.Runtime.CompilerServices;
 using SchoolApp.controls;
 using SchoolApp.models;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using ZXing;
 using ZXing.Mobile;
 using ZXing.Net.Mobile.Forms;
-using Plugin.Permissions;
-using Plugin.Permissions.Abstractions;
 
 namespace SchoolApp
 {
@@ -56,12 +52,12 @@ namespace SchoolApp
             {
                 // The result of the request below is not used; this second status check alone
                 // decides whether the scanner opens.
-                if (await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera) != PermissionStatus.Granted)
+                if (await Permissions.CheckStatusAsync<Permissions.Camera>() != PermissionStatus.Granted)
                 {
-                    await CrossPermissions.Current.RequestPermissionsAsync(Permission.Camera);
+                    await Permissions.RequestAsync<Permissions.Camera>();
                 }
 
-                if (await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera) == PermissionStatus.Granted)
+                if (await Permissions.CheckStatusAsync<Permissions.Camera>() == PermissionStatus.Granted)
                 {
                     var scanPage = new ZXingScannerPage(
                         new MobileBarcodeScanningOptions

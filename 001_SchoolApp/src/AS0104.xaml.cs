@@ -2,8 +2,6 @@ namespace SchoolApp
 {
     using SchoolApp.controls;
     using System;
-    using Xamarin.Forms;
-    using Xamarin.Forms.Xaml;
 
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AS0104 : AsContentPage

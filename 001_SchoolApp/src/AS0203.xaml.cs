@@ -1,8 +1,6 @@
 using System;
 using System.Data;
 
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 using LanriBex;
 using SchoolApp.includes;

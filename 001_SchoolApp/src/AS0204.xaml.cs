@@ -1,8 +1,6 @@
 using System;
 using SchoolApp.includes;
 using SchoolApp.models;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using System.Net.Http;
 using Newtonsoft.Json;
 

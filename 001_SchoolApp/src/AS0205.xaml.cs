@@ -1,6 +1,4 @@
 using System;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 using SchoolApp.includes;
 using SchoolApp.models;
@@ -48,7 +46,7 @@ namespace SchoolApp
                 ds.ParamAdd("手機", this.et_phone.Text);
                 ds.ParamAdd("密碼", this.et_pswd.Text);
                 ds.ParamAdd("裝置碼", DependencyService.Get<IDeviceID>().GetIdentifier());
-                ds.ParamAdd("裝置名稱", IDeviceInfo.device());
+                ds.ParamAdd("裝置名稱", models.IDeviceInfo.device());
                 ds.ParamAdd("FToken", ASApp.GetFireBaseToken());
 
 

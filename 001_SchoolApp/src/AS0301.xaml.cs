@@ -1,13 +1,9 @@
 using SchoolApp.controls;
-using SchoolApp.endpoint;
 using SchoolApp.includes;
 using SchoolApp.models;
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Xamarin.Essentials;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SchoolApp
 {

@@ -3,8 +3,6 @@ using SchoolApp.includes;
 using SchoolApp.models;
 using System;
 using System.Data;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SchoolApp
 {
@@ -15,7 +13,7 @@ namespace SchoolApp
 		{
 			InitializeComponent();
 			Title = "身份";
-			lstView1.BackgroundColor = Color.Transparent;
+			lstView1.BackgroundColor = Colors.Transparent;
 			lstView1.ItemsSource = App._APPUser.APPUser_Children;
 			lstView1.RefreshCommand = new Command(async () =>
 			{
@@ -44,7 +42,7 @@ namespace SchoolApp
 
 			DataSet _backup = new DataSet();
 			_backup.Tables.Add(_APPUser_Child.GetDataTable());
-			String strAPI = LanriBex.APIJson.getAPIReuslt(_backup);
+			var strAPI = LanriBex.APIJson.getAPIReuslt(_backup);
 			if (ASApp.IsPostSucess(await ASApp.GetPostDataSet(strAPI, "EAB02D1"), "", false))
 			{
 				// Reload from the server instead of removing the row locally.

@@ -2,8 +2,6 @@ using System;
 using LanriBex;
 using SchoolApp.includes;
 using SchoolApp.models;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SchoolApp
 {
@@ -16,7 +14,7 @@ namespace SchoolApp
             Title = "裝置";
 
             lstView1.ItemsSource = App._APPUser.APPDevices;
-            lstView1.RefreshCommand = new Command(async delegate {
+            lstView1.RefreshCommand = new Command(async () => {
                 App._APPUser = await App._APPUser.ReLoadData();
                 // Clearing the source first makes the ListView rebind even if the reloaded user
                 // returns the same collection object.

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using System.Net.Http;
-using Xamarin.Essentials;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using Newtonsoft.Json;
 
 using SchoolApp.models;

@@ -1,7 +1,3 @@
-using Naxam.Controls.Forms;
-using Xamarin.Essentials;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using SchoolApp.models;
 using SchoolApp.controls;
 using SchoolApp.includes;
@@ -9,7 +5,7 @@ using SchoolApp.includes;
 namespace SchoolApp
 {
 	[XamlCompilation(XamlCompilationOptions.Compile)]
-	public partial class AS0401 : TopTabbedPage
+	public partial class AS0401 : TabbedPage
     {
 		public AS0401 ()
 		{
@@ -23,7 +19,7 @@ namespace SchoolApp
                 BarTextColor = Color.FromRgb(77, 77, 77);
             }
             BarBackgroundColor = Color.FromRgb(179, 179, 179);
-            SelectedTabColor = Color.White;
+            SelectedTabColor = Colors.White;
             UnselectedTabColor = Color.FromRgb(77, 77, 77);
 
             // 产生子画面

@@ -3,8 +3,6 @@ using System.Data;
 using LanriBex;
 using SchoolApp.controls;
 using SchoolApp.models;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SchoolApp
 {

@@ -1,11 +1,7 @@
 using System;
 using System.Threading.Tasks;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
-using Xamarin.Forms;
 
-using ASEssentials;
 
 using LanriBex;
 

@@ -1,6 +1,6 @@
 using LanriBex;
 
-using Rg.Plugins.Popup.Services;
+using Mopups.Services;
 
 using SchoolApp.controls;
 using SchoolApp.includes;
@@ -8,8 +8,6 @@ using SchoolApp.models;
 
 using System;
 
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SchoolApp
 {
@@ -93,7 +91,7 @@ namespace SchoolApp
 
         async void ImageButton_Clicked(object sender, EventArgs e)
         {
-            await PopupNavigation.Instance.PushAsync(new AS0405(this));
+            await MopupService.Instance.PushAsync(new AS0405(this));
         }
 
         private async void MenuItem_DEL_Clicked(object sender, EventArgs e)

@@ -1,10 +1,7 @@
-using Rg.Plugins.Popup.Pages;
-using Rg.Plugins.Popup.Services;
+using Mopups.Pages;
+using Mopups.Services;
 using SchoolApp.models;
 using System;
-using Xamarin.Essentials;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SchoolApp
 {
@@ -34,7 +31,7 @@ namespace SchoolApp
             ((ListView)this._lastPage.FindByName("lstView1")).RefreshCommand.Execute(null);
             ((Label)this._lastPage.FindByName("LB_Title")).Text = aa.name + "  " + aa.show_title;
             this._lastPage.BVM.IsBusy = true;
-            PopupNavigation.Instance.PopAsync(true);
+            MopupService.Instance.PopAsync(true);
 
         }
 
@@ -44,7 +41,7 @@ namespace SchoolApp
         /// </summary>
         private void PopupPage_BackgroundClicked(object sender, EventArgs e)
         {
-            PopupNavigation.Instance.PopAsync(true);
+            MopupService.Instance.PopAsync(true);
         }
     }
 }

@@ -1,7 +1,5 @@
 using System;
 
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 using SchoolApp.models;
 using SchoolApp.controls;
@@ -34,7 +32,7 @@ namespace SchoolApp
         private async void ImageButton_Clicked(object sender, EventArgs e)
         {
             // The popup gets this page so a new choice can call ReLoadThisPage.
-            await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PushAsync(new AS0502(this));
+            await Mopups.Services.MopupService.Instance.PushAsync(new AS0502(this));
         }
 
         private void Webview1_Navigated(object sender, WebNavigatedEventArgs e)

@@ -1,9 +1,7 @@
 using SchoolApp.models;
-using Rg.Plugins.Popup.Pages;
-using Rg.Plugins.Popup.Services;
+using Mopups.Pages;
+using Mopups.Services;
 using System;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SchoolApp
 {
@@ -42,12 +40,12 @@ namespace SchoolApp
 
 
             // Pop is not awaited, so the handler returns before the close animation ends.
-            PopupNavigation.Instance.PopAsync(true);
+            MopupService.Instance.PopAsync(true);
         }
 
         void PopupPage_BackgroundClicked(System.Object sender, System.EventArgs e)
         {
-            PopupNavigation.Instance.PopAsync(true);
+            MopupService.Instance.PopAsync(true);
         }
     }
 }

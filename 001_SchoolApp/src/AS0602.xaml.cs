@@ -3,8 +3,6 @@ using SchoolApp.models;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using LanriBex;
 using System.Net.Http;
 

@@ -1,11 +1,7 @@
 using System;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using ZXing;
 using ZXing.Mobile;
 using ZXing.Net.Mobile.Forms;
-using Plugin.Permissions.Abstractions;
-using Plugin.Permissions;
 using SchoolApp.models;
 using SchoolApp.controls;
 
@@ -62,15 +58,15 @@ namespace SchoolApp
 			((Button)sender).IsEnabled = false;
 			try
 			{
-				var status = await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera);
+				var status = await Permissions.CheckStatusAsync<Permissions.Camera>();
 				if (status != PermissionStatus.Granted)
 				{
-					await CrossPermissions.Current.RequestPermissionsAsync(Permission.Camera);
+					await Permissions.RequestAsync<Permissions.Camera>();
 				}
 
 				// Status is read again because the request's return value is ignored; only this
 				// check decides.
-				if (await CrossPermissions.Current.CheckPermissionStatusAsync(Permission.Camera) == PermissionStatus.Granted)
+				if (await Permissions.CheckStatusAsync<Permissions.Camera>() == PermissionStatus.Granted)
 				{
 					ZXingScannerPage scanPage = new ZXingScannerPage(new MobileBarcodeScanningOptions { AutoRotate = false, UseFrontCameraIfAvailable = false, TryHarder = true }, null)
 					{

@@ -8,8 +8,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SchoolApp {
     [XamlCompilation(XamlCompilationOptions.Compile)]
@@ -150,7 +148,7 @@ namespace SchoolApp {
                     case "0":
                         //家長
                         Role = "F";
-                        bday = et_user_birthday.Date.ToString("yyyyMMdd");
+                        bday = et_user_birthday.Date.Value.ToString("yyyyMMdd");
                         break;
                     case "1":
                         //老師

@@ -4,8 +4,6 @@ using SchoolApp.models;
 using System;
 using System.Data;
 using System.Threading.Tasks;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SchoolApp
 {

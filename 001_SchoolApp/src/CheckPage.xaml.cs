@@ -1,14 +1,10 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
-using SchoolApp.Common;
 using System.Net.Http;
-using Xamarin.Essentials;
 using SchoolApp.models;
 using Newtonsoft.Json;
-using Rg.Plugins.Popup.Services;
+using Mopups.Services;
 using static System.Net.Mime.MediaTypeNames;
 
 namespace SchoolApp

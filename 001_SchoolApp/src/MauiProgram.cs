@@ -206,9 +206,10 @@ public static class MauiProgram
 		mauiAppBuilder.Services.AddTransient<PupilDiaryListViewModel>();
 		mauiAppBuilder.Services.AddTransient<PupilReportListViewModel>();
 		mauiAppBuilder.Services.AddTransient<PupilReportViewModel>();
-		mauiAppBuilder.Services.AddTransient<PupilPointListViewModel>();
+		mauiAppBuilder.Services.AddTransient<PupilMarkListViewModel>();
 		mauiAppBuilder.Services.AddTransient<UserChangePasswordViewModel>();
 		mauiAppBuilder.Services.AddTransient<UserForgotPasswordViewModel>();
+		mauiAppBuilder.Services.AddTransient<UserSignInViewModel>();
 		mauiAppBuilder.Services.AddTransient<ClassWallWebViewModel>();
 		mauiAppBuilder.Services.AddTransient<ClassWallViewModel>();
 		mauiAppBuilder.Services.AddTransient<PollListViewModel>();
@@ -234,7 +235,9 @@ public static class MauiProgram
 		mauiAppBuilder.Services.AddTransient<ProgressCertificateViewModel>();
 		mauiAppBuilder.Services.AddTransient<PupilTestListViewModel>();
 		mauiAppBuilder.Services.AddTransient<PupilCourseListViewModel>();
+		mauiAppBuilder.Services.AddTransient<SchoolApp.ViewModels.Workshops.WorkshopClassViewModel>();
 		mauiAppBuilder.Services.AddTransient<UserNotificationViewModel>();
+		mauiAppBuilder.Services.AddTransient<NotificationMessagesViewModel>();
 		mauiAppBuilder.Services.AddTransient<PupilPaymentBalanceViewModel>();
 		mauiAppBuilder.Services.AddTransient<PupilCourseViewModel>();
 		mauiAppBuilder.Services.AddTransient<VideoEditorViewModel>();
@@ -272,9 +275,10 @@ public static class MauiProgram
 		mauiAppBuilder.Services.AddTransient<PupilDiaryListPage>();
 		mauiAppBuilder.Services.AddTransient<PupilReportListPage>();
 		mauiAppBuilder.Services.AddTransient<PupilReportPage>();
-		mauiAppBuilder.Services.AddTransient<PupilPointListPage>();
+		mauiAppBuilder.Services.AddTransient<PupilMarkListPage>();
 		mauiAppBuilder.Services.AddTransient<UserChangePasswordPage>();
 		mauiAppBuilder.Services.AddTransient<UserForgotPasswordPage>();
+		mauiAppBuilder.Services.AddTransient<UserSignInPage>();
 		mauiAppBuilder.Services.AddTransient<ClassWallWebPage>();
 		mauiAppBuilder.Services.AddTransient<ClassWallPage>();
 		mauiAppBuilder.Services.AddTransient<PollListPage>();
@@ -300,7 +304,9 @@ public static class MauiProgram
 		mauiAppBuilder.Services.AddTransient<ProgressCertificatePage>();
 		mauiAppBuilder.Services.AddTransient<PupilTestListPage>();
 		mauiAppBuilder.Services.AddTransient<PupilCourseListPage>();
+		mauiAppBuilder.Services.AddTransient<SchoolApp.Pages.Workshops.WorkshopClassPage>();
 		mauiAppBuilder.Services.AddTransient<UserNotificationPage>();
+		mauiAppBuilder.Services.AddTransient<NotificationMessagesPage>();
 		mauiAppBuilder.Services.AddTransient<PupilPaymentBalancePage>();
 		mauiAppBuilder.Services.AddTransient<PupilCoursePage>();
 		mauiAppBuilder.Services.AddTransient<VideoEditorPage>();

@@ -2,8 +2,6 @@ using System;
 using System.Data;
 using System.Linq;
 
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using LanriBex;
 using SchoolApp.models;
 using SchoolApp.includes;

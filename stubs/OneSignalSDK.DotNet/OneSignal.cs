@@ -1,7 +1,8 @@
 // Stand-in for OneSignalSDK.DotNet (package OneSignalSDK.DotNet): push notifications. Nothing
-// reaches a push service here: the host (the phone stand-in) gives the device's subscription id
-// and token with SetSubscription, and delivers a notification with Deliver, then Open when the
-// user taps it; the app's handlers are the events of OneSignal.Notifications.
+// reaches a push service here: Initialize gives the device a subscription id and token as the push
+// service would (the host may set its own with SetSubscription); the host (the phone stand-in)
+// delivers a notification with Deliver, then Open when the user taps it; the app's handlers are the
+// events of OneSignal.Notifications. Reset is a new app process.
 
 using OneSignalSDK.DotNet.Core;
 using OneSignalSDK.DotNet.Core.Debug;
@@ -11,8 +12,8 @@ namespace OneSignalSDK.DotNet
 {
     public static class OneSignal
     {
-        static readonly NotificationsManager _Notifications = new NotificationsManager();
-        static readonly UserManager _User = new UserManager();
+        static NotificationsManager _Notifications = new NotificationsManager();
+        static UserManager _User = new UserManager();
 
         public static IDebugManager Debug { get; } = new DebugManager();
 
@@ -27,9 +28,19 @@ namespace OneSignalSDK.DotNet
         {
             AppId = appId;
             Log(LogLevel.INFO, $"Initialize({appId})");
+            if (_User.Subscription.Id == null)
+                SetSubscription(Guid.NewGuid().ToString(), Guid.NewGuid().ToString("N"));
         }
 
         #region Host side
+
+        /// <summary>A new app process: no handlers, no app id, no subscription, an empty tray.</summary>
+        public static void Reset()
+        {
+            _Notifications = new NotificationsManager();
+            _User = new UserManager();
+            AppId = null;
+        }
 
         /// <summary>The device's push subscription, as the push service assigned it.</summary>
         public static void SetSubscription(string id, string token)

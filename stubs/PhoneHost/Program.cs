@@ -7,6 +7,7 @@ var data = Environment.GetEnvironmentVariable("PHONE_DATA")
 var online = Environment.GetEnvironmentVariable("PHONE_NETWORK") != "off";
 var phone = await Phone.StartAsync(SchoolApp.MauiProgram.CreateMauiApp, data, online);
 phone.Device.AddressOpened += address => Console.WriteLine("[opened] " + address);
+Console.WriteLine("[push subscription] " + OneSignalSDK.DotNet.OneSignal.User.PushSubscription.Id);
 Console.Write(await phone.ShowAsync());
 string line;
 while ((line = Console.ReadLine()) != null && line.Trim() != "quit")

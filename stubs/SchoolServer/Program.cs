@@ -464,10 +464,15 @@ app.MapPost("api/General/GetUserGeneralInfo", (HttpContext c, bool fetchDayLimit
 
         return Json(new UserGeneralInfoModel
         {
-            NumberOfUnreadNews = store.News.Count(x => (!x.ClassIDs.Any() || x.ClassIDs.Intersect(classIDs).Any()) && !x.ReadBy.Contains(user.ID)),
-            NumberOfUnreadMessages = store.Messages.Count(x => x.ToUserIDs.Contains(user.ID) && !x.ReadBy.Contains(user.ID)),
-            NumberOfUnreadChatMessages = store.Chats.Where(x => x.MemberUserIDs.Contains(user.ID)).SelectMany(x => x.Messages).Count(x => x.FromUserID != user.ID && !x.ReadBy.Contains(user.ID)),
-            NumberOfUnreadClassMessages = store.ClassMessages.Count(x => classIDs.Contains(x.ClassID) && x.FromUserID != user.ID && !x.ReadBy.Contains(user.ID)),
+            // What the user's lists show and the user has not read: the news of the user's classes
+            // meant for the user's kind of user (and the user's own), messages and posts not removed,
+            // class wall posts once published.
+            NumberOfUnreadNews = store.News.Count(x => !x.ReadBy.Contains(user.ID) && (x.FromUserID == user.ID
+                || (!x.ClassIDs.Any() || x.ClassIDs.Intersect(classIDs).Any())
+                && (user.UserType == UserGroupType.Parent ? x.IsForParents : user.UserType == UserGroupType.Pupil ? x.IsForPupils : x.IsForTeachers) != false)),
+            NumberOfUnreadMessages = store.Messages.Count(x => x.ToUserIDs.Contains(user.ID) && !x.ReadBy.Contains(user.ID) && !x.Removed),
+            NumberOfUnreadChatMessages = store.Chats.Where(x => x.MemberUserIDs.Contains(user.ID)).SelectMany(x => x.Messages).Count(x => x.FromUserID != user.ID && !x.ReadBy.Contains(user.ID) && !x.Removed),
+            NumberOfUnreadClassMessages = store.ClassMessages.Count(x => classIDs.Contains(x.ClassID) && x.FromUserID != user.ID && !x.ReadBy.Contains(user.ID) && (x.Published || user.UserType == UserGroupType.Teacher)),
             NumberOfNotCompletedPolls = polls.Count,
             HasRequiredPolls = polls.Any(x => x.Required),
             NumberOfNotViewedPupilPayments = store.PupilPayments.Count(x => pupilIDs.Contains(x.PupilID) && !x.ViewedBy.Contains(user.ID)),

@@ -1,3 +1,4 @@
+using System.Reflection;
 using PhoneHost.Platform;
 using SchoolApp.Shared.Models;
 using SchoolApp.Synchronization;
@@ -11,12 +12,33 @@ namespace SchoolApp.Tests;
 public static class Phones
 {
 	/// <summary>Starts the app on a phone with an empty data folder of its own.</summary>
-	public static Task<Phone> StartAsync(bool online)
+	public static Task<Phone> StartAsync(bool online) => StartAsync(online, Directory.CreateTempSubdirectory("schoolapp-phone-").FullName);
+
+	/// <summary>Starts the app on a phone whose data folder is given: what an earlier start kept there stays.</summary>
+	public static Task<Phone> StartAsync(bool online, string data)
 	{
 		// No test reaches the servers the code names: the app calls the stand-in.
 		Environment.SetEnvironmentVariable("SCHOOLAPP_SERVER_URL", Server.Url);
-		var data = Directory.CreateTempSubdirectory("schoolapp-phone-").FullName;
-		return Phone.StartAsync(MauiProgram.CreateMauiApp, data, online);
+		return Phone.StartAsync(() => { NewProcess(); return MauiProgram.CreateMauiApp(); }, data, online);
+	}
+
+	/// <summary>
+	/// A phone starts the app in a new process; here the tests share one, so the app's singletons
+	/// (Instance) get the fields a new process gives them, and the secure cache its new folder.
+	/// </summary>
+	static void NewProcess()
+	{
+		const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+		foreach (var type in typeof(MauiProgram).Assembly.GetTypes())
+		{
+			var instance = type.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly)?.GetValue(null);
+			if (instance?.GetType() != type) continue;
+			var fresh = Activator.CreateInstance(type, true);
+			for (var t = type; t != typeof(object); t = t.BaseType)
+				foreach (var field in t.GetFields(all | BindingFlags.DeclaredOnly))
+					field.SetValue(instance, field.GetValue(fresh));
+		}
+		Akavache.BlobCache.Secure = null;
 	}
 
 	/// <summary>Starts the server afresh and a phone on it, signed in through the app's account manager.</summary>

@@ -1,4 +1,3 @@
-using Xamarin.Forms;
 
 namespace SchoolApp.controls
 {
@@ -6,14 +5,14 @@ namespace SchoolApp.controls
     {
         public AsNavigationPage()
         {
-            this.BarBackgroundColor = Color.Black;
-            this.BarTextColor = Color.White;
+            this.BarBackgroundColor = Colors.Black;
+            this.BarTextColor = Colors.White;
         }
 
         public AsNavigationPage(Page root) : base(root)
         {
-            this.BarBackgroundColor = Color.Black;
-            this.BarTextColor = Color.White;
+            this.BarBackgroundColor = Colors.Black;
+            this.BarTextColor = Colors.White;
         }
         
     }

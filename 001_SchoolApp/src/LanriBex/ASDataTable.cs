@@ -250,6 +250,24 @@ namespace LanriBex
         }
 
         /// <summary>
+        /// Reverse of getAPIReuslt: one DataTable per DataTableReuslt, its columns from dcNames and
+        /// each row split on "||"; every cell is text.
+        /// </summary>
+        public static DataSet getDataSet(APIReuslt apiData)
+        {
+            DataSet _returnData = new DataSet();
+            foreach (DataTableReuslt dtr in apiData.dtData)
+            {
+                DataTable dt = _returnData.Tables.Add(dtr.dtName);
+                foreach (string name in dtr.dcNames.Split(','))
+                    dt.Columns.Add(name);
+                foreach (string row in dtr.drData)
+                    dt.Rows.Add(row.Split("||"));
+            }
+            return _returnData;
+        }
+
+        /// <summary>
         /// Each helper returns a one-entry dictionary, which serializes as a single JSON property
         /// such as {"name":"value"}.
         /// </summary>

@@ -7,8 +7,6 @@ using System.Threading.Tasks;
 using LanriBex;
 using Newtonsoft.Json.Linq;
 using SchoolApp.includes;
-using Xamarin.Essentials;
-using Xamarin.Forms;
 
 namespace SchoolApp.models
 {

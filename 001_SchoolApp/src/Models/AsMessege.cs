@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using LanriBex;
 using SchoolApp.includes;
-using Xamarin.Forms;
 
 namespace SchoolApp.models
 {

@@ -1,3 +1,5 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+
 namespace SchoolApp.models
 {
     public class BaseViewModel : ObservableObject

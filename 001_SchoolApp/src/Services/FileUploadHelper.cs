@@ -4,24 +4,6 @@ using SchoolApp.Services;
 namespace SchoolApp.Services;
 
 /// <summary>
-/// A picked file represented as a byte[] + file name.
-/// </summary>
-public class PickedFile
-{
-    public string    FileName { get; }
-    public string    ContentType { get; }
-    public byte[]    Bytes { get; }
-    public MemoryStream Stream => new(Bytes);
-
-    public PickedFile(string fileName, string contentType, byte[] bytes)
-    {
-        FileName    = fileName;
-        ContentType = contentType;
-        Bytes       = bytes;
-    }
-}
-
-/// <summary>
 /// Cross-platform file picker using .NET MAUI.
 /// </summary>
 public static class FileUploadHelper

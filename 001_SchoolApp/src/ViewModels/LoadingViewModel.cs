@@ -288,15 +288,11 @@ namespace SchoolApp.ViewModels
             }
         }
 
-        /// <summary>
-        /// Assumes MainPage is a NavigationPage. Otherwise the null-forgiving cast throws, and the
-        /// exception is captured by the catch.
-        /// </summary>
         private async void OnSignIn()
         {
             try
             {
-                await (Application.Current.MainPage as NavigationPage)!.PushAsync(new Pages.Users.UserSignInPage());
+                await Base.Page.PageNavigation.NavigateAsync<ViewModels.Users.UserSignInViewModel, Pages.Users.UserSignInPage>();
             }
             catch (Exception ex)
             {

@@ -4,7 +4,6 @@ using System.Data;
 using System.IO;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Xamarin.Forms;
 
 namespace SchoolApp.includes
 {
@@ -79,7 +78,7 @@ namespace SchoolApp.includes
         /// <param name="cTableName">指定讀取的 tables name</param>
         /// <param name="bHasdata">指定Table 資料筆數是否需要大於0</param>
         /// <returns></returns>  
-        public static bool IsPostSucess(DataSet oDs, string cTableName, bool bHasdata)
+        public static bool IsPostSucess(DataSet oDs, string cTableName = "", bool bHasdata = false)
         {
             if (oDs == null)
             {

@@ -1,5 +1,4 @@
-using Plugin.Connectivity;
-using Xamarin.Essentials;
+using Microsoft.Maui.Networking;
 
 namespace SchoolApp.includes
 {
@@ -8,7 +7,7 @@ namespace SchoolApp.includes
         public static bool IsInternet()
         {
                         
-            if (CrossConnectivity.Current.IsConnected)
+            if (Connectivity.Current.NetworkAccess == NetworkAccess.Internet)
             {
                 return true;
             }

@@ -6,7 +6,6 @@ using System.Net.Http;
 using System.Net.Security;
 using System.Text;
 using System.Threading.Tasks;
-using Xamarin.Forms;
 
 namespace SchoolApp.includes
 {

@@ -3,7 +3,6 @@ using SchoolApp.Base.ViewModels;
 using SchoolApp.Base.Session;
 using SchoolApp.Shared.Models;
 using System.Collections.Generic;
-using Xamarin.Forms;
 
 namespace SchoolApp.Models
 {

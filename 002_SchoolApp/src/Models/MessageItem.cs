@@ -1,8 +1,4 @@
 using SchoolApp.Base.ViewModels;
-using SchoolApp.Base.ViewModels.Menu.ViewManager;
-using SchoolApp.Base.ViewModels.Menu.ViewManager.Modes;
-using SchoolApp.Base.Controls.SearchbarView;
-using SchoolApp.Base.Rest.GenericOfJsonResult;
 using SchoolApp.Shared.Models;
 
 namespace SchoolApp.Models

@@ -50,6 +50,10 @@ public sealed class Essentials : IPreferences, ISecureStorage, IFileSystem, ICon
 		Hook(typeof(Share), "SetDefault", this);
 		Hook(typeof(FilePicker), "SetDefault", this);
 		Hook(typeof(WebAuthenticator), "SetDefault", this);
+		// The gallery (NativeMedia): the photos of the Pictures folder and the videos of Movies, newest first.
+		NativeMedia.MediaGallery.PickHandler = (request, _) => Task.FromResult<IEnumerable<string>>(request.Types.Distinct()
+			.SelectMany(t => new DirectoryInfo(Folder(t == NativeMedia.MediaFileType.Video ? "Movies" : "Pictures")).GetFiles())
+			.OrderByDescending(f => f.LastWriteTimeUtc).Select(f => f.FullName).ToList());
 		Hook(typeof(MainThread), "SetCustomImplementation", new Func<bool>(() => ui.IsCurrent), new Action<Action>(a => ui.Dispatch(a)));
 		// Permissions have no hook: the user of this phone grants each one the app asks for.
 		if (_patched) return;
@@ -60,12 +64,15 @@ public sealed class Essentials : IPreferences, ISecureStorage, IFileSystem, ICon
 		harmony.Patch(permission.GetMethod(nameof(Permissions.BasePlatformPermission.RequestAsync)), prefix: new HarmonyMethod(typeof(Essentials), nameof(Granted)));
 		harmony.Patch(permission.GetMethod(nameof(Permissions.BasePlatformPermission.ShouldShowRationale)), prefix: new HarmonyMethod(typeof(Essentials), nameof(NoRationale)));
 		harmony.Patch(permission.GetMethod(nameof(Permissions.BasePlatformPermission.EnsureDeclared)), prefix: new HarmonyMethod(typeof(Essentials), nameof(Declared)));
+		// A picked file (FileResult) opens from the phone's disk.
+		harmony.Patch(typeof(FileBase).GetMethod("PlatformOpenReadAsync", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public), prefix: new HarmonyMethod(typeof(Essentials), nameof(OpenRead)));
 	}
 
 	static bool _patched;
 	static bool Granted(ref Task<PermissionStatus> __result) { __result = Task.FromResult(PermissionStatus.Granted); return false; }
 	static bool NoRationale(ref bool __result) { __result = false; return false; }
 	static bool Declared() => false;
+	static bool OpenRead(FileBase __instance, ref Task<Stream> __result) { __result = Task.FromResult<Stream>(File.OpenRead(__instance.FullPath)); return false; }
 
 	static void Hook(Type type, string name, params object[] args) =>
 		type.GetMethod(name, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)!.Invoke(null, args);
@@ -130,13 +137,23 @@ public sealed class Essentials : IPreferences, ISecureStorage, IFileSystem, ICon
 	public Task RequestAsync(ShareFileRequest request) { Record(request.File.FullPath); return Task.CompletedTask; }
 	public Task RequestAsync(ShareMultipleFilesRequest request) { request.Files.ForEach(f => Record(f.FullPath)); return Task.CompletedTask; }
 
-	// WebAuthenticator: the sign-in address opens in the browser; no page there answers, so the user closes it
+	// WebAuthenticator: the sign-in page asks for the account's e-mail (a prompt on the phone), then the sign-in
+	// service answers with a redirect to the app's callback. The server stand-in (SCHOOLAPP_SERVER_URL) serves
+	// the address's path in place of its host.
+	internal Func<string, Task<string>> Ask;
+
 	public Task<WebAuthenticatorResult> AuthenticateAsync(WebAuthenticatorOptions options) => AuthenticateAsync(options, default);
 
-	public Task<WebAuthenticatorResult> AuthenticateAsync(WebAuthenticatorOptions options, CancellationToken cancellationToken)
+	public async Task<WebAuthenticatorResult> AuthenticateAsync(WebAuthenticatorOptions options, CancellationToken cancellationToken)
 	{
 		Record(options.Url.ToString());
-		return Task.FromException<WebAuthenticatorResult>(new TaskCanceledException());
+		var email = await Ask("Sign in: " + options.Url.Host + options.Url.AbsolutePath);
+		var service = Environment.GetEnvironmentVariable("SCHOOLAPP_SERVER_URL");
+		if (string.IsNullOrEmpty(email) || service == null) throw new TaskCanceledException();
+		using var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
+		var answer = await http.GetAsync(service.TrimEnd('/') + options.Url.AbsolutePath + "?email=" + Uri.EscapeDataString(email), cancellationToken);
+		if (answer.Headers.Location is not { } back || back.Scheme != options.CallbackUrl.Scheme) throw new TaskCanceledException();
+		return new WebAuthenticatorResult(back);
 	}
 
 	// MediaPicker and FilePicker: the phone's Pictures, Movies and Documents folders; nothing there = cancelled

@@ -40,10 +40,12 @@ public sealed class Phone
 	public static async Task<Phone> StartAsync(Func<MauiApp> createMauiApp, string dataFolder, bool online = true)
 	{
 		var phone = new Phone(dataFolder, online);
+		OneSignalSDK.DotNet.OneSignal.Reset();
 		await phone.Ui.Invoke(() =>
 		{
 			DispatcherProvider.SetCurrent(phone.Ui);
 			phone.Device.Install(phone.Ui);
+			phone.Device.Ask = title => phone.Prompt(title, "E-mail", "OK", "Cancel", null);
 			phone.MauiApp = createMauiApp();
 			phone.App = (Application)phone.MauiApp.Services.GetRequiredService<IApplication>();
 			var context = new MauiContext(new PhoneServices(phone.MauiApp.Services, phone));
@@ -110,12 +112,15 @@ public sealed class Phone
 		const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
 		var manager = typeof(Window).GetProperty("AlertManager", all)!.GetValue(Window);
 		var subscription = manager.GetType().GetMethod("TryCreateDelegateSubscription", all)!.Invoke(manager, new object[] { context });
-		manager.GetType().GetField("_subscription", all)!.SetValue(manager, subscription);
+		var field = manager.GetType().GetField("_subscription", all)!;
+		field.SetValue(manager, subscription);
 		// A page asks for its dialogs only once the platform shows it.
 		var enabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", all)!;
 		void Show(Element element)
 		{
 			if (element is not Page page) return;
+			// A new window page drops the window's dialog subscription: the phone takes them again.
+			field.SetValue(manager, subscription);
 			enabled.SetValue(page, true);
 			Shown.Add(page);
 		}
@@ -144,11 +149,13 @@ public sealed class Phone
 	internal Task<string> ActionSheet(Page page, ActionSheetArguments a) =>
 		Open<string>(r => new Dialog(a.Title, null, (a.Buttons ?? []).Append(a.Destruction).Append(a.Cancel).Where(b => b != null).ToArray(), r.SetResult, false));
 
-	internal Task<string> Prompt(Page page, PromptArguments a) =>
+	internal Task<string> Prompt(Page page, PromptArguments a) => Prompt(a.Title, a.Message, a.Accept, a.Cancel, a.InitialValue);
+
+	Task<string> Prompt(string title, string message, string accept, string cancel, string text) =>
 		Open<string>(r =>
 		{
 			Dialog dialog = null;
-			dialog = new Dialog(a.Title, a.Message, new[] { a.Accept, a.Cancel }, b => r.SetResult(b == a.Accept ? dialog.Text : null), true) { Text = a.InitialValue };
+			dialog = new Dialog(title, message, new[] { accept, cancel }, b => r.SetResult(b == accept ? dialog.Text : null), true) { Text = text };
 			return dialog;
 		});
 
@@ -240,7 +247,29 @@ public sealed class Phone
 		return result;
 	}
 
-	/// <summary>Runs one command line (show, tap, type, pick, back, net on|off) and returns what the phone shows then.</summary>
+	/// <summary>
+	/// A push notification arrives while the app is open, as OneSignal brings it: the JSON object's
+	/// "title" and "body" are its heading and text, its other fields the notification's additional data
+	/// (the app reads its type from "notificationmessagetypeid").
+	/// </summary>
+	public async Task<string> PushAsync(string json)
+	{
+		var result = await Ui.Invoke(() =>
+		{
+			System.Text.Json.JsonElement root;
+			try { root = System.Text.Json.JsonDocument.Parse(json).RootElement; }
+			catch (System.Text.Json.JsonException e) { return "push <json>: " + e.Message; }
+			if (root.ValueKind != System.Text.Json.JsonValueKind.Object) return "push {\"title\": ..., \"body\": ..., \"notificationmessagetypeid\": ..., data...}";
+			string Text(string name) => root.TryGetProperty(name, out var value) ? value.ToString() : null;
+			var data = root.EnumerateObject().Where(p => p.Name is not ("title" or "body")).ToDictionary(p => p.Name, p => (object)p.Value.ToString());
+			OneSignalSDK.DotNet.OneSignal.Deliver(Text("title"), Text("body"), data);
+			return null;
+		});
+		await SettleAsync();
+		return result;
+	}
+
+	/// <summary>Runs one command line (show, tap, type, pick, back, net on|off, push) and returns what the phone shows then.</summary>
 	public async Task<string> DoAsync(string line)
 	{
 		var words = Words(line);
@@ -254,7 +283,8 @@ public sealed class Phone
 			"pick" => int.TryParse(Arg(0), out var row) ? await PickAsync(row) : "pick <row number>",
 			"back" => await BackAsync(),
 			"net" => SetNetwork(Arg(0)),
-			_ => "commands: show, tap <text>, type <entry> <text>, pick <row>, back, net on|off, quit",
+			"push" => await PushAsync(line.TrimStart()[4..]),
+			_ => "commands: show, tap <text>, type <entry> <text>, pick <row>, back, net on|off, push <json>, quit",
 		};
 		return (error == null ? "" : "! " + error + "\n") + await ShowAsync();
 	}

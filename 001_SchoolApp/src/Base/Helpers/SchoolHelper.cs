@@ -10,9 +10,10 @@ namespace SchoolApp.Base.Helpers
 		public static string OneSignalAppID = "<onesignal-app-id>";
 		public SchoolHelper() { }
 		/// <summary>
-		/// Every StoreAzureHelper instance connects to storage with this connection string.
+		/// Every StoreAzureHelper instance connects to storage with this connection string. When
+		/// SCHOOLAPP_SERVER_URL is set, the server stand-in there holds the blobs (as RestServiceClient).
 		/// </summary>
-		public static string StorageConnectionString = "DefaultEndpointsProtocol=https;AccountName=<storage-account-name>;AccountKey=<storage-account-key>;EndpointSuffix=core.windows.net";
+		public static string StorageConnectionString = Environment.GetEnvironmentVariable("SCHOOLAPP_SERVER_URL") is { } server ? $"BlobEndpoint={server}/blob" : "DefaultEndpointsProtocol=https;AccountName=<storage-account-name>;AccountKey=<storage-account-key>;EndpointSuffix=core.windows.net";
 		/// <summary>
 		/// Bucket of the lesson and workshop photos (StoreImagesHelper).
 		/// </summary>

@@ -2,7 +2,6 @@ namespace SchoolApp.Base.PushNotifications;
 
 using Base.Popups;
 using Base.PushNotifications.Messages;
-using SchoolApp.Base.PushNotifications.Configuration;
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.Page;
 using SchoolApp.Base.RestService;

@@ -168,8 +168,9 @@ namespace SchoolApp.Models.PickerModels
             // be chosen.
             Groups = new ObservableCollection<GroupModel>(groups.Where(x => items.Any(i => x.GroupID == i.GroupID)).ToList());
             // With no selected item this takes the first group in the full list, even if that
-            // group has no items.
-            SelectedGroup = groups.FirstOrDefault(x => selectedItem == null || x.GroupID == selectedItem.GroupID);
+            // group has no items; an item outside every group (a parent's own entry) also opens on
+            // the first group, so another group can still be chosen.
+            SelectedGroup = groups.FirstOrDefault(x => selectedItem == null || x.GroupID == selectedItem.GroupID) ?? groups.FirstOrDefault();
             SelectedItem = selectedItem;
             // The group chooser is shown only when there is more than one non-empty group.
             IsGroupVisible = Groups.Count > 1;

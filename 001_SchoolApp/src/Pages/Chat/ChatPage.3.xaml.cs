@@ -1,55 +1,16 @@
 namespace SchoolApp.Pages.Chat;
 
-using Base.Extensions;
-using Base.Messages;
 using Base.Page;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using SchoolApp.Base;
 
+/// <summary>
+/// The message input area, the list's footer (ChatPage.xaml.cs sets it).
+/// </summary>
 public partial class ChatPage : BasePage
 {
-	public ChatPage(ChatViewModel viewModel = null)
-    {
-        this.InitializeComponent();
-
-        // Calling SetNavigation on a null view model throws, so the default of null only compiles
-        // and a real ChatViewModel is still required; whatever SetNavigation returns becomes the
-        // binding context used by every binding built below.
-        this.BindingContext = viewModel.SetNavigation(this.Navigation);
-        this.CloseButton.Clicked += this.CloseButton_Clicked;
-
-        Shell.SetNavBarIsVisible(this, false);
-    }
-
-
-    private void Editor_TextChanged(object sender, TextChangedEventArgs e)
-    {
-        // Cleared or empty text is not reported as typing, so erasing the editor never fires
-        // TypingMessage.
-        if (string.IsNullOrEmpty(e.NewTextValue)) return;
-
-        // Changes while an existing message is being edited are not reported as typing; the cast
-        // assumes the binding context is a ChatViewModel and throws if it is something else.
-        if ((this.BindingContext as ChatViewModel).IsEditingMode == false)
-        {
-            this.TypingMessage?.Invoke();
-        }
-    }
-
-    private void Editor_Focused(object sender, FocusEventArgs e)
-    {
-        // Focusing the editor asks the chat list to scroll to the end, for example when the
-        // keyboard opens.
-        MessagingCenter.Send<ChatPage>(this, MQ.ScrollChatToEnd);
-    }
-
-    private void CloseButton_Clicked(object sender, EventArgs e)
-    {
-        this.CloseRequest?.Invoke();
-    }
-
     /// <summary>
     /// Page resources win over application resources; when neither holds the key, null comes back
     /// and the caller's "as" cast keeps it null instead of throwing.
@@ -383,6 +344,28 @@ public partial class ChatPage : BasePage
     /// The template is passed as button content, so every button gets fresh content from its
     /// factory method; the 6 padding inside the 36 square leaves 24 by 24 for the icon.
     /// </summary>
+    private View CreateTakePhotoButtonContent() => CreateAttachmentIcon("\uF030");
+
+    private View CreateSendPhotoButtonContent() => CreateAttachmentIcon("\uF03E");
+
+    private View CreateSendVideoButtonContent() => CreateAttachmentIcon("\uF03D");
+
+    private View CreateSendFileButtonContent() => CreateFileIconLabel();
+
+    private Label CreateAttachmentIcon(string glyph)
+    {
+        return new Label
+        {
+            LineHeight = 1.5,
+            FontSize = 21d,
+            VerticalOptions = LayoutOptions.Center,
+            HorizontalOptions = LayoutOptions.Center,
+            FontFamily = "FASolidFontFamily",
+            TextColor = this.FindResource("Neutral400Color") as Color,
+            Text = glyph,
+        };
+    }
+
     private static Syncfusion.Maui.Buttons.SfButton CreateAttachmentButton(string commandPath, DataTemplate content)
     {
         var button = new Syncfusion.Maui.Buttons.SfButton

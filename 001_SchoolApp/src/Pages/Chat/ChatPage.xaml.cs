@@ -35,6 +35,7 @@ public partial class ChatPage : global::SchoolApp.Base.Page.BasePage
     public ChatPage()
     {
         InitializeComponent();
+        listView.FooterTemplate = new DataTemplate(CreateMessageInputView);
 
         listView.Loaded += ListView_Loaded;
         listView.ScrollStateChanged += ListView_ScrollStateChanged;

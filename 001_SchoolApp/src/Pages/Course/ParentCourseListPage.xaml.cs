@@ -19,4 +19,10 @@ public partial class ParentCourseListPage : BasePage
         viewModel.WireEvents(this);
         BindingContext = viewModel;
     }
+
+    protected override async void OnAppearing()
+    {
+        base.OnAppearing();
+        await ((SchoolApp.ViewModels.Course.ParentCourseListViewModel)BindingContext).OnAppearing();
+    }
 }

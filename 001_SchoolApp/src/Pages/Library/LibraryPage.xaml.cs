@@ -20,7 +20,7 @@ namespace SchoolApp.Pages.Library
             ViewModel = new LibraryViewModel();
             ViewModel.Init(null);
             // Only the inner view is bound; the page's own binding context is left unset.
-            LibraryViewContent.BindingContext = ViewModel;
+            LibraryViewContent.SetBindingContext(ViewModel);
         }
 
         protected async override void OnAppearing()

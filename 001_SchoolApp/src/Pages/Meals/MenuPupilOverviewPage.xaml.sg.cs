@@ -112,7 +112,7 @@ namespace SchoolApp.Pages.Meals {
             listView.SetBinding(SfListView.ItemsSourceProperty, new Binding("Items"));
             listView.SetValue(SfListView.AutoFitModeProperty, AutoFitMode.DynamicHeight);
             listView.SetValue(View.MarginProperty, new Thickness(0));
-            listView.SetValue(SfListView.SelectionModeProperty, global::Syncfusion.Maui.ListView.SelectionMode.None);
+            listView.SetValue(SfListView.SelectionModeProperty, global::Syncfusion.Maui.ListView.SelectionMode.Single);
             listView.SetBinding(SfListView.SelectedItemProperty, new Binding("SelectedItem"));
             listView.SetValue(SfListView.SelectionBackgroundProperty, Brush.Transparent);
 

@@ -18,6 +18,7 @@ namespace SchoolApp.Pages.PupilReport
         public PupilReportListPage()
         {
             InitializeComponent();
+            ResultView.ItemTemplate = new DataTemplate(LoadReportItemTemplate);
         }
 
         /// <summary>

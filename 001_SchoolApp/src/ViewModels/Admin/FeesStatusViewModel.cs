@@ -94,7 +94,7 @@ public partial class FeesStatusViewModel : AdminReportViewModel
         }, "Could not load filters.");
     }
 
-    protected override Task<(string sql, IDictionary<string, object?> parameters)> BuildSqlAndParametersAsync()
+    protected override Task<(string Sql, IDictionary<string, object?> Params)> BuildSqlAndParametersAsync()
     {
         // An empty suffix reads the due columns (Apr..Mar); "R" reads the received columns
         // (AprR..MarR). Only these two fixed strings are spliced into the SQL, never user text.

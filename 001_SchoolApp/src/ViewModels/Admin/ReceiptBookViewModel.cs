@@ -14,7 +14,7 @@ public partial class ReceiptBookViewModel : AdminReportViewModel
 
     protected override string TotalsColumn => "Receipt Amt";
 
-    protected override Task<(string sql, IDictionary<string, object?> parameters)> BuildSqlAndParametersAsync()
+    protected override Task<(string Sql, IDictionary<string, object?> Params)> BuildSqlAndParametersAsync()
     {
         string bankCols = IncludeBankDetails
             ? ", BankName, ChequeNo, ChequeDate, OT6 as UTRNo1"

@@ -15,7 +15,7 @@ public partial class RegularTransportFeesViewModel : AdminReportViewModel
     /// </summary>
     protected override string TotalsColumn => "Reg_Bal";
 
-    protected override Task<(string sql, IDictionary<string, object?> parameters)> BuildSqlAndParametersAsync()
+    protected override Task<(string Sql, IDictionary<string, object?> Params)> BuildSqlAndParametersAsync()
     {
         var sql = @"
             SELECT AccountID, RegnNo, FirstName as Student,

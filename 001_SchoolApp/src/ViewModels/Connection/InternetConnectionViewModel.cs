@@ -70,7 +70,8 @@ namespace SchoolApp.ViewModels.Connection
                 if (_State == ServerState.Success)
                 {
                     // When this page is the app root, startup never finished. So the school ID is
-                    // restored from the secure cache and the session is started again.
+                    // restored from the secure cache, the session is started again and the loading
+                    // page takes the start up from there.
                     if(Application.Current.MainPage is InternetConnectionPage)
                     {
                         MainThread.BeginInvokeOnMainThread(async () =>
@@ -85,6 +86,7 @@ namespace SchoolApp.ViewModels.Connection
                                 ServiceHelper.GetService<IRestServiceClient>().SetSchoolID((int)SchoolHelper.SchoolId);
                             }
                             await LoadingViewModel.SessionInitialization();
+                            Application.Current.MainPage = new NavigationPage(new Pages.LoadingPage());
                         });
                     }
                     else if(PageNavigation.RootPage is MainPage)

@@ -142,8 +142,8 @@ public class NewsSendViewModel : BasePageModel
 					IsForParents = NewsItem.IsForParents,
 					IsForPupils = NewsItem.IsForPupils,
 					IsForTeachers = NewsItem.IsForTeachers,
-					Files = photos,
-					Attachments = files,
+					Files = files,
+					Attachments = photos,
 					RelevantDate = NewsItem.RelevantDate
 				};
 				await ServiceHelper.GetService<INewsService>().AddClassNews(newsSendModel);

@@ -131,6 +131,7 @@ class UserSignInViewModel : Base.ViewModels.BasePageModel
 		var viewModel = new UserSignUpViewModel();
 		var page = new UserSignUpPage();
 		page.BindingContext = viewModel;
+		viewModel.CurrentPage = page;
 		await (Application.Current.MainPage as NavigationPage).PushAsync(page);
 	}
 

@@ -5,8 +5,7 @@ namespace SchoolApp.Base.Controls
     using System.Windows.Input;
     using NControl.Abstractions;
     using NGraphics;
-    using Xamarin.Forms;
-    using Color = Xamarin.Forms.Color;
+    using Color = Microsoft.Maui.Graphics.Color;
     using Point = NGraphics.Point;
     using Size = NGraphics.Size;
 
@@ -21,7 +20,7 @@ namespace SchoolApp.Base.Controls
         /// Color of button
         /// </summary>
         public static readonly BindableProperty ColorProperty =
-            BindableProperty.Create("Color", typeof(Color), typeof(GeneralButton), Color.Transparent, BindingMode.OneWay, null, (bindable, value, newValue) =>
+            BindableProperty.Create("Color", typeof(Color), typeof(GeneralButton), Colors.Transparent, BindingMode.OneWay, null, (bindable, value, newValue) =>
             {
                 ((GeneralButton)bindable).Invalidate();
             }, null);
@@ -43,7 +42,7 @@ namespace SchoolApp.Base.Controls
         /// Color of the border
         /// </summary>
         public static readonly BindableProperty BorderColorProperty =
-            BindableProperty.Create("BorderColor", typeof(Color), typeof(GeneralButton), Color.Transparent, BindingMode.OneWay, null, (bindable, value, newValue) =>
+            BindableProperty.Create("BorderColor", typeof(Color), typeof(GeneralButton), Colors.Transparent, BindingMode.OneWay, null, (bindable, value, newValue) =>
             {
                 ((GeneralButton)bindable).Invalidate();
             }, null);

@@ -1,7 +1,5 @@
 using System;
 
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SchoolApp.Base.Controls
 {

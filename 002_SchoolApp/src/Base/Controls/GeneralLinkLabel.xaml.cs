@@ -1,5 +1,3 @@
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SchoolApp.Base.Controls
 {

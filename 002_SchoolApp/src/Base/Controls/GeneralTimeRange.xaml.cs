@@ -1,6 +1,4 @@
 using System;
-using Xamarin.Forms.Xaml;
-using Xamarin.Forms;
 
 namespace SchoolApp.Base.Controls
 {

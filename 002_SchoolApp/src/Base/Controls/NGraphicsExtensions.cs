@@ -1,7 +1,6 @@
 namespace SchoolApp.Base.Controls
 {
     using NGraphics;
-    using Xamarin.Forms;
 
     public static class NGraphicsExtensions
     {
@@ -9,17 +8,17 @@ namespace SchoolApp.Base.Controls
         /// Copies the four channels in R, G, B, A order into the NGraphics constructor, so
         /// NGraphics can paint the Forms colors.
         /// </summary>
-        public static NGraphics.Color ToNGraphicsColor(this Xamarin.Forms.Color color)
+        public static NGraphics.Color ToNGraphicsColor(this Microsoft.Maui.Graphics.Color color)
         {
-            return new NGraphics.Color(color.R, color.G, color.B, color.A);
+            return new NGraphics.Color(color.Red, color.Green, color.Blue, color.Alpha);
         }
 
         /// <summary>
         /// Reverse of ToNGraphicsColor, passing red, green, blue, alpha in that order.
         /// </summary>
-        public static Xamarin.Forms.Color ToXFormsColor(this NGraphics.Color color)
+        public static Microsoft.Maui.Graphics.Color ToXFormsColor(this NGraphics.Color color)
         {
-            return new Xamarin.Forms.Color(color.Red, color.Green, color.Blue, color.Alpha);
+            return new Microsoft.Maui.Graphics.Color(color.Red, color.Green, color.Blue, color.Alpha);
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Xamarin.Forms;
 
 namespace SchoolApp.Base.Controls
 {
@@ -149,7 +148,7 @@ namespace SchoolApp.Base.Controls
 
                     ContentView backgroundView = new ContentView()
                     {
-                        BackgroundColor = Color.LightGray,
+                        BackgroundColor = Colors.LightGray,
                         Opacity = 0,
                         VerticalOptions = LayoutOptions.FillAndExpand,
                     };
@@ -207,7 +206,7 @@ namespace SchoolApp.Base.Controls
                 {
                     SelectedItems.Remove(viewModel);
                     // Only the colour is reset here; opacity stays at 0.1 from selection.
-                    backgroundView.BackgroundColor = Color.White;
+                    backgroundView.BackgroundColor = Colors.White;
                 }
                 else
                 {
@@ -272,7 +271,7 @@ namespace SchoolApp.Base.Controls
                         {
                             // Resets only the colour of each row's background. Opacity is left as
                             // it was.
-                            cv.BackgroundColor = Color.White;
+                            cv.BackgroundColor = Colors.White;
                         }
                     }
                 }
@@ -298,7 +297,7 @@ namespace SchoolApp.Base.Controls
                 lastSelectedView = backgroundView;
 
                 backgroundView.Opacity = 0;
-                backgroundView.BackgroundColor = Color.LightGray;
+                backgroundView.BackgroundColor = Colors.LightGray;
                 SelectItemStartedTask = backgroundView.FadeTo(0.5, 250, Easing.CubicInOut);
             }
         }

@@ -1,9 +1,8 @@
-using Rg.Plugins.Popup.Pages;
+using Mopups.Pages;
 using SchoolApp.Base.Controls;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Xamarin.Forms;
 
 namespace SchoolApp.Base.Popups
 {
@@ -135,7 +134,7 @@ namespace SchoolApp.Base.Popups
 					Content = new CustomLabel
 					{
 						Margin = App.ScreenWidth / 50,
-						TextColor = Color.White,
+						TextColor = Colors.White,
 						FontSizeSP = 15,
 						FontFamily = "{StaticResource BoldFontFamily}",
 						Text = item.Name.Length > 4 ? item.Name : $" {item.Name} ",

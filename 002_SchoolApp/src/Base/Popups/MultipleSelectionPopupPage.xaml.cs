@@ -1,14 +1,12 @@
-using Rg.Plugins.Popup.Enums;
+using Mopups.Animations;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SchoolApp.Base.Popups
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class MultipleSelectionPopupPage : Rg.Plugins.Popup.Pages.PopupPage
+    public partial class MultipleSelectionPopupPage : Mopups.Pages.PopupPage
     {
         MultipleSelectionViewModel _ViewModel { get; set; }
         Dictionary<int, Controls.GeneralButton> _GroupButtons { get; set; } = new Dictionary<int, Controls.GeneralButton>();
@@ -81,7 +79,7 @@ namespace SchoolApp.Base.Popups
                         Content = new Controls.CustomLabel()
                         {
                             Margin = App.ScreenWidth / 50,
-                            TextColor = Color.White,
+                            TextColor = Colors.White,
                             FontSizeSP = 15,
                             FontFamily = "{StaticResource BoldFontFamily}",
                             Text = "Всі",
@@ -118,7 +116,7 @@ namespace SchoolApp.Base.Popups
                         Content = new Controls.CustomLabel()
                         {
                             Margin = App.ScreenWidth / 50,
-                            TextColor = Color.White,
+                            TextColor = Colors.White,
                             FontSizeSP = 15,
                             FontFamily = "{StaticResource BoldFontFamily}",
                             Text = group.Name,

@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using Rg.Plugins.Popup.Extensions;
+using Mopups.Services;
 using SchoolApp.Base.ViewModels;
-using Xamarin.Forms;
 
 namespace SchoolApp.Base.Popups
 {
@@ -52,7 +51,7 @@ namespace SchoolApp.Base.Popups
         {
             // Every option is passed back, including those hidden by the current group filter.
             ApplyAction?.Invoke(AllModels);
-            await Xamarin.Forms.Application.Current.MainPage.Navigation.PopPopupAsync();
+            await MopupService.Instance.PopAsync();
         }
 
         public void Filter(int groupId)

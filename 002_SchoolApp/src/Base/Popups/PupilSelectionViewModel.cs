@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
-using Xamarin.Forms;
 using SchoolApp.Base.ViewModels;
 using SchoolApp.Shared.Models;
-using Rg.Plugins.Popup.Extensions;
+using Mopups.Services;
 
 namespace SchoolApp.Base.Popups
 {
@@ -108,7 +107,7 @@ namespace SchoolApp.Base.Popups
             }
 
             // The popup is closed only after ApplyAction returns.
-            await Application.Current.MainPage.Navigation.PopPopupAsync();
+            await MopupService.Instance.PopAsync();
         }
 
         /// <summary>

@@ -1,7 +1,5 @@
 using System;
-using Rg.Plugins.Popup.Pages;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
+using Mopups.Pages;
 
 namespace SchoolApp.Base.Popups
 {

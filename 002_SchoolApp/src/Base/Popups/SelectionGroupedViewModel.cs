@@ -3,9 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using Acr.UserDialogs;
-using Rg.Plugins.Popup.Extensions;
+using Mopups.Services;
 using SchoolApp.Base.ViewModels;
-using Xamarin.Forms;
 
 namespace SchoolApp.Base.Popups
 {
@@ -99,7 +98,7 @@ namespace SchoolApp.Base.Popups
 
             // The callback runs before the popup closes, so the caller sees the choice while this
             // page is still on the popup stack.
-            await Application.Current.MainPage.Navigation.PopPopupAsync();
+            await MopupService.Instance.PopAsync();
         }
 
         private void OnChangeState(SelectionItemModel a)
@@ -120,7 +119,7 @@ namespace SchoolApp.Base.Popups
             var page = new SelectionPopupPage(new SelectionViewModel(GroupModels.Select(x=> new SelectionIntItemModel() { Id = x.GroupId, Name = x.GroupName, IsSelected = x.GroupId == SelectedGroupModel.GroupId})
                 .Cast<SelectionItemModel>().ToList(), applyGroupModel, "Група"));
 
-            await Application.Current.MainPage.Navigation.PushPopupAsync(page);
+            await MopupService.Instance.PushAsync(page);
         }
 
         private void applyGroupModel(SelectionItemModel selectedGroup)

@@ -1,10 +1,8 @@
 using System;
-using Rg.Plugins.Popup.Animations;
-using Rg.Plugins.Popup.Enums;
-using Rg.Plugins.Popup.Pages;
+using Mopups.Animations;
+using Mopups.Animations;
+using Mopups.Pages;
 using SchoolApp.Base.Controls;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SchoolApp.Base.Popups
 {

@@ -1,9 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using Rg.Plugins.Popup.Extensions;
+using Mopups.Services;
 using SchoolApp.Base.ViewModels;
-using Xamarin.Forms;
 
 namespace SchoolApp.Base.Popups
 {
@@ -84,7 +83,7 @@ namespace SchoolApp.Base.Popups
             }
 
             // Pops the topmost popup from the main page's stack, whichever popup that is.
-            await Application.Current.MainPage.Navigation.PopPopupAsync();
+            await MopupService.Instance.PopAsync();
         }
 
         private void OnChangeState(SelectionItemModel option)

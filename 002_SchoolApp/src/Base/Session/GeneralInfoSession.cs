@@ -1,8 +1,6 @@
 using System;
 using System.Threading.Tasks;
 
-using FreshMvvm;
-using static FreshMvvm.FreshIOC;
 
 using SchoolApp.RestService;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SchoolApp.Base.Page;
-using Xamarin.Forms;
 
 namespace SchoolApp.Base.ViewModels
 {
@@ -79,7 +78,7 @@ namespace SchoolApp.Base.ViewModels
         {
         }
 
-        protected override void ViewIsAppearing(object sender, EventArgs e)
+        public override void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
             // Clears the selection on each appearance. This calls OnSelectedItemChanged with

@@ -1,8 +1,4 @@
 using SchoolApp.Base.Page;
-using SchoolApp.Base.Settings;
-using SchoolApp.Models.Disciplines;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SchoolApp.Pages.Disciplines
 {

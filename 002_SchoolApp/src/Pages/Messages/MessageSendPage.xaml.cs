@@ -1,5 +1,5 @@
 namespace SchoolApp.Pages.Messages {
-	[global::Xamarin.Forms.Xaml.XamlCompilationAttribute (global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
+	[global::Microsoft.Maui.Controls.Xaml.XamlCompilationAttribute (global::Microsoft.Maui.Controls.Xaml.XamlCompilationOptions.Compile)]
 	public partial class MessageSendPage : global::SchoolApp.Base.Page.BasePage {
 
 		public MessageSendPage()
@@ -12,15 +12,15 @@ namespace SchoolApp.Pages.Messages {
 			// frame is 192 high and the button 48.
 			var ScreenMargin = App.ScreenWidth / 15;
 			// Панель вибору імені користувача
-			UserStackPanel.Margin = new Xamarin.Forms.Thickness(ScreenMargin, ScreenMargin / 4, ScreenMargin, ScreenMargin / 4);
+			UserStackPanel.Margin = new Thickness(ScreenMargin, ScreenMargin / 4, ScreenMargin, ScreenMargin / 4);
 			// Панель з редактором повідомлення
-			editorNotes.Margin = new Xamarin.Forms.Thickness(ScreenMargin, ScreenMargin / 4, ScreenMargin, ScreenMargin / 4);
-			editorNotes.Padding = new Xamarin.Forms.Thickness(ScreenMargin / 4);
+			editorNotes.Margin = new Thickness(ScreenMargin, ScreenMargin / 4, ScreenMargin, ScreenMargin / 4);
+			editorNotes.Padding = new Thickness(ScreenMargin / 4);
 			editorNotes.HeightRequest = ScreenMargin * 8;
 			// The editor label has no vertical margin so it sits directly above the frame.
-			labelNotes.Margin = new Xamarin.Forms.Thickness(ScreenMargin, 0, ScreenMargin, 0);
+			labelNotes.Margin = new Thickness(ScreenMargin, 0, ScreenMargin, 0);
 			// Кнопка
-			SendButton.Margin = new Xamarin.Forms.Thickness (ScreenMargin, ScreenMargin / 2, ScreenMargin, ScreenMargin);
+			SendButton.Margin = new Thickness (ScreenMargin, ScreenMargin / 2, ScreenMargin, ScreenMargin);
 			SendButton.HeightRequest = ScreenMargin * 2;
 		}
 	}

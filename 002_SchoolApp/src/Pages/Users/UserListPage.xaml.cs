@@ -1,6 +1,4 @@
 using SchoolApp.Base.Page;
-using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace SchoolApp.Pages.Users
 {

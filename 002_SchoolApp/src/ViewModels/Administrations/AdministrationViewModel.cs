@@ -2,10 +2,8 @@ using System;
 using System.Windows.Input;
 using Acr.UserDialogs;
 using SchoolApp.ViewModels.Pupils;
-using Xamarin.Forms;
 using SchoolApp.Base.ViewModels;
 using SchoolApp.Models;
-using FreshMvvm;
 using SchoolApp.Base.Session;
 using SchoolApp.ViewModels.Disciplines;
 using SchoolApp.ViewModels.Teachers;
@@ -13,6 +11,7 @@ using SchoolApp.ViewModels.Users;
 using SchoolApp.ViewModels.Classes;
 using SchoolApp.ViewModels.Parents;
 using SchoolApp.ViewModels.Meals;
+using SchoolApp.Base.Helpers;
 
 namespace SchoolApp.ViewModels.Administrations
 {
@@ -33,13 +32,13 @@ namespace SchoolApp.ViewModels.Administrations
             base.Init(initData);
         }
 
-        protected override async void ViewIsAppearing(object sender, EventArgs e)
+        public override async void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
 
             using (UserDialogs.Instance.Loading("Завантаження"))
             {
-                var info = FreshIOC.Container.Resolve<ISession>().GeneralInfo;
+                var info = ServiceHelper.GetService<ISession>().GeneralInfo;
 
                 // Counts are refreshed from the server on every appearance before they are copied
                 // into the bound model.

@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using FreshMvvm;
 using SchoolApp.Base.ViewModels;
 using SchoolApp.Models;
 using SchoolApp.RestService;
@@ -7,6 +6,7 @@ using SchoolApp.Shared.Models;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using SchoolApp.Base.Helpers;
 
 namespace SchoolApp.ViewModels.ClassRooms
 {
@@ -15,7 +15,7 @@ namespace SchoolApp.ViewModels.ClassRooms
     /// </summary>
     public class ClassRoomListViewModel : BaseListPageModel<ClassRoom>
     {
-        protected override async void ViewIsAppearing(object sender, EventArgs e)
+        public override async void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
 
@@ -32,7 +32,7 @@ namespace SchoolApp.ViewModels.ClassRooms
 
         private async Task refreshItems()
         {
-            var roomsReposnse = await FreshIOC.Container.Resolve<IClassRoomService>().GetAll();
+            var roomsReposnse = await ServiceHelper.GetService<IClassRoomService>().GetAll();
             // Becomes null when the response has no content.
             Items = roomsReposnse.Content?.Select(x => new ClassRoom
             {

@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using FreshMvvm;
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.RestService;
 using SchoolApp.Base.ViewModels;
@@ -9,13 +8,12 @@ using SchoolApp.Shared.Models;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Xamarin.Forms;
 
 namespace SchoolApp.ViewModels.Classes
 {
     public class ClassListViewModel : BaseListPageModel<Class>
     {
-        protected override async void ViewIsAppearing(object sender, EventArgs e)
+        public override async void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
 
@@ -34,7 +32,7 @@ namespace SchoolApp.ViewModels.Classes
 
         private async Task refreshItems()
         {
-            var results = await FreshIOC.Container.Resolve<IClassService>().GetAll();
+            var results = await ServiceHelper.GetService<IClassService>().GetAll();
             Items = results.Content?.Select(x => new Class
             {
                 Id = x.ID,

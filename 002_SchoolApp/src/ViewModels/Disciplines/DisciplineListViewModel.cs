@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using FreshMvvm;
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.RestService;
 using SchoolApp.Base.ViewModels;
@@ -9,7 +8,6 @@ using SchoolApp.Shared.Models;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Xamarin.Forms;
 
 namespace SchoolApp.ViewModels.Disciplines
 {
@@ -18,7 +16,7 @@ namespace SchoolApp.ViewModels.Disciplines
     /// </summary>
     public class DisciplineListViewModel : BaseListPageModel<Discipline>
     {
-        protected override async void ViewIsAppearing(object sender, EventArgs e)
+        public override async void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
 
@@ -37,7 +35,7 @@ namespace SchoolApp.ViewModels.Disciplines
 
         private async Task refreshItems()
         {
-            var results = await FreshIOC.Container.Resolve<IDisciplineService>().GetAll();
+            var results = await ServiceHelper.GetService<IDisciplineService>().GetAll();
             // A null response content leaves Items null instead of empty.
             Items = results.Content?.Select(x => new Discipline
             {

@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using FreshMvvm;
 using SchoolApp.Base;
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.Localization;
@@ -14,7 +13,6 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Xamarin.Forms;
 
 namespace SchoolApp.ViewModels.Meals
 {
@@ -104,18 +102,18 @@ namespace SchoolApp.ViewModels.Meals
         public override void Init(object initData)
         {
             base.Init(initData);
-            CurrentCultureInfo = FreshIOC.Container.Resolve<ILocalizationService>().GetCurrentCultureInfo();
+            CurrentCultureInfo = ServiceHelper.GetService<ILocalizationService>().GetCurrentCultureInfo();
         }
-        protected override async void ViewIsAppearing(object sender, EventArgs e)
+        public override async void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
             using (UserDialogs.Instance.Loading("Завантаження", null, null, true, MaskType.Black))
             {
                 // TimetableLastDay must be read before SelectedDate is set, because GetFirstDate
                 // and the day stepping depend on it.
-                TimetableLastDay = FreshIOC.Container.Resolve<ISession>().School.SchoolSettings.TimetableLastDay;
+                TimetableLastDay = ServiceHelper.GetService<ISession>().School.SchoolSettings.TimetableLastDay;
                 SelectedDate = GetFirstDate();
-                var apiCall = await FreshIOC.Container.Resolve<IMealService>().GetMealGroupWithTypes();
+                var apiCall = await ServiceHelper.GetService<IMealService>().GetMealGroupWithTypes();
                 // The service returns one row per group type. Grouping by MealGroupID turns these
                 // into distinct groups, each taking its name from the first row.
                 MealGroups = apiCall.Content.GroupBy(x => x.MealGroupID).Select(x => new MealGroup
@@ -153,7 +151,7 @@ namespace SchoolApp.ViewModels.Meals
         }
         private async Task filterList()
         {
-            var apiCall = await FreshIOC.Container.Resolve<IMealService>().GetMenuForEdit(SelectedDate);
+            var apiCall = await ServiceHelper.GetService<IMealService>().GetMenuForEdit(SelectedDate);
             NotFilteredItems = apiCall.Content?.Select(x => new MenuEdit
             {
                 MealGroupId = x.MenuGroupID,
@@ -233,7 +231,7 @@ namespace SchoolApp.ViewModels.Meals
                     MenuGroupTimeID = x.MealGroupTimeId,
                     MenuGroupTypeID = x.MealGroupTypeId
                 }).ToList();
-                await FreshIOC.Container.Resolve<IMealService>().SaveMenuEdit(items, SelectedDate);
+                await ServiceHelper.GetService<IMealService>().SaveMenuEdit(items, SelectedDate);
             }
         }
     }

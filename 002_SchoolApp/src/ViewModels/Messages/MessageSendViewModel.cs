@@ -1,4 +1,3 @@
-using FreshMvvm;
 using SchoolApp.Base.Popups;
 using SchoolApp.Base.ViewModels;
 using SchoolApp.Models;
@@ -8,9 +7,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
-using Xamarin.Forms;
-using Rg.Plugins.Popup.Extensions;
+using Mopups.Services;
 using Acr.UserDialogs;
+using SchoolApp.Base.Helpers;
+using SchoolApp.Base.Page;
 
 namespace SchoolApp.ViewModels.Messages
 {
@@ -63,7 +63,7 @@ namespace SchoolApp.ViewModels.Messages
             MessageItem = new MessageItem();
         }
 
-        protected override async void ViewIsAppearing(object sender, EventArgs e)
+        public override async void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
         }
@@ -85,13 +85,13 @@ namespace SchoolApp.ViewModels.Messages
                         MessageGroupFromID = _SelectedSenderMessageGroupID,
                         MessageGroupoToID = _SelectedMessageGroup.MessageGroupID
                     };
-                    await FreshIOC.Container.Resolve<IMessageService>().SendGroupMessage(sendModel);
-                    await CoreMethods.PopPageModel(false, true);
+                    await ServiceHelper.GetService<IMessageService>().SendGroupMessage(sendModel);
+                    await PageNavigation.BackAsync();
                 }
             }
             else
             {
-                await CoreMethods.DisplayAlert("Валідація", "Повідомлення не може бути пустим", "ОК");
+                await DisplayAlert("Валідація", "Повідомлення не може бути пустим", "ОК");
             }
         }
         /// <summary>
@@ -122,7 +122,7 @@ namespace SchoolApp.ViewModels.Messages
                     applySelectedResult,
                     "Адресат"
                     ));
-            await Application.Current.MainPage.Navigation.PushPopupAsync(popup);
+            await MopupService.Instance.PushAsync(popup);
         }
         /// <summary>
         /// Looks the group up by ID across all filters rather than trusting the popup item. If no

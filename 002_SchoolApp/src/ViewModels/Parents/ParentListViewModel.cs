@@ -1,5 +1,4 @@
-using FreshMvvm;
-using Rg.Plugins.Popup.Extensions;
+using Mopups.Services;
 using SchoolApp.Base.Controls.CardView;
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.Page;
@@ -14,7 +13,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Xamarin.Forms;
 
 namespace SchoolApp.ViewModels.Parents
 {
@@ -46,14 +44,14 @@ namespace SchoolApp.ViewModels.Parents
         /// </summary>
         private int SelectedClassPupilId;
         private GroupFilterType SelectedViewType;
-        protected override async void ViewIsAppearing(object sender, System.EventArgs e)
+        public override async void ViewIsAppearing(object sender, System.EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
             using (Acr.UserDialogs.UserDialogs.Instance.Loading("Завантаження"))
             {
                 // Class and pupil data has to be loaded before refreshItems, which uses
                 // ClassPupils to turn pupil ids into names and to filter.
-                var classPupilsResponse = await FreshIOC.Container.Resolve<IPupilService>().GetAllByClass();
+                var classPupilsResponse = await ServiceHelper.GetService<IPupilService>().GetAllByClass();
                 ClassPupils = classPupilsResponse.Content.Select(x => new GroupFilterModel
                 {
                     GroupId = x.ClassID,
@@ -95,7 +93,7 @@ namespace SchoolApp.ViewModels.Parents
             // All pupils from all classes are flattened, so a parent's Pupils lists only the
             // children known to ClassPupils; ids not found there are left out of the names.
             var pupils = ClassPupils.SelectMany(x => x.GroupFilterItemModels).ToList();
-            var parentsResponse = await FreshIOC.Container.Resolve<IParentService>().GetAll();
+            var parentsResponse = await ServiceHelper.GetService<IParentService>().GetAll();
             // If the response has no content, NotFilteredItems is null and the Where calls below
             // throw.
             NotFilteredItems = parentsResponse.Content?.Select(x => new Parent
@@ -129,7 +127,7 @@ namespace SchoolApp.ViewModels.Parents
             // The popup allows picking a class or a pupil, and applyClassPupils runs with the
             // edited ClassPupils list.
             var vm = new GroupSelectionPopupPage(new PupilSelectionViewModel(ClassPupils, applyClassPupils, false, "Класи/Учні"));
-            await Application.Current.MainPage.Navigation.PushPopupAsync(vm);
+            await MopupService.Instance.PushAsync(vm);
             IsBusy = false;
         }
 

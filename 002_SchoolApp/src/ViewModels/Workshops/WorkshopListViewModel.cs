@@ -2,12 +2,10 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using FreshMvvm;
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.ViewModels;
 using SchoolApp.Models;
 using SchoolApp.RestService;
-using Xamarin.Forms;
 
 namespace SchoolApp.ViewModels.Workshops
 {
@@ -22,7 +20,7 @@ namespace SchoolApp.ViewModels.Workshops
 
         #region Init
 
-        protected async override void ViewIsAppearing(object sender, EventArgs e)
+        public async override void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
             using (UserDialogs.Instance.Loading("Завантаження"))
@@ -46,7 +44,7 @@ namespace SchoolApp.ViewModels.Workshops
 
         private async Task refreshItems()
         {
-            var list = await FreshIOC.Container.Resolve<IWorkshopService>().GetWorkshopList();
+            var list = await ServiceHelper.GetService<IWorkshopService>().GetWorkshopList();
 
             Items = list.Content?.Select(x => new Workshop()
             {

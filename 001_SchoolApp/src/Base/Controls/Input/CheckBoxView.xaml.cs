@@ -8,7 +8,7 @@ public partial class CheckBoxView : ContentView
 		BindableProperty.Create(nameof(Text), typeof(string), typeof(CheckBoxView));
 
 	public static BindableProperty IsCheckedProperty =
-		BindableProperty.Create(nameof(IsChecked), typeof(bool), typeof(CheckBoxView));
+		BindableProperty.Create(nameof(IsChecked), typeof(bool), typeof(CheckBoxView), defaultBindingMode: BindingMode.TwoWay);
 
 	/// <summary>
 	/// Declared with default true so the control starts enabled when nothing is bound.

@@ -1,7 +1,7 @@
 using SchoolApp.Base.PushNotifications.Messages;
 using SchoolApp.Shared;
 
-namespace SchoolApp.Base.PushNotifications.Configuration;
+namespace SchoolApp.Base.PushNotifications;
 
 public abstract class BasePushNotificationConfiguration : IPushNotificationConfiguration
 {

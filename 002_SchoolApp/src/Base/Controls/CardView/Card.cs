@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using SchoolApp.Base.ViewModels;
-using Xamarin.Forms;
 
 namespace SchoolApp.Base.Controls.CardView
 {

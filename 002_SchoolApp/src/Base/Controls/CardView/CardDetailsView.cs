@@ -1,5 +1,3 @@
-using Xamarin.Forms;
-using SchoolApp.Localization;
 
 namespace SchoolApp.Base.Controls.CardView
 {
@@ -13,7 +11,7 @@ namespace SchoolApp.Base.Controls.CardView
 
         public CardDetailsView(Card card)
         {
-            this.BackgroundColor = Color.White;
+            this.BackgroundColor = Colors.White;
 
             CustomLabel TitleLabel = new CustomLabel
             {
@@ -27,7 +25,7 @@ namespace SchoolApp.Base.Controls.CardView
             CustomMultiLineLabel DescriptionLabel = new CustomMultiLineLabel
             {
                 FormattedText = card.Description,
-                FontSizeSP = 12,
+                FontSize = 12,
                 TextColor = CardColor.LightTextColor,
                 Lines = 2
             };

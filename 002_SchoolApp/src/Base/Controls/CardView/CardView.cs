@@ -1,6 +1,4 @@
 using System;
-using Xamarin.Forms;
-using SchoolApp.Localization;
 
 namespace SchoolApp.Base.Controls.CardView
 {
@@ -81,7 +79,7 @@ namespace SchoolApp.Base.Controls.CardView
                     };
 
                 // The picture spans both content columns in row 0 and is cropped to fill it.
-                CardGrid.Children.Add(new Image
+                CardGrid.Add(new Image
                 {
                     VerticalOptions = LayoutOptions.FillAndExpand,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -92,7 +90,7 @@ namespace SchoolApp.Base.Controls.CardView
 
             // The colour stripe runs down column 0 through all three rows, including row 0 when
             // that row has zero height.
-            CardGrid.Children.Add(new BoxView
+            CardGrid.Add(new BoxView
             {
                 VerticalOptions = LayoutOptions.Fill,
                 HorizontalOptions = LayoutOptions.Fill,
@@ -100,11 +98,11 @@ namespace SchoolApp.Base.Controls.CardView
             }, 0, 1, 0, 3);
 
             // The details view and the right-hand title share columns 1 to 2 of row 1.
-            CardGrid.Children.Add(new CardDetailsView(card), 1, 3, 1, 2);
+            CardGrid.Add(new CardDetailsView(card), 1, 3, 1, 2);
 
             // Added after the details view so it draws on top of it, pinned to the end of the
             // cell.
-            CardGrid.Children.Add(new CustomLabel
+            CardGrid.Add(new CustomLabel
             {
                 Text = card.TitleRight,
                 HorizontalOptions = LayoutOptions.End,
@@ -113,7 +111,7 @@ namespace SchoolApp.Base.Controls.CardView
             }, 1, 3, 1, 2);
 
             // The status footer sits in column 1 of row 2.
-            CardGrid.Children.Add(new ContentView
+            CardGrid.Add(new ContentView
             {
                 BackgroundColor = CardColor.CardFooterBackgroundColor,
                 Content = new StackLayout
@@ -158,7 +156,7 @@ namespace SchoolApp.Base.Controls.CardView
 
             // The action footer sits in column 2 of row 2 and uses the card's colour for its text
             // and icon.
-            CardGrid.Children.Add(new ContentView
+            CardGrid.Add(new ContentView
             {
                 BackgroundColor = CardColor.CardFooterBackgroundColor,
                 Content = new StackLayout

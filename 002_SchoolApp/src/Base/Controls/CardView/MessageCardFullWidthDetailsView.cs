@@ -1,5 +1,3 @@
-using Xamarin.Forms;
-using SchoolApp.Localization;
 
 namespace SchoolApp.Base.Controls.CardView
 {
@@ -12,7 +10,7 @@ namespace SchoolApp.Base.Controls.CardView
 
         public MessageCardFullWidthDetailsView(MessageCard card)
         {
-            this.BackgroundColor = Color.White;
+            this.BackgroundColor = Colors.White;
 
             CustomLabel TitleLabel = new CustomLabel
             {

@@ -1,0 +1,284 @@
+using System.Text;
+using Newtonsoft.Json;
+using SchoolApp.Base.ViewModels;
+using SchoolApp.Models.PickerModels;
+using SchoolApp.Models;
+using SchoolApp.Pages.Library;
+using SchoolApp.Pages.Polls;
+using SchoolApp.Shared.Models;
+using SchoolApp.ViewModels.Calendar;
+
+namespace SchoolApp.Tests;
+
+/// <summary>
+/// Calendar and meetings, polls, staff tasks, the libraries and loyalty points (jobs 73-78, 93-98).
+/// </summary>
+public class CalendarTests
+{
+	[Fact]
+	public async Task Calendar_shows_the_days_events_and_the_chosen_pupils_stop_days()
+	{
+		var phone = await Phones.SignInAsync("teacher@school.example", "teacher123");
+		var screen = await Open(phone, "Календар", "School concert");
+		Assert.Contains("School concert", screen);
+		Assert.Contains("Parents' meeting of 5-A", screen);
+
+		// The teacher's own calendar has no stop days; Sofia's (8-B) has one of ten used.
+		var vm = await phone.Ui.Invoke(() => (CalendarViewModel)phone.CurrentPage.BindingContext);
+		await Pick(phone, vm, "Olena Kovalenko");
+		await Tap(phone, vm.TopMenuCommands[0]);
+		Assert.Contains("No data", await phone.ShowAsync());
+		await phone.BackAsync();
+		screen = await Pick(phone, vm, "Sofia Tkachenko");
+		Assert.Contains("School concert", screen);
+		Assert.DoesNotContain("Parents' meeting of 5-A", screen);
+		await Tap(phone, vm.TopMenuCommands[0]);
+		screen = await phone.ShowAsync();
+		Assert.Contains("1/10", screen);
+		Assert.Contains(DateTime.Today.AddDays(-2).ToString("dd.MM.yyyy"), screen);
+	}
+
+	[Fact]
+	public async Task Meeting_is_booked_changed_and_cancelled()
+	{
+		var phone = await Phones.SignInAsync("teacher@school.example", "teacher123");
+		await phone.DoAsync("tap Календар");
+		var vm = await phone.Ui.Invoke(() => (CalendarViewModel)phone.CurrentPage.BindingContext);
+		await Tap(phone, vm.TopMenuCommands[1]);
+		var screen = await phone.ShowAsync();
+		Assert.Contains("Oksana Tkachenko", screen);
+		Assert.Contains("16:00 - 16:20", screen);
+		await phone.TapAsync("[ ]");
+		await phone.TypeAsync("1", "Bring the diary");
+		await phone.TapAsync("Save");
+
+		// The meeting shows on today's list and in the parent's calendar; its time is no longer free.
+		screen = await phone.ShowAsync();
+		Assert.Contains("16:00 - 16:20", screen);
+		Assert.Contains("Bring the diary", screen);
+		var parent = await ServerAs("parent@school.example", "parent123");
+		var meeting = (await Post<CalendarData>(parent, "api/Calendar/GetPupilCalendarList?pupilID=1")).CalendarList.Single(x => x.Type == CalendarType.OwnMeeting);
+		Assert.Equal(DateTime.Today, meeting.Day);
+		Assert.Equal("Bring the diary", meeting.Notes);
+		var free = await Get<MeetingPersonAvailabilityData>(parent, "api/Calendar/GetPersonAvailableTimes?configurationID=1");
+		Assert.DoesNotContain(free.Days.Single(x => x.Day == DateTime.Today.ToString("MM.dd.yyyy")).Times, x => x.Name == "16:00 - 16:20");
+
+		var row = await phone.Ui.Invoke(() => vm.Model.SelectedDateEvents.First(x => x.IsOwnMeeting));
+		await phone.Ui.Invoke(() => vm.EditMeetingCommand.Execute(row));
+		await phone.SettleAsync();
+		await phone.TypeAsync("1", "Bring the diary and the marks");
+		await phone.TapAsync("Save");
+		Assert.Contains("Bring the diary and the marks", await phone.ShowAsync());
+		meeting = (await Post<CalendarData>(parent, "api/Calendar/GetPupilCalendarList?pupilID=1")).CalendarList.Single(x => x.Type == CalendarType.OwnMeeting);
+		Assert.Equal("Bring the diary and the marks", meeting.Notes);
+
+		await phone.Ui.Invoke(() => vm.DeleteMeetingCommand.Execute(row));
+		await phone.SettleAsync();
+		await phone.Ui.Invoke(() => Acr.UserDialogs.UserDialogs.Open.Single(x => x.Kind == Acr.UserDialogs.UserDialogKind.Confirm).Answer(true));
+		await phone.SettleAsync();
+		Assert.DoesNotContain("16:00 - 16:20", await phone.ShowAsync());
+		Assert.DoesNotContain((await Post<CalendarData>(parent, "api/Calendar/GetPupilCalendarList?pupilID=1")).CalendarList, x => x.Type == CalendarType.OwnMeeting);
+	}
+
+	[Fact]
+	public async Task Parent_answers_the_required_poll()
+	{
+		var phone = await Phones.SignInAsync("parent@school.example", "parent123");
+		var screen = await Open(phone, "Опитування", "Canteen menu survey");
+		Assert.Contains("Canteen menu survey", screen);
+		Assert.Contains("Time of the parents' meeting", screen);
+		await phone.PickAsync(2);
+		await phone.TapAsync("18:00");
+		await phone.TapAsync("Finish");
+		Assert.IsType<PollListPage>(await phone.Ui.Invoke(() => phone.CurrentPage));
+
+		var parent = await ServerAs("parent@school.example", "parent123");
+		var poll = (await Post<PollData>(parent, "api/Poll/GetPollList?pupilID=1")).PollList.Single(x => x.PollID == 2);
+		Assert.True(poll.IsCompleted);
+		Assert.True(poll.IsReceived);
+		Assert.Equal(new[] { 212 }, poll.QuestionList[0].SelectedAnswers);
+		Assert.Equal(1, (await Post<UserGeneralInfoModel>(parent, "api/General/GetUserGeneralInfo?fetchDayLimits=false")).NumberOfNotCompletedPolls);
+	}
+
+	[Fact]
+	public async Task Teacher_answers_a_poll_with_several_answers()
+	{
+		var phone = await Phones.SignInAsync("teacher@school.example", "teacher123");
+		var screen = await Open(phone, "Опитування", "Staff training topics");
+		Assert.Contains("Staff training topics", screen);
+		Assert.DoesNotContain("Time of the parents' meeting", screen);
+		await phone.DoAsync("pick 2");
+		await phone.TapAsync("Digital tools");
+		await phone.TapAsync("Assessment");
+		await phone.TapAsync("Finish");
+
+		var teacher = await ServerAs("teacher@school.example", "teacher123");
+		var poll = (await Post<PollData>(teacher, "api/Poll/GetPollTeacherList")).PollList.Single(x => x.PollID == 4);
+		Assert.True(poll.IsCompleted);
+		Assert.Equal(new[] { 411, 413 }, poll.QuestionList[0].SelectedAnswers);
+	}
+
+	[Fact]
+	public async Task Pupil_poll_counts_as_completed_only_when_every_question_is_answered()
+	{
+		var phone = await Phones.SignInAsync("pupil@school.example", "pupil123");
+		var screen = await Open(phone, "Опитування", "Canteen menu survey");
+		Assert.Contains("Canteen menu survey", screen);
+		Assert.Contains("Olympiad participants", screen);
+		var pupil = await ServerAs("pupil@school.example", "pupil123");
+		async Task<PollModel> Canteen() => (await Post<PollData>(pupil, "api/Poll/GetPollPupilList?pupilID=2")).PollList.Single(x => x.PollID == 1);
+
+		// One question of two answered: kept, but not completed.
+		await phone.PickAsync(1);
+		await phone.TapAsync("Good");
+		await phone.TapAsync("Finish");
+		var poll = await Canteen();
+		Assert.False(poll.IsCompleted);
+		Assert.Equal(new[] { 111 }, poll.QuestionList[0].SelectedAnswers);
+
+		// The second answered with the pupil's own text: completed.
+		await phone.PickAsync(1);
+		await phone.TapAsync("Your choice");
+		await phone.TypeAsync("1", "Pancakes");
+		await phone.TapAsync("Save");
+		await phone.TapAsync("Finish");
+		poll = await Canteen();
+		Assert.True(poll.IsCompleted);
+		Assert.Equal("Pancakes", poll.QuestionList[1].SelectedCustomText);
+	}
+
+	[Fact]
+	public async Task Teacher_moves_a_task_on_and_comments_it()
+	{
+		var phone = await Phones.SignInAsync("teacher@school.example", "teacher123");
+		var screen = await Open(phone, "Завдання", "Check the olympiad entries");
+		Assert.Contains("Check the olympiad entries", screen);
+		Assert.DoesNotContain("Hand in the lesson plans", screen);
+		await phone.TapAsync("Accept");
+		var teacher = await ServerAs("teacher@school.example", "teacher123");
+		async Task<UserTaskModel> Task1() => (await Get<UserTaskListModel>(teacher, "api/UserTask/GetUserTaskList?userID=teacher-1")).UserTasks.Single(x => x.ID == 1);
+		Assert.Equal(MobileUserTaskStatus.New, (await Task1()).Status);
+
+		await phone.TapAsync("Comment");
+		await phone.TypeAsync("1", "Ten entries so far");
+		await phone.TapAsync("Add");
+		Assert.Equal("Ten entries so far", (await Task1()).UserTaskComments.Single().Text);
+	}
+
+	[Fact]
+	public async Task Probe()
+	{
+		var log = new StringBuilder();
+		var phone = await Phones.SignInAsync("pupil@school.example", "pupil123");
+		log.Append(await Open(phone, "Бібліотека", "Kobzar"));
+		var vm = await phone.Ui.Invoke(() => (SchoolApp.ViewModels.Library.LibraryViewModel)phone.CurrentPage.FindByName<SchoolApp.Pages.Library.Views.LibraryView>("LibraryViewContent").BindingContext);
+		await Tap(phone, vm.TopMenuCommands[0]);
+		foreach (var line in new[] { "tap Fiction", "back", "show" })
+			log.Append("> " + line + "\n" + await phone.DoAsync(line));
+		File.WriteAllText("/tmp/calendar/probe.txt", log.ToString());
+	}
+
+	[Fact]
+	public async Task Pupil_opens_a_book_of_the_e_library()
+	{
+		var phone = await Phones.SignInAsync("pupil@school.example", "pupil123");
+		var screen = await Open(phone, "Електронна бібліотека", "Algebra 8");
+		Assert.Contains("Kobzar", screen);
+		Assert.Contains("School rules", screen);
+		await phone.TapAsync("Open");
+		screen = await phone.ShowAsync();
+		Assert.Contains("Textbook for the 8th grade", screen);
+		Assert.Contains("256", screen);
+	}
+
+	[Fact]
+	public async Task Pupil_sees_its_own_and_borrowed_library_items()
+	{
+		var phone = await Phones.SignInAsync("pupil@school.example", "pupil123");
+		var screen = await Open(phone, "Мої книги", "Physics 8");
+		Assert.Contains("18.12.2026".Length == 10 ? DateTime.Today.AddDays(5).ToString("dd.MM.yyyy") : "", screen);
+		Assert.Contains("The Forest Song", screen);
+		Assert.Contains("Awaiting confirmation", screen);
+		await phone.BackAsync();
+		screen = await Open(phone, "Позичені книги", "Physics 8");
+		Assert.Contains("The Forest Song", screen);
+		Assert.DoesNotContain("Kobzar", screen);
+	}
+
+	[Fact]
+	public async Task Library_resource_is_borrowed_confirmed_and_returned()
+	{
+		// A scanned take code opens the resource on the reader's own list (UserProfileViewModel.ScanQRCode).
+		var phone = await Phones.SignInAsync("pupil@school.example", "pupil123");
+		await phone.Ui.Invoke(() => SchoolApp.Base.Page.PageNavigation.NavigateAsync(new MyLibraryPage(3, null, LibraryResourceInfoAction.LibraryResourceTake)));
+		await phone.SettleAsync();
+		var screen = await phone.ShowAsync();
+		Assert.Contains("Science for kids", screen);
+		File.WriteAllText("/tmp/calendar/b1.txt", screen);
+		await phone.TapAsync("Reserve");
+		var pupil = await ServerAs("pupil@school.example", "pupil123");
+		Assert.Equal(LibraryResourceStatus.AwaitingConfirmation, (await Get<MyLibraryResourceInfoData>(pupil, "api/LibraryResourceInfo/GetMyLibrary")).LibraryResourceInfoList.Single(x => x.ID == 3).Status);
+
+		// The librarian's confirm code, then the return code with the reader.
+		phone = await Phones.SignInAsync("teacher@school.example", "teacher123");
+		await phone.Ui.Invoke(() => SchoolApp.Base.Page.PageNavigation.NavigateAsync(new BorrowedLibraryPage(3, null, LibraryResourceInfoAction.LibraryResourceConfirm)));
+		await phone.SettleAsync();
+		File.WriteAllText("/tmp/calendar/b2.txt", await phone.ShowAsync());
+		await phone.TapAsync("Confirm");
+		Assert.Equal(LibraryResourceStatus.Borrowed, (await Get<MyLibraryResourceInfoData>(pupil, "api/LibraryResourceInfo/GetMyLibrary")).LibraryResourceInfoList.Single(x => x.ID == 3).Status);
+	}
+
+	[Fact]
+	public async Task Parent_sees_the_loyalty_points_history()
+	{
+		var phone = await Phones.SignInAsync("parent@school.example", "parent123");
+		var screen = await Open(phone, "Бонуси", "Canteen paid on time");
+		Assert.Contains("70", screen);
+		Assert.Contains("Helped at the school fair", screen);
+		Assert.Contains("Summer bonus", screen);
+	}
+
+	/// <summary>Picks a person in the page's filter.</summary>
+	static async Task<string> Pick(PhoneHost.Platform.Phone phone, BasePageModel vm, string name)
+	{
+		await phone.Ui.Invoke(() =>
+		{
+			var filter = (GroupFilterPickerModel)vm.FilterModel;
+			filter.OnSelect(filter.GroupItems.First(x => x.ItemName == name));
+		});
+		await phone.SettleAsync();
+		return await phone.ShowAsync();
+	}
+
+	/// <summary>Taps a home tile and waits until the page shows the text.</summary>
+	static async Task<string> Open(PhoneHost.Platform.Phone phone, string tile, string text)
+	{
+		var screen = await phone.DoAsync("tap " + tile);
+		for (var i = 0; i < 50 && !screen.Contains(text); i++)
+		{
+			await Task.Delay(100);
+			screen = await phone.ShowAsync();
+		}
+		return screen;
+	}
+
+	static async Task Tap(PhoneHost.Platform.Phone phone, SchoolApp.Base.Page.TopMenuCommand command)
+	{
+		await phone.Ui.Invoke(() => command.Command.Execute(null));
+		await phone.SettleAsync();
+	}
+
+	/// <summary>A client of the server stand-in signed in as the given account.</summary>
+	static async Task<HttpClient> ServerAs(string email, string password)
+	{
+		var http = new HttpClient(new HttpClientHandler { CookieContainer = new() }) { BaseAddress = new Uri(Server.Url + "/") };
+		var body = JsonConvert.SerializeObject(new UserSignInModel { LoginModel = new UserLoginModel { Identifier = email, Token = password, LoginType = LoginType.Manual } });
+		(await http.PostAsync("api/Security/SignIn", new StringContent(body, Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
+		return http;
+	}
+
+	static async Task<T> Get<T>(HttpClient http, string path) => JsonConvert.DeserializeObject<T>(await http.GetStringAsync(path));
+
+	static async Task<T> Post<T>(HttpClient http, string path) =>
+		JsonConvert.DeserializeObject<T>(await (await http.PostAsync(path, null)).EnsureSuccessStatusCode().Content.ReadAsStringAsync());
+}

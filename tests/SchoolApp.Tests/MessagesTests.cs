@@ -1,0 +1,288 @@
+using System.Net;
+using System.Text;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using PhoneHost.Platform;
+using SchoolApp.Models;
+using SchoolApp.Pages.Chat;
+using SchoolApp.Pages.Messages;
+using SchoolApp.Pages.Teachers;
+using SchoolApp.ViewModels.Chat;
+using MessageType = SchoolApp.Shared.Models.MessageType;
+using SchoolApp.ViewModels.Messages;
+
+namespace SchoolApp.Tests;
+
+/// <summary>
+/// Messages (groups, a conversation, sending, editing, reactions), teachers and chat, from the home tiles.
+/// Seed (seed.messages.json): the parent writes in group 21 (for Maksym) with Olena Kovalenko (group 1).
+/// </summary>
+public class MessagesTests
+{
+	#region Helpers
+
+	/// <summary>A client signed in at the server stand-in as the given account (the server's view of the results).</summary>
+	static async Task<HttpClient> ServerAs(string email, string password)
+	{
+		var http = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(Server.Url) };
+		var body = JsonConvert.SerializeObject(new { LoginModel = new { Identifier = email, Token = password } });
+		(await http.PostAsync("api/Security/SignIn", new StringContent(body, Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
+		return http;
+	}
+
+	static async Task<JToken> GetAsync(HttpClient http, string address) => JToken.Parse(await http.GetStringAsync(address));
+
+	/// <summary>The teacher's side of the conversation with the parent's group for Maksym, newest first.</summary>
+	static async Task<JArray> TeacherThreadAsync() =>
+		(JArray)await GetAsync(await ServerAs("teacher@school.example", "teacher123"), "api/UserMessage/GetMessageGroupMessages?selectedMessageGroupID=1&senderMessageGroupID=21");
+
+	static async Task<T> OnPageAsync<T>(Phone phone) where T : class =>
+		await phone.Ui.Invoke(() => phone.CurrentPage.BindingContext as T);
+
+	static async Task RunAsync(Phone phone, Action action)
+	{
+		await phone.Ui.Invoke(action);
+		await phone.SettleAsync();
+	}
+
+	/// <summary>The parent opens Messages and the conversation with Olena Kovalenko.</summary>
+	static async Task<(Phone, MessageListViewModel)> OpenThreadAsync()
+	{
+		var phone = await Phones.SignInAsync("parent@school.example", "parent123");
+		await phone.TapAsync("Повідомлення");
+		Assert.Contains("1. Olena Kovalenko | Thank you, he will bring it tomorrow.", await phone.ShowAsync());
+		await phone.PickAsync(1);
+		Assert.IsType<MessageListPage>(await phone.Ui.Invoke(() => phone.CurrentPage));
+		return (phone, await OnPageAsync<MessageListViewModel>(phone));
+	}
+
+	/// <summary>The screen once it shows the text (a dialog opens after the work before it), or after five seconds.</summary>
+	static async Task<string> ShownAsync(Phone phone, string text)
+	{
+		var screen = await phone.ShowAsync();
+		for (var i = 0; i < 50 && !screen.Contains(text); i++)
+		{
+			await Task.Delay(100);
+			screen = await phone.ShowAsync();
+		}
+		return screen;
+	}
+
+	/// <summary>Presses OK on the open confirmation (Acr.UserDialogs).</summary>
+	static async Task ConfirmAsync(Phone phone)
+	{
+		Acr.UserDialogs.UserDialogs.Open.Single(x => x.Kind == Acr.UserDialogs.UserDialogKind.Confirm).Answer(true);
+		await phone.SettleAsync();
+	}
+
+	static string DataFolder(Phone phone, string name) => Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(phone.Device.AppDataDirectory), name)).FullName;
+
+	#endregion
+
+	[Fact]
+	public async Task Parent_reads_a_message_group_and_replies()
+	{
+		var (phone, vm) = await OpenThreadAsync();
+		var screen = await phone.ShowAsync();
+		Assert.Contains("Maksym did not hand in his mathematics homework.", screen);
+
+		await RunAsync(phone, () => vm.ReplyMessageCommand.Execute(vm.Messages.Single(x => x.Id == 1)));
+		await phone.TypeAsync("1", "He has done it now.");
+		await RunAsync(phone, () => vm.SendMessageCommand.Execute(null));
+
+		Assert.Contains("He has done it now.", await phone.ShowAsync());
+		var sent = (await TeacherThreadAsync()).First();
+		Assert.Equal("He has done it now.", (string)sent["Message"]);
+		Assert.True((bool)sent["IsReceived"]);
+		Assert.Equal(1, (int)sent["ReplyMessage"]["ID"]);
+		// Opening the conversation read the teacher's message: only the English teacher's is unread.
+		var info = await (await ServerAs("parent@school.example", "parent123")).PostAsync("api/General/GetUserGeneralInfo?fetchDayLimits=false", null);
+		Assert.Equal(1, (int)JToken.Parse(await info.Content.ReadAsStringAsync())["NumberOfUnreadMessages"]);
+	}
+
+	[Fact]
+	public async Task Parent_sends_a_photo_a_video_and_a_file()
+	{
+		var (phone, vm) = await OpenThreadAsync();
+		var photo = new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 };
+		File.WriteAllBytes(Path.Combine(DataFolder(phone, "Pictures"), "board.png"), photo);
+		File.WriteAllBytes(Path.Combine(DataFolder(phone, "Movies"), "experiment.mp4"), new byte[] { 0, 0, 0, 0x18, 0x66, 0x74, 0x79, 0x70 });
+		File.WriteAllText(Path.Combine(DataFolder(phone, "Documents"), "homework.pdf"), "%PDF-1.4 homework");
+
+		await RunAsync(phone, () => vm.SendPhotoCommand.Execute(null));
+		await RunAsync(phone, () => vm.SendVideoCommand.Execute(null));
+		await RunAsync(phone, () => vm.SendFileCommand.Execute(null));
+
+		Assert.Equal(new[] { MessageType.Photo, MessageType.Video, MessageType.File }, vm.Messages.TakeLast(3).Select(x => x.MessageType));
+		var thread = await TeacherThreadAsync();
+		Assert.Equal(new[] { 3, 2, 1 }, thread.Take(3).Select(x => (int)x["MessageType"]));
+		var file = thread[0]["Files"][0];
+		Assert.Equal("homework.pdf", (string)file["Name"]);
+		// The uploads are served back at the addresses the app was given.
+		using var http = new HttpClient();
+		Assert.Equal("%PDF-1.4 homework", await http.GetStringAsync((string)file["StorageURL"]));
+		Assert.Equal(photo, await http.GetByteArrayAsync((string)thread[2]["Files"][0]["StorageURL"]));
+	}
+
+	[Fact]
+	public async Task Parent_edits_reacts_to_and_deletes_messages()
+	{
+		var (phone, vm) = await OpenThreadAsync();
+
+		await RunAsync(phone, () => vm.EditMessageCommand.Execute(vm.Messages.Single(x => x.Id == 2)));
+		Assert.True(vm.IsEditingMode);
+		await phone.TypeAsync("1", "Thank you, he will bring it on Monday.");
+		await RunAsync(phone, () => vm.SendMessageCommand.Execute(null));
+		Assert.Contains("Thank you, he will bring it on Monday.", await phone.ShowAsync());
+		Assert.Equal("Thank you, he will bring it on Monday.", (string)(await TeacherThreadAsync()).Single(x => (int)x["ID"] == 2)["Message"]);
+
+		// A reaction; the same one again takes it back, another one replaces it.
+		await RunAsync(phone, () => vm.ReactToMessageCommand.Execute(new MessageReaction { MessageID = 1, ReactionID = 2 }));
+		var reacted = vm.Messages.Single(x => x.Id == 1);
+		Assert.Equal("❤️", Assert.Single(reacted.VisibleReactions).Name);
+		await RunAsync(phone, () => vm.ReactToMessageCommand.Execute(new MessageReaction { MessageID = 1, ReactionID = 2 }));
+		Assert.Empty(reacted.VisibleReactions);
+		await RunAsync(phone, () => vm.ReactToMessageCommand.Execute(new MessageReaction { MessageID = 1, ReactionID = 1 }));
+		await RunAsync(phone, () => vm.ReactToMessageCommand.Execute(new MessageReaction { MessageID = 1, ReactionID = 3 }));
+		Assert.Equal("😂", Assert.Single(reacted.VisibleReactions).Name);
+
+		await RunAsync(phone, () => vm.DeleteMessageCommand.Execute(vm.Messages.Single(x => x.Id == 2)));
+		await ConfirmAsync(phone);
+		Assert.DoesNotContain(vm.Messages, x => x.Id == 2);
+
+		var thread = await TeacherThreadAsync();
+		Assert.True((bool)thread.Single(x => (int)x["ID"] == 2)["IsRemoved"]);
+		var reactions = thread.Single(x => (int)x["ID"] == 1)["Reactions"];
+		Assert.Equal(new[] { "Oksana Tkachenko" }, reactions.Single(x => (string)x["ReactionName"] == "😂")["SelectedUsers"].Values<string>());
+		Assert.Empty(reactions.Single(x => (string)x["ReactionName"] == "❤️")["SelectedUsers"]);
+	}
+
+	[Fact]
+	public async Task Parent_sees_the_teachers_opens_a_profile_and_messages_a_teacher()
+	{
+		var phone = await Phones.SignInAsync("parent@school.example", "parent123");
+		await phone.TapAsync("Вчителі");
+		var screen = await phone.ShowAsync();
+		// Maksym's class 5-A: its class teacher and the English teacher.
+		Assert.Contains("Olena Kovalenko", screen);
+		Assert.Contains("Iryna Bondar", screen);
+		Assert.DoesNotContain("Andrii Melnyk", screen);
+
+		await phone.TapAsync("Teacher profile");
+		Assert.IsType<TeacherProfilePage>(await phone.Ui.Invoke(() => phone.CurrentPage));
+		screen = await phone.ShowAsync();
+		Assert.Contains("Olena Kovalenko", screen);
+		Assert.Contains("Mathematics, Physics", screen);
+		await phone.BackAsync();
+
+		await phone.TapAsync("Message");
+		Assert.IsType<MessageListPage>(await phone.Ui.Invoke(() => phone.CurrentPage));
+		Assert.Contains("Maksym did not hand in his mathematics homework.", await phone.ShowAsync());
+		var vm = await OnPageAsync<MessageListViewModel>(phone);
+		await phone.TypeAsync("1", "Can we meet on Thursday?");
+		await RunAsync(phone, () => vm.SendMessageCommand.Execute(null));
+		Assert.Equal("Can we meet on Thursday?", (string)(await TeacherThreadAsync()).First()["Message"]);
+	}
+
+	[Fact]
+	public async Task Parent_reads_a_chat_and_writes_edits_reacts_and_deletes_in_it()
+	{
+		var phone = await Phones.SignInAsync("parent@school.example", "parent123");
+		await phone.TapAsync("Чат");
+		Assert.Contains("5-A parents", await phone.ShowAsync());
+		await phone.PickAsync(1);
+		Assert.IsType<ChatPage>(await phone.Ui.Invoke(() => phone.CurrentPage));
+		Assert.Contains("The meeting is on Friday at 18:00.", await phone.ShowAsync());
+		var vm = await OnPageAsync<ChatViewModel>(phone);
+
+		// The members, from the page's top menu.
+		await RunAsync(phone, () => vm.TopMenuCommands[0].Command.Execute(null));
+		Assert.IsType<ChatMembersPopupPage>(await phone.Ui.Invoke(() => phone.CurrentPage));
+		Assert.Contains("Olena Kovalenko", await phone.ShowAsync());
+		await phone.BackAsync();
+
+		await phone.TypeAsync("1", "We will come.");
+		await RunAsync(phone, () => vm.SendMessageCommand.Execute(null));
+		Assert.Contains("We will come.", await phone.ShowAsync());
+		var sent = vm.Messages.Last();
+		await RunAsync(phone, () => vm.EditMessageCommand.Execute(sent));
+		await phone.TypeAsync("1", "We will both come.");
+		await RunAsync(phone, () => vm.SendMessageCommand.Execute(null));
+		await RunAsync(phone, () => vm.ReactToMessageCommand.Execute(new ChatReaction { MessageID = 1, ReactionID = 1 }));
+		File.WriteAllText(Path.Combine(DataFolder(phone, "Documents"), "agenda.pdf"), "%PDF-1.4 agenda");
+		await RunAsync(phone, () => vm.SendFileCommand.Execute(null));
+		Assert.Equal("👍", Assert.Single(vm.Messages.Single(x => x.Id == 1).VisibleReactions).Name);
+
+		var teacher = await ServerAs("teacher@school.example", "teacher123");
+		var chat = (JArray)await GetAsync(teacher, "api/ChatMessage/GetChatMessages?selectedChatID=1");
+		Assert.Equal("agenda.pdf", (string)chat[0]["Files"][0]["Name"]);
+		Assert.Equal("We will both come.", (string)chat[1]["Message"]);
+		Assert.Equal("Oksana Tkachenko", (string)chat[1]["UserFullName"]);
+		Assert.Equal(new[] { "Oksana Tkachenko" }, chat.Single(x => (int)x["ID"] == 1)["Reactions"].Single(x => (int)x["ReactionID"] == 1)["SelectedUsers"].Values<string>());
+		// Reading the chat marked the teacher's message as seen.
+		Assert.Equal(0, (int)(await GetAsync(await ServerAs("parent@school.example", "parent123"), "api/ChatMessage/GetChatList"))["ChatModels"].Count(x => (bool)x["IsReceived"] && (int)x["MessageStatus"] != 2));
+
+		await RunAsync(phone, () => vm.DeleteMessageCommand.Execute(sent));
+		await ConfirmAsync(phone);
+		Assert.DoesNotContain(sent, vm.Messages);
+		chat = (JArray)await GetAsync(teacher, "api/ChatMessage/GetChatMessages?selectedChatID=1");
+		Assert.True((bool)chat[1]["IsRemoved"]);
+	}
+
+	[Fact]
+	public async Task Parent_switches_between_message_groups_and_starts_a_conversation()
+	{
+		var phone = await Phones.SignInAsync("parent@school.example", "parent123");
+		await phone.TapAsync("Повідомлення");
+		// The parent writes for each child from its own group; Sofia's has the English teacher's message.
+		await phone.TapAsync("Oksana Tkachenko (Maksym Tkachenko)");
+		await phone.PickAsync(2);
+		var screen = await phone.ShowAsync();
+		Assert.Contains("1. Iryna Bondar | Sofia's English essay was the best in the class.", screen);
+		Assert.DoesNotContain("Thank you, he will bring it tomorrow.", screen);
+
+		// A new message: the addressees are the teachers of Sofia's class 8-B.
+		var list = await OnPageAsync<MessageMainListViewModel>(phone);
+		await RunAsync(phone, () => list.TopMenuCommands[0].Command.Execute(null));
+		screen = await phone.ShowAsync();
+		Assert.Contains("Andrii Melnyk", screen);
+		Assert.Contains("Olena Kovalenko", screen);
+		Assert.Contains("2. [A] | [Andrii Melnyk]", screen);
+		Assert.DoesNotContain("Maksym", screen);
+		await phone.PickAsync(2);
+		var vm = await OnPageAsync<MessageListViewModel>(phone);
+		Assert.Empty(vm.Messages);
+		await phone.TypeAsync("1", "Sofia will miss Friday's lesson.");
+		await RunAsync(phone, () => vm.SendMessageCommand.Execute(null));
+
+		var parent = await ServerAs("parent@school.example", "parent123");
+		var thread = (JArray)await GetAsync(parent, "api/UserMessage/GetMessageGroupMessages?selectedMessageGroupID=22&senderMessageGroupID=2");
+		Assert.Equal("Sofia will miss Friday's lesson.", (string)Assert.Single(thread)["Message"]);
+	}
+
+	[Fact]
+	public async Task Empty_texts_and_too_big_videos_and_files_are_not_sent()
+	{
+		var (phone, vm) = await OpenThreadAsync();
+		var count = vm.Messages.Count;
+
+		await phone.TypeAsync("1", "   ");
+		await RunAsync(phone, () => vm.SendMessageCommand.Execute(null));
+
+		// The school allows videos up to 50 MB (MaxVideoSizeMb); files may have 50 MB.
+		using (var video = File.Create(Path.Combine(DataFolder(phone, "Movies"), "long.mp4")))
+			video.SetLength(51L * 1048576);
+		await RunAsync(phone, () => vm.SendVideoCommand.Execute(null));
+		Assert.Contains("Upload error", await ShownAsync(phone, "Upload error"));
+		await phone.TapAsync("OK");
+
+		using (var file = File.Create(Path.Combine(DataFolder(phone, "Documents"), "scan.pdf")))
+			file.SetLength(51L * 1048576);
+		await RunAsync(phone, () => vm.SendFileCommand.Execute(null));
+		Assert.Contains("Upload error", await ShownAsync(phone, "Upload error"));
+		await phone.TapAsync("OK");
+
+		Assert.Equal(count, vm.Messages.Count);
+		Assert.Equal(2, (await TeacherThreadAsync()).Count);
+	}
+}
