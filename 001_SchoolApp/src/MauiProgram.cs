@@ -236,6 +236,7 @@ public static class MauiProgram
 		mauiAppBuilder.Services.AddTransient<PupilTestListViewModel>();
 		mauiAppBuilder.Services.AddTransient<PupilCourseListViewModel>();
 		mauiAppBuilder.Services.AddTransient<SchoolApp.ViewModels.Workshops.WorkshopClassViewModel>();
+		mauiAppBuilder.Services.AddTransient<SchoolApp.ViewModels.Workshops.WorkshopTimeTableViewModel>();
 		mauiAppBuilder.Services.AddTransient<UserNotificationViewModel>();
 		mauiAppBuilder.Services.AddTransient<NotificationMessagesViewModel>();
 		mauiAppBuilder.Services.AddTransient<PupilPaymentBalanceViewModel>();
@@ -305,6 +306,7 @@ public static class MauiProgram
 		mauiAppBuilder.Services.AddTransient<PupilTestListPage>();
 		mauiAppBuilder.Services.AddTransient<PupilCourseListPage>();
 		mauiAppBuilder.Services.AddTransient<SchoolApp.Pages.Workshops.WorkshopClassPage>();
+		mauiAppBuilder.Services.AddTransient<SchoolApp.Pages.Workshops.WorkshopTimeTablePage>();
 		mauiAppBuilder.Services.AddTransient<UserNotificationPage>();
 		mauiAppBuilder.Services.AddTransient<NotificationMessagesPage>();
 		mauiAppBuilder.Services.AddTransient<PupilPaymentBalancePage>();

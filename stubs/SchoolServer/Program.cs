@@ -104,6 +104,7 @@ UserModel UserData(UserRecord user, int? locationID)
         Locations = store.School.Locations,
         LocationID = locationID ?? user.LocationID,
         AppModel = role?.AppModel,
+        Photo = store.Photos.GetValueOrDefault(user.UserType == UserGroupType.Pupil ? "pupil:" + user.PersonID : "user:" + user.ID),
     };
 }
 

@@ -1,12 +1,14 @@
 using System.Text;
 using Newtonsoft.Json;
 using SchoolApp.Base.ViewModels;
-using SchoolApp.Models.PickerModels;
 using SchoolApp.Models;
+using SchoolApp.Models.PickerModels;
 using SchoolApp.Pages.Library;
+using SchoolApp.Pages.Library.Views;
 using SchoolApp.Pages.Polls;
 using SchoolApp.Shared.Models;
 using SchoolApp.ViewModels.Calendar;
+using SchoolApp.ViewModels.Library;
 
 namespace SchoolApp.Tests;
 
@@ -42,7 +44,7 @@ public class CalendarTests
 	public async Task Meeting_is_booked_changed_and_cancelled()
 	{
 		var phone = await Phones.SignInAsync("teacher@school.example", "teacher123");
-		await phone.DoAsync("tap Календар");
+		await Open(phone, "Календар", "School concert");
 		var vm = await phone.Ui.Invoke(() => (CalendarViewModel)phone.CurrentPage.BindingContext);
 		await Tap(phone, vm.TopMenuCommands[1]);
 		var screen = await phone.ShowAsync();
@@ -68,7 +70,7 @@ public class CalendarTests
 		await phone.SettleAsync();
 		await phone.TypeAsync("1", "Bring the diary and the marks");
 		await phone.TapAsync("Save");
-		Assert.Contains("Bring the diary and the marks", await phone.ShowAsync());
+		Assert.Equal("Bring the diary and the marks", await phone.Ui.Invoke(() => row.Notes));
 		meeting = (await Post<CalendarData>(parent, "api/Calendar/GetPupilCalendarList?pupilID=1")).CalendarList.Single(x => x.Type == CalendarType.OwnMeeting);
 		Assert.Equal("Bring the diary and the marks", meeting.Notes);
 
@@ -166,16 +168,55 @@ public class CalendarTests
 	}
 
 	[Fact]
-	public async Task Probe()
+	public async Task Teacher_works_on_a_task_it_gave_a_pupil_and_an_empty_comment_is_not_sent()
 	{
-		var log = new StringBuilder();
+		var phone = await Phones.SignInAsync("teacher@school.example", "teacher123");
+		await Open(phone, "Завдання", "Check the olympiad entries");
+		var vm = await phone.Ui.Invoke(() => (SchoolApp.ViewModels.UserTasks.UserTaskListViewModel)phone.CurrentPage.BindingContext);
+		var screen = await Pick(phone, vm, "Sofia Tkachenko");
+		Assert.Contains("Prepare the olympiad presentation", screen);
+		Assert.DoesNotContain("Check the olympiad entries", screen);
+
+		var pupil = await ServerAs("pupil@school.example", "pupil123");
+		async Task<List<UserTaskModel>> Tasks() => (await Get<UserTaskListModel>(pupil, "api/UserTask/GetUserTaskList?userID=pupil-2")).UserTasks;
+		await phone.TapAsync("Comment");
+		await phone.TapAsync("Add");
+		Assert.IsType<SchoolApp.Pages.UserTasks.Popups.CommentPopupPage>(await phone.Ui.Invoke(() => phone.CurrentPage));
+		Assert.Empty((await Tasks()).Single().UserTaskComments);
+		await phone.BackAsync();
+
+		// Accepted, begun, finished: a finished task leaves the list.
+		async Task Act() => await phone.TapAsync(await phone.Ui.Invoke(() => vm.UserTasks.Single().StatusActionText));
+		await Act();
+		await Act();
+		Assert.Equal(MobileUserTaskStatus.InProcess, (await Tasks()).Single().Status);
+		await Act();
+		Assert.DoesNotContain("Prepare the olympiad presentation", await Until(phone, screen => !screen.Contains("Prepare the olympiad presentation")));
+		Assert.Empty(await Tasks());
+	}
+
+	[Fact]
+	public async Task Library_catalogue_is_filtered_by_category_and_type()
+	{
 		var phone = await Phones.SignInAsync("pupil@school.example", "pupil123");
-		log.Append(await Open(phone, "Бібліотека", "Kobzar"));
-		var vm = await phone.Ui.Invoke(() => (SchoolApp.ViewModels.Library.LibraryViewModel)phone.CurrentPage.FindByName<SchoolApp.Pages.Library.Views.LibraryView>("LibraryViewContent").BindingContext);
+		var screen = await Open(phone, "Бібліотека", "Kobzar");
+		Assert.Contains("Physics 8", screen);
+		Assert.Contains("Science for kids", screen);
+		Assert.Contains("The Forest Song", screen);
+		var vm = await phone.Ui.Invoke(() => (LibraryViewModel)phone.CurrentPage.FindByName<LibraryView>("LibraryViewContent").BindingContext);
 		await Tap(phone, vm.TopMenuCommands[0]);
-		foreach (var line in new[] { "tap Fiction", "back", "show" })
-			log.Append("> " + line + "\n" + await phone.DoAsync(line));
-		File.WriteAllText("/tmp/calendar/probe.txt", log.ToString());
+		async Task<string> Choose(string chip)
+		{
+			await phone.TapAsync(chip);
+			return await phone.Ui.Invoke(() => string.Join(", ", vm.Items.Select(x => x.Name)));
+		}
+
+		Assert.Equal("Kobzar, The Forest Song", await Choose("Fiction"));
+		Assert.Equal("Science for kids", await Choose("Without category"));
+		Assert.Equal("", await Choose("Book"));
+		await Choose("All");
+		Assert.Equal("Physics 8", await Choose("Textbooks"));
+		Assert.Equal("Kobzar, Physics 8, The Forest Song", await Choose("All"));
 	}
 
 	[Fact]
@@ -196,7 +237,7 @@ public class CalendarTests
 	{
 		var phone = await Phones.SignInAsync("pupil@school.example", "pupil123");
 		var screen = await Open(phone, "Мої книги", "Physics 8");
-		Assert.Contains("18.12.2026".Length == 10 ? DateTime.Today.AddDays(5).ToString("dd.MM.yyyy") : "", screen);
+		Assert.Contains(DateTime.Today.AddDays(5).ToString("dd.MM.yyyy"), screen);
 		Assert.Contains("The Forest Song", screen);
 		Assert.Contains("Awaiting confirmation", screen);
 		await phone.BackAsync();
@@ -206,26 +247,38 @@ public class CalendarTests
 	}
 
 	[Fact]
-	public async Task Library_resource_is_borrowed_confirmed_and_returned()
+	public async Task Library_resource_is_reserved_confirmed_and_returned()
 	{
-		// A scanned take code opens the resource on the reader's own list (UserProfileViewModel.ScanQRCode).
+		// The codes a scan opens (UserProfileViewModel.ScanQRCode): take, confirm and return of a resource.
 		var phone = await Phones.SignInAsync("pupil@school.example", "pupil123");
-		await phone.Ui.Invoke(() => SchoolApp.Base.Page.PageNavigation.NavigateAsync(new MyLibraryPage(3, null, LibraryResourceInfoAction.LibraryResourceTake)));
-		await phone.SettleAsync();
-		var screen = await phone.ShowAsync();
-		Assert.Contains("Science for kids", screen);
-		File.WriteAllText("/tmp/calendar/b1.txt", screen);
-		await phone.TapAsync("Reserve");
 		var pupil = await ServerAs("pupil@school.example", "pupil123");
-		Assert.Equal(LibraryResourceStatus.AwaitingConfirmation, (await Get<MyLibraryResourceInfoData>(pupil, "api/LibraryResourceInfo/GetMyLibrary")).LibraryResourceInfoList.Single(x => x.ID == 3).Status);
+		async Task<MyLibraryResourceInfoModel> Mine(int id) => (await Get<MyLibraryResourceInfoData>(pupil, "api/LibraryResourceInfo/GetMyLibrary")).LibraryResourceInfoList.SingleOrDefault(x => x.ID == id);
+		async Task Scan(Func<Microsoft.Maui.Controls.Page> page, string button)
+		{
+			await phone.Ui.Invoke(() => SchoolApp.Base.Page.PageNavigation.NavigateAsync(page()));
+			await phone.SettleAsync();
+			Assert.Contains("Science for kids", await phone.ShowAsync());
+			Assert.Null(await phone.TapAsync(button));
+		}
 
-		// The librarian's confirm code, then the return code with the reader.
-		phone = await Phones.SignInAsync("teacher@school.example", "teacher123");
-		await phone.Ui.Invoke(() => SchoolApp.Base.Page.PageNavigation.NavigateAsync(new BorrowedLibraryPage(3, null, LibraryResourceInfoAction.LibraryResourceConfirm)));
+		await Scan(() => new MyLibraryPage(3, null, LibraryResourceInfoAction.LibraryResourceTake), "Reserve");
+		Assert.Equal(LibraryResourceStatus.AwaitingConfirmation, (await Mine(3)).Status);
+		await Scan(() => new BorrowedLibraryPage(3, null, LibraryResourceInfoAction.LibraryResourceConfirm), "Agree");
+		Assert.Equal(LibraryResourceStatus.Borrowed, (await Mine(3)).Status);
+		await Scan(() => new MyLibraryPage(3, null, LibraryResourceInfoAction.LibraryResourceReturn), "Return");
+		Assert.Null(await Mine(3));
+	}
+
+	[Fact]
+	public async Task Library_refuses_a_resource_with_no_copy_left()
+	{
+		var phone = await Phones.SignInAsync("pupil@school.example", "pupil123");
+		await phone.Ui.Invoke(() => SchoolApp.Base.Page.PageNavigation.NavigateAsync(new MyLibraryPage(2, null, LibraryResourceInfoAction.LibraryResourceTake)));
 		await phone.SettleAsync();
-		File.WriteAllText("/tmp/calendar/b2.txt", await phone.ShowAsync());
-		await phone.TapAsync("Confirm");
-		Assert.Equal(LibraryResourceStatus.Borrowed, (await Get<MyLibraryResourceInfoData>(pupil, "api/LibraryResourceInfo/GetMyLibrary")).LibraryResourceInfoList.Single(x => x.ID == 3).Status);
+		await phone.TapAsync("Reserve");
+		Assert.Contains("No copy of this resource is available.", await phone.ShowAsync());
+		var pupil = await ServerAs("pupil@school.example", "pupil123");
+		Assert.Single((await Get<MyLibraryResourceInfoData>(pupil, "api/LibraryResourceInfo/GetMyLibrary")).LibraryResourceInfoList, x => x.ID == 2);
 	}
 
 	[Fact]
@@ -243,8 +296,13 @@ public class CalendarTests
 	{
 		await phone.Ui.Invoke(() =>
 		{
-			var filter = (GroupFilterPickerModel)vm.FilterModel;
-			filter.OnSelect(filter.GroupItems.First(x => x.ItemName == name));
+			if (vm.FilterModel is ItemFilterPickerModel items)
+				items.OnSelect(items.Items.First(x => x.ItemName == name));
+			else
+			{
+				var groups = (GroupFilterPickerModel)vm.FilterModel;
+				groups.OnSelect(groups.GroupItems.First(x => x.ItemName == name));
+			}
 		});
 		await phone.SettleAsync();
 		return await phone.ShowAsync();
@@ -253,8 +311,15 @@ public class CalendarTests
 	/// <summary>Taps a home tile and waits until the page shows the text.</summary>
 	static async Task<string> Open(PhoneHost.Platform.Phone phone, string tile, string text)
 	{
-		var screen = await phone.DoAsync("tap " + tile);
-		for (var i = 0; i < 50 && !screen.Contains(text); i++)
+		await phone.TapAsync(tile);
+		return await Until(phone, screen => screen.Contains(text));
+	}
+
+	/// <summary>The screen once it shows what is awaited (the list's second load may come a little later), or after five seconds.</summary>
+	static async Task<string> Until(PhoneHost.Platform.Phone phone, Func<string, bool> shown)
+	{
+		var screen = await phone.ShowAsync();
+		for (var i = 0; i < 50 && !shown(screen); i++)
 		{
 			await Task.Delay(100);
 			screen = await phone.ShowAsync();

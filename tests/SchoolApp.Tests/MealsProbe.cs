@@ -1,4 +1,3 @@
-using System.Reflection;
 namespace SchoolApp.Tests;
 public class MealsProbe
 {
@@ -6,19 +5,14 @@ public class MealsProbe
 	public async Task Probe()
 	{
 		var phone = await Phones.SignInAsync("parent@school.example", "parent123");
-		foreach (var line in new[] { "tap Харчування", "tap Oksana Tkachenko", "pick 1" })
-			await phone.DoAsync(line);
-		var nav = typeof(SchoolApp.Base.Page.PageNavigation).GetField("_isNavigating", BindingFlags.NonPublic | BindingFlags.Static);
-		Console.WriteLine("isNavigating " + nav.GetValue(null));
-		await phone.Ui.Invoke(() =>
-		{
-			var vm = (SchoolApp.ViewModels.Meals.MenuPupilOverviewViewModel)phone.CurrentPage.BindingContext;
-			var sf = typeof(SchoolApp.Base.ViewModels.BasePupilPageModel).GetField("SelectedFilter", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vm) as SchoolApp.Synchronization.SelectedFilter;
-			Console.WriteLine("filter " + sf.SelectedType + " " + sf.SelectedID + " items " + vm.Items.Count);
-			vm.SelectedItem = vm.Items[0];
-		});
+		await phone.DoAsync("tap Гаманець");
 		await phone.SettleAsync();
-		Console.WriteLine(string.Join(",", phone.Shown.Select(x => x.GetType().Name)));
-		Console.WriteLine(await phone.ShowAsync());
+		var vm = await phone.Ui.Invoke(() => ((SchoolApp.Pages.AppMain.MainPage)phone.CurrentPage).GetCurrentView().BindingContext as SchoolApp.ViewModels.PupilPayment.PupilPaymentViewModel);
+		Console.WriteLine("items " + vm.Items?.Count);
+		var t = phone.Ui.Invoke(() => { try { vm.ShowAllPayments = true; } catch (Exception e) { Console.WriteLine("EXC " + e); } Console.WriteLine("C set"); });
+		Console.WriteLine("D " + (await Task.WhenAny(t, Task.Delay(3000)) == t));
+		var th = (Thread)typeof(PhoneHost.Platform.UiThread).GetField("_thread", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(phone.Ui);
+		th.Interrupt();
+		Console.WriteLine("E " + (await Task.WhenAny(t, Task.Delay(3000)) == t));
 	}
 }

@@ -71,7 +71,7 @@ public class MessagesTests
 	/// <summary>Presses OK on the open confirmation (Acr.UserDialogs).</summary>
 	static async Task ConfirmAsync(Phone phone)
 	{
-		Acr.UserDialogs.UserDialogs.Open.Single(x => x.Kind == Acr.UserDialogs.UserDialogKind.Confirm).Answer(true);
+		Acr.UserDialogs.UserDialogs.Open.Last(x => x.Kind == Acr.UserDialogs.UserDialogKind.Confirm).Answer(true);
 		await phone.SettleAsync();
 	}
 
@@ -182,6 +182,13 @@ public class MessagesTests
 		await phone.TypeAsync("1", "Can we meet on Thursday?");
 		await RunAsync(phone, () => vm.SendMessageCommand.Execute(null));
 		Assert.Equal("Can we meet on Thursday?", (string)(await TeacherThreadAsync()).First()["Message"]);
+
+		// Only parents and pupils message teachers from this list.
+		phone = await Phones.SignInAsync("teacher@school.example", "teacher123");
+		await phone.TapAsync("Вчителі");
+		screen = await phone.ShowAsync();
+		Assert.Contains("[Teacher profile]", screen);
+		Assert.DoesNotContain("[Message]", screen);
 	}
 
 	[Fact]
@@ -284,5 +291,30 @@ public class MessagesTests
 
 		Assert.Equal(count, vm.Messages.Count);
 		Assert.Equal(2, (await TeacherThreadAsync()).Count);
+	}
+
+	[Fact]
+	public async Task A_long_conversation_loads_older_messages_a_page_at_a_time()
+	{
+		var phone = await Phones.SignInAsync("parent@school.example", "parent123");
+		var teacher = await ServerAs("teacher@school.example", "teacher123");
+		for (var i = 1; i <= 20; i++)
+		{
+			var body = JsonConvert.SerializeObject(new { Message = "Note " + i, MessageGroupFromID = 1, MessageGroupoToID = 21 });
+			(await teacher.PostAsync("api/UserMessage/SendMessage", new StringContent(body, Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
+		}
+		await phone.TapAsync("Повідомлення");
+		Assert.Contains("1. Olena Kovalenko | Note 20", await phone.ShowAsync());
+		await phone.PickAsync(1);
+		var vm = await OnPageAsync<MessageListViewModel>(phone);
+
+		// The newest 20 first; the two seeded messages come with the next page.
+		Assert.Equal(20, vm.Messages.Count);
+		Assert.True(vm.HasMoreMessages);
+		await phone.Ui.Invoke(vm.GetModeItems);
+		await phone.SettleAsync();
+		Assert.Equal(22, vm.Messages.Count);
+		Assert.Equal(1, vm.Messages[0].Id);
+		Assert.False(vm.HasMoreMessages);
 	}
 }

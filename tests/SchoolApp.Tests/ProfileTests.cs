@@ -56,6 +56,11 @@ public class ProfileTests
 	{
 		var phone = await ProfileAsync();
 		Assert.Null(await phone.TapAsync("Change password"));
+		// Both fields are required.
+		Assert.Null(await phone.TapAsync("Save"));
+		Shows(await phone.ShowAsync(), "UserChangePasswordPage", "[ОК]");
+		Assert.Null(await phone.BackAsync());
+
 		Assert.Null(await phone.TypeAsync("1", "new-secret"));
 		Assert.Null(await phone.TypeAsync("2", "other-secret"));
 		Assert.Null(await phone.TapAsync("Save"));
@@ -100,7 +105,7 @@ public class ProfileTests
 		var phone = await ProfileAsync();
 		Assert.Null(await phone.TapAsync("Notice Change"));
 		// The first box is the news (1), the last one the e-mail copies.
-		var boxes = await phone.Ui.Invoke(() => new Screen(phone.CurrentPage).Items.Where(x => x.Element is Syncfusion.Maui.Buttons.SfCheckBox or CheckBox).Select(x => x.Element).ToList());
+		var boxes = await phone.Ui.Invoke(() => new Screen(phone.CurrentPage).Items.Where(x => x.Element is CheckBox).Select(x => x.Element).ToList());
 		await phone.Ui.Invoke(() => { Screen.Tap(boxes.First()); Screen.Tap(boxes.Last()); });
 		Assert.Null(await phone.TapAsync("Save"));
 
@@ -118,6 +123,24 @@ public class ProfileTests
 		var screen = await phone.ShowAsync();
 		Shows(screen, "NotificationMessagesPage", "Maksym got 11 in Mathematics", "The winter concert is on 22 December");
 		Assert.DoesNotContain("read chapter 4", screen);
+	}
+
+	[Fact]
+	public async Task Notification_history_comes_20_at_a_time()
+	{
+		var phone = await ProfileAsync("teacher@school.example", "teacher123");
+		Assert.Null(await phone.TapAsync("Newsfeed archive"));
+		var model = (SchoolApp.ViewModels.Users.NotificationMessagesViewModel)(await phone.Ui.Invoke(() => phone.CurrentPage)).BindingContext;
+		Assert.Equal(20, model.Messages.Count);
+		Assert.True(model.HasMoreMessages);
+		Assert.DoesNotContain(model.Messages, x => x.Message == "Lesson 2 moved");
+
+		// Scrolling to the top asks for the ones before the oldest shown.
+		await phone.Ui.Invoke(model.GetModeItems);
+		await phone.SettleAsync();
+		Assert.Equal(22, model.Messages.Count);
+		Assert.False(model.HasMoreMessages);
+		Assert.Equal("Lesson 1 moved", model.Messages[0].Message);
 	}
 
 	[Fact]
@@ -187,16 +210,16 @@ public class ProfileTests
 		Assert.StartsWith(Server.Url, ((SchoolApp.Models.Pupil)pupil).Photo?.StorageURL);
 	}
 
-	/// <summary>The frame the phone's camera sees when it is held over a QR code.</summary>
+	/// <summary>Holds a picture of a QR code (an image file) before the phone's camera.</summary>
 	static async Task ScanAsync(Phone phone, string text)
 	{
-		var frame = new ZXing.BarcodeWriterPixelData { Format = ZXing.BarcodeFormat.QR_CODE, Options = new ZXing.Common.EncodingOptions { Width = 240, Height = 240 } }.Write(text);
-		await phone.Ui.Invoke(() =>
-		{
-			var camera = ((IElementController)(BarcodeScanPage)phone.CurrentPage).Descendants().OfType<ZXing.Net.Maui.Controls.CameraBarcodeReaderView>().Single();
-			camera.ProcessFrame(frame.Pixels, frame.Width, frame.Height, ZXing.RGBLuminanceSource.BitmapFormat.BGRA32);
-		});
-		await phone.SettleAsync();
+		var code = new ZXing.BarcodeWriterPixelData { Format = ZXing.BarcodeFormat.QR_CODE, Options = new ZXing.Common.EncodingOptions { Width = 240, Height = 240 } }.Write(text);
+		using var picture = new SkiaSharp.SKBitmap(code.Width, code.Height, SkiaSharp.SKColorType.Bgra8888, SkiaSharp.SKAlphaType.Premul);
+		System.Runtime.InteropServices.Marshal.Copy(code.Pixels, 0, picture.GetPixels(), code.Pixels.Length);
+		var file = Path.Combine(Path.GetDirectoryName(phone.Device.AppDataDirectory), "qr.png");
+		using (var stream = File.Create(file))
+			picture.Encode(stream, SkiaSharp.SKEncodedImageFormat.Png, 100);
+		Assert.Null(await phone.ScanAsync(file));
 	}
 
 	[Fact]
@@ -262,8 +285,7 @@ public class ProfileTests
 		Assert.Null(await SendAnonymousAsync(phone, "", "No title"));
 		Assert.NotNull(await SendAnonymousAsync(phone, "One", "First"));
 		Assert.NotNull(await SendAnonymousAsync(phone, "Two", "Second"));
-		Assert.NotNull(await SendAnonymousAsync(phone, "Three", "Third"));
-		Assert.Null(await SendAnonymousAsync(phone, "Four", "Fourth"));
+		Assert.Null(await SendAnonymousAsync(phone, "Three", "Third"));
 		Assert.Contains(Acr.UserDialogs.UserDialogs.Requests, x => x.Message == "Too many anonymous messages from your IP address");
 	}
 

@@ -2,6 +2,7 @@ using System.Net;
 using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Microsoft.Maui.Controls;
 using PhoneHost.Platform;
 
 namespace SchoolApp.Tests;
@@ -68,10 +69,13 @@ public class TimetableTests
 	{
 		var phone = await Phones.SignInAsync("pupil@school.example", "pupil123");
 		var screen = await Do(phone, "tap Мій день");
-		// Sofia (8-B) on Monday: literature and physics, each with the homework set a week before.
-		Shows(screen, "[Ukrainian literature]");
-		Shows(screen, "[Physics] | [Problems 1-4, page 51]");
-		Assert.DoesNotContain("Mathematics", screen);
+		// The day shown is today, or Monday at a weekend; its lessons and the homework due (set a week before) are the server's.
+		var day = DateTime.Today.DayOfWeek switch { DayOfWeek.Saturday => DateTime.Today.AddDays(2), DayOfWeek.Sunday => DateTime.Today.AddDays(1), _ => DateTime.Today };
+		var pupil = await ServerAsAsync("pupil@school.example", "pupil123");
+		var lessons = (await PostAsync(pupil, $"api/PupilDaybook/GetPupilDaybook?pupilID=2&date={day:MM'/'dd'/'yyyy}"))["DaybookLessonList"].Where(x => (DateTime)x["Day"] == day).ToList();
+		Assert.NotEmpty(lessons);
+		foreach (var lesson in lessons)
+			Shows(screen, $"[{lesson["DisciplineName"]}]", lesson["LastHomework"]?.Type == JTokenType.Object ? $"[{lesson["DisciplineName"]}] | [{lesson["LastHomework"]["Homework"]}]" : "");
 	}
 
 	[Fact]
@@ -91,21 +95,35 @@ public class TimetableTests
 	}
 
 	[Fact]
-	public async Task Pupil_answers_a_homework_and_it_waits_for_the_teachers_review()
+	public async Task Pupil_answers_a_homework_the_teacher_reviews_it_and_it_can_no_longer_be_changed()
 	{
 		var phone = await Phones.SignInAsync("pupil@school.example", "pupil123");
 		var screen = await Do(phone, "tap Розклад", "tap Physics", "tap Homework", "type 1 F = ma, so a = 2 m/s2", "tap Save");
 		Shows(screen, "== TimetableItemPage ==");
 
 		var pupil = await ServerAsAsync("pupil@school.example", "pupil123");
-		var daybook = await PostAsync(pupil, $"api/PupilDaybook/GetPupilDaybook?pupilID=2&date={Today}");
-		var physics = daybook["DaybookLessonList"].Single(x => (string)x["DisciplineName"] == "Physics");
-		Assert.Equal("F = ma, so a = 2 m/s2", (string)physics["Homework"]["HomeworkAnswer"]);
+		async Task<JToken> Homework() => (await PostAsync(pupil, $"api/PupilDaybook/GetPupilDaybook?pupilID=2&date={Today}"))["DaybookLessonList"].Single(x => (string)x["DisciplineName"] == "Physics")["Homework"];
+		Assert.Equal("F = ma, so a = 2 m/s2", (string)(await Homework())["HomeworkAnswer"]);
+		var timetablePupilID = (int)(await Homework())["TimetablePupilID"];
+		async Task<int> TaskStatus() => (int)(await PostAsync(pupil, "api/PupilDaybook/GetPupilLessonTask", new { PupilID = 2 }))["LessonTaskList"].Single(x => (int)x["Homework"]["TimetablePupilID"] == timetablePupilID)["Status"];
+		Assert.Equal(2, await TaskStatus()); // awaiting review
 
+		// The teacher finds the answer in its homework list and marks it verified.
+		phone = await SignInKeepingServerAsync("teacher@school.example", "teacher123");
+		await Do(phone, "tap Задані завдання");
+		await Until(phone, "Physics | 8-B | Sofia Tkachenko | Newton's laws");
+		screen = await Do(phone, "tap Open");
+		Shows(screen, "== TeacherHomeworkPopupPage ==", "F = ma, so a = 2 m/s2");
+		await Do(phone, "tap [ ]", "tap Save");
+		Assert.Equal(1, (int)(await Homework())["HomeworkStatus"]);
+		Assert.Equal(3, await TaskStatus()); // done
 		var teacher = await ServerAsAsync("teacher@school.example", "teacher123");
-		var homeworks = JToken.Parse(await teacher.GetStringAsync("api/Timetable/GetTeacherHomeworks?TeacherID=1"));
-		Assert.Equal("F = ma, so a = 2 m/s2", (string)homeworks["Homeworks"].Single()["HomeworkAnswer"]);
+		Assert.Empty(JToken.Parse(await teacher.GetStringAsync("api/Timetable/GetTeacherHomeworks?TeacherID=1"))["Homeworks"]);
 
+		// A reviewed homework takes no other answer.
+		var refused = await PostAsync(pupil, "api/TimetableItem/SaveTimetableHomework", new { TimetablePupilID = timetablePupilID, HomeworkAnswer = "changed" });
+		Assert.False((bool)refused);
+		Assert.Equal("F = ma, so a = 2 m/s2", (string)(await Homework())["HomeworkAnswer"]);
 	}
 
 	[Fact]
@@ -133,11 +151,17 @@ public class TimetableTests
 	}
 
 	[Fact]
-	public async Task Parent_chooses_a_club_for_a_child_and_a_full_club_is_refused()
+	public async Task Pupil_chooses_a_club_and_a_full_club_is_refused()
 	{
-		var phone = await Phones.SignInAsync("parent@school.example", "parent123");
-		var screen = await Do(phone, "tap Заняття за вибором");
-		Shows(screen, "[Chess club] | Available: 0");
+		var phone = await Phones.SignInAsync("pupil@school.example", "pupil123");
+		var screen = await Do(phone, "tap Гуртки", "tap Drama studio", "tap Save");
+		Shows(screen, "[x] | [Drama studio] | Available: 14", "[x] | [Robotics club]");
+
+		// The chess club has no place left: the whole choice is refused and nothing changes.
+		screen = await Do(phone, "tap Chess club", "tap Save");
+		var pupil = await ServerAsAsync("pupil@school.example", "pupil123");
+		var workshops = (await PostAsync(pupil, "api/Workshop/GetWorkshopSelectList?pupilID=2"))["WorkshopSelects"].SelectMany(x => x["Workshops"]).ToDictionary(x => (string)x["WorkshopName"], x => (bool)x["IsSelected"]);
+		Assert.Equal(new[] { "Drama studio", "Robotics club" }, workshops.Where(x => x.Value).Select(x => x.Key).OrderBy(x => x));
 	}
 
 	[Fact]
@@ -152,5 +176,74 @@ public class TimetableTests
 		Shows(screen, "Helping with homework");
 		screen = await Do(phone, "tap Open");
 		Shows(screen, "[Setting up a routine] | [A place and a time for homework]");
+	}
+
+	[Fact]
+	public async Task Pupil_rates_the_teacher_of_a_past_lesson_and_an_empty_rating_is_refused()
+	{
+		// Monday's first lesson of this week has ended (except on a Monday before 09:15).
+		var phone = await Phones.SignInAsync("pupil@school.example", "pupil123");
+		var screen = await Do(phone, "tap Розклад", "tap Ukrainian literature", "tap Teacher");
+		Shows(screen, "== TeacherRatingPopupPage ==", "[Andrii Melnyk] | [Clear explanations]");
+		var pupil = await ServerAsAsync("pupil@school.example", "pupil123");
+		var lessonID = (int)(await PostAsync(pupil, $"api/PupilDaybook/GetPupilDaybook?pupilID=2&date={Today}"))["DaybookLessonList"].First()["LessonID"];
+		async Task<int[]> Stars() => JToken.Parse(await pupil.GetStringAsync($"api/PupilDaybook/GetTeacherRating?lessonID={lessonID}&ratingType=0"))["TeacherRatings"][0]["Criterias"].Select(x => (int)x["Value"]).ToArray();
+
+		await Do(phone, "tap Save");
+		Assert.Equal(new[] { 0, 0, 0 }, await Stars());
+
+		await Do(phone, "tap ☆", "tap Save");
+		Assert.Equal(new[] { 1, 0, 0 }, await Stars());
+	}
+
+	[Fact]
+	public async Task Teacher_edits_a_lesson_of_its_timetable()
+	{
+		var phone = await Phones.SignInAsync("teacher@school.example", "teacher123");
+		await Do(phone, "tap Розклад");
+		// The teacher's own week: its lessons and the clubs it leads, not the class's other lessons.
+		var screen = await Until(phone, "[Chess club]");
+		Shows(screen, "[Physics]", "[Drama studio]");
+		Assert.DoesNotContain("English", screen);
+
+		screen = await Do(phone, "tap Physics", "type 2 Bring a ruler", "tap [x]");
+		Shows(screen, "== TimetableItemEditPage ==", "Newton's laws");
+		// The save button (an icon) shows once something has changed.
+		await phone.TapAsync(screen.Split('\n', StringSplitOptions.RemoveEmptyEntries)[^1].Trim('[', ']'));
+
+		var teacher = await ServerAsAsync("teacher@school.example", "teacher123");
+		var physics = (await PostAsync(teacher, $"api/Timetable/GetTeacherTimetable?TeacherID=1&Date={Today}")).Single(x => (string)x["Name"] == "Physics");
+		var lesson = (await PostAsync(teacher, $"api/TimetableItem/EditTimetableItem?timetableID={physics["ID"]}&type=1"))["TimetableItemModel"];
+		Assert.Equal("Bring a ruler", (string)lesson["Notes"]);
+		Assert.Equal(new[] { false, true }, lesson["Pupils"].Select(x => (bool)x["IsPresent"]));
+	}
+
+	[Fact]
+	public async Task Pupil_takes_a_course_lesson_and_marks_it_complete()
+	{
+		var phone = await Phones.SignInAsync("pupil@school.example", "pupil123");
+		var screen = await Do(phone, "tap Курси", "pick 1");
+		Shows(screen, "== PupilCoursePage ==", "[1. Variables and expressions]", "[3. Systems of equations]");
+		var pupil = await ServerAsAsync("pupil@school.example", "pupil123");
+		Assert.False((bool)await PostAsync(pupil, "api/ClassCourse/GetClassCourseLessonStatus?lessonID=11"));
+
+		screen = await Do(phone, "tap 1. Variables and expressions");
+		Shows(screen, "== WebViewPopupPage ==", "/Account/OpenPage?p=");
+		await Do(phone, "tap Finish");
+		Assert.True((bool)await PostAsync(pupil, "api/ClassCourse/GetClassCourseLessonStatus?lessonID=11"));
+		Assert.False((bool)await PostAsync(pupil, "api/ClassCourse/GetClassCourseLessonStatus?lessonID=12"));
+	}
+
+	[Fact]
+	public async Task Teacher_sees_the_clubs_of_a_class_on_a_chosen_day()
+	{
+		var phone = await Phones.SignInAsync("teacher@school.example", "teacher123");
+		var screen = await Do(phone, "tap Заняття класу");
+		Shows(screen, "== WorkshopClassPage ==", "[5-A]");
+		// The chess club meets on Tuesdays: the teacher picks next Tuesday.
+		var tuesday = DateTime.Today.AddDays(((int)DayOfWeek.Tuesday - (int)DateTime.Today.DayOfWeek + 7) % 7 + 7);
+		await phone.Ui.Invoke(() => phone.CurrentPage.GetVisualTreeDescendants().OfType<DatePicker>().Single().Date = tuesday);
+		screen = await Until(phone, "Chess club");
+		Assert.DoesNotContain("Robotics club", screen);
 	}
 }

@@ -50,10 +50,10 @@ public sealed class Essentials : IPreferences, ISecureStorage, IFileSystem, ICon
 		Hook(typeof(Share), "SetDefault", this);
 		Hook(typeof(FilePicker), "SetDefault", this);
 		Hook(typeof(WebAuthenticator), "SetDefault", this);
-		// The gallery (NativeMedia): the photos of the Pictures folder and the videos of Movies, newest first.
+		// The gallery (NativeMedia): the photos of the Pictures folder and the videos of Movies, newest first; none = cancelled.
 		NativeMedia.MediaGallery.PickHandler = (request, _) => Task.FromResult<IEnumerable<string>>(request.Types.Distinct()
 			.SelectMany(t => new DirectoryInfo(Folder(t == NativeMedia.MediaFileType.Video ? "Movies" : "Pictures")).GetFiles())
-			.OrderByDescending(f => f.LastWriteTimeUtc).Select(f => f.FullName).ToList());
+			.OrderByDescending(f => f.LastWriteTimeUtc).Select(f => f.FullName).ToList() is { Count: > 0 } paths ? paths : null);
 		Hook(typeof(MainThread), "SetCustomImplementation", new Func<bool>(() => ui.IsCurrent), new Action<Action>(a => ui.Dispatch(a)));
 		// Permissions have no hook: the user of this phone grants each one the app asks for.
 		if (_patched) return;

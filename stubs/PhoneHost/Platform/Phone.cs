@@ -213,6 +213,22 @@ public sealed class Phone
 		return result;
 	}
 
+	/// <summary>The camera: shows the picture in an image file to the barcode reader of the current page.</summary>
+	public async Task<string> ScanAsync(string imageFile)
+	{
+		var result = await OnScreen((page, screen) =>
+		{
+			var camera = page == null ? null : ((IElementController)page).Descendants().OfType<ZXing.Net.Maui.Controls.CameraBarcodeReaderView>().FirstOrDefault();
+			if (camera == null) return "no camera on this page";
+			using var picture = SkiaSharp.SKBitmap.Decode(imageFile);
+			using var frame = picture?.Copy(SkiaSharp.SKColorType.Bgra8888);
+			if (frame == null) return "not an image: " + imageFile;
+			return camera.ProcessFrame(frame.Bytes, frame.Width, frame.Height, ZXing.RGBLuminanceSource.BitmapFormat.BGRA32).Length > 0 ? null : "no code in " + imageFile;
+		});
+		await SettleAsync();
+		return result;
+	}
+
 	/// <summary>The back key: closes a modal page, else lets the page handle it, else leaves the page.</summary>
 	public async Task<string> BackAsync()
 	{
@@ -269,6 +285,20 @@ public sealed class Phone
 		return result;
 	}
 
+	/// <summary>The user taps the newest notification in the phone's tray (one the app left to the system).</summary>
+	public async Task<string> OpenPushAsync()
+	{
+		var result = await Ui.Invoke(() =>
+		{
+			var notification = OneSignalSDK.DotNet.OneSignal.Tray.LastOrDefault();
+			if (notification == null) return "no notification in the tray";
+			OneSignalSDK.DotNet.OneSignal.Open(notification);
+			return null;
+		});
+		await SettleAsync();
+		return result;
+	}
+
 	/// <summary>Runs one command line (show, tap, type, pick, back, net on|off, push) and returns what the phone shows then.</summary>
 	public async Task<string> DoAsync(string line)
 	{
@@ -283,8 +313,9 @@ public sealed class Phone
 			"pick" => int.TryParse(Arg(0), out var row) ? await PickAsync(row) : "pick <row number>",
 			"back" => await BackAsync(),
 			"net" => SetNetwork(Arg(0)),
-			"push" => await PushAsync(line.TrimStart()[4..]),
-			_ => "commands: show, tap <text>, type <entry> <text>, pick <row>, back, net on|off, push <json>, quit",
+			"scan" => await ScanAsync(string.Join(" ", rest)),
+			"push" => Arg(0) == "open" ? await OpenPushAsync() : await PushAsync(line.TrimStart()[4..]),
+			_ => "commands: show, tap <text>, type <entry> <text>, pick <row>, back, net on|off, push <json>|open, scan <image file>, quit",
 		};
 		return (error == null ? "" : "! " + error + "\n") + await ShowAsync();
 	}

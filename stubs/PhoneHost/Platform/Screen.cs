@@ -49,6 +49,8 @@ public sealed class Screen
 			Switch toggle => toggle.IsToggled ? "(on)" : "(off)",
 			RadioButton radio => (radio.IsChecked ? "(*) " : "( ) ") + radio.Content,
 			ActivityIndicator busy => busy.IsRunning ? "(busy)" : null,
+			// The app's cookie web view also hands over the cookies it loads the address with.
+			SchoolApp.Base.Controls.CookieWebView web => "{web: " + (web.Source as UrlWebViewSource)?.Url + " cookies: " + string.Join(", ", web.CookieList.Select(c => c.Name)) + "}",
 			WebView web => "{web: " + (web.Source as UrlWebViewSource)?.Url + "}",
 			TextCell cell => cell.Text + (string.IsNullOrEmpty(cell.Detail) ? "" : " / " + cell.Detail),
 			_ => null,

@@ -441,7 +441,7 @@ public static class MessagesApi
             var other = own.ID == groupID ? otherGroupID : groupID;
             return Json(store.Messages
                 .Where(x => ((x.FromGroupID == own.ID && x.ToGroupID == other) || (x.FromGroupID == other && x.ToGroupID == own.ID)) && (lastID == null || x.ID < lastID))
-                .OrderByDescending(x => x.Date).Take(PageSize)
+                .OrderByDescending(x => x.ID).Take(PageSize)
                 .Select(x => new UserMessageViewModel
                 {
                     ID = x.ID,
@@ -522,7 +522,7 @@ public static class MessagesApi
             {
                 return Results.NotFound();
             }
-            return Json(chat.Messages.Where(x => lastID == null || x.ID < lastID).OrderByDescending(x => x.Date).Take(PageSize).Select(x => new ChatMessageModel
+            return Json(chat.Messages.Where(x => lastID == null || x.ID < lastID).OrderByDescending(x => x.ID).Take(PageSize).Select(x => new ChatMessageModel
             {
                 ID = x.ID,
                 UserID = x.FromUserID,

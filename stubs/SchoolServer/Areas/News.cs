@@ -2,7 +2,6 @@
 // The records below are this area's part of the server's data (Store), read from seed.json and
 // seed.news.json; Map adds the area's endpoints, and the class wall page the app's web view opens.
 using System.Net;
-using Newtonsoft.Json;
 using SchoolApp.Shared.Helpers;
 using SchoolApp.Shared.Models;
 using static SchoolServer.Api;

@@ -530,10 +530,10 @@ public static class TimetableApi
             var model = await Body<TeacherRatingSaveData>(c.Request);
             return Locked(store, () =>
             {
-                // A rating is 1 to 5 stars for a criterion of the lesson's teacher.
+                // A rating is 1 to 5 stars for a criterion of the lesson's teacher (0: not rated); at least one is rated.
                 var item = model == null ? null : FindItem(store, model.LessonID);
                 var ratings = model?.TeacherRatings?.SelectMany(t => (t.Criterias ?? new()).Select(x => new RatingRecord { UserID = store.ActingUser(c).ID, LessonID = model.LessonID, RatingType = model.RatingType, TeacherID = t.TeacherID, CriteriaID = x.CriteriaID, Value = x.Value })).ToList();
-                if (item == null || ratings.Count == 0 || ratings.Any(x => x.TeacherID != item.Record.TeacherID || x.Value < 1 || x.Value > 5 || store.RatingCriteria.All(k => k.ID != x.CriteriaID))) return Json(false);
+                if (item == null || ratings.All(x => x.Value == 0) || ratings.Any(x => x.TeacherID != item.Record.TeacherID || x.Value < 0 || x.Value > 5 || store.RatingCriteria.All(k => k.ID != x.CriteriaID))) return Json(false);
                 store.Ratings.RemoveAll(x => ratings.Any(r => r.UserID == x.UserID && r.LessonID == x.LessonID && r.RatingType == x.RatingType && r.CriteriaID == x.CriteriaID));
                 store.Ratings.AddRange(ratings);
                 return Json(true);

@@ -67,13 +67,17 @@ namespace SchoolApp.Base.Page
                 Domain = RestServiceClient.GetHost(),
             });
 
-            webViewCookies.Add(new System.Net.Cookie()
+            // The time zone cookie exists only once the user has chosen a time zone.
+            if (BaseExchangeService.TimeZoneCookie != null)
             {
-                Expires = BaseExchangeService.TimeZoneCookie.Expires,
-                Name = BaseExchangeService.TimeZoneCookie.Name,
-                Value = BaseExchangeService.TimeZoneCookie.Value,
-                Domain = RestServiceClient.GetHost(),
-            });
+                webViewCookies.Add(new System.Net.Cookie()
+                {
+                    Expires = BaseExchangeService.TimeZoneCookie.Expires,
+                    Name = BaseExchangeService.TimeZoneCookie.Name,
+                    Value = BaseExchangeService.TimeZoneCookie.Value,
+                    Domain = RestServiceClient.GetHost(),
+                });
+            }
 
             webViewCookies.Add(new System.Net.Cookie()
             {

@@ -135,12 +135,12 @@ namespace SchoolApp.Base.ViewModels
                                     }));
                                 }
 
-                                if (UserGroup == UserGroupType.Assistant)
+                                if (UserGroup == UserGroupType.Assistant || UserGroup == UserGroupType.Teacher)
                                 {
                                     var user = AccountManager.Instance.CurrentUser;
 
-                                    // An assistant sees only the teacher records linked to their
-                                    // own user ID.
+                                    // An assistant or teacher sees only the teacher records linked
+                                    // to their own user ID.
                                     groupItems.InsertRange(0, teachers.Where(x => x.UserID == user.ID).Select(x => new GroupItemModel
                                     {
                                         GroupID = 0,
@@ -345,7 +345,7 @@ namespace SchoolApp.Base.ViewModels
                             }));
                         }
 
-                        if (UserGroup == UserGroupType.Assistant)
+                        if (UserGroup == UserGroupType.Assistant || UserGroup == UserGroupType.Teacher)
                         {
                             var user = AccountManager.Instance.CurrentUser;
 

@@ -69,22 +69,22 @@ namespace SchoolApp.ViewModels.Library
                         _BorrowedLibraryResourceInfoData = borrowedLibraryResourceInfoData;
                         FilterList();
 
-                        // The resource is opened only after the list is filled; the pending ID and
-                        // action are cleared afterwards so it opens once.
+                        // The resource is opened only after the list is filled, and only once.
                         if (_LibraryResourceID.HasValue)
                         {
-                            var result = await ServiceHelper.GetService<ILibraryService>().GetLibraryResourceInfo(_LibraryResourceID.Value);
+                            // Taken and cleared before the lookup: the callback runs again with
+                            // the server's list while this one waits.
+                            var libraryResourceID = _LibraryResourceID;
+                            var action = _Action;
+                            var result = await ServiceHelper.GetService<ILibraryService>().GetLibraryResourceInfo(libraryResourceID.Value);
                             if (result?.Content != null)
                             {
                                 var model = ToLibraryResourceInfo(result.Content);
-                                model.Action = _Action;
-                                model.LibraryResourceID = _LibraryResourceID;
+                                model.Action = action;
+                                model.LibraryResourceID = libraryResourceID;
                                 model.UserID = _UserID;
                                 await model.OnOpen();
                             }
-
-                            _LibraryResourceID = null;
-                            _Action = LibraryResourceInfoAction.None;
                         }
                     }
                 });

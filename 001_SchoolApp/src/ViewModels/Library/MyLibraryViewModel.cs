@@ -82,21 +82,24 @@ namespace SchoolApp.ViewModels.Library
                         // behind the detail page.
                         if (_LibraryResourceID.HasValue)
                         {
-                            var result = await ServiceHelper.GetService<ILibraryService>().GetLibraryResourceInfo(_LibraryResourceID.Value);
+                            // The pending ID and action are taken and cleared before the lookup,
+                            // even when it returns no content: the callback runs again with the
+                            // server's list while this one waits, and returning to this page does
+                            // not reopen the resource.
+                            var libraryResourceID = _LibraryResourceID;
+                            var action = _Action;
+                            _LibraryResourceID = null;
+                            _Action = LibraryResourceInfoAction.None;
+
+                            var result = await ServiceHelper.GetService<ILibraryService>().GetLibraryResourceInfo(libraryResourceID.Value);
                             if (result?.Content != null)
                             {
                                 var model = ToLibraryResourceInfo(result.Content);
-                                model.Action = _Action;
-                                model.LibraryResourceID = _LibraryResourceID;
+                                model.Action = action;
+                                model.LibraryResourceID = libraryResourceID;
                                 model.UserID = _UserID;
                                 await model.OnOpen();
                             }
-
-                            // The pending ID and action are cleared even when the lookup returns
-                            // no content. Returning to this page then does not reopen the resource
-                            // on every appearing.
-                            _LibraryResourceID = null;
-                            _Action = LibraryResourceInfoAction.None;
                         }
                     }
                 });

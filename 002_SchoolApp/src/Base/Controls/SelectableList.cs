@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Xamarin.Forms;
 
 namespace SchoolApp.Base.Controls
 {
@@ -148,7 +149,7 @@ namespace SchoolApp.Base.Controls
 
                     ContentView backgroundView = new ContentView()
                     {
-                        BackgroundColor = Colors.LightGray,
+                        BackgroundColor = Color.LightGray,
                         Opacity = 0,
                         VerticalOptions = LayoutOptions.FillAndExpand,
                     };
@@ -206,7 +207,7 @@ namespace SchoolApp.Base.Controls
                 {
                     SelectedItems.Remove(viewModel);
                     // Only the colour is reset here; opacity stays at 0.1 from selection.
-                    backgroundView.BackgroundColor = Colors.White;
+                    backgroundView.BackgroundColor = Color.White;
                 }
                 else
                 {
@@ -271,7 +272,7 @@ namespace SchoolApp.Base.Controls
                         {
                             // Resets only the colour of each row's background. Opacity is left as
                             // it was.
-                            cv.BackgroundColor = Colors.White;
+                            cv.BackgroundColor = Color.White;
                         }
                     }
                 }
@@ -297,7 +298,7 @@ namespace SchoolApp.Base.Controls
                 lastSelectedView = backgroundView;
 
                 backgroundView.Opacity = 0;
-                backgroundView.BackgroundColor = Colors.LightGray;
+                backgroundView.BackgroundColor = Color.LightGray;
                 SelectItemStartedTask = backgroundView.FadeTo(0.5, 250, Easing.CubicInOut);
             }
         }

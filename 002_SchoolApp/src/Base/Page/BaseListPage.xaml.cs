@@ -2,6 +2,8 @@ using System;
 using SchoolApp.Base.Controls;
 using System.Linq;
 using System.Windows.Input;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace SchoolApp.Base.Page
 {

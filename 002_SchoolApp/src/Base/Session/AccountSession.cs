@@ -4,11 +4,16 @@ using System.Threading.Tasks;
 
 using Newtonsoft.Json;
 
+using Xamarin.Forms;
+using FreshMvvm;
+using static FreshMvvm.FreshIOC;
 
 using SchoolApp.RestService;
 using SchoolApp.Shared.Models;
+using SchoolApp.Base.Exceptions;
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.MasterDetailNavigation;
+using SchoolApp.Base.PageModels;
 using SchoolApp.Base.RestService;
 
 namespace SchoolApp.Base.Session

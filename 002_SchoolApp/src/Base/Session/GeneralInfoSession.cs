@@ -1,6 +1,8 @@
 using System;
 using System.Threading.Tasks;
 
+using FreshMvvm;
+using static FreshMvvm.FreshIOC;
 
 using SchoolApp.RestService;
 

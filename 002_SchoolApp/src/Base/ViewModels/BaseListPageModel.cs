@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SchoolApp.Base.Page;
+using Xamarin.Forms;
 
 namespace SchoolApp.Base.ViewModels
 {
@@ -78,7 +79,7 @@ namespace SchoolApp.Base.ViewModels
         {
         }
 
-        public override void ViewIsAppearing(object sender, EventArgs e)
+        protected override void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
             // Clears the selection on each appearance. This calls OnSelectedItemChanged with

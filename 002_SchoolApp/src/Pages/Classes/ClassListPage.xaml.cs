@@ -1,6 +1,9 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 using SchoolApp.Base.Page;
 using SchoolApp.Base.Controls;
+using SchoolApp.Extensions;
 
 namespace SchoolApp.Pages.Classes
 {

@@ -1,4 +1,8 @@
 using SchoolApp.Base.Page;
+using SchoolApp.Base.Settings;
+using SchoolApp.Models.Disciplines;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace SchoolApp.Pages.Disciplines
 {

@@ -1,3 +1,5 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace SchoolApp.Pages.Meals
 {

@@ -5,6 +5,8 @@ using SchoolApp.Base.Controls;
 using SchoolApp.Base.Page;
 using SchoolApp.Models;
 using SchoolApp.ViewModels.Meals;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace SchoolApp.Pages.Meals
 {

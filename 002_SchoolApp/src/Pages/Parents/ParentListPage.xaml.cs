@@ -1,4 +1,6 @@
 using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace SchoolApp.Pages.Parents
 {

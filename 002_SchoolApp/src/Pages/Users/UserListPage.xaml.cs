@@ -1,4 +1,6 @@
 using SchoolApp.Base.Page;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 namespace SchoolApp.Pages.Users
 {

@@ -1,6 +1,12 @@
 namespace SchoolApp.Pages.Workshops
 {
+    using Xamarin.Forms;
+    using Xamarin.Forms.Xaml;
+    using SchoolApp.Utils;
     using SchoolApp.Base.Page;
+    using SchoolApp.Shared.ViewModels;
+    using SchoolApp.Controls.ToolbarItems;
+    using Plugin.CurrentActivity;
     using SchoolApp.Base.Controls;
 
     [XamlCompilation(XamlCompilationOptions.Compile)]

@@ -2,8 +2,10 @@ using System;
 using System.Windows.Input;
 using Acr.UserDialogs;
 using SchoolApp.ViewModels.Pupils;
+using Xamarin.Forms;
 using SchoolApp.Base.ViewModels;
 using SchoolApp.Models;
+using FreshMvvm;
 using SchoolApp.Base.Session;
 using SchoolApp.ViewModels.Disciplines;
 using SchoolApp.ViewModels.Teachers;
@@ -11,7 +13,6 @@ using SchoolApp.ViewModels.Users;
 using SchoolApp.ViewModels.Classes;
 using SchoolApp.ViewModels.Parents;
 using SchoolApp.ViewModels.Meals;
-using SchoolApp.Base.Helpers;
 
 namespace SchoolApp.ViewModels.Administrations
 {
@@ -32,13 +33,13 @@ namespace SchoolApp.ViewModels.Administrations
             base.Init(initData);
         }
 
-        public override async void ViewIsAppearing(object sender, EventArgs e)
+        protected override async void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
 
             using (UserDialogs.Instance.Loading("Завантаження"))
             {
-                var info = ServiceHelper.GetService<ISession>().GeneralInfo;
+                var info = FreshIOC.Container.Resolve<ISession>().GeneralInfo;
 
                 // Counts are refreshed from the server on every appearance before they are copied
                 // into the bound model.

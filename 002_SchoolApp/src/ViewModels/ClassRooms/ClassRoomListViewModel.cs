@@ -1,4 +1,5 @@
 using Acr.UserDialogs;
+using FreshMvvm;
 using SchoolApp.Base.ViewModels;
 using SchoolApp.Models;
 using SchoolApp.RestService;
@@ -6,7 +7,6 @@ using SchoolApp.Shared.Models;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using SchoolApp.Base.Helpers;
 
 namespace SchoolApp.ViewModels.ClassRooms
 {
@@ -15,7 +15,7 @@ namespace SchoolApp.ViewModels.ClassRooms
     /// </summary>
     public class ClassRoomListViewModel : BaseListPageModel<ClassRoom>
     {
-        public override async void ViewIsAppearing(object sender, EventArgs e)
+        protected override async void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
 
@@ -32,7 +32,7 @@ namespace SchoolApp.ViewModels.ClassRooms
 
         private async Task refreshItems()
         {
-            var roomsReposnse = await ServiceHelper.GetService<IClassRoomService>().GetAll();
+            var roomsReposnse = await FreshIOC.Container.Resolve<IClassRoomService>().GetAll();
             // Becomes null when the response has no content.
             Items = roomsReposnse.Content?.Select(x => new ClassRoom
             {

@@ -1,4 +1,5 @@
 using Acr.UserDialogs;
+using FreshMvvm;
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.RestService;
 using SchoolApp.Base.ViewModels;
@@ -8,12 +9,13 @@ using SchoolApp.Shared.Models;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Xamarin.Forms;
 
 namespace SchoolApp.ViewModels.Classes
 {
     public class ClassListViewModel : BaseListPageModel<Class>
     {
-        public override async void ViewIsAppearing(object sender, EventArgs e)
+        protected override async void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
 
@@ -32,7 +34,7 @@ namespace SchoolApp.ViewModels.Classes
 
         private async Task refreshItems()
         {
-            var results = await ServiceHelper.GetService<IClassService>().GetAll();
+            var results = await FreshIOC.Container.Resolve<IClassService>().GetAll();
             Items = results.Content?.Select(x => new Class
             {
                 Id = x.ID,

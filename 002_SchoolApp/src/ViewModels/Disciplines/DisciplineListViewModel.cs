@@ -1,4 +1,5 @@
 using Acr.UserDialogs;
+using FreshMvvm;
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.RestService;
 using SchoolApp.Base.ViewModels;
@@ -8,6 +9,7 @@ using SchoolApp.Shared.Models;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Xamarin.Forms;
 
 namespace SchoolApp.ViewModels.Disciplines
 {
@@ -16,7 +18,7 @@ namespace SchoolApp.ViewModels.Disciplines
     /// </summary>
     public class DisciplineListViewModel : BaseListPageModel<Discipline>
     {
-        public override async void ViewIsAppearing(object sender, EventArgs e)
+        protected override async void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
 
@@ -35,7 +37,7 @@ namespace SchoolApp.ViewModels.Disciplines
 
         private async Task refreshItems()
         {
-            var results = await ServiceHelper.GetService<IDisciplineService>().GetAll();
+            var results = await FreshIOC.Container.Resolve<IDisciplineService>().GetAll();
             // A null response content leaves Items null instead of empty.
             Items = results.Content?.Select(x => new Discipline
             {

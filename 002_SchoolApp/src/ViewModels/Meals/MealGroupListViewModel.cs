@@ -1,14 +1,15 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using FreshMvvm;
 using SchoolApp.Base;
+using SchoolApp.Base.Navigation;
 using SchoolApp.Base.ViewModels;
 using SchoolApp.Models;
 using SchoolApp.RestService;
 using Acr.UserDialogs;
 using SchoolApp.Base.RestService;
 using SchoolApp.Shared.Models;
-using SchoolApp.Base.Helpers;
 
 namespace SchoolApp.ViewModels.Meals
 {
@@ -17,7 +18,7 @@ namespace SchoolApp.ViewModels.Meals
     /// </summary>
     public class MealGroupListViewModel : BaseListPageModel<MealGroup>
     {
-        public override async void ViewIsAppearing(object sender, EventArgs e)
+        protected override async void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
             using (UserDialogs.Instance.Loading("Завантаження", null, null, true, MaskType.Black))
@@ -31,7 +32,7 @@ namespace SchoolApp.ViewModels.Meals
         }
         private async Task refreshItems()
         {
-            var result = await ServiceHelper.GetService<IMealService>().GetAll();
+            var result = await FreshIOC.Container.Resolve<IMealService>().GetAll();
             // A null Content sets Items to null instead of an empty list.
             Items = result.Content?.Select(x => new MealGroup
             {

@@ -1,4 +1,5 @@
 using Acr.UserDialogs;
+using FreshMvvm;
 using SchoolApp.Base;
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.Localization;
@@ -13,6 +14,7 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using Xamarin.Forms;
 
 namespace SchoolApp.ViewModels.Meals
 {
@@ -102,18 +104,18 @@ namespace SchoolApp.ViewModels.Meals
         public override void Init(object initData)
         {
             base.Init(initData);
-            CurrentCultureInfo = ServiceHelper.GetService<ILocalizationService>().GetCurrentCultureInfo();
+            CurrentCultureInfo = FreshIOC.Container.Resolve<ILocalizationService>().GetCurrentCultureInfo();
         }
-        public override async void ViewIsAppearing(object sender, EventArgs e)
+        protected override async void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
             using (UserDialogs.Instance.Loading("Завантаження", null, null, true, MaskType.Black))
             {
                 // TimetableLastDay must be read before SelectedDate is set, because GetFirstDate
                 // and the day stepping depend on it.
-                TimetableLastDay = ServiceHelper.GetService<ISession>().School.SchoolSettings.TimetableLastDay;
+                TimetableLastDay = FreshIOC.Container.Resolve<ISession>().School.SchoolSettings.TimetableLastDay;
                 SelectedDate = GetFirstDate();
-                var apiCall = await ServiceHelper.GetService<IMealService>().GetMealGroupWithTypes();
+                var apiCall = await FreshIOC.Container.Resolve<IMealService>().GetMealGroupWithTypes();
                 // The service returns one row per group type. Grouping by MealGroupID turns these
                 // into distinct groups, each taking its name from the first row.
                 MealGroups = apiCall.Content.GroupBy(x => x.MealGroupID).Select(x => new MealGroup
@@ -151,7 +153,7 @@ namespace SchoolApp.ViewModels.Meals
         }
         private async Task filterList()
         {
-            var apiCall = await ServiceHelper.GetService<IMealService>().GetMenuForEdit(SelectedDate);
+            var apiCall = await FreshIOC.Container.Resolve<IMealService>().GetMenuForEdit(SelectedDate);
             NotFilteredItems = apiCall.Content?.Select(x => new MenuEdit
             {
                 MealGroupId = x.MenuGroupID,
@@ -231,7 +233,7 @@ namespace SchoolApp.ViewModels.Meals
                     MenuGroupTimeID = x.MealGroupTimeId,
                     MenuGroupTypeID = x.MealGroupTypeId
                 }).ToList();
-                await ServiceHelper.GetService<IMealService>().SaveMenuEdit(items, SelectedDate);
+                await FreshIOC.Container.Resolve<IMealService>().SaveMenuEdit(items, SelectedDate);
             }
         }
     }

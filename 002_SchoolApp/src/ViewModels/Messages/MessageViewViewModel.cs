@@ -1,10 +1,10 @@
 using Acr.UserDialogs;
+using FreshMvvm;
 using SchoolApp.Base.ViewModels;
 using SchoolApp.Models;
 using SchoolApp.RestService;
 using SchoolApp.Shared.Models;
 using System;
-using SchoolApp.Base.Helpers;
 
 namespace SchoolApp.ViewModels.Messages
 {
@@ -40,7 +40,7 @@ namespace SchoolApp.ViewModels.Messages
             };
             IsReceived = modelData.Model.IsReceived;
         }
-        public override async void ViewIsAppearing(object sender, EventArgs e)
+        protected override async void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
 
@@ -50,7 +50,7 @@ namespace SchoolApp.ViewModels.Messages
                 // and already read ones are not updated again on each appearance.
                 if (MessageItem.MessageStatus != MessageStatus.Read && IsReceived)
                 {
-                    await ServiceHelper.GetService<IMessageService>().ChangeStatus(MessageItem.Id, MessageStatus.Read);
+                    await FreshIOC.Container.Resolve<IMessageService>().ChangeStatus(MessageItem.Id, MessageStatus.Read);
                 }
             }
         }

@@ -1,4 +1,5 @@
-using Mopups.Services;
+using FreshMvvm;
+using Rg.Plugins.Popup.Extensions;
 using SchoolApp.Base.Controls.CardView;
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.Page;
@@ -13,6 +14,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Xamarin.Forms;
 
 namespace SchoolApp.ViewModels.Parents
 {
@@ -44,14 +46,14 @@ namespace SchoolApp.ViewModels.Parents
         /// </summary>
         private int SelectedClassPupilId;
         private GroupFilterType SelectedViewType;
-        public override async void ViewIsAppearing(object sender, System.EventArgs e)
+        protected override async void ViewIsAppearing(object sender, System.EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
             using (Acr.UserDialogs.UserDialogs.Instance.Loading("Завантаження"))
             {
                 // Class and pupil data has to be loaded before refreshItems, which uses
                 // ClassPupils to turn pupil ids into names and to filter.
-                var classPupilsResponse = await ServiceHelper.GetService<IPupilService>().GetAllByClass();
+                var classPupilsResponse = await FreshIOC.Container.Resolve<IPupilService>().GetAllByClass();
                 ClassPupils = classPupilsResponse.Content.Select(x => new GroupFilterModel
                 {
                     GroupId = x.ClassID,
@@ -93,7 +95,7 @@ namespace SchoolApp.ViewModels.Parents
             // All pupils from all classes are flattened, so a parent's Pupils lists only the
             // children known to ClassPupils; ids not found there are left out of the names.
             var pupils = ClassPupils.SelectMany(x => x.GroupFilterItemModels).ToList();
-            var parentsResponse = await ServiceHelper.GetService<IParentService>().GetAll();
+            var parentsResponse = await FreshIOC.Container.Resolve<IParentService>().GetAll();
             // If the response has no content, NotFilteredItems is null and the Where calls below
             // throw.
             NotFilteredItems = parentsResponse.Content?.Select(x => new Parent
@@ -127,7 +129,7 @@ namespace SchoolApp.ViewModels.Parents
             // The popup allows picking a class or a pupil, and applyClassPupils runs with the
             // edited ClassPupils list.
             var vm = new GroupSelectionPopupPage(new PupilSelectionViewModel(ClassPupils, applyClassPupils, false, "Класи/Учні"));
-            await MopupService.Instance.PushAsync(vm);
+            await Application.Current.MainPage.Navigation.PushPopupAsync(vm);
             IsBusy = false;
         }
 

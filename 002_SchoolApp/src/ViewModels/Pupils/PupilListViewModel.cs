@@ -1,4 +1,5 @@
 using Acr.UserDialogs;
+using FreshMvvm;
 using SchoolApp.Base.Page;
 using SchoolApp.Base.ViewModels;
 using SchoolApp.Models;
@@ -8,7 +9,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using SchoolApp.Base.Helpers;
 
 namespace SchoolApp.ViewModels.Pupils
 {
@@ -20,13 +20,13 @@ namespace SchoolApp.ViewModels.Pupils
     {
         private List<Class> Classes;
         private int? SelectedClassId;
-        public override async void ViewIsAppearing(object sender, EventArgs e)
+        protected override async void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
 
             using (UserDialogs.Instance.Loading("Завантаження"))
             {
-                var classResponse = await ServiceHelper.GetService<IClassService>().GetAll();
+                var classResponse = await FreshIOC.Container.Resolve<IClassService>().GetAll();
                 if (classResponse.Content != null)
                 {
                     Classes = classResponse.Content.Select(x => new Class
@@ -50,7 +50,7 @@ namespace SchoolApp.ViewModels.Pupils
 
         private async Task filterPupilList()
         {
-            var pupilResponse = await ServiceHelper.GetService<IPupilService>().GetAll(SelectedClassId);
+            var pupilResponse = await FreshIOC.Container.Resolve<IPupilService>().GetAll(SelectedClassId);
             Items = pupilResponse.Content?.Select(x => new Pupil
             {
                 Id = x.ID,

@@ -1,4 +1,5 @@
 using Acr.UserDialogs;
+using FreshMvvm;
 using SchoolApp.Base.ViewModels;
 using SchoolApp.Models;
 using SchoolApp.RestService;
@@ -7,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using SchoolApp.Base.Helpers;
 
 namespace SchoolApp.ViewModels.Users
 {
@@ -24,7 +24,7 @@ namespace SchoolApp.ViewModels.Users
         private List<User> _NotFilteredItems;
         private List<UserGroup> UserGroups;
 
-        public override async void ViewIsAppearing(object sender, EventArgs e)
+        protected override async void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
 
@@ -57,7 +57,7 @@ namespace SchoolApp.ViewModels.Users
 
         private async Task refreshItems()
         {
-            var userReposnse = await ServiceHelper.GetService<IUserService>().GetAll();
+            var userReposnse = await FreshIOC.Container.Resolve<IUserService>().GetAll();
             // If the response has no content, this becomes null, and FilterChanged then leaves
             // Items unchanged.
             _NotFilteredItems = userReposnse.Content?.Select(x => new User

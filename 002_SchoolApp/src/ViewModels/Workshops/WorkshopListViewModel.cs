@@ -2,10 +2,12 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
+using FreshMvvm;
 using SchoolApp.Base.Helpers;
 using SchoolApp.Base.ViewModels;
 using SchoolApp.Models;
 using SchoolApp.RestService;
+using Xamarin.Forms;
 
 namespace SchoolApp.ViewModels.Workshops
 {
@@ -20,7 +22,7 @@ namespace SchoolApp.ViewModels.Workshops
 
         #region Init
 
-        public async override void ViewIsAppearing(object sender, EventArgs e)
+        protected async override void ViewIsAppearing(object sender, EventArgs e)
         {
             base.ViewIsAppearing(sender, e);
             using (UserDialogs.Instance.Loading("Завантаження"))
@@ -44,7 +46,7 @@ namespace SchoolApp.ViewModels.Workshops
 
         private async Task refreshItems()
         {
-            var list = await ServiceHelper.GetService<IWorkshopService>().GetWorkshopList();
+            var list = await FreshIOC.Container.Resolve<IWorkshopService>().GetWorkshopList();
 
             Items = list.Content?.Select(x => new Workshop()
             {

@@ -1,3 +1,5 @@
+using Xamarin.Forms;
+using SchoolApp.Localization;
 
 namespace SchoolApp.Base.Controls.CardView
 {
@@ -10,7 +12,7 @@ namespace SchoolApp.Base.Controls.CardView
 
         public MessageCardFullWidthDetailsView(MessageCard card)
         {
-            this.BackgroundColor = Colors.White;
+            this.BackgroundColor = Color.White;
 
             CustomLabel TitleLabel = new CustomLabel
             {
