@@ -1,5 +1,6 @@
 // Stand-in for Mopups (package Mopups): MopupService keeps the stack of open popups and shows
-// each one as a modal page over the app's current page.
+// each one as a modal page over the app's current page. Mopups draws a popup over the page, so the page
+// below neither disappears nor appears again: the phone host leaves it alone while Moving is set.
 
 using Mopups.Pages;
 
@@ -37,6 +38,9 @@ namespace Mopups.Services
         public event EventHandler<PopupPage> Pushed;
         public event EventHandler<PopupPage> Popped;
 
+        /// <summary>The popup being put on or taken off the screen, while it is.</summary>
+        public static PopupPage Moving { get; private set; }
+
         /// <summary>The navigation of the page the popups are shown over: the app's current window page.</summary>
         static INavigation HostNavigation
         {
@@ -60,7 +64,11 @@ namespace Mopups.Services
             }
             var navigation = HostNavigation;
             if (navigation != null)
-                await navigation.PushModalAsync(page, animate);
+            {
+                Moving = page;
+                try { await navigation.PushModalAsync(page, animate); }
+                finally { Moving = null; }
+            }
             Pushed?.Invoke(this, page);
         }
 
@@ -103,7 +111,11 @@ namespace Mopups.Services
             {
                 // A popup is a modal page; only the top modal page can be popped off the window.
                 if (navigation.ModalStack[navigation.ModalStack.Count - 1] == page)
-                    await navigation.PopModalAsync(animate);
+                {
+                    Moving = page;
+                    try { await navigation.PopModalAsync(animate); }
+                    finally { Moving = null; }
+                }
             }
             Popped?.Invoke(this, page);
         }

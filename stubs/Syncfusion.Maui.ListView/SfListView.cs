@@ -23,10 +23,12 @@ namespace Syncfusion.Maui.ListView
             BindableProperty.Create(nameof(ItemTemplate), typeof(DataTemplate), typeof(SfListView), null, propertyChanged: Rebuild);
 
         public static readonly BindableProperty HeaderTemplateProperty =
-            BindableProperty.Create(nameof(HeaderTemplate), typeof(DataTemplate), typeof(SfListView), null, propertyChanged: Rebuild);
+            BindableProperty.Create(nameof(HeaderTemplate), typeof(DataTemplate), typeof(SfListView), null,
+                propertyChanged: (b, o, n) => { ((SfListView)b).headerItem = null; Rebuild(b, o, n); });
 
         public static readonly BindableProperty FooterTemplateProperty =
-            BindableProperty.Create(nameof(FooterTemplate), typeof(DataTemplate), typeof(SfListView), null, propertyChanged: Rebuild);
+            BindableProperty.Create(nameof(FooterTemplate), typeof(DataTemplate), typeof(SfListView), null,
+                propertyChanged: (b, o, n) => { ((SfListView)b).footerItem = null; Rebuild(b, o, n); });
 
         public static readonly BindableProperty GroupHeaderTemplateProperty =
             BindableProperty.Create(nameof(GroupHeaderTemplate), typeof(DataTemplate), typeof(SfListView), null, propertyChanged: Rebuild);
@@ -79,6 +81,7 @@ namespace Syncfusion.Maui.ListView
             BindableProperty.Create(nameof(CachingStrategy), typeof(CachingStrategy), typeof(SfListView), CachingStrategy.RecycleTemplate);
 
         ListViewHeaderItem headerItem;
+        ListViewItem footerItem;
         ScrollState scrollState = ScrollState.Idle;
 
         public new event EventHandler<ListViewLoadedEventArgs> Loaded;
@@ -201,10 +204,11 @@ namespace Syncfusion.Maui.ListView
                 container.Children.Add(item);
             }
 
-            headerItem = null;
+            // The header and footer views are made once from their templates and kept; only the rows follow the data.
             if (HeaderTemplate != null)
             {
-                headerItem = (ListViewHeaderItem)CreateItem(new ListViewHeaderItem(), HeaderTemplate, BindingContext, ItemType.Header);
+                headerItem ??= (ListViewHeaderItem)CreateItem(new ListViewHeaderItem(), HeaderTemplate, BindingContext, ItemType.Header);
+                headerItem.BindingContext = BindingContext;
                 Place(headerItem, true);
             }
             foreach (var data in DataSource.DisplayItems)
@@ -220,7 +224,11 @@ namespace Syncfusion.Maui.ListView
                     Place(CreateItem(new ListViewItem(), template, data, ItemType.Record), false);
             }
             if (FooterTemplate != null)
-                Place(CreateItem(new ListViewFooterItem(), FooterTemplate, BindingContext, ItemType.Footer), true);
+            {
+                footerItem ??= CreateItem(new ListViewFooterItem(), FooterTemplate, BindingContext, ItemType.Footer);
+                footerItem.BindingContext = BindingContext;
+                Place(footerItem, true);
+            }
 
             int lines = line + (cell > 0 ? 1 : 0);
             for (int i = 0; i < span; i++)

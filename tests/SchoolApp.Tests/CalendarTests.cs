@@ -76,7 +76,7 @@ public class CalendarTests
 
 		await phone.Ui.Invoke(() => vm.DeleteMeetingCommand.Execute(row));
 		await phone.SettleAsync();
-		await phone.Ui.Invoke(() => Acr.UserDialogs.UserDialogs.Open.Single(x => x.Kind == Acr.UserDialogs.UserDialogKind.Confirm).Answer(true));
+		Assert.Null(await phone.TapAsync("Yes"));
 		await phone.SettleAsync();
 		Assert.DoesNotContain("16:00 - 16:20", await phone.ShowAsync());
 		Assert.DoesNotContain((await Post<CalendarData>(parent, "api/Calendar/GetPupilCalendarList?pupilID=1")).CalendarList, x => x.Type == CalendarType.OwnMeeting);

@@ -8,6 +8,7 @@ using PhoneHost.Platform;
 using SchoolApp.Base.ViewModels;
 using SchoolApp.Models.PickerModels;
 using SchoolApp.Pages.Meals;
+using SchoolApp.Pages.Menu;
 using SchoolApp.Pages.PupilPayment;
 using SchoolApp.Pages.SchoolServices;
 using SchoolApp.Shared.Models;
@@ -77,11 +78,8 @@ public class MealsTests
 		Assert.All(catalog.Meals, x => Assert.Contains(x.Name, screen));
 	}
 
-	// The class's day page (MenuClassDayOverviewPage) opens from a day of this list while the filter stays
-	// on the class; in the phone host the closing filter popup shows the page again, which reloads its
-	// filter and falls back from the class (see the report), so the test stops at the week.
 	[Fact]
-	public async Task Parent_sees_how_many_meals_a_class_ordered_in_the_week()
+	public async Task Parent_sees_how_many_meals_a_class_ordered_in_the_week_and_on_a_day()
 	{
 		var phone = await Phones.SignInAsync(Parent, "parent123");
 		Assert.Null(await phone.TapAsync("Харчування"));
@@ -92,6 +90,15 @@ public class MealsTests
 		var shown = week.Items.SelectMany(x => x.MenuGroupList.SelectMany(g => g.SelectedItems).Select(m => (x.Date, m.Name, m.Count ?? 0)));
 		Assert.Equal(answer.Where(x => x.Count > 0).Select(x => (x.Date, x.Name, x.Count)).OrderBy(x => x), shown.OrderBy(x => x));
 		Assert.Contains("[1] | [Borscht]", await phone.ShowAsync());
+
+		// A tap on a day opens the class's choices of that day, with the pupils who made each.
+		var date = week.Items[0].Date;
+		Assert.Null(await phone.PickAsync(1));
+		Assert.IsType<MenuClassDayOverviewPage>(await phone.Ui.Invoke(() => phone.CurrentPage));
+		var day = await AskAsync<MenuClassOverviewModel>(Parent, HttpMethod.Get, $"api/Menu/GetMenuClassOverviewByDay?classId=1&date={Day(date)}");
+		var screen = await phone.ShowAsync();
+		Assert.NotEmpty(day.Groups);
+		Assert.All(day.Groups.SelectMany(x => x.Types), x => Assert.Contains(x.GroupTypeName + " | " + string.Join(" | ", x.PupilFullNames), screen));
 	}
 
 	[Fact]
@@ -155,8 +162,6 @@ public class MealsTests
 		var schedule = await Model<PupilPaymentViewModel>(phone);
 		Assert.Equal(new[] { "Museum trip", "Meals, December" }, schedule.Items.Select(x => x.Name));
 		Assert.Matches("^-730[.,]0 UAH$", schedule.CalculatedTotal);
-		await TapAsync<CheckBox>(phone, x => true);
-		Assert.Equal(new[] { "Meals, November", "Museum trip", "Meals, December" }, schedule.Items.Select(x => x.Name));
 
 		Assert.Null(await phone.TapAsync("Museum trip"));
 		await TapAsync<Button>(phone, x => x.Text == "Comment");
@@ -168,6 +173,13 @@ public class MealsTests
 
 		await TapAsync<Button>(phone, x => x.Text == "Payments");
 		Assert.Matches("/Account/LoginWithToken\\?token=[0-9a-f]+&returnUrl=%2fPayment%3fid%3d2%26type%3d1$", phone.Device.Opened.Last());
+
+
+		// "Show only paid": the header's check box (shown as "[ ]") adds the paid payments to the list.
+		Assert.Null(await phone.TapAsync("[ ]"));
+		Assert.True(schedule.ShowAllPayments);
+		Assert.Equal(new[] { "Meals, November", "Museum trip", "Meals, December" }, schedule.Items.Select(x => x.Name));
+		Assert.Contains("Meals, November", await phone.ShowAsync());
 	}
 
 	[Fact]

@@ -71,7 +71,7 @@ public class MessagesTests
 	/// <summary>Presses OK on the open confirmation (Acr.UserDialogs).</summary>
 	static async Task ConfirmAsync(Phone phone)
 	{
-		Acr.UserDialogs.UserDialogs.Open.Last(x => x.Kind == Acr.UserDialogs.UserDialogKind.Confirm).Answer(true);
+		Assert.Null(await phone.TapAsync("Yes"));
 		await phone.SettleAsync();
 	}
 

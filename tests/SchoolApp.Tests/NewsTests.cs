@@ -177,9 +177,7 @@ public class NewsTests
 
 		await TapAsync(phone, "Delete");
 		// The confirmation is an Acr.UserDialogs dialog: the user answers Yes.
-		var confirm = Acr.UserDialogs.UserDialogs.Open.Single(x => x.Kind == Acr.UserDialogs.UserDialogKind.Confirm);
-		Assert.Equal("Yes", confirm.OkText);
-		confirm.Answer(true);
+		Assert.Null(await phone.TapAsync("Yes"));
 		await phone.SettleAsync();
 		Assert.DoesNotContain("sports kit", await phone.ShowAsync());
 		Assert.Single((await AskAsync("teacher", "api/ClassMessage/GetClassMessages?classID=1"))["Messages"]);

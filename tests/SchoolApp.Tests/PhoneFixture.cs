@@ -24,12 +24,13 @@ public static class Phones
 
 	/// <summary>
 	/// A phone starts the app in a new process; here the tests share one, so the app's singletons
-	/// (Instance) get the fields a new process gives them, and the secure cache its new folder.
+	/// and popup service (Instance) get the fields a new process gives them, the secure cache its new
+	/// folder, and no dialog stays open.
 	/// </summary>
 	static void NewProcess()
 	{
 		const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-		foreach (var type in typeof(MauiProgram).Assembly.GetTypes())
+		foreach (var type in typeof(MauiProgram).Assembly.GetTypes().Concat(typeof(Mopups.Services.MopupService).Assembly.GetTypes()))
 		{
 			var instance = type.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly)?.GetValue(null);
 			if (instance?.GetType() != type) continue;
@@ -39,6 +40,7 @@ public static class Phones
 					field.SetValue(instance, field.GetValue(fresh));
 		}
 		Akavache.BlobCache.Secure = null;
+		((System.Collections.IList)typeof(Acr.UserDialogs.UserDialogs).GetField("_Requests", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 	}
 
 	/// <summary>Starts the server afresh and a phone on it, signed in through the app's account manager.</summary>

@@ -4,7 +4,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PhoneHost.Platform;
 using SchoolApp.Base.Popups;
-using SchoolApp.Base.PushNotifications.Messages;
 using SchoolApp.Pages.AppMain;
 using SchoolApp.Pages.Chat;
 using SchoolApp.Pages.Lessons;

@@ -43,22 +43,24 @@ public class TimetableTests
 			Assert.True(screen.Contains(text), "missing " + text + " in\n" + screen);
 	}
 
-	/// <summary>What the phone shows once <paramref name="text"/> is on the screen (the lists load after the page).</summary>
-	static async Task<string> Until(Phone phone, string text)
+	/// <summary>What the phone shows once all <paramref name="texts"/> are on the screen (lists load after their page).</summary>
+	static async Task<string> Until(Phone phone, params string[] texts)
 	{
 		var screen = "";
-		for (var i = 0; i < 50 && !(screen = await phone.ShowAsync()).Contains(text); i++)
+		for (var i = 0; i < 50 && !texts.All((screen = await phone.ShowAsync()).Contains); i++)
 			await Task.Delay(100);
-		Shows(screen, text);
+		Shows(screen, texts);
 		return screen;
 	}
 
+	/// <summary>Runs the steps; a step whose text or row is not there yet (a list still loading) is tried again for a while.</summary>
 	static async Task<string> Do(Phone phone, params string[] steps)
 	{
 		var screen = "";
 		foreach (var step in steps)
 		{
-			screen = await phone.DoAsync(step);
+			for (var i = 0; i < 50 && (screen = await phone.DoAsync(step)).StartsWith("! "); i++)
+				await Task.Delay(100);
 			Assert.False(screen.StartsWith("! "), step + ": " + screen);
 		}
 		return screen;
@@ -75,7 +77,7 @@ public class TimetableTests
 		var lessons = (await PostAsync(pupil, $"api/PupilDaybook/GetPupilDaybook?pupilID=2&date={day:MM'/'dd'/'yyyy}"))["DaybookLessonList"].Where(x => (DateTime)x["Day"] == day).ToList();
 		Assert.NotEmpty(lessons);
 		foreach (var lesson in lessons)
-			Shows(screen, $"[{lesson["DisciplineName"]}]", lesson["LastHomework"]?.Type == JTokenType.Object ? $"[{lesson["DisciplineName"]}] | [{lesson["LastHomework"]["Homework"]}]" : "");
+			screen = await Until(phone, $"[{lesson["DisciplineName"]}]", lesson["LastHomework"]?.Type == JTokenType.Object ? $"[{lesson["DisciplineName"]}] | [{lesson["LastHomework"]["Homework"]}]" : "");
 	}
 
 	[Fact]
@@ -84,14 +86,11 @@ public class TimetableTests
 		var phone = await Phones.SignInAsync("pupil@school.example", "pupil123");
 		await Do(phone, "tap Розклад");
 		// The rows' icons stand between the texts, so each text is looked for on its own.
-		var screen = await Until(phone, "[60 Min] | [Robotics club]");
-		Shows(screen, "[Ukrainian language]", "[Iryna Bondar]");
+		var screen = await Until(phone, "[60 Min] | [Robotics club]", "[Ukrainian language]", "[Iryna Bondar]");
 		Assert.DoesNotContain("Chess club", screen);
 
 		screen = await Do(phone, "tap Physics");
-		Shows(screen, "== TimetableItemPage ==");
-		Shows(screen, "Тема: Newton's laws");
-		Shows(screen, "Вчитель: Olena Kovalenko");
+		await Until(phone, "== TimetableItemPage ==", "Тема: Newton's laws", "Вчитель: Olena Kovalenko");
 	}
 
 	[Fact]
@@ -99,7 +98,7 @@ public class TimetableTests
 	{
 		var phone = await Phones.SignInAsync("pupil@school.example", "pupil123");
 		var screen = await Do(phone, "tap Розклад", "tap Physics", "tap Homework", "type 1 F = ma, so a = 2 m/s2", "tap Save");
-		Shows(screen, "== TimetableItemPage ==");
+		screen = await Until(phone, "== TimetableItemPage ==");
 
 		var pupil = await ServerAsAsync("pupil@school.example", "pupil123");
 		async Task<JToken> Homework() => (await PostAsync(pupil, $"api/PupilDaybook/GetPupilDaybook?pupilID=2&date={Today}"))["DaybookLessonList"].Single(x => (string)x["DisciplineName"] == "Physics")["Homework"];
@@ -113,7 +112,7 @@ public class TimetableTests
 		await Do(phone, "tap Задані завдання");
 		await Until(phone, "Physics | 8-B | Sofia Tkachenko | Newton's laws");
 		screen = await Do(phone, "tap Open");
-		Shows(screen, "== TeacherHomeworkPopupPage ==", "F = ma, so a = 2 m/s2");
+		screen = await Until(phone, "== TeacherHomeworkPopupPage ==", "F = ma, so a = 2 m/s2");
 		await Do(phone, "tap [ ]", "tap Save");
 		Assert.Equal(1, (int)(await Homework())["HomeworkStatus"]);
 		Assert.Equal(3, await TaskStatus()); // done
@@ -131,14 +130,14 @@ public class TimetableTests
 	{
 		var phone = await Phones.SignInAsync("pupil@school.example", "pupil123");
 		var screen = await Do(phone, "tap Щоденник");
-		Shows(screen, "[2. Physics] | [Olena Kovalenko] | [Lab 3] | [Newton's laws]");
+		screen = await Until(phone, "[2. Physics] | [Olena Kovalenko] | [Lab 3] | [Newton's laws]");
 
 		screen = await Do(phone, "back", "tap Домашні завдання");
-		Shows(screen, "Physics | Newton's laws | Available");
+		screen = await Until(phone, "Physics | Newton's laws | Available");
 		Assert.DoesNotContain("Decimals", screen);
 
 		screen = await Do(phone, "back", "tap Тести");
-		Shows(screen, "Mathematics | 10:20 - 11:05");
+		screen = await Until(phone, "Mathematics | 10:20 - 11:05");
 	}
 
 	[Fact]
@@ -146,8 +145,7 @@ public class TimetableTests
 	{
 		var phone = await Phones.SignInAsync("teacher@school.example", "teacher123");
 		var screen = await Do(phone, "tap Тести класу");
-		Shows(screen, "Mathematics | 10:20 - 11:05");
-		Shows(screen, "Mathematics | 08:30 - 09:15");
+		await Until(phone, "Mathematics | 10:20 - 11:05", "Mathematics | 08:30 - 09:15");
 	}
 
 	[Fact]
@@ -155,7 +153,7 @@ public class TimetableTests
 	{
 		var phone = await Phones.SignInAsync("pupil@school.example", "pupil123");
 		var screen = await Do(phone, "tap Гуртки", "tap Drama studio", "tap Save");
-		Shows(screen, "[x] | [Drama studio] | Available: 14", "[x] | [Robotics club]");
+		screen = await Until(phone, "[x] | [Drama studio] | Available: 14", "[x] | [Robotics club]");
 
 		// The chess club has no place left: the whole choice is refused and nothing changes.
 		screen = await Do(phone, "tap Chess club", "tap Save");
@@ -169,13 +167,16 @@ public class TimetableTests
 	{
 		var phone = await Phones.SignInAsync("pupil@school.example", "pupil123");
 		var screen = await Do(phone, "tap Курси");
-		Shows(screen, "Algebra online | Mathematics | Olena Kovalenko");
+		screen = await Until(phone, "Algebra online | Mathematics | Olena Kovalenko");
 
 		phone = await Phones.SignInAsync("parent@school.example", "parent123");
 		screen = await Do(phone, "tap Гуртки");
-		Shows(screen, "Helping with homework");
+		screen = await Until(phone, "Helping with homework");
 		screen = await Do(phone, "tap Open");
-		Shows(screen, "[Setting up a routine] | [A place and a time for homework]");
+		screen = await Until(phone, "[Setting up a routine] | [A place and a time for homework]");
+		screen = await Do(phone, "tap A place and a time for homework");
+		// The lesson's content opens through the site's page (its address in base64).
+		await Until(phone, "== WebViewPopupPage ==", Convert.ToBase64String(Encoding.UTF8.GetBytes("https://portal.example/parent-courses/1/1")).TrimEnd('='));
 	}
 
 	[Fact]
@@ -184,12 +185,12 @@ public class TimetableTests
 		// Monday's first lesson of this week has ended (except on a Monday before 09:15).
 		var phone = await Phones.SignInAsync("pupil@school.example", "pupil123");
 		var screen = await Do(phone, "tap Розклад", "tap Ukrainian literature", "tap Teacher");
-		Shows(screen, "== TeacherRatingPopupPage ==", "[Andrii Melnyk] | [Clear explanations]");
+		screen = await Until(phone, "== TeacherRatingPopupPage ==", "[Andrii Melnyk] | [Clear explanations]");
 		var pupil = await ServerAsAsync("pupil@school.example", "pupil123");
 		var lessonID = (int)(await PostAsync(pupil, $"api/PupilDaybook/GetPupilDaybook?pupilID=2&date={Today}"))["DaybookLessonList"].First()["LessonID"];
 		async Task<int[]> Stars() => JToken.Parse(await pupil.GetStringAsync($"api/PupilDaybook/GetTeacherRating?lessonID={lessonID}&ratingType=0"))["TeacherRatings"][0]["Criterias"].Select(x => (int)x["Value"]).ToArray();
 
-		await Do(phone, "tap Save");
+		await Do(phone, "tap Save", "tap OK");
 		Assert.Equal(new[] { 0, 0, 0 }, await Stars());
 
 		await Do(phone, "tap ☆", "tap Save");
@@ -202,12 +203,11 @@ public class TimetableTests
 		var phone = await Phones.SignInAsync("teacher@school.example", "teacher123");
 		await Do(phone, "tap Розклад");
 		// The teacher's own week: its lessons and the clubs it leads, not the class's other lessons.
-		var screen = await Until(phone, "[Chess club]");
-		Shows(screen, "[Physics]", "[Drama studio]");
+		var screen = await Until(phone, "[Chess club]", "[Physics]", "[Drama studio]");
 		Assert.DoesNotContain("English", screen);
 
 		screen = await Do(phone, "tap Physics", "type 2 Bring a ruler", "tap [x]");
-		Shows(screen, "== TimetableItemEditPage ==", "Newton's laws");
+		screen = await Until(phone, "== TimetableItemEditPage ==", "Newton's laws");
 		// The save button (an icon) shows once something has changed.
 		await phone.TapAsync(screen.Split('\n', StringSplitOptions.RemoveEmptyEntries)[^1].Trim('[', ']'));
 
@@ -223,12 +223,12 @@ public class TimetableTests
 	{
 		var phone = await Phones.SignInAsync("pupil@school.example", "pupil123");
 		var screen = await Do(phone, "tap Курси", "pick 1");
-		Shows(screen, "== PupilCoursePage ==", "[1. Variables and expressions]", "[3. Systems of equations]");
+		screen = await Until(phone, "== PupilCoursePage ==", "[1. Variables and expressions]", "[3. Systems of equations]");
 		var pupil = await ServerAsAsync("pupil@school.example", "pupil123");
 		Assert.False((bool)await PostAsync(pupil, "api/ClassCourse/GetClassCourseLessonStatus?lessonID=11"));
 
 		screen = await Do(phone, "tap 1. Variables and expressions");
-		Shows(screen, "== WebViewPopupPage ==", "/Account/OpenPage?p=");
+		screen = await Until(phone, "== WebViewPopupPage ==", "/Account/OpenPage?p=");
 		await Do(phone, "tap Finish");
 		Assert.True((bool)await PostAsync(pupil, "api/ClassCourse/GetClassCourseLessonStatus?lessonID=11"));
 		Assert.False((bool)await PostAsync(pupil, "api/ClassCourse/GetClassCourseLessonStatus?lessonID=12"));
@@ -239,7 +239,7 @@ public class TimetableTests
 	{
 		var phone = await Phones.SignInAsync("teacher@school.example", "teacher123");
 		var screen = await Do(phone, "tap Заняття класу");
-		Shows(screen, "== WorkshopClassPage ==", "[5-A]");
+		screen = await Until(phone, "== WorkshopClassPage ==", "[5-A]");
 		// The chess club meets on Tuesdays: the teacher picks next Tuesday.
 		var tuesday = DateTime.Today.AddDays(((int)DayOfWeek.Tuesday - (int)DateTime.Today.DayOfWeek + 7) % 7 + 7);
 		await phone.Ui.Invoke(() => phone.CurrentPage.GetVisualTreeDescendants().OfType<DatePicker>().Single().Date = tuesday);

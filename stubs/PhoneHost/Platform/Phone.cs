@@ -36,6 +36,16 @@ public sealed class Phone
 	/// <summary>Every page the window has shown, in order.</summary>
 	public List<Page> Shown { get; } = new();
 
+	static Phone()
+	{
+		// Mopups draws a popup over the page: while one comes or goes, only it appears or disappears.
+		var harmony = new HarmonyLib.Harmony("PhoneHost.Popups");
+		foreach (var name in new[] { "SendAppearing", "SendDisappearing" })
+			harmony.Patch(HarmonyLib.AccessTools.Method(typeof(Page), name), prefix: new HarmonyLib.HarmonyMethod(typeof(Phone), nameof(OnlyPopup)));
+	}
+
+	static bool OnlyPopup(Page __instance) => Mopups.Services.MopupService.Moving is not { } popup || popup == __instance;
+
 	/// <summary>Starts the app the way the platform does: MauiProgram, then the application, then its window.</summary>
 	public static async Task<Phone> StartAsync(Func<MauiApp> createMauiApp, string dataFolder, bool online = true)
 	{
@@ -48,6 +58,9 @@ public sealed class Phone
 			phone.Device.Ask = title => phone.Prompt(title, "E-mail", "OK", "Cancel", null);
 			phone.MauiApp = createMauiApp();
 			phone.App = (Application)phone.MauiApp.Services.GetRequiredService<IApplication>();
+			// A new process has no popup open (the popup service's stack is process-wide here).
+			if (Mopups.Services.MopupService.Instance.PopupStack.Count > 0)
+				Mopups.Services.MopupService.Instance.PopAllAsync(false).Wait();
 			var context = new MauiContext(new PhoneServices(phone.MauiApp.Services, phone));
 			var window = ((IApplication)phone.App).CreateWindow(new ActivationState(context));
 			phone.Window = (Window)window;
@@ -105,6 +118,11 @@ public sealed class Phone
 	}
 
 	Dialog _dialog;
+	readonly DateTime _started = DateTime.Now;
+
+	/// <summary>The dialog on top: the phone's own, else the newest open alert or confirm this phone's app asked Acr.UserDialogs for.</summary>
+	Dialog TopDialog => _dialog ?? (Acr.UserDialogs.UserDialogs.Open.LastOrDefault(r => r.Shown >= _started && r.Kind is Acr.UserDialogs.UserDialogKind.Alert or Acr.UserDialogs.UserDialogKind.Confirm) is { } r
+		? new Dialog(r.Title, r.Message, new[] { r.OkText, r.CancelText }.Where(b => b != null).ToArray(), b => r.Answer(b == r.OkText), false) : null);
 
 	/// <summary>The window's alert manager subscribes when a platform window appears; here it takes the phone's dialogs.</summary>
 	void SubscribeDialogs(IMauiContext context)
@@ -138,7 +156,7 @@ public sealed class Phone
 
 	void Answer(string button)
 	{
-		var dialog = _dialog;
+		var dialog = TopDialog;
 		_dialog = null;
 		dialog.Answer(button);
 	}
@@ -165,15 +183,15 @@ public sealed class Phone
 		return work(page, page == null ? null : new Screen(page));
 	});
 
-	public Task<string> ShowAsync() => OnScreen((page, screen) => (screen?.ToString() ?? "(no page)\n") + _dialog);
+	public Task<string> ShowAsync() => OnScreen((page, screen) => (screen?.ToString() ?? "(no page)\n") + TopDialog);
 
 	public async Task<string> TapAsync(string text)
 	{
 		var result = await OnScreen((page, screen) =>
 		{
-			if (_dialog != null)
+			if (TopDialog is { } dialog)
 			{
-				var button = _dialog.Buttons.FirstOrDefault(b => string.Equals(b, text, StringComparison.OrdinalIgnoreCase));
+				var button = dialog.Buttons.FirstOrDefault(b => string.Equals(b, text, StringComparison.OrdinalIgnoreCase));
 				if (button == null) return "the dialog is open: tap one of its buttons";
 				Answer(button);
 				return null;
@@ -234,9 +252,9 @@ public sealed class Phone
 	{
 		var result = await Ui.Invoke(async () =>
 		{
-			if (_dialog != null)
+			if (TopDialog is { } dialog)
 			{
-				Answer(_dialog.Prompt ? null : _dialog.Buttons.Last());
+				Answer(dialog.Prompt ? null : dialog.Buttons.Last());
 				return null;
 			}
 			var root = Window?.Page;
