@@ -29,6 +29,12 @@ namespace Mopups.Pages
         /// <summary>Raised when the background outside the content is tapped.</summary>
         public event EventHandler BackgroundClicked;
 
+        /// <summary>
+        /// The back key leaves the popup to its service unless the popup takes it: a popup is drawn over
+        /// the page, not pushed, so the back key does not pop it as it would a modal page.
+        /// </summary>
+        protected override bool OnBackButtonPressed() => false;
+
         /// <summary>Called by the host when the background outside the content is tapped.</summary>
         public async Task SendBackgroundClick()
         {

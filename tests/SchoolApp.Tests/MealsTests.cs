@@ -174,7 +174,6 @@ public class MealsTests
 		await TapAsync<Button>(phone, x => x.Text == "Payments");
 		Assert.Matches("/Account/LoginWithToken\\?token=[0-9a-f]+&returnUrl=%2fPayment%3fid%3d2%26type%3d1$", phone.Device.Opened.Last());
 
-
 		// "Show only paid": the header's check box (shown as "[ ]") adds the paid payments to the list.
 		Assert.Null(await phone.TapAsync("[ ]"));
 		Assert.True(schedule.ShowAllPayments);

@@ -58,9 +58,6 @@ public sealed class Phone
 			phone.Device.Ask = title => phone.Prompt(title, "E-mail", "OK", "Cancel", null);
 			phone.MauiApp = createMauiApp();
 			phone.App = (Application)phone.MauiApp.Services.GetRequiredService<IApplication>();
-			// A new process has no popup open (the popup service's stack is process-wide here).
-			if (Mopups.Services.MopupService.Instance.PopupStack.Count > 0)
-				Mopups.Services.MopupService.Instance.PopAllAsync(false).Wait();
 			var context = new MauiContext(new PhoneServices(phone.MauiApp.Services, phone));
 			var window = ((IApplication)phone.App).CreateWindow(new ActivationState(context));
 			phone.Window = (Window)window;
@@ -118,10 +115,9 @@ public sealed class Phone
 	}
 
 	Dialog _dialog;
-	readonly DateTime _started = DateTime.Now;
 
-	/// <summary>The dialog on top: the phone's own, else the newest open alert or confirm this phone's app asked Acr.UserDialogs for.</summary>
-	Dialog TopDialog => _dialog ?? (Acr.UserDialogs.UserDialogs.Open.LastOrDefault(r => r.Shown >= _started && r.Kind is Acr.UserDialogs.UserDialogKind.Alert or Acr.UserDialogs.UserDialogKind.Confirm) is { } r
+	/// <summary>The dialog on top: the phone's own, else the newest open alert or confirm of Acr.UserDialogs.</summary>
+	Dialog TopDialog => _dialog ?? (Acr.UserDialogs.UserDialogs.Open.LastOrDefault(r => r.Kind is Acr.UserDialogs.UserDialogKind.Alert or Acr.UserDialogs.UserDialogKind.Confirm) is { } r
 		? new Dialog(r.Title, r.Message, new[] { r.OkText, r.CancelText }.Where(b => b != null).ToArray(), b => r.Answer(b == r.OkText), false) : null);
 
 	/// <summary>The window's alert manager subscribes when a platform window appears; here it takes the phone's dialogs.</summary>

@@ -153,9 +153,9 @@ public static class CalendarApi
         app.MapPost("api/Poll/GetPollList", (HttpContext c, int pupilID) => PollList(store, c, pupilID)).RequireAuthorization();
         app.MapPost("api/Poll/GetPollPupilList", (HttpContext c, int pupilID) => PollList(store, c, pupilID)).RequireAuthorization();
         app.MapPost("api/Poll/GetPollTeacherList", (HttpContext c) => PollList(store, c, null)).RequireAuthorization();
-        app.MapPost("api/Poll/SavePoll", (HttpContext c) => SavePoll(store, c)).RequireAuthorization();
-        app.MapPost("api/Poll/SavePollPupil", (HttpContext c) => SavePoll(store, c)).RequireAuthorization();
-        app.MapPost("api/Poll/SavePollTeacher", (HttpContext c) => SavePoll(store, c)).RequireAuthorization();
+        app.MapPost("api/Poll/SavePoll", (Delegate)((HttpContext c) => SavePoll(store, c))).RequireAuthorization();
+        app.MapPost("api/Poll/SavePollPupil", (Delegate)((HttpContext c) => SavePoll(store, c))).RequireAuthorization();
+        app.MapPost("api/Poll/SavePollTeacher", (Delegate)((HttpContext c) => SavePoll(store, c))).RequireAuthorization();
 
         // The user has opened the poll.
         app.MapPost("api/Poll/ChangeStatus", (HttpContext c, int pollId) =>

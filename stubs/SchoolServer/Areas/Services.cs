@@ -360,8 +360,8 @@ public static class ServicesApi
             }
         }).RequireAuthorization();
 
-        app.MapPost("api/PupilPayment/AddPupilPaymentComment", Comment).RequireAuthorization();
-        app.MapPost("api/PupilPayment2/AddPupilPaymentOutcomeComment", Comment).RequireAuthorization();
+        app.MapPost("api/PupilPayment/AddPupilPaymentComment", (Delegate)Comment).RequireAuthorization();
+        app.MapPost("api/PupilPayment2/AddPupilPaymentOutcomeComment", (Delegate)Comment).RequireAuthorization();
 
         app.MapPost("api/PupilPayment2/GetPupilPaymentList", (HttpContext c, int pupilID) =>
         {
