@@ -51,7 +51,13 @@ public class PushTests
 		// A notification the app shows itself stays out of the phone's tray.
 		Assert.Empty(OneSignalSDK.DotNet.OneSignal.Tray);
 		Assert.Null(await phone.TapAsync("Open"));
+		// The popups close once the page has been opened, which may take the page's loading.
 		var page = await CurrentPageAsync(phone);
+		for (var i = 0; i < 20 && page == popup; i++)
+		{
+			await phone.SettleAsync();
+			page = await CurrentPageAsync(phone);
+		}
 		Assert.NotSame(popup, page);
 		return page;
 	}
@@ -84,6 +90,22 @@ public class PushTests
 
 		Assert.IsType<PupilReportListPage>(await PushAndOpenAsync(phone, 0, new { CardListType = 8 }));
 		Assert.Contains("Helped classmates with fractions", await phone.ShowAsync());
+	}
+
+	[Fact]
+	public async Task Workshop_timetable_card_opens_the_workshop_timetable()
+	{
+		var phone = await ParentAsync();
+		var page = Assert.IsType<SchoolApp.Pages.Workshops.WorkshopTimeTablePage>(await PushAndOpenAsync(phone, 0, new { CardListType = 7 }));
+
+		// Maksym's chess club is on Tuesdays.
+		await phone.Ui.Invoke(() =>
+		{
+			var day = page.GetVisualTreeDescendants().OfType<DatePicker>().First();
+			day.Date = SchoolApp.Base.Helpers.DatetimeHelper.StartOfWeek(day.Date.Value, DayOfWeek.Monday).AddDays(1);
+		});
+		await phone.SettleAsync();
+		Assert.Contains("Chess club", await phone.ShowAsync());
 	}
 
 	[Fact]
