@@ -76,7 +76,9 @@ public sealed class Phone
 		while (watch.ElapsedMilliseconds < maxMilliseconds)
 		{
 			await Task.Delay(50);
-			if (!Ui.Busy && Volatile.Read(ref _requests) <= 0 && (DateTime.UtcNow - Ui.LastWork).TotalMilliseconds >= quietMilliseconds)
+			if (!Ui.Busy && Volatile.Read(ref _requests) <= 0 && (DateTime.UtcNow - Ui.LastWork).TotalMilliseconds >= quietMilliseconds
+				// An answer is read after its request ends: a page still showing its loading indicator waits for it a while.
+				&& (watch.ElapsedMilliseconds > 5000 || !await Ui.Invoke(() => CurrentPage is { } page && new Screen(page).ToString().Contains("(busy)"))))
 				return;
 		}
 	}
