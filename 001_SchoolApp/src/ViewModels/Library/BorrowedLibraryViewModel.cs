@@ -76,6 +76,9 @@ namespace SchoolApp.ViewModels.Library
                             // the server's list while this one waits.
                             var libraryResourceID = _LibraryResourceID;
                             var action = _Action;
+                            _LibraryResourceID = null;
+                            _Action = LibraryResourceInfoAction.None;
+
                             var result = await ServiceHelper.GetService<ILibraryService>().GetLibraryResourceInfo(libraryResourceID.Value);
                             if (result?.Content != null)
                             {
