@@ -2,6 +2,7 @@
 // disk. Each cache is a folder; each key is one file holding the key and the object as JSON.
 // The "encrypted" cache keeps the same format: nothing is encrypted here.
 
+using System.Diagnostics;
 using System.Reactive;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
@@ -52,6 +53,9 @@ namespace Akavache
             ObjectCreationHandling = ObjectCreationHandling.Replace
         };
 
+        /// <summary>Each operation is an activity, so a host can tell when the cache is at work.</summary>
+        static readonly ActivitySource Source = new ActivitySource("Akavache");
+
         readonly object _Gate = new object();
         Task _Last = Task.CompletedTask;
         readonly AsyncSubject<Unit> _Shutdown = new AsyncSubject<Unit>();
@@ -84,7 +88,14 @@ namespace Akavache
             {
                 if (_Disposed)
                     return Observable.Throw<T>(new ObjectDisposedException(nameof(FolderBlobCache)));
-                task = _Last.ContinueWith(_ => work(), CancellationToken.None, TaskContinuationOptions.None, TaskScheduler.Default);
+                var caller = Activity.Current;
+                var activity = Source.StartActivity("cache");
+                Activity.Current = caller;
+                task = _Last.ContinueWith(_ =>
+                {
+                    try { return work(); }
+                    finally { activity?.Stop(); }
+                }, CancellationToken.None, TaskContinuationOptions.None, TaskScheduler.Default);
                 _Last = task;
             }
             return task.ToObservable();

@@ -10,19 +10,24 @@ namespace PhoneHost.Platform;
 public sealed class Phone
 {
 	int _requests;
+	DateTime _lastRequest = DateTime.UtcNow;
 	readonly ActivityListener _http;
 
 	Phone(string dataFolder, bool online)
 	{
 		Ui = new UiThread();
 		Device = new Essentials(dataFolder, online);
-		// Requests in flight keep the phone from counting as settled.
+		// Requests and cache reads or writes in flight keep the phone from counting as settled.
 		_http = new ActivityListener
 		{
-			ShouldListenTo = source => source.Name == "System.Net.Http",
+			ShouldListenTo = source => source.Name is "System.Net.Http" or "Akavache",
 			Sample = (ref ActivityCreationOptions<ActivityContext> _) => ActivitySamplingResult.PropagationData,
 			ActivityStarted = _ => Interlocked.Increment(ref _requests),
-			ActivityStopped = _ => Interlocked.Decrement(ref _requests),
+			ActivityStopped = _ =>
+			{
+				_lastRequest = DateTime.UtcNow;
+				Interlocked.Decrement(ref _requests);
+			},
 		};
 		ActivitySource.AddActivityListener(_http);
 	}
@@ -69,7 +74,7 @@ public sealed class Phone
 		return phone;
 	}
 
-	/// <summary>Waits until the UI thread has been idle and no request has been in flight for a moment.</summary>
+	/// <summary>Waits until the UI thread has been idle and no request or cache work has been in flight for a moment.</summary>
 	public async Task SettleAsync(int quietMilliseconds = 300, int maxMilliseconds = 20000)
 	{
 		var watch = Stopwatch.StartNew();
@@ -77,6 +82,7 @@ public sealed class Phone
 		{
 			await Task.Delay(50);
 			if (!Ui.Busy && Volatile.Read(ref _requests) <= 0 && (DateTime.UtcNow - Ui.LastWork).TotalMilliseconds >= quietMilliseconds
+				&& (DateTime.UtcNow - _lastRequest).TotalMilliseconds >= quietMilliseconds
 				// An answer is read after its request ends: a page still showing its loading indicator waits for it a while.
 				&& (watch.ElapsedMilliseconds > 5000 || !await Ui.Invoke(() => CurrentPage is { } page && new Screen(page).ToString().Contains("(busy)"))))
 				return;
