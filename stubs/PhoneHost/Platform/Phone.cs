@@ -17,10 +17,10 @@ public sealed class Phone
 	{
 		Ui = new UiThread();
 		Device = new Essentials(dataFolder, online);
-		// Requests and cache reads or writes in flight keep the phone from counting as settled.
+		// Requests, blob storage operations and cache reads or writes in flight keep the phone from counting as settled.
 		_http = new ActivityListener
 		{
-			ShouldListenTo = source => source.Name is "System.Net.Http" or "Akavache",
+			ShouldListenTo = source => source.Name is "System.Net.Http" or "Akavache" || source.Name.StartsWith("Azure."),
 			Sample = (ref ActivityCreationOptions<ActivityContext> _) => ActivitySamplingResult.PropagationData,
 			ActivityStarted = _ => Interlocked.Increment(ref _requests),
 			ActivityStopped = _ =>
@@ -43,6 +43,8 @@ public sealed class Phone
 
 	static Phone()
 	{
+		// The blob storage client reports each of its operations (an upload with its retries) as an activity.
+		AppContext.SetSwitch("Azure.Experimental.EnableActivitySource", true);
 		// Mopups draws a popup over the page: while one comes or goes, only it appears or disappears.
 		var harmony = new HarmonyLib.Harmony("PhoneHost.Popups");
 		foreach (var name in new[] { "SendAppearing", "SendDisappearing" })
