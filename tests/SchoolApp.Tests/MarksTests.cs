@@ -72,6 +72,13 @@ public class MarksTests
 		var server = await ServerAsync("parent@school.example", "parent123", HttpMethod.Post, "api/Diary/GetPupilMarkList?pupilID=1");
 		Assert.Contains(server["PupilMarkList"].Sum(x => (decimal)x["Mark"]).ToString("0"), marks.Items[0].Summary);
 		Assert.True(marks.Items.Count > 1);
+		// Each day's row lists its marks (as the server writes them) with their subjects, in the order of the lessons.
+		var screen = await phone.ShowAsync();
+		foreach (var day in server["PupilMarkList"].GroupBy(x => ((DateTime)x["Day"]).Date))
+		{
+			var row = screen.Split('\n').Single(x => x.Contains($"{day.Key:dddd d MMMM} | ")).TrimEnd();
+			Assert.EndsWith(string.Concat(day.OrderBy(x => (TimeSpan)x["StartTime"]).Select(x => $" | {decimal.Parse(x["Mark"].ToString(Newtonsoft.Json.Formatting.None), System.Globalization.CultureInfo.InvariantCulture)} | {x["DisciplineName"]}")), row);
+		}
 	}
 
 	[Fact]
@@ -101,7 +108,11 @@ public class MarksTests
 	public async Task Parent_sees_a_childs_attendance()
 	{
 		var phone = await Phones.SignInAsync("parent@school.example", "parent123");
-		Assert.Contains("Illness | Flu", await phone.DoAsync("tap Відвідуваність"));
+		// An absence shows as absent with its reason, or without one (seed: 3 December).
+		var screen = await phone.DoAsync("tap Відвідуваність");
+		Assert.Contains("Absent | Illness | Flu", screen);
+		Assert.Matches(@"\d\. \d\d\.\d\d \| Absent\r?\n", screen);
+		Assert.Contains("| Present", screen);
 	}
 
 	[Fact]

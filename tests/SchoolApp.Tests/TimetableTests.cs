@@ -136,16 +136,40 @@ public class TimetableTests
 		screen = await Until(phone, "Physics | Newton's laws | Available");
 		Assert.DoesNotContain("Decimals", screen);
 
+		// The class's weekly test, from two weeks back: its name, day, time and due date; the pupil
+		// handed it in (seed), so it opens for review.
 		screen = await Do(phone, "back", "tap Тести");
-		screen = await Until(phone, "Mathematics | 10:20 - 11:05");
+		var day = FirstSince(DateTime.Today.AddDays(-14), DayOfWeek.Tuesday);
+		screen = await Until(phone, $"1. [Test: linear equations] | [Mathematics] | [{day:d MMMM}] | [10:20 - 11:05] | [{day:dd-MM}]");
+		var pupil = await ServerAsAsync("pupil@school.example", "pupil123");
+		var test = (await PostAsync(pupil, "api/PupilDaybook/GetPupilTest?pupilID=2"))["TestList"][0];
+		Assert.NotEqual(0, (int)test["TestPupilID"]);
+		await Do(phone, "pick 1");
+		await Until(phone, "== WebPopupPage ==", $"/PupilLesson/TestQuestion?testID={test["TestPupilID"]}&reviewMode=0&");
 	}
+
+	static DateTime FirstSince(DateTime from, DayOfWeek day) => from.AddDays(((int)day - (int)from.DayOfWeek + 7) % 7);
 
 	[Fact]
 	public async Task Teacher_sees_the_tests_of_its_lessons()
 	{
 		var phone = await Phones.SignInAsync("teacher@school.example", "teacher123");
 		var screen = await Do(phone, "tap Тести класу");
-		await Until(phone, "Mathematics | 10:20 - 11:05", "Mathematics | 08:30 - 09:15");
+		// Two weeks back: 8-B's test, handed in by one of its two pupils (seed), to be checked; 5-A's
+		// quiz, its one pupil late. Next week's test is not open yet.
+		var test = FirstSince(DateTime.Today.AddDays(-14), DayOfWeek.Tuesday);
+		var quiz = FirstSince(DateTime.Today.AddDays(-14), DayOfWeek.Wednesday);
+		var next = FirstSince(DateTime.Today.AddDays(1), DayOfWeek.Tuesday);
+		await Until(phone, $"Mathematics | {test:d MMMM} | 10:20 - 11:05 | [Test: linear equations] | [({test:dd-MM} - 1/2)]",
+			$"Mathematics | {quiz:d MMMM} | 08:30 - 09:15 | [Quiz: fractions and decimals] | [({quiz:dd-MM} - 0/1)]", $"[({next:dd-MM} - 0/2)]");
+		foreach (var tap in new[] { $"({test:dd-MM} - 1/2)", $"({quiz:dd-MM} - 0/1)" })
+		{
+			await Do(phone, "tap " + tap);
+			await Until(phone, "== WebPopupPage ==", "/TeacherLesson/TestView?testIDs=");
+			await Do(phone, "back");
+		}
+		screen = await Do(phone, $"tap ({next:dd-MM} - 0/2)");
+		Assert.Contains("== TeacherTestListPage ==", screen);
 	}
 
 	[Fact]
@@ -243,7 +267,9 @@ public class TimetableTests
 		// The chess club meets on Tuesdays: the teacher picks next Tuesday.
 		var tuesday = DateTime.Today.AddDays(((int)DayOfWeek.Tuesday - (int)DateTime.Today.DayOfWeek + 7) % 7 + 7);
 		await phone.Ui.Invoke(() => phone.CurrentPage.GetVisualTreeDescendants().OfType<DatePicker>().Single().Date = tuesday);
-		screen = await Until(phone, "Chess club");
+		// The club's teacher and the pupils of the class who attend it.
+		screen = await Until(phone, "Chess club | 15:00 | 16:00 | Teachers | Olena Kovalenko | Students | Maksym Tkachenko");
 		Assert.DoesNotContain("Robotics club", screen);
+		Assert.DoesNotContain("Dmytro Lysenko", screen);
 	}
 }

@@ -46,6 +46,8 @@ public class LessonRecord
     public string Topic { get; set; }
     public string Homework { get; set; }
     public string Test { get; set; }
+    /// <summary>The pupils who hand the test in, each week on the lesson's day.</summary>
+    public List<int> TestHandedIn { get; set; } = new();
     public string Description { get; set; }
     public int MaximumPlaces { get; set; }
     public List<int> PupilIDs { get; set; } = new();
@@ -171,6 +173,9 @@ public static class TimetableApi
             Files = new(),
         };
     }
+
+    /// <summary>Whether the pupil has handed the item's test in: on or after its day.</summary>
+    static bool HandedIn(Item item, int pupilID) => item.Date <= DateTime.Today && item.Record.TestHandedIn.Contains(pupilID);
 
     static bool? IsPresent(Store store, Item item, int pupilID) =>
         Edit(store, item)?.Pupils?.FirstOrDefault(x => x.PupilID == pupilID)?.IsPresent;
@@ -480,8 +485,14 @@ public static class TimetableApi
             if (pupil == null) return Results.Forbid();
             return Json(new PupilTestData
             {
+                // A test handed in is open to review (Test, completed); one not handed in by its day is Warned.
                 TestList = RecentLessons(store, x => x.ClassID == pupil.ClassID && !string.IsNullOrEmpty(x.Test))
-                    .Select(x => new PupilTestModel { Day = x.Date, StartTime = x.Record.Start, EndTime = x.Record.End, DisciplineName = x.Record.Name, IsClass = true }).ToList(),
+                    .Select(x => new PupilTestModel
+                    {
+                        TestID = x.ID, TestName = x.Record.Test, TestPupilID = LessonPupil(store, x, pupil.ID).ID, DueDate = x.Date,
+                        IsCompleted = HandedIn(x, pupil.ID), Status = !HandedIn(x, pupil.ID) && x.Date < DateTime.Today ? LessonTestStatus.Warned : LessonTestStatus.Test,
+                        Day = x.Date, StartTime = x.Record.Start, EndTime = x.Record.End, DisciplineName = x.Record.Name, IsClass = true,
+                    }).ToList(),
                 SchoolPeriodList = Periods(),
             });
         })).RequireAuthorization();
@@ -494,10 +505,14 @@ public static class TimetableApi
                 TestList = RecentLessons(store, x => x.TeacherID == teacherID && !string.IsNullOrEmpty(x.Test)).Select(x =>
                 {
                     var pupils = PupilIDsOf(store, x);
+                    var done = pupils.Count(p => HandedIn(x, p));
+                    // Tests handed in wait for checking; past their day with pupils missing they are late.
+                    var status = done > 0 ? LessonTestStatus.NotCheckedFilled : x.Date < DateTime.Today && pupils.Any() ? LessonTestStatus.Late
+                        : x.Date < DateTime.Today ? LessonTestStatus.CompletedOpen : LessonTestStatus.AvailableOpen;
                     return new TeacherTestModel
                     {
                         LessonID = x.ID, LessonType = LessonType.RegularLesson, Day = x.Date, StartTime = x.Record.Start, EndTime = x.Record.End, DisciplineName = x.Record.Name,
-                        Tests = new() { new TeacherTestInfoModel { TestID = x.ID, TestName = x.Record.Test, TestPupilIDs = pupils, Status = x.Date < DateTime.Today ? LessonTestStatus.CompletedOpen : LessonTestStatus.AvailableOpen, TotalNumber = pupils.Count, DueDate = x.Date, IsClass = true } },
+                        Tests = new() { new TeacherTestInfoModel { TestID = x.ID, TestName = x.Record.Test, TestPupilIDs = pupils.Select(p => LessonPupil(store, x, p).ID).ToList(), Status = status, CompletedNumber = done, TotalNumber = pupils.Count, DueDate = x.Date, IsClass = true } },
                     };
                 }).ToList(),
                 SchoolPeriodList = Periods(),
