@@ -17,7 +17,13 @@ run=${SITE_RUN_DIR:-/tmp/schoolapp-web-$port}
 stop_site() {
     for name in nginx fcgi; do
         if [ -f "$run/$name.pid" ]; then
-            kill "$(cat "$run/$name.pid")" 2>/dev/null || true
+            pid=$(cat "$run/$name.pid")
+            kill "$pid" 2>/dev/null || true
+            # wait for it to end, for it holds its port till then: gone, or a zombie (Z) none of whose threads (l) run
+            for i in $(seq 1 300); do
+                ps -o stat= -p "$pid" | grep -qv '^Z[^l]*$' || break
+                sleep 0.1
+            done
             rm -f "$run/$name.pid"
         fi
     done
