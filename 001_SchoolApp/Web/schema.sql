@@ -58,3 +58,24 @@ CREATE TABLE IF NOT EXISTS Classes (
     CreatedAt DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
     UpdatedAt DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP
 );
+
+CREATE TABLE IF NOT EXISTS Students (
+    Id INT AUTO_INCREMENT PRIMARY KEY,
+    SchoolId INT NOT NULL,
+    Surname VARCHAR(100) NOT NULL,
+    FirstName VARCHAR(100) NOT NULL,
+    Gender VARCHAR(10) NOT NULL,
+    DOB DATE NULL,
+    EnrollDate DATE NULL,
+    Section VARCHAR(50),
+    Address VARCHAR(255),
+    FormerSchool VARCHAR(200),
+    GradeJoining VARCHAR(50),
+    ClassId INT NOT NULL,
+    Stream VARCHAR(50),
+    Picture VARCHAR(255), -- a path ~/img/students/<file>, as Schools.Logo
+    ParentName VARCHAR(200),
+    ParentPhone VARCHAR(50),
+    NIN VARCHAR(50),
+    CreatedAt DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);

@@ -17,7 +17,7 @@ namespace SchoolApp
         {
             if (string.IsNullOrEmpty(Request.QueryString["user"]))
             {
-                Response.Redirect("RequestPasswordReset.aspx");
+                Response.Redirect("forgot-password.aspx");
             }
         }
 

@@ -60,6 +60,14 @@
                 loadClasses();
             });
         }
+        function deleteClass(id) {
+            var body = new URLSearchParams();
+            body.append('deleteClassId', id);
+            fetch('../school/academics/addClass.aspx', { method: 'POST', body: body }).then(function (r) { return r.text(); }).then(function (t) {
+                document.getElementById('classMessage').textContent = t;
+                loadClasses();
+            });
+        }
         loadFigures();
         loadClasses();
     </script>

@@ -2,6 +2,8 @@ using System;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Data.SqlClient;
+using System.Configuration;
+using MySql.Data.MySqlClient;
 
 namespace SchoolApp.Dashboard
 {
@@ -17,7 +19,7 @@ namespace SchoolApp.Dashboard
             // Create a JavaScriptSerializer instance for serializing the response
             System.Web.Script.Serialization.JavaScriptSerializer serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
 
-            // Mock data
+            // The classes, students and teachers of the session's school counted from the tables; the other figures are mock data
             var data = new
             {
                 NewEnrollments = this.GetNewEnrollments(),
@@ -38,7 +40,8 @@ namespace SchoolApp.Dashboard
             Response.End();
         }
 
-        // Mock methods returning fixed values
+        // Mock methods returning fixed values (no table of the site holds these figures), except GetClasses,
+        // GetTotalStudents and GetTotalTeachers, which count the rows of the session's school
         private int GetNewEnrollments()
         {
             return 150; 
@@ -46,7 +49,7 @@ namespace SchoolApp.Dashboard
 
         private int GetClasses()
         {
-            return 75;
+            return CountForSchool("SELECT COUNT(*) FROM Classes WHERE SchoolId = @schoolId");
         }
 
         private int GetParentsRegistered()
@@ -61,12 +64,12 @@ namespace SchoolApp.Dashboard
 
         private int GetTotalStudents()
         {
-            return 250; 
+            return CountForSchool("SELECT COUNT(*) FROM Students WHERE SchoolId = @schoolId");
         }
 
         private int GetTotalTeachers() 
         {
-            return 40;
+            return CountForSchool("SELECT COUNT(*) FROM Users WHERE SchoolId = @schoolId AND Role IN ('Teacher', 'Class Teacher')");
         }
 
         private decimal GetAmountCollected()
@@ -77,6 +80,20 @@ namespace SchoolApp.Dashboard
         private decimal GetAmountExpected()
         {
             return 15000M; 
+        }
+
+        private int CountForSchool(string query)
+        {
+            string connString = ConfigurationManager.ConnectionStrings["connString"].ConnectionString;
+            using (MySqlConnection conn = new MySqlConnection(connString))
+            {
+                using (MySqlCommand cmd = new MySqlCommand(query, conn))
+                {
+                    cmd.Parameters.AddWithValue("@schoolId", Convert.ToInt32(Session["UserSchoolId"]));
+                    conn.Open();
+                    return Convert.ToInt32(cmd.ExecuteScalar());
+                }
+            }
         }
     }
 }

@@ -26,6 +26,7 @@
             <p><asp:Label ID="lblParentPhone" runat="server" AssociatedControlID="txtParentPhone" Text="Parent's phone" /> <asp:TextBox ID="txtParentPhone" runat="server" /></p>
             <p><asp:Label ID="lblNIN" runat="server" AssociatedControlID="txtNIN" Text="NIN" /> <asp:TextBox ID="txtNIN" runat="server" /></p>
             <p><asp:Button ID="btnSave" runat="server" Text="Save" OnClick="SaveStudent_Click" /></p>
+            <p><asp:Label ID="lblMessage" runat="server" /></p>
         </asp:Panel>
     </form>
 </body>

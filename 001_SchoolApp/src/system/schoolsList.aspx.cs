@@ -59,7 +59,7 @@ namespace SchoolApp.system
 
         protected void btnAddSchool_Click(object sender, EventArgs e)
         {
-            Response.Redirect("AddSchool.aspx");
+            Response.Redirect("../school/settings/Profile.aspx");
         }
     }
 }

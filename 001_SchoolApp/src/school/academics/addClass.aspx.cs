@@ -19,6 +19,13 @@ namespace SchoolApp.school.academics
                 string classShortName = Request.Form["classShortName"];
                 int schoolId = Convert.ToInt32(Session["UserSchoolId"]); // Fetch schoolId from the signed-in user's session
 
+                if (Request.Form["deleteClassId"] != null) // the Delete button of a class row (classes.aspx), posted by the dashboard's script
+                {
+                    DeleteClass(Convert.ToInt32(Request.Form["deleteClassId"]), schoolId);
+                    Response.Write("Class deleted successfully!");
+                    Response.End();
+                }
+
                 using (MySqlConnection conn = new MySqlConnection(connString))
                 {
                     conn.Open();
@@ -34,6 +41,21 @@ namespace SchoolApp.school.academics
 
                 Response.Write("Class added successfully!");
                 Response.End(); // End response to prevent further processing
+            }
+        }
+
+        private void DeleteClass(int classId, int schoolId)
+        {
+            using (MySqlConnection conn = new MySqlConnection(connString))
+            {
+                conn.Open();
+                string query = "DELETE FROM Classes WHERE Id = @classId AND SchoolId = @schoolId";
+                using (MySqlCommand cmd = new MySqlCommand(query, conn))
+                {
+                    cmd.Parameters.AddWithValue("@classId", classId);
+                    cmd.Parameters.AddWithValue("@schoolId", schoolId);
+                    cmd.ExecuteNonQuery();
+                }
             }
         }
 

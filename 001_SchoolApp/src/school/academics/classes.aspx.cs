@@ -30,7 +30,7 @@ namespace SchoolApp.school.academics
                             Response.Write("<td>" + Server.HtmlEncode(Convert.ToString(reader["ClassName"])) + "</td>");
                             Response.Write("<td>" + Server.HtmlEncode(Convert.ToString(reader["ShortName"])) + "</td>");
                             Response.Write("<td>");
-                            Response.Write("<button class='btn btn-danger'>Delete</button>");
+                            Response.Write("<button type='button' class='btn btn-danger' onclick='deleteClass(" + Convert.ToInt32(reader["Id"]) + ")'>Delete</button>");
                             Response.Write("</td>");
                             Response.Write("</tr>");
                         }

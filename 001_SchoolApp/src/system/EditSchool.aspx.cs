@@ -1,0 +1,166 @@
+using System;
+using MySql.Data.MySqlClient;
+using System.Configuration;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+
+namespace SchoolApp.system
+{
+    // Edits the school schoolsList's Edit button opens (?schoolId=), as school/settings/Profile adds one;
+    // the logo stays as it is unless a new one is uploaded
+    public class EditSchool : Page
+    {
+        protected HtmlForm form1;
+        protected Panel SchoolForm;
+        protected TextBox txtSchoolName;
+        protected TextBox txtEmail;
+        protected DropDownList ddlDistrict;
+        protected TextBox txtAddress;
+        protected TextBox txtPhoneNumber;
+        protected TextBox txtExamCenterNumber;
+        protected DropDownList ddlLevel;
+        protected TextBox txtThemeColor;
+        protected TextBox txtWebsite;
+        protected TextBox txtHeadTeacher;
+        protected TextBox txtMotto;
+        protected FileUpload fuLogo;
+        protected Button btnSaveSchool;
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (!IsPostBack)
+            {
+                LoadDistricts();
+                LoadLevels();
+                LoadSchool();
+            }
+        }
+
+        private void LoadSchool()
+        {
+            string connString = ConfigurationManager.ConnectionStrings["connString"].ConnectionString;
+            using (MySqlConnection conn = new MySqlConnection(connString))
+            {
+                string query = "SELECT Name, EmailAddress, District_Id, LocalAddress, PhoneNumber, ExamCenterNumber, ThemeColor, Website, HeadTeacher, Motto, Level_Id FROM Schools WHERE Id = @SchoolId";
+                using (MySqlCommand cmd = new MySqlCommand(query, conn))
+                {
+                    cmd.Parameters.AddWithValue("@SchoolId", Request.QueryString["schoolId"]);
+                    conn.Open();
+                    using (MySqlDataReader reader = cmd.ExecuteReader())
+                    {
+                        if (reader.Read())
+                        {
+                            txtSchoolName.Text = Convert.ToString(reader["Name"]);
+                            txtEmail.Text = Convert.ToString(reader["EmailAddress"]);
+                            ddlDistrict.SelectedValue = Convert.ToString(reader["District_Id"]);
+                            txtAddress.Text = Convert.ToString(reader["LocalAddress"]);
+                            txtPhoneNumber.Text = Convert.ToString(reader["PhoneNumber"]);
+                            txtExamCenterNumber.Text = Convert.ToString(reader["ExamCenterNumber"]);
+                            ddlLevel.SelectedValue = Convert.ToString(reader["Level_Id"]);
+                            txtThemeColor.Text = Convert.ToString(reader["ThemeColor"]);
+                            txtWebsite.Text = Convert.ToString(reader["Website"]);
+                            txtHeadTeacher.Text = Convert.ToString(reader["HeadTeacher"]);
+                            txtMotto.Text = Convert.ToString(reader["Motto"]);
+                        }
+                    }
+                }
+            }
+        }
+
+        protected void btnSaveSchool_Click(object sender, EventArgs e)
+        {
+            int districtId = int.Parse(ddlDistrict.SelectedValue);
+            string logoPath = null;
+
+            if (fuLogo.HasFile)
+            {
+                string fileName = System.IO.Path.GetFileName(fuLogo.FileName);
+                string directory = Server.MapPath("~/img/logos/");
+                logoPath = "~/img/logos/" + fileName;
+
+                if (!System.IO.Directory.Exists(directory))
+                {
+                    System.IO.Directory.CreateDirectory(directory);
+                }
+
+                fuLogo.SaveAs(directory + fileName);
+            }
+
+            string connString = ConfigurationManager.ConnectionStrings["connString"].ConnectionString;
+
+            using (MySqlConnection conn = new MySqlConnection(connString))
+            {
+                string query = "UPDATE Schools SET Name = @Name, EmailAddress = @Email, District_Id = @DistrictId, LocalAddress = @Address, PhoneNumber = @PhoneNumber, " +
+                               "ExamCenterNumber = @ExamCenterNumber, ThemeColor = @ThemeColor, Website = @Website, HeadTeacher = @HeadTeacher, Motto = @Motto, " +
+                               "Logo = COALESCE(@Logo, Logo), Level_Id = @LevelId WHERE Id = @SchoolId";
+
+                using (MySqlCommand cmd = new MySqlCommand(query, conn))
+                {
+                    cmd.Parameters.AddWithValue("@Name", txtSchoolName.Text);
+                    cmd.Parameters.AddWithValue("@Email", txtEmail.Text);
+                    cmd.Parameters.AddWithValue("@DistrictId", districtId);
+                    cmd.Parameters.AddWithValue("@Address", txtAddress.Text);
+                    cmd.Parameters.AddWithValue("@PhoneNumber", txtPhoneNumber.Text);
+                    cmd.Parameters.AddWithValue("@ExamCenterNumber", txtExamCenterNumber.Text);
+                    cmd.Parameters.AddWithValue("@ThemeColor", txtThemeColor.Text);
+                    cmd.Parameters.AddWithValue("@Website", txtWebsite.Text);
+                    cmd.Parameters.AddWithValue("@HeadTeacher", txtHeadTeacher.Text);
+                    cmd.Parameters.AddWithValue("@Motto", txtMotto.Text);
+                    cmd.Parameters.AddWithValue("@Logo", (object)logoPath ?? DBNull.Value);
+                    cmd.Parameters.AddWithValue("@LevelId", int.Parse(ddlLevel.SelectedValue));
+                    cmd.Parameters.AddWithValue("@SchoolId", Request.QueryString["schoolId"]);
+
+                    conn.Open();
+                    cmd.ExecuteNonQuery();
+                    conn.Close();
+                }
+            }
+
+            Response.Redirect("schoolsList.aspx?districtId=" + districtId);
+        }
+
+        private void LoadDistricts()
+        {
+            string connString = ConfigurationManager.ConnectionStrings["connString"].ConnectionString;
+            using (MySqlConnection conn = new MySqlConnection(connString))
+            {
+                string query = "SELECT Id, Name FROM Districts";
+                using (MySqlCommand cmd = new MySqlCommand(query, conn))
+                {
+                    conn.Open();
+                    using (MySqlDataReader reader = cmd.ExecuteReader())
+                    {
+                        ddlDistrict.DataSource = reader;
+                        ddlDistrict.DataTextField = "Name";
+                        ddlDistrict.DataValueField = "Id";
+                        ddlDistrict.DataBind();
+                    }
+                }
+                ddlDistrict.Items.Insert(0, new ListItem("Select District", ""));
+            }
+        }
+
+        private void LoadLevels()
+        {
+            string connString = ConfigurationManager.ConnectionStrings["connString"].ConnectionString;
+            using (MySqlConnection conn = new MySqlConnection(connString))
+            {
+                string query = "SELECT Id, LevelName FROM Levels";
+                using (MySqlCommand cmd = new MySqlCommand(query, conn))
+                {
+                    conn.Open();
+                    using (MySqlDataReader reader = cmd.ExecuteReader())
+                    {
+                        ddlLevel.DataSource = reader;
+                        ddlLevel.DataTextField = "LevelName";
+                        ddlLevel.DataValueField = "Id";
+                        ddlLevel.DataBind();
+                    }
+                }
+            }
+
+            ddlLevel.Items.Insert(0, new ListItem("Select Level", ""));
+        }
+    }
+}
