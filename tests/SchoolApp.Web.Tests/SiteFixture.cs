@@ -43,6 +43,15 @@ namespace SchoolApp.Web.Tests
             return (p.ExitCode, output, err.Result);
         }
 
+        // Runs run-site.sh again while the site runs (as a user starting it a second time); asserts it started.
+        public void StartAgain()
+        {
+            if (script == null)
+                return;
+            var (code, output, errors) = Run(script, port);
+            Assert.True(code == 0, "run-site.sh failed the second time:\n" + output + errors);
+        }
+
         // Runs one query as the site's database user; returns the first column of the first row (or null).
         public static string Sql(string query)
         {
@@ -85,12 +94,26 @@ namespace SchoolApp.Web.Tests
         // Opens the page, then submits its form with the given fields (a button's name and text among them).
         public Browser Submit(string path, params (string Name, string Value)[] fields)
         {
+            return Post(path, Form(path, fields));
+        }
+
+        // As Submit, with a file in the form's file field (multipart/form-data, as a browser sends a form that has one).
+        public Browser Upload(string path, (string Name, string FileName, byte[] Bytes) file, params (string Name, string Value)[] fields)
+        {
+            var content = new MultipartFormDataContent();
+            foreach (var field in Form(path, fields))
+                content.Add(new StringContent(field.Value), field.Key);
+            content.Add(new ByteArrayContent(file.Bytes), file.Name, file.FileName);
+            return Send(new HttpRequestMessage(HttpMethod.Post, baseUrl + path) { Content = content });
+        }
+
+        IEnumerable<KeyValuePair<string, string>> Form(string path, (string Name, string Value)[] fields)
+        {
             Get(path);
             Assert.Equal(HttpStatusCode.OK, Status);
-            var form = Regex.Matches(Html, "<input type=\"hidden\" name=\"([^\"]*)\" id=\"[^\"]*\" value=\"([^\"]*)\"")
+            return Regex.Matches(Html, "<input type=\"hidden\" name=\"([^\"]*)\" id=\"[^\"]*\" value=\"([^\"]*)\"")
                 .Select(m => new KeyValuePair<string, string>(m.Groups[1].Value, WebUtility.HtmlDecode(m.Groups[2].Value)))
-                .Concat(fields.Select(f => new KeyValuePair<string, string>(f.Name, f.Value)));
-            return Post(path, form);
+                .Concat(fields.Select(f => new KeyValuePair<string, string>(f.Name, f.Value))).ToList();
         }
 
         public Browser Post(string path, IEnumerable<KeyValuePair<string, string>> form)

@@ -61,6 +61,13 @@ namespace SchoolApp.Web.Tests
             return SiteFixture.Sql($"SELECT LoginCode FROM Users WHERE Username = '{username}'");
         }
 
+        // The name of a grid row's button (btnEdit, btnDelete...), the row found by its Id cell.
+        static string RowButton(string html, string id, string button) =>
+            Regex.Match(html, $"<td>{id}</td>.*?name=\"([^\"]*{button})\"", RegexOptions.Singleline).Groups[1].Value;
+
+        static int Figure(Browser browser, string name) =>
+            System.Text.Json.JsonDocument.Parse(browser.Get("/Dashboard/indexValues.aspx").Html).RootElement.GetProperty(name).GetInt32();
+
         [Fact]
         public void LogIn_WithLoginCodeAndPassword_OpensDashboardOfUserAndSchool()
         {
@@ -121,7 +128,7 @@ namespace SchoolApp.Web.Tests
             Assert.Equal("Password has been successfully reset.", browser.Label("lblMessage"));
             Assert.Equal("0", SiteFixture.Sql($"SELECT Locked FROM Users WHERE LoginCode = '{code}'"));
             LogIn(code, "New#Pass2");
-            Assert.Equal("/RequestPasswordReset.aspx", new Browser(site).Get("/set-new.aspx").Location);
+            Assert.Equal("/forgot-password.aspx", new Browser(site).Get("/set-new.aspx").Location);
         }
 
         [Fact]
@@ -189,6 +196,7 @@ namespace SchoolApp.Web.Tests
             Assert.Equal("/system/schoolsList.aspx?districtId=" + districtId, browser.Location);
             Assert.Contains($"<td>{school.Id}</td><td>{name}</td><td>office@school.test</td><td>0700100200</td><td>Hill Road 1</td><td>Active</td>",
                 browser.Get(browser.Location).Html);
+            Assert.Equal("/school/settings/Profile.aspx", browser.Submit("/system/schoolsList.aspx?districtId=" + districtId, ("btnAddSchool", "Add a school")).Location);
         }
 
         [Fact]
@@ -255,6 +263,167 @@ namespace SchoolApp.Web.Tests
             Assert.Equal("Director", browser.Label("lblRole"));
             Assert.NotEmpty(browser.Label("lblCreated"));
             Assert.Equal("/Dashboard/Dashboard.aspx", browser.Submit("/Dashboard/user/my-profile.aspx?id=" + id, ("btnBack", "Back")).Location);
+        }
+
+        [Fact]
+        public void DeleteClass_FromTheDashboard_RemovesItForTheSchoolOnly()
+        {
+            var browser = Admin();
+            string name = Unique("Gone");
+            browser.Post("/school/academics/addClass.aspx", new Dictionary<string, string> { ["className"] = name, ["classShortName"] = "G1" });
+            string id = Regex.Match(browser.Get("/school/academics/classes.aspx").Html, $"<td>{name}</td>.*?deleteClass\\((\\d+)\\)").Groups[1].Value;
+            Assert.Equal(SiteFixture.Sql($"SELECT Id FROM Classes WHERE ClassName = '{name}'"), id);
+            Assert.Contains("body.append('deleteClassId', id);", browser.Get("/Dashboard/Dashboard.aspx").Html);
+            var delete = new Dictionary<string, string> { ["deleteClassId"] = id };
+
+            var school = AddSchool(browser, Unique("School"));
+            string user = Unique("other");
+            var other = LogIn(AddUser(browser, school.Id, user, "Pass#word1"), "Pass#word1");
+            other.Post("/school/academics/addClass.aspx", delete);
+            Assert.Equal(id, SiteFixture.Sql($"SELECT Id FROM Classes WHERE Id = {id}"));
+
+            Assert.Equal("Class deleted successfully!", browser.Post("/school/academics/addClass.aspx", delete).Html);
+            Assert.DoesNotContain($"<td>{name}</td>", browser.Get("/school/academics/classes.aspx").Html);
+            Assert.Null(SiteFixture.Sql($"SELECT Id FROM Classes WHERE Id = {id}"));
+        }
+
+        [Fact]
+        public void EditLevel_FromTheList_SavesTheChange()
+        {
+            var browser = Admin();
+            string name = Unique("Level"), renamed = Unique("Renamed");
+            browser.Submit("/system/add-level.aspx", ("txtLevelName", name), ("txtShortName", "L"), ("btnAddLevel", "Add level"));
+            string id = SiteFixture.Sql($"SELECT Id FROM Levels WHERE LevelName = '{name}'");
+            browser.Submit("/system/LevelList.aspx", (RowButton(browser.Get("/system/LevelList.aspx").Html, id, "btnEdit"), "Edit"));
+            Assert.Equal("/system/EditLevel.aspx?levelId=" + id, browser.Location);
+            Assert.Contains($"value=\"{name}\"", browser.Get(browser.Location).Html);
+            browser.Submit("/system/EditLevel.aspx?levelId=" + id, ("txtLevelName", renamed), ("txtShortName", "R"), ("btnSaveLevel", "Save level"));
+            Assert.Equal("/system/LevelList.aspx", browser.Location);
+            Assert.Contains($"<td>{id}</td><td>{renamed}</td><td>R</td>", browser.Get(browser.Location).Html);
+            Assert.Equal(renamed, SiteFixture.Sql($"SELECT LevelName FROM Levels WHERE Id = {id}"));
+        }
+
+        [Fact]
+        public void EditUser_FromTheList_SavesTheChange()
+        {
+            var browser = Admin();
+            string schoolId = SiteFixture.Sql("SELECT Id FROM Schools WHERE SchoolCode = '50001'");
+            string user = Unique("edit"), renamed = Unique("edited");
+            AddUser(browser, schoolId, user, "Pass#word1");
+            string id = SiteFixture.Sql($"SELECT Id FROM Users WHERE Username = '{user}'");
+            string list = "/system/manage-user.aspx?schoolId=" + schoolId;
+            browser.Submit(list, (RowButton(browser.Get(list).Html, id, "btnEdit"), "Edit"));
+            Assert.Equal("/system/EditUser.aspx?userId=" + id, browser.Location);
+            Assert.Contains($"value=\"{user}@school.test\"", browser.Get(browser.Location).Html);
+            browser.Submit("/system/EditUser.aspx?userId=" + id, ("txtName", "New Name"), ("txtUsername", renamed),
+                ("txtEmail", renamed + "@school.test"), ("txtPhone", "0722"), ("btnSaveUser", "Save user"));
+            Assert.Equal(list, browser.Location);
+            Assert.Contains($"<td>{id}</td><td>New Name</td><td>{renamed}</td><td>{renamed}@school.test</td><td>0722</td><td>Teacher</td>", browser.Get(list).Html);
+            Assert.Equal(renamed, SiteFixture.Sql($"SELECT Username FROM Users WHERE Id = {id}"));
+        }
+
+        [Fact]
+        public void EditSchool_FromTheList_SavesTheChange()
+        {
+            var browser = Admin();
+            var school = AddSchool(browser, Unique("School"));
+            string renamed = Unique("Renamed"), districtId = SiteFixture.Sql($"SELECT District_Id FROM Schools WHERE Id = {school.Id}");
+            string levelId = SiteFixture.Sql($"SELECT Level_Id FROM Schools WHERE Id = {school.Id}"), list = "/system/schoolsList.aspx?districtId=" + districtId;
+            browser.Submit(list, (RowButton(browser.Get(list).Html, school.Id, "btnEdit"), "Edit"));
+            Assert.Equal("/system/EditSchool.aspx?schoolId=" + school.Id, browser.Location);
+            Assert.Contains("value=\"Ann Head\"", browser.Get(browser.Location).Html);
+            browser.Submit("/system/EditSchool.aspx?schoolId=" + school.Id, ("txtSchoolName", renamed), ("txtEmail", "new@school.test"),
+                ("ddlDistrict", districtId), ("txtAddress", "Lake Road 2"), ("txtPhoneNumber", "0700999"), ("txtExamCenterNumber", "U0001"),
+                ("ddlLevel", levelId), ("txtThemeColor", "#003366"), ("txtWebsite", "school.test"), ("txtHeadTeacher", "Ann Head"),
+                ("txtMotto", "Learn"), ("btnSaveSchool", "Save school"));
+            Assert.Equal(list, browser.Location);
+            Assert.Contains($"<td>{school.Id}</td><td>{renamed}</td><td>new@school.test</td><td>0700999</td><td>Lake Road 2</td>", browser.Get(list).Html);
+            Assert.Equal(renamed, SiteFixture.Sql($"SELECT Name FROM Schools WHERE Id = {school.Id}"));
+            Assert.Equal(school.Code, SiteFixture.Sql($"SELECT SchoolCode FROM Schools WHERE Id = {school.Id}"));
+        }
+
+        [Fact]
+        public void SchoolDetails_FromTheList_ShowsTheSchool()
+        {
+            var browser = Admin();
+            string name = Unique("School");
+            var school = AddSchool(browser, name);
+            string districtId = SiteFixture.Sql($"SELECT District_Id FROM Schools WHERE Id = {school.Id}"), list = "/system/schoolsList.aspx?districtId=" + districtId;
+            browser.Submit(list, (RowButton(browser.Get(list).Html, school.Id, "btnViewDetails"), "Details"));
+            Assert.Equal("/system/SchoolDetails.aspx?schoolId=" + school.Id, browser.Location);
+            browser.Get(browser.Location);
+            Assert.Equal(name, browser.Label("lblSchoolName"));
+            Assert.Equal(school.Code, browser.Label("lblSchoolCode"));
+            Assert.Equal(SiteFixture.Sql($"SELECT Name FROM Districts WHERE Id = {districtId}"), browser.Label("lblDistrict"));
+            Assert.Equal("Primary", browser.Label("lblLevel"));
+            Assert.Equal("Ann Head", browser.Label("lblHeadTeacher"));
+            Assert.Contains($"href=\"schoolsList.aspx?districtId={districtId}\"", browser.Html);
+        }
+
+        [Fact]
+        public void EditProfile_FromMyProfile_SavesTheChange()
+        {
+            string user = Unique("own"), renamed = Unique("mine");
+            var browser = LogIn(AddUser(Admin(), SiteFixture.Sql("SELECT Id FROM Schools WHERE SchoolCode = '50001'"), user, "Pass#word1"), "Pass#word1");
+            string id = SiteFixture.Sql($"SELECT Id FROM Users WHERE Username = '{user}'"), profile = "/Dashboard/user/my-profile.aspx?id=" + id;
+            browser.Submit(profile, ("btnEdit", "Edit"));
+            Assert.Equal("/Dashboard/user/edit-profile.aspx?id=" + id, browser.Location);
+            Assert.Contains($"value=\"{user}\"", browser.Get(browser.Location).Html);
+            browser.Submit("/Dashboard/user/edit-profile.aspx?id=" + id, ("txtName", "Own Name"), ("txtUsername", renamed),
+                ("txtEmail", renamed + "@school.test"), ("txtPhone", "0733"), ("btnSave", "Save"));
+            Assert.Equal(profile, browser.Location);
+            browser.Get(profile);
+            Assert.Equal("Own Name", browser.Label("lblName"));
+            Assert.Equal(renamed, browser.Label("lblUsername"));
+            Assert.Equal("0733", browser.Label("lblPhone"));
+            Assert.Equal(renamed + "@school.test", SiteFixture.Sql($"SELECT Email FROM Users WHERE Id = {id}"));
+        }
+
+        [Fact]
+        public void NewStudent_WithClassAndPicture_IsSaved()
+        {
+            var browser = Admin();
+            string className = Unique("Class"), surname = Unique("Okello"), picture = surname + ".png";
+            browser.Post("/school/academics/addClass.aspx", new Dictionary<string, string> { ["className"] = className, ["classShortName"] = "S1" });
+            string classId = SiteFixture.Sql($"SELECT Id FROM Classes WHERE ClassName = '{className}'");
+            Assert.Contains($"<option value=\"{classId}\">{className}</option>", browser.Get("/student/create.aspx").Html);
+            byte[] bytes = System.Text.Encoding.ASCII.GetBytes("picture of " + surname);
+            browser.Upload("/student/create.aspx", ("fuPicture", picture, bytes), ("txtSurname", surname), ("txtFirstName", "Ann"),
+                ("ddlGender", "Female"), ("txtDOB", "2015-03-01"), ("txtEnrollDate", "2026-01-10"), ("txtAddress", "Hill Road 1"),
+                ("txtFormerSchool", "None"), ("txtGradeJoining", "P1"), ("ddlClass", classId), ("txtParentName", "Mary"),
+                ("txtParentPhone", "0744"), ("txtNIN", "NIN1"), ("btnSave", "Save"));
+            Assert.Equal("Student saved successfully!", browser.Label("lblMessage"));
+            string id = SiteFixture.Sql($"SELECT Id FROM Students WHERE Surname = '{surname}' AND ClassId = {classId} AND DOB = '2015-03-01' AND ParentPhone = '0744' " +
+                $"AND SchoolId = (SELECT Id FROM Schools WHERE SchoolCode = '50001')");
+            Assert.NotNull(id);
+            Assert.Equal("~/img/students/" + picture, SiteFixture.Sql($"SELECT Picture FROM Students WHERE Id = {id}"));
+            Assert.Equal("picture of " + surname, browser.Get("/img/students/" + picture).Html);
+        }
+
+        [Fact]
+        public void Dashboard_CountsFollowTheClassesTeachersAndStudentsAdded()
+        {
+            var browser = Admin();
+            string schoolId = SiteFixture.Sql("SELECT Id FROM Schools WHERE SchoolCode = '50001'");
+            int classes = Figure(browser, "ClassesCount"), teachers = Figure(browser, "TotalTeachers"), students = Figure(browser, "TotalStudents");
+            Assert.Equal(SiteFixture.Sql($"SELECT COUNT(*) FROM Classes WHERE SchoolId = {schoolId}"), classes.ToString());
+            string className = Unique("Class");
+            browser.Post("/school/academics/addClass.aspx", new Dictionary<string, string> { ["className"] = className, ["classShortName"] = "C1" });
+            AddUser(browser, schoolId, Unique("teacher"), "Pass#word1");
+            AddUser(browser, schoolId, Unique("bursar"), "Pass#word1", "Bursar");
+            browser.Submit("/student/create.aspx", ("txtSurname", Unique("Pupil")), ("txtFirstName", "Bo"), ("ddlGender", "Male"),
+                ("ddlClass", SiteFixture.Sql($"SELECT Id FROM Classes WHERE ClassName = '{className}'")), ("btnSave", "Save"));
+            Assert.Equal(classes + 1, Figure(browser, "ClassesCount"));
+            Assert.Equal(teachers + 1, Figure(browser, "TotalTeachers"));
+            Assert.Equal(students + 1, Figure(browser, "TotalStudents"));
+            Assert.Equal(150, Figure(browser, "NewEnrollments"));
+        }
+
+        [Fact]
+        public void RunSite_StartedAgainWhileItRuns_Serves()
+        {
+            site.StartAgain();
+            Assert.Equal("admin", Admin().Get("/Dashboard/Dashboard.aspx").Label("lblUsername"));
         }
     }
 }
