@@ -42,6 +42,17 @@ public partial class BasePage : ContentPage, INavigatePage
         set => InnerContent = value;
     }
 
+    // A page's XAML content is set as ContentPage.Content, past the property above: it goes into the frame too
+    protected override void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
+    {
+        base.OnPropertyChanged(propertyName);
+        if (propertyName == ContentProperty.PropertyName && base.Content is View view && view != PageGrid)
+        {
+            base.Content = PageGrid;
+            InnerContent = view;
+        }
+    }
+
     public View HeaderInnerContent
     {
         get => HeaderContainer.Content;
