@@ -104,6 +104,8 @@ namespace SchoolApp.ViewModels.PupilReport
                 new TopMenuCommand("\uF302", new Command(async () => await OnAddPhoto())),
                 new TopMenuCommand("\uF15B", new Command(OnAddFile)),
             };
+            // The report is open to saving: BasePage shows its save button while this is set.
+            IsSaveEnabled = true;
         }
 
         public override async void ViewIsAppearing(object sender, EventArgs e)
@@ -268,6 +270,7 @@ namespace SchoolApp.ViewModels.PupilReport
                 {
                     // The caller's callback runs only when the service returned a result.
                     this._ActionSave();
+                    IsSaveEnabled = false;
                 }
             }
         }
