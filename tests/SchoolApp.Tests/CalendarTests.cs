@@ -7,7 +7,6 @@ using SchoolApp.Pages.Library;
 using SchoolApp.Pages.Library.Views;
 using SchoolApp.Pages.Polls;
 using SchoolApp.Shared.Models;
-using SchoolApp.ViewModels.Calendar;
 using SchoolApp.ViewModels.Library;
 
 namespace SchoolApp.Tests;
@@ -20,66 +19,63 @@ public class CalendarTests
 	[Fact]
 	public async Task Calendar_shows_the_days_events_and_the_chosen_pupils_stop_days()
 	{
-		var phone = await Phones.SignInAsync("teacher@school.example", "teacher123");
+		// The header: the child picker and the page's commands (stop-day statistics, add).
+		var phone = await Phones.SignInAsync("parent@school.example", "parent123");
 		var screen = await Open(phone, "Календар", "School concert");
-		Assert.Contains("School concert", screen);
+		Assert.Contains("Calendar\n[\uF022]\n[\uF067]\n[Maksym Tkachenko]", screen);
 		Assert.Contains("Parents' meeting of 5-A", screen);
-
-		// The teacher's own calendar has no stop days; Sofia's (8-B) has one of ten used.
-		var vm = await phone.Ui.Invoke(() => (CalendarViewModel)phone.CurrentPage.BindingContext);
-		await Pick(phone, vm, "Olena Kovalenko");
-		await Tap(phone, vm.TopMenuCommands[0]);
-		Assert.Contains("No data", await phone.ShowAsync());
+		await phone.TapAsync("\uF022");
+		Assert.Contains("Used 3/10", await phone.ShowAsync());
 		await phone.BackAsync();
-		screen = await Pick(phone, vm, "Sofia Tkachenko");
-		Assert.Contains("School concert", screen);
-		Assert.DoesNotContain("Parents' meeting of 5-A", screen);
-		await Tap(phone, vm.TopMenuCommands[0]);
+
+		// Sofia (8-B) has one of ten used.
+		await phone.TapAsync("Maksym Tkachenko");
+		await phone.PickAsync(2);
 		screen = await phone.ShowAsync();
-		Assert.Contains("1/10", screen);
+		Assert.Contains("[Sofia Tkachenko]", screen);
+		Assert.DoesNotContain("Parents' meeting of 5-A", screen);
+		await phone.TapAsync("\uF022");
+		screen = await phone.ShowAsync();
+		Assert.Contains("Used 1/10", screen);
 		Assert.Contains(DateTime.Today.AddDays(-2).ToString("dd.MM.yyyy"), screen);
 	}
 
 	[Fact]
 	public async Task Meeting_is_booked_changed_and_cancelled()
 	{
-		var phone = await Phones.SignInAsync("teacher@school.example", "teacher123");
+		// The parent books the teacher's consultation from the header's add command.
+		var phone = await Phones.SignInAsync("parent@school.example", "parent123");
 		await Open(phone, "Календар", "School concert");
-		var vm = await phone.Ui.Invoke(() => (CalendarViewModel)phone.CurrentPage.BindingContext);
-		await Tap(phone, vm.TopMenuCommands[1]);
+		await phone.TapAsync("\uF067");
 		var screen = await phone.ShowAsync();
-		Assert.Contains("Oksana Tkachenko", screen);
+		Assert.Contains("Olena Kovalenko", screen);
 		Assert.Contains("16:00 - 16:20", screen);
 		await phone.TapAsync("[ ]");
 		await phone.TypeAsync("1", "Bring the diary");
 		await phone.TapAsync("Save");
 
-		// The meeting shows on today's list and in the parent's calendar; its time is no longer free.
+		// The meeting shows on today's list and in the teacher's calendar; its time is no longer free.
 		screen = await phone.ShowAsync();
 		Assert.Contains("16:00 - 16:20", screen);
 		Assert.Contains("Bring the diary", screen);
-		var parent = await ServerAs("parent@school.example", "parent123");
-		var meeting = (await Post<CalendarData>(parent, "api/Calendar/GetPupilCalendarList?pupilID=1")).CalendarList.Single(x => x.Type == CalendarType.OwnMeeting);
-		Assert.Equal(DateTime.Today, meeting.Day);
-		Assert.Equal("Bring the diary", meeting.Notes);
-		var free = await Get<MeetingPersonAvailabilityData>(parent, "api/Calendar/GetPersonAvailableTimes?configurationID=1");
+		var teacher = await ServerAs("teacher@school.example", "teacher123");
+		async Task<SchoolApp.Shared.Models.CalendarModel> Meeting() => (await Get<CalendarData>(teacher, "api/Calendar/GetPersonCalendarList")).CalendarList.SingleOrDefault(x => x.Type == CalendarType.OwnMeeting);
+		Assert.Equal(DateTime.Today, (await Meeting()).Day);
+		Assert.Equal("Bring the diary", (await Meeting()).Notes);
+		var free = await Get<MeetingPersonAvailabilityData>(teacher, "api/Calendar/GetPersonAvailableTimes?configurationID=1");
 		Assert.DoesNotContain(free.Days.Single(x => x.Day == DateTime.Today.ToString("MM.dd.yyyy")).Times, x => x.Name == "16:00 - 16:20");
 
-		var row = await phone.Ui.Invoke(() => vm.Model.SelectedDateEvents.First(x => x.IsOwnMeeting));
-		await phone.Ui.Invoke(() => vm.EditMeetingCommand.Execute(row));
-		await phone.SettleAsync();
+		// Changed and cancelled from the meeting's own buttons.
+		await phone.TapAsync("\uF303");
 		await phone.TypeAsync("1", "Bring the diary and the marks");
 		await phone.TapAsync("Save");
-		Assert.Equal("Bring the diary and the marks", await phone.Ui.Invoke(() => row.Notes));
-		meeting = (await Post<CalendarData>(parent, "api/Calendar/GetPupilCalendarList?pupilID=1")).CalendarList.Single(x => x.Type == CalendarType.OwnMeeting);
-		Assert.Equal("Bring the diary and the marks", meeting.Notes);
+		Assert.Contains("Bring the diary and the marks", await phone.ShowAsync());
+		Assert.Equal("Bring the diary and the marks", (await Meeting()).Notes);
 
-		await phone.Ui.Invoke(() => vm.DeleteMeetingCommand.Execute(row));
-		await phone.SettleAsync();
+		await phone.TapAsync("\uF2ED");
 		Assert.Null(await phone.TapAsync("Yes"));
-		await phone.SettleAsync();
 		Assert.DoesNotContain("16:00 - 16:20", await phone.ShowAsync());
-		Assert.DoesNotContain((await Post<CalendarData>(parent, "api/Calendar/GetPupilCalendarList?pupilID=1")).CalendarList, x => x.Type == CalendarType.OwnMeeting);
+		Assert.Null(await Meeting());
 	}
 
 	[Fact]
@@ -108,6 +104,7 @@ public class CalendarTests
 		var phone = await Phones.SignInAsync("teacher@school.example", "teacher123");
 		var screen = await Open(phone, "Опитування", "Staff training topics");
 		Assert.Contains("Staff training topics", screen);
+		Assert.Contains("[\uF060]\nSurvey\n", screen);
 		Assert.DoesNotContain("Time of the parents' meeting", screen);
 		await phone.DoAsync("pick 2");
 		await phone.TapAsync("Digital tools");

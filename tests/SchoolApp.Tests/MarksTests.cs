@@ -116,25 +116,34 @@ public class MarksTests
 	[Fact]
 	public async Task Teacher_writes_a_report_and_an_empty_one_is_refused()
 	{
+		// The pupil is picked in the header; "+" opens a new report, saved by BasePage's button.
 		var phone = await Phones.SignInAsync("teacher@school.example", "teacher123");
 		await phone.DoAsync("tap Звіти");
-		var list = await ViewModel<PupilReportListViewModel>(phone);
-		await phone.Ui.Invoke(() => list.TopMenuCommands[0].Command.Execute(null));
-		await phone.SettleAsync();
-		var report = await ViewModel<PupilReportViewModel>(phone);
-		var reports = () => ServerAsync("teacher@school.example", "teacher123", HttpMethod.Post, "api/PupilReport/GetPupilReportList?pupilID=3");
+		await phone.TapAsync("Dmytro Lysenko");
+		await phone.PickAsync(3);
+		Assert.Contains("[Sofia Tkachenko]", await phone.ShowAsync());
+		await phone.TapAsync("\uF067");
+		var reports = async () => (await ServerAsync("teacher@school.example", "teacher123", HttpMethod.Post, "api/PupilReport/GetPupilReportList?pupilID=2"))["PupilReportList"];
 
 		// An empty message: the app explains and sends nothing.
-		await phone.Ui.Invoke(() => report.SaveCommand.Execute(null));
-		await phone.SettleAsync();
+		await phone.TapAsync("\uF00C");
 		Assert.Contains("Message shall be specified", await phone.ShowAsync());
-		Assert.Empty((await reports())["PupilReportList"]);
+		Assert.Single(await reports());
 
 		await phone.BackAsync();
-		await phone.TypeAsync("1", "Dmytro answered well today");
-		await phone.Ui.Invoke(() => report.SaveCommand.Execute(null));
-		await phone.SettleAsync();
-		Assert.Contains((await reports())["PupilReportList"], x => (string)x["Message"] == "Dmytro answered well today" && (string)x["UserFullName"] == "Olena Kovalenko");
+		await phone.TypeAsync("1", "Sofia answered well today");
+		await phone.TapAsync("\uF00C");
+		await phone.BackAsync();
+		Assert.Contains("1. [" + DateTime.Today.ToString("dd MMMM") + " | Praise] | [Olena Kovalenko] | [Sofia answered well today]", await phone.ShowAsync());
+
+		// Edited from its row, saved and shown again.
+		await phone.TapAsync("\uF304");
+		await phone.TypeAsync("1", "Sofia answered very well today");
+		await phone.TapAsync("\uF00C");
+		await phone.BackAsync();
+		Assert.Contains("[Sofia answered very well today]", await phone.ShowAsync());
+		Assert.Contains(await reports(), x => (string)x["Message"] == "Sofia answered very well today" && (string)x["UserFullName"] == "Olena Kovalenko");
+		Assert.Equal(2, (await reports()).Count());
 	}
 
 	[Fact]

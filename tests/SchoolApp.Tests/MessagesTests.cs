@@ -199,13 +199,17 @@ public class MessagesTests
 		Assert.Contains("5-A parents", await phone.ShowAsync());
 		await phone.PickAsync(1);
 		Assert.IsType<ChatPage>(await phone.Ui.Invoke(() => phone.CurrentPage));
-		Assert.Contains("The meeting is on Friday at 18:00.", await phone.ShowAsync());
+		var screen = await phone.ShowAsync();
+		Assert.Contains("The meeting is on Friday at 18:00.", screen);
+		Assert.Contains("[\uF060]\nChat\n[\uF007]", screen);
 		var vm = await OnPageAsync<ChatViewModel>(phone);
 
-		// The members, from the page's top menu.
-		await RunAsync(phone, () => vm.TopMenuCommands[0].Command.Execute(null));
+		// The members, from the header's command.
+		await phone.TapAsync("\uF007");
 		Assert.IsType<ChatMembersPopupPage>(await phone.Ui.Invoke(() => phone.CurrentPage));
-		Assert.Contains("Olena Kovalenko", await phone.ShowAsync());
+		screen = await phone.ShowAsync();
+		Assert.Contains("[Oksana Tkachenko]", screen);
+		Assert.Contains("[Olena Kovalenko]", screen);
 		await phone.BackAsync();
 
 		await phone.TypeAsync("1", "We will come.");
