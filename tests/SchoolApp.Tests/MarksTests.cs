@@ -92,6 +92,10 @@ public class MarksTests
 		var maksym = presence.Items.Single(x => x.PupilFullName == "Maksym Tkachenko");
 		await phone.Ui.Invoke(() => { maksym.IsPresent = true; presence.SaveCommand.Execute(null); });
 		await phone.SettleAsync();
+		// The school synchronises day presence to lessons: the save asks how to rewrite the lessons' presence first.
+		Assert.IsType<SchoolApp.Base.Popups.PresenceRewritePopupPage>(await phone.Ui.Invoke(() => phone.CurrentPage));
+		Assert.Null(await phone.TapAsync("All Lessons"));
+		Assert.Empty(await phone.Ui.Invoke(() => Mopups.Services.MopupService.Instance.PopupStack.ToList()));
 
 		var server = await ServerAsync("parent@school.example", "parent123", HttpMethod.Get, "api/PupilPresence2/GetPupilPresenceView?pupilID=1");
 		Assert.Contains(server["PupilPresenceList"], x => (DateTime)x["Day"] == presence.SelectedDate.Date && (bool)x["IsPresent"]);
@@ -146,9 +150,15 @@ public class MarksTests
 		await phone.SettleAsync();
 		await phone.DoAsync("tap Sign");
 		await phone.SettleAsync();
+		// The year report (the oldest, first in the list) is signed the same way.
+		await phone.PickAsync(1);
+		await phone.SettleAsync();
+		await phone.DoAsync("tap Sign");
+		await phone.SettleAsync();
 
 		var server = await ServerAsync("parent@school.example", "parent123", HttpMethod.Post, "api/PupilReport/GetPupilEvaluationList?pupilID=1");
 		Assert.True((bool)server["ReportList"][0]["IsSigned"]);
+		Assert.True((bool)server["ReportYearList"][0]["IsSigned"]);
 		Assert.False((bool)server["TimesheetList"][0]["IsSigned"]);
 	}
 

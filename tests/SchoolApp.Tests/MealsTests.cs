@@ -205,6 +205,28 @@ public class MealsTests
 	}
 
 	[Fact]
+	public async Task Pupil_marks_a_balance_and_the_payment_schedule_reviewed()
+	{
+		const string Pupil = "pupil@school.example";
+		async Task<int> NotViewed() => (await AskAsync<UserGeneralInfoModel>(Pupil, HttpMethod.Post, "api/General/GetUserGeneralInfo?fetchDayLimits=false")).NumberOfNotViewedPupilPayments;
+
+		// v2, the payments tile: opening a balance marks its charges reviewed.
+		var phone = await Phones.SignInAsync(Pupil, "pupil123");
+		Assert.Equal(1, await NotViewed());
+		Assert.Null(await phone.TapAsync("Платежі"));
+		Assert.Null(await phone.PickAsync(1));
+		Assert.IsType<PupilPaymentBalancePage>(await phone.Ui.Invoke(() => phone.CurrentPage));
+		Assert.Equal(0, await NotViewed());
+
+		// v1, the wallet tab (on a fresh server): the schedule marks all the pupil's payments reviewed.
+		phone = await Phones.SignInAsync(Pupil, "pupil123");
+		Assert.Equal(1, await NotViewed());
+		Assert.Null(await phone.TapAsync("Гаманець"));
+		Assert.Contains("Meals, December", await phone.ShowAsync());
+		Assert.Equal(0, await NotViewed());
+	}
+
+	[Fact]
 	public async Task Meal_orders_before_the_first_editable_day_stay_as_they_are()
 	{
 		var phone = await OpenMenuEditAsync();

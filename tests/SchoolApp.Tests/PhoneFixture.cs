@@ -43,10 +43,10 @@ public static class Phones
 		((System.Collections.IList)typeof(Acr.UserDialogs.UserDialogs).GetField("_Requests", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 	}
 
-	/// <summary>Starts the server afresh and a phone on it, signed in through the app's account manager.</summary>
-	public static async Task<Phone> SignInAsync(string email, string password)
+	/// <summary>Starts the server afresh (unless <paramref name="keepServer"/>) and a phone on it, signed in through the app's account manager.</summary>
+	public static async Task<Phone> SignInAsync(string email, string password, bool keepServer = false)
 	{
-		await Server.StartAsync();
+		if (!keepServer) await Server.StartAsync();
 		var phone = await StartAsync(online: true);
 		var result = await phone.Ui.Invoke(() => AccountManager.Instance.ManualLoginUser(email, password, LoginType.Teacher, email));
 		Assert.True(result.Message == null, result.Message);

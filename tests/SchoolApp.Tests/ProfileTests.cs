@@ -319,6 +319,20 @@ public class ProfileTests
 		var latest = await AskAsync("teacher@school.example", "teacher123", "api/UserMessage/GetLatestNotifications");
 		Assert.Equal("Please send my child out: Maksym Tkachenko", (string)latest[0]["Text"]);
 		Assert.Equal("Oksana Tkachenko", (string)latest[0]["ParentFullName"]);
+
+		// The teacher sees the call on its home page and confirms it in the list (newest first).
+		phone = await Phones.SignInAsync("teacher@school.example", "teacher123", keepServer: true);
+		Shows(await phone.ShowAsync(), "Oksana Tkachenko", "Please send my child out: Maksym Tkachenko");
+		Assert.Null(await phone.TapAsync("All"));
+		Assert.Null(await phone.TapAsync("[ ]"));
+		await phone.SettleAsync();
+		Assert.True((bool)(await AskAsync("teacher@school.example", "teacher123", "api/UserMessage/GetLatestNotifications"))[0]["IsApproved"]);
+
+		// The parent's list then holds it confirmed.
+		phone = await Phones.SignInAsync(Parent, ParentPassword, keepServer: true);
+		Assert.Null(await phone.TapAsync("All"));
+		Shows(await phone.ShowAsync(), "Please send my child out: Maksym Tkachenko");
+		Assert.True((bool)(await AskAsync(Parent, ParentPassword, "api/UserMessage/GetLatestNotifications"))[0]["IsApproved"]);
 	}
 
 	[Fact]

@@ -90,14 +90,23 @@ public class TimetableTests
 		Assert.DoesNotContain("Chess club", screen);
 
 		screen = await Do(phone, "tap Physics");
-		await Until(phone, "== TimetableItemPage ==", "Тема: Newton's laws", "Вчитель: Olena Kovalenko");
+		screen = await Until(phone, "== TimetableItemPage ==", "Тема: Newton's laws", "Вчитель: Olena Kovalenko");
+		// Only a lesson with course content has its "Lesson" button: Tuesday's Mathematics, which opens the course page.
+		Assert.DoesNotContain("[Lesson]", screen);
+		screen = await Do(phone, "back", "tap Mathematics");
+		await Until(phone, "Тема: Linear equations", "[Lesson]");
+		await Do(phone, "tap Lesson");
+		await Until(phone, "== WebViewPopupPage ==", Convert.ToBase64String(Encoding.UTF8.GetBytes("https://portal.example/courses/algebra/2")).TrimEnd('='));
 	}
 
 	[Fact]
 	public async Task Pupil_answers_a_homework_the_teacher_reviews_it_and_it_can_no_longer_be_changed()
 	{
 		var phone = await Phones.SignInAsync("pupil@school.example", "pupil123");
-		var screen = await Do(phone, "tap Розклад", "tap Physics", "tap Homework", "type 1 F = ma, so a = 2 m/s2", "tap Save");
+		// Tuesday's Mathematics sets no homework: its page has no Homework button.
+		var screen = await Do(phone, "tap Розклад", "tap Mathematics");
+		Assert.DoesNotContain("[Homework]", await Until(phone, "Тема: Linear equations"));
+		screen = await Do(phone, "back", "tap Physics", "tap Homework", "type 1 F = ma, so a = 2 m/s2", "tap Save");
 		screen = await Until(phone, "== TimetableItemPage ==");
 
 		var pupil = await ServerAsAsync("pupil@school.example", "pupil123");

@@ -49,6 +49,11 @@ public class LessonRecord
     public string Description { get; set; }
     public int MaximumPlaces { get; set; }
     public List<int> PupilIDs { get; set; } = new();
+    /// <summary>
+    /// The lesson's course content (its page and files), or null when it has none.
+    /// </summary>
+    public FileStorageModel CourseLesson { get; set; }
+    public List<FileStorageModel> Files { get; set; }
 }
 
 /// <summary>
@@ -304,7 +309,9 @@ public static class TimetableApi
                 Topic = Topic(store, item),
                 Notes = edit?.Notes,
                 Type = item.IsWorkshop ? TimetableType.Workshop : TimetableType.Lesson,
-                ImageList = new(), VideoList = new(), FileList = new(), HomeworkImageList = new(), HomeworkFileList = new(), Files = new(),
+                ImageList = new(), VideoList = new(), FileList = new(), HomeworkImageList = new(), HomeworkFileList = new(),
+                CourseLesson = item.Record.CourseLesson,
+                Files = item.Record.Files,
                 Mark = pupil?.Mark > 0 ? pupil.Mark : null,
                 IsPresent = pupil?.IsPresent,
                 Homework = Homework(store, item, Pupil(store, c, pupilID)?.ID ?? 0),
