@@ -153,7 +153,7 @@ public class MarksTests
 		// The year report (the oldest, first in the list) is signed the same way.
 		await phone.PickAsync(1);
 		await phone.SettleAsync();
-		await phone.DoAsync("tap Sign");
+		Assert.Null(await phone.TapAsync("Sign"));
 		await phone.SettleAsync();
 
 		var server = await ServerAsync("parent@school.example", "parent123", HttpMethod.Post, "api/PupilReport/GetPupilEvaluationList?pupilID=1");
