@@ -106,9 +106,8 @@ namespace SchoolApp
 
         private void LoadTimeZone()
         {
-            // The default time zone is written only when a value is already stored; with no stored
-            // key nothing is set.
-            if (Preferences.Default.ContainsKey(AccountManager.TIMEZONE_KEY))
+            // The default time zone is written only when none is stored; a chosen one is kept.
+            if (!Preferences.Default.ContainsKey(AccountManager.TIMEZONE_KEY))
             {
                 TimeZoneModel timeZoneModel = ServiceHelper.GetService<ITimeZoneService>().GetDefaultTimeZone();
 

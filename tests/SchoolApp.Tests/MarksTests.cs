@@ -25,7 +25,7 @@ public class MarksTests
 	}
 
 	[Fact]
-	public async Task Teacher_opens_a_class_diary_and_enters_a_mark()
+	public async Task Teacher_enters_a_number_mark_and_a_value_mark_in_a_class_diary_and_both_are_kept()
 	{
 		var phone = await Phones.SignInAsync("teacher@school.example", "teacher123");
 		var list = await phone.DoAsync("tap Журнал");
@@ -33,17 +33,17 @@ public class MarksTests
 		Assert.Contains("8-B", list);
 
 		await phone.PickAsync(2);
-		await phone.SettleAsync();
-		var diary = await ViewModel<DisciplineClassDiaryEditViewModel>(phone);
-		Assert.Equal(new[] { "Dmytro Lysenko", "Sofia Tkachenko" }, diary.FilteredItems.Select(x => x.FullName));
-		var day = diary.DiarySelected.Day.Value;
-		await phone.Ui.Invoke(() => diary.UpdateMark(2, 1, 11, null, null));
-		await phone.Ui.Invoke(() => diary.SaveCommand.Execute(null));
-		await phone.SettleAsync();
+		var day = (await ViewModel<DisciplineClassDiaryEditViewModel>(phone)).DiarySelected.Day.Value;
+		Assert.Matches(@"Dmytro Lysenko\n\[\.\.\.\]\nST\nSofia Tkachenko", await phone.ShowAsync());
+		// Dmytro's mark typed on the number popup; a Behaviour column (+) and its value picked on the value popup; saved (check).
+		foreach (var command in new[] { "tap ...", "tap 1", "tap 0", "tap OK", "tap \uF067", "pick 2", "tap ...", "tap Excellent", "tap \uF00C" })
+			Assert.DoesNotContain("! ", await phone.DoAsync(command));
 
-		Assert.False(diary.IsSaveEnabled);
-		var marks = await ServerAsync("parent@school.example", "parent123", HttpMethod.Post, "api/Diary/GetPupilMarkList?pupilID=2");
-		Assert.Contains(marks["PupilMarkList"], x => (DateTime)x["Day"] == day.Date && (decimal)x["Mark"] == 11 && (string)x["DisciplineName"] == "Mathematics");
+		await phone.BackAsync();
+		await phone.PickAsync(2);
+		Assert.Contains("Mark\nBehaviour\nDL\nDmytro Lysenko\n[10]\n[Excellent]\nST", await phone.ShowAsync());
+		var marks = await ServerAsync("teacher@school.example", "teacher123", HttpMethod.Post, "api/Diary/GetPupilMarkList?pupilID=3");
+		Assert.Contains(marks["PupilMarkList"], x => (DateTime)x["Day"] == day.Date && (decimal)x["Mark"] == 10 && (string)x["DisciplineName"] == "Mathematics");
 	}
 
 	[Fact]

@@ -62,6 +62,7 @@ public sealed class Phone
 		{
 			DispatcherProvider.SetCurrent(phone.Ui);
 			phone.Device.Install(phone.Ui);
+			Rendering.Install(phone.Ui);
 			phone.Device.Ask = title => phone.Prompt(title, "E-mail", "OK", "Cancel", null);
 			phone.MauiApp = createMauiApp();
 			phone.App = (Application)phone.MauiApp.Services.GetRequiredService<IApplication>();

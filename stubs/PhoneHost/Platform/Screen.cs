@@ -139,13 +139,23 @@ public sealed class Screen
 		Items.Add(new Item(number.ToString(), view, number, item, list));
 	}
 
-	/// <summary>The element shown with this text: the exact text first, then one that contains it.</summary>
+	/// <summary>
+	/// The element shown with this text: the exact text first, then one that contains it; a button (or the
+	/// label on a button) before other elements of the same text, such as a list row's icon of the same glyph.
+	/// </summary>
 	public Item Find(string text, Func<Item, bool> kind = null)
 	{
-		var found = Items.Where(i => i.Text != null && (kind == null || kind(i))).ToList();
+		var found = Items.Where(i => i.Text != null && (kind == null || kind(i))).OrderBy(i => OnButton(i.Element) ? 0 : 1).ToList();
 		string Bare(string s) => s.Trim('[', ']', '<', '>', ' ');
 		return found.FirstOrDefault(i => string.Equals(Bare(i.Text), text, StringComparison.OrdinalIgnoreCase))
 			?? found.FirstOrDefault(i => i.Text.Contains(text, StringComparison.OrdinalIgnoreCase));
+	}
+
+	static bool OnButton(Element element)
+	{
+		for (var e = element; e is View; e = e.Parent)
+			if (e is Button or ImageButton or Syncfusion.Maui.Core.ButtonBase) return true;
+		return false;
 	}
 
 	/// <summary>Taps an element as a finger would: a button clicks, a check box toggles, otherwise the nearest tap gesture fires.</summary>
