@@ -1,5 +1,7 @@
 // Stand-in for Syncfusion.Maui.Core's SfChipGroup: lays one chip button per ItemsSource item into ChipLayout;
-// with ChipType Choice or Filter a tap on a chip makes its item the SelectedItem.
+// with ChipType Choice a tap on a chip makes its item the SelectedItem; with Filter (the multi-select type) a
+// tap adds its item to the SelectedItem collection or takes it out, or, where SelectedItem is one item, makes
+// its item the SelectedItem.
 using System.Collections;
 using System.Collections.Specialized;
 using System.Reflection;
@@ -95,8 +97,17 @@ namespace Syncfusion.Maui.Core
                     var chip = new Button { Text = DisplayText(item), Margin = ChipPadding, BindingContext = item };
                     chip.Clicked += (s, e) =>
                     {
-                        if (ChipType == SfChipsType.Choice || ChipType == SfChipsType.Filter)
-                            SelectedItem = ((Button)s).BindingContext;
+                        var chosen = ((Button)s).BindingContext;
+                        if (ChipType == SfChipsType.Filter && SelectedItem is IList selected)
+                        {
+                            if (selected.Contains(chosen))
+                                selected.Remove(chosen);
+                            else
+                                selected.Add(chosen);
+                            UpdateSelection();
+                        }
+                        else if (ChipType == SfChipsType.Choice || ChipType == SfChipsType.Filter)
+                            SelectedItem = chosen;
                     };
                     layout.Children.Add(chip);
                 }
@@ -111,7 +122,7 @@ namespace Syncfusion.Maui.Core
                 return;
             foreach (var chip in layout.Children.OfType<Button>())
             {
-                bool selected = SelectedItem != null && Equals(chip.BindingContext, SelectedItem);
+                bool selected = SelectedItem is IList items ? items.Contains(chip.BindingContext) : SelectedItem != null && Equals(chip.BindingContext, SelectedItem);
                 chip.Background = selected ? SelectedChipBackground : null;
                 chip.TextColor = selected ? SelectionIndicatorColor : null;
             }

@@ -196,7 +196,7 @@ public class CalendarTests
 	}
 
 	[Fact]
-	public async Task Library_catalogue_is_filtered_by_category_and_type()
+	public async Task Library_catalogue_is_filtered_by_category_type_and_tags()
 	{
 		var phone = await Phones.SignInAsync("pupil@school.example", "pupil123");
 		var screen = await Open(phone, "Бібліотека", "Kobzar");
@@ -217,6 +217,9 @@ public class CalendarTests
 		await Choose("All");
 		Assert.Equal("Physics 8", await Choose("Textbooks"));
 		Assert.Equal("Kobzar, Physics 8, The Forest Song", await Choose("All"));
+		// Tags select into the chosen tags: a book with the Classics tag, and all again once it is taken out.
+		Assert.Equal("Kobzar, The Forest Song", await Choose("Classics"));
+		Assert.Equal("Kobzar, Physics 8, The Forest Song", await Choose("Classics"));
 	}
 
 	[Fact]

@@ -1,5 +1,6 @@
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PhoneHost.Platform;
@@ -101,7 +102,7 @@ public class MessagesTests
 	}
 
 	[Fact]
-	public async Task Parent_sends_a_photo_a_video_and_a_file()
+	public async Task Parent_sends_a_photo_a_video_and_two_files_and_the_teacher_receives_them()
 	{
 		var (phone, vm) = await OpenThreadAsync();
 		var photo = new byte[] { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 };
@@ -109,19 +110,30 @@ public class MessagesTests
 		File.WriteAllBytes(Path.Combine(DataFolder(phone, "Movies"), "experiment.mp4"), new byte[] { 0, 0, 0, 0x18, 0x66, 0x74, 0x79, 0x70 });
 		File.WriteAllText(Path.Combine(DataFolder(phone, "Documents"), "homework.pdf"), "%PDF-1.4 homework");
 
-		await RunAsync(phone, () => vm.SendPhotoCommand.Execute(null));
-		await RunAsync(phone, () => vm.SendVideoCommand.Execute(null));
-		await RunAsync(phone, () => vm.SendFileCommand.Execute(null));
+		// The gallery, video and file buttons (their icons); a second file after the first, whose row shows the same file icon.
+		Assert.Null(await phone.TapAsync("\uF302"));
+		Assert.Null(await phone.TapAsync("\uF03D"));
+		Assert.Null(await phone.TapAsync("\uF15B"));
+		File.WriteAllText(Path.Combine(DataFolder(phone, "Documents"), "answers.pdf"), "%PDF-1.4 answers");
+		File.SetLastWriteTimeUtc(Path.Combine(DataFolder(phone, "Documents"), "answers.pdf"), DateTime.UtcNow.AddMinutes(1));
+		Assert.Null(await phone.TapAsync("\uF15B"));
 
-		Assert.Equal(new[] { MessageType.Photo, MessageType.Video, MessageType.File }, vm.Messages.TakeLast(3).Select(x => x.MessageType));
+		Assert.Equal(new[] { MessageType.Photo, MessageType.Video, MessageType.File, MessageType.File }, vm.Messages.TakeLast(4).Select(x => x.MessageType));
 		var thread = await TeacherThreadAsync();
-		Assert.Equal(new[] { 3, 2, 1 }, thread.Take(3).Select(x => (int)x["MessageType"]));
-		var file = thread[0]["Files"][0];
-		Assert.Equal("homework.pdf", (string)file["Name"]);
+		Assert.Equal(new[] { 3, 3, 2, 1 }, thread.Take(4).Select(x => (int)x["MessageType"]));
+		Assert.Equal(new[] { "answers.pdf", "homework.pdf" }, thread.Take(2).Select(x => (string)x["Files"][0]["Name"]));
 		// The uploads are served back at the addresses the app was given.
 		using var http = new HttpClient();
-		Assert.Equal("%PDF-1.4 homework", await http.GetStringAsync((string)file["StorageURL"]));
-		Assert.Equal(photo, await http.GetByteArrayAsync((string)thread[2]["Files"][0]["StorageURL"]));
+		Assert.Equal("%PDF-1.4 homework", await http.GetStringAsync((string)thread[1]["Files"][0]["StorageURL"]));
+		Assert.Equal(photo, await http.GetByteArrayAsync((string)thread[3]["Files"][0]["StorageURL"]));
+
+		// The teacher's received video row: its sender, its player on the uploaded video and its time.
+		var teacher = await Phones.StartAsync(true);
+		await teacher.Ui.Invoke(() => SchoolApp.Synchronization.AccountManager.Instance.ManualLoginUser("teacher@school.example", "teacher123", SchoolApp.Shared.Models.LoginType.Teacher, "teacher@school.example"));
+		await teacher.SettleAsync();
+		await teacher.TapAsync("Повідомлення");
+		await teacher.PickAsync(1);
+		Assert.Matches(@"\[Oksana Tkachenko\] \| \{video: " + Regex.Escape((string)thread[2]["Files"][0]["StorageURL"]) + @" Playing\} \| \[\d\d\.\d\d\.\d{4} \| \d\d:\d\d\]", await teacher.ShowAsync());
 	}
 
 	[Fact]

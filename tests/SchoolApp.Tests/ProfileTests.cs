@@ -88,15 +88,19 @@ public class ProfileTests
 	}
 
 	[Fact]
-	public async Task Time_zone_is_chosen_from_the_list()
+	public async Task Time_zone_is_chosen_from_the_list_and_kept_for_the_next_start()
 	{
 		var phone = await ProfileAsync();
-		Assert.Null(await phone.TapAsync("No information"));
+		// A first start writes the default, the school's bell schedule.
+		Assert.Null(await phone.TapAsync("Bell schedule"));
 		var list = await phone.ShowAsync();
 		var row = list.Split('\n').First(x => x.Contains("Kyiv")).Trim().Split('.')[0];
 		Assert.Null(await phone.PickAsync(int.Parse(row)));
 		Shows(await phone.ShowAsync(), "[GMT+02:00]");
-		Assert.NotEqual("", Preferences.Default.Get(AccountManager.TIMEZONE_KEY, ""));
+
+		var again = await Phones.StartAsync(true, Path.GetDirectoryName(phone.Device.AppDataDirectory));
+		Assert.Null(await again.TapAsync("Профіль"));
+		Shows(await again.ShowAsync(), "[GMT+02:00]");
 	}
 
 	[Fact]
@@ -327,7 +331,8 @@ public class ProfileTests
 		var phone = await Phones.SignInAsync(Parent, ParentPassword);
 		Assert.Null(await phone.TapAsync("All"));
 		Assert.IsType<NotificationListPopupPage>(await phone.Ui.Invoke(() => phone.CurrentPage));
-		Shows(await phone.ShowAsync(), "Oksana Tkachenko (Maksym Tkachenko)", "I am waiting at the gate: Maksym Tkachenko");
+		// The school approved this call: it shows ticked, and listing it sends nothing the server refuses for a parent.
+		Shows(await phone.ShowAsync(), "Oksana Tkachenko (Maksym Tkachenko)", "I am waiting at the gate: Maksym Tkachenko", "[x]");
 	}
 
 	[Fact]

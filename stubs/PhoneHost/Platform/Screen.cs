@@ -52,6 +52,7 @@ public sealed class Screen
 			// The app's cookie web view also hands over the cookies it loads the address with.
 			SchoolApp.Base.Controls.CookieWebView web => "{web: " + (web.Source as UrlWebViewSource)?.Url + " cookies: " + string.Join(", ", web.CookieList.Select(c => c.Name)) + "}",
 			WebView web => "{web: " + (web.Source as UrlWebViewSource)?.Url + "}",
+			CommunityToolkit.Maui.Views.MediaElement video => "{video: " + video.Source + " " + video.CurrentState + "}",
 			TextCell cell => cell.Text + (string.IsNullOrEmpty(cell.Detail) ? "" : " / " + cell.Detail),
 			_ => null,
 		};

@@ -20,6 +20,9 @@ namespace SchoolApp.Base.Popups
         public NotificationListViewModel(List<NotificationInfo> models)
         {
             Models = new ObservableCollection<NotificationInfo>(models ?? new List<NotificationInfo>());
+            // From here on a tick is the user's: the values the items were built with send nothing.
+            foreach (var model in Models)
+                model.IsListed = true;
         }
 
         public string Caption => ResourceStrings.Notifications;
@@ -32,12 +35,14 @@ namespace SchoolApp.Base.Popups
     }
 
     /// <summary>
-    /// One notification call in the list. Setting IsApproved from false to true sends the approval
-    /// for this ID; the checkbox is disabled once it is approved.
+    /// One notification call in the list. Once listed, setting IsApproved from false to true sends
+    /// the approval for this ID; the checkbox is disabled once it is approved.
     /// </summary>
     public class NotificationInfo : PropertyChangedBase
     {
         private bool _IsApproved;
+
+        internal bool IsListed { get; set; }
 
         public int ID { get; set; }
         public string Parent { get; set; }
@@ -50,9 +55,9 @@ namespace SchoolApp.Base.Popups
             get => _IsApproved;
             set
             {
-                // Only a change from not approved to approved is sent; the initial value from the
-                // server is set before the item is shown.
-                bool approve = !_IsApproved && value && ID > 0;
+                // Only the user's change from not approved to approved is sent; the value an item
+                // is built with from the server's answer is set before it is listed.
+                bool approve = !_IsApproved && value && ID > 0 && IsListed;
                 SetField(ref _IsApproved, value);
                 if (approve)
                     SendApproval();
