@@ -1,6 +1,6 @@
 // Stand-in for Syncfusion.Maui.ListView's SfListView: a scrolling list that builds one row per item of its
 // DataSource (with group headers, header and footer) from its templates, and raises ItemTapped,
-// ItemLongPress, ScrollStateChanged and Loaded.
+// ItemLongPress, ScrollStateChanged and Loaded; it scrolls its rows itself, as the platform list does.
 using System.Collections;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
@@ -341,18 +341,39 @@ namespace Syncfusion.Maui.ListView
                 ScrollToElement(row, position, animated);
         }
 
-        async void ScrollToElement(Element element, ScrollToPosition position, bool animated)
+        /// <summary>
+        /// The list lays out its rows itself, so it scrolls them itself: to the row's place among the rows
+        /// before it, reported as the new scroll position (Scrolled), as the platform scroller would.
+        /// </summary>
+        void ScrollToElement(View row, ScrollToPosition position, bool animated)
         {
             SetScrollState(ScrollState.Programmatic);
-            try
+            bool horizontal = Orientation == ScrollOrientation.Horizontal;
+            int Line(View child) => horizontal ? Grid.GetColumn(child) : Grid.GetRow(child);
+            double start = Container.Children.OfType<View>()
+                .Where(child => (child.IsVisible || child == headerItem) && Line(child) < Line(row))
+                .GroupBy(Line)
+                .Sum(line => line.Max(RowExtent));
+            double viewport = horizontal ? Width : Height;
+            double offset = position switch
             {
-                await ScrollToAsync(element, position, animated);
-            }
-            catch (Exception)
-            {
-                // No platform scroller is attached yet: the position stays where it is.
-            }
+                ScrollToPosition.End => start + RowExtent(row) - Math.Max(viewport, 0),
+                ScrollToPosition.Center => start + (RowExtent(row) - Math.Max(viewport, 0)) / 2,
+                _ => start,
+            };
+            offset = Math.Max(0, offset);
+            ((IScrollViewController)this).SetScrolledPosition(horizontal ? offset : ScrollX, horizontal ? ScrollY : offset);
             SetScrollState(ScrollState.Idle);
+        }
+
+        /// <summary>A row's laid-out size, else its size request, else the list's ItemSize.</summary>
+        double RowExtent(View row)
+        {
+            bool horizontal = Orientation == ScrollOrientation.Horizontal;
+            double size = horizontal ? row.Width : row.Height;
+            if (size <= 0)
+                size = horizontal ? row.WidthRequest : row.HeightRequest;
+            return size > 0 ? size : ItemSize;
         }
 
         void OnScrolled(object sender, ScrolledEventArgs e)
@@ -365,8 +386,7 @@ namespace Syncfusion.Maui.ListView
             if (headerItem != null)
             {
                 double offset = Orientation == ScrollOrientation.Horizontal ? e.ScrollX : e.ScrollY;
-                double extent = Orientation == ScrollOrientation.Horizontal ? headerItem.Width : headerItem.Height;
-                headerItem.IsVisible = extent <= 0 || offset < extent;
+                headerItem.IsVisible = offset < RowExtent(headerItem);
             }
         }
 

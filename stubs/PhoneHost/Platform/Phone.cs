@@ -202,7 +202,10 @@ public sealed class Phone
 				Answer(button);
 				return null;
 			}
-			return screen?.Find(text) is { } item && Screen.Tap(item.Element) ? null : "nothing to tap: " + text;
+			// "<text> #n" taps the n-th control shown with that text.
+			var nth = System.Text.RegularExpressions.Regex.Match(text, @"^(.*\S)\s+#(\d+)$");
+			return screen?.Find(nth.Success ? nth.Groups[1].Value : text, nth: nth.Success ? int.Parse(nth.Groups[2].Value) : 0) is { } item
+				&& Screen.Tap(item.Element) ? null : "nothing to tap: " + text;
 		});
 		await SettleAsync();
 		return result;
@@ -233,6 +236,80 @@ public sealed class Phone
 	public async Task<string> PickAsync(int row)
 	{
 		var result = await OnScreen((page, screen) => screen != null && screen.Pick(row) ? null : "no row " + row);
+		await SettleAsync();
+		return result;
+	}
+
+	/// <summary>A long press on a list row (a finger held on it).</summary>
+	public async Task<string> HoldAsync(int row)
+	{
+		var result = await OnScreen((page, screen) => screen != null && screen.LongPress(row) ? null : "no row to hold: " + row);
+		await SettleAsync();
+		return result;
+	}
+
+	/// <summary>
+	/// A finger drags the screen's first list to its top or its end: a scrolling list reports its new place
+	/// (Scrolled), a list of items reaching its end asks for more (RemainingItemsThresholdReached).
+	/// </summary>
+	public async Task<string> ScrollAsync(string where)
+	{
+		if (where is not ("top" or "end")) return "scroll top|end";
+		var result = await OnScreen((page, screen) =>
+		{
+			IEnumerable<Element> Shown(Element e) => e is VisualElement { IsVisible: false } ? []
+				: ((IVisualTreeElement)e).GetVisualChildren().OfType<Element>().SelectMany(Shown).Prepend(e);
+			var views = page == null ? [] : Shown(page).ToList();
+			var list = views.FirstOrDefault(e => e is Syncfusion.Maui.ListView.SfListView or ItemsView) ?? views.FirstOrDefault(e => e is ScrollView);
+			switch (list)
+			{
+				case Syncfusion.Maui.ListView.SfListView rows when where == "end":
+					if (rows.DataSource.DisplayItems.Count > 0) rows.ScrollTo(rows.DataSource.DisplayItems[^1], ScrollToPosition.End);
+					return null;
+				case ScrollView scroll:
+					((IScrollViewController)scroll).SetScrolledPosition(scroll.ScrollX, where == "top" ? 0 : Math.Max(scroll.ContentSize.Height - scroll.Height, scroll.ScrollY + 1));
+					return null;
+				case ItemsView items:
+					var count = items.ItemsSource?.Cast<object>().Count() ?? 0;
+					if (count > 0) items.ScrollTo(where == "top" ? 0 : count - 1, position: where == "top" ? ScrollToPosition.Start : ScrollToPosition.End);
+					if (where == "end" && items.RemainingItemsThreshold >= 0) items.SendRemainingItemsThresholdReached();
+					return null;
+			}
+			return "no list to scroll";
+		});
+		await SettleAsync();
+		return result;
+	}
+
+	/// <summary>
+	/// Sets a date picker's date or picks a picker's item (by its shown text), raising the control's own
+	/// events; the picker is named by its shown text (its title, date or item) or its number among the screen's pickers.
+	/// </summary>
+	public async Task<string> SetAsync(string picker, string value)
+	{
+		var result = await OnScreen((page, screen) =>
+		{
+			var pickers = screen?.Items.Where(i => i.Element is Picker or DatePicker).ToList() ?? new();
+			var target = (int.TryParse(picker, out var n) && n >= 1 && n <= pickers.Count ? pickers[n - 1] : null)
+				?? screen?.Find(picker, i => i.Element is Picker or DatePicker);
+			switch (target?.Element)
+			{
+				case DatePicker date:
+					var culture = System.Globalization.CultureInfo.CurrentCulture;
+					if (!DateTime.TryParseExact(value, "yyyy-MM-dd", null, System.Globalization.DateTimeStyles.None, out var day) && !DateTime.TryParse(value, culture, out day))
+						return "not a date: " + value + " (yyyy-MM-dd)";
+					date.Date = day;
+					return null;
+				case Picker choice:
+					var items = Enumerable.Range(0, ((IPicker)choice).GetCount()).Select(((IPicker)choice).GetItem).ToList();
+					var index = items.FindIndex(i => string.Equals(i, value, StringComparison.OrdinalIgnoreCase));
+					if (index < 0) index = items.FindIndex(i => i?.Contains(value, StringComparison.OrdinalIgnoreCase) == true);
+					if (index < 0) return "no item " + value + " in: " + string.Join(", ", items);
+					choice.SelectedIndex = index;
+					return null;
+			}
+			return "no picker: " + picker;
+		});
 		await SettleAsync();
 		return result;
 	}
@@ -323,7 +400,7 @@ public sealed class Phone
 		return result;
 	}
 
-	/// <summary>Runs one command line (show, tap, type, pick, back, net on|off, push) and returns what the phone shows then.</summary>
+	/// <summary>Runs one command line (show, tap, type, pick, hold, scroll, set, back, net on|off, push, scan) and returns what the phone shows then.</summary>
 	public async Task<string> DoAsync(string line)
 	{
 		var words = Words(line);
@@ -338,8 +415,11 @@ public sealed class Phone
 			"back" => await BackAsync(),
 			"net" => SetNetwork(Arg(0)),
 			"scan" => await ScanAsync(string.Join(" ", rest)),
+			"hold" => int.TryParse(Arg(0), out var held) ? await HoldAsync(held) : "hold <row number>",
+			"scroll" => await ScrollAsync(Arg(0)),
+			"set" => await SetAsync(Arg(0), string.Join(" ", rest.Skip(1))),
 			"push" => Arg(0) == "open" ? await OpenPushAsync() : await PushAsync(line.TrimStart()[4..]),
-			_ => "commands: show, tap <text>, type <entry> <text>, pick <row>, back, net on|off, push <json>|open, scan <image file>, quit",
+			_ => "commands: show, tap <text>[ #n], type <entry> <text>, pick <row>, hold <row>, scroll top|end, set <picker> <date|item>, back, net on|off, push <json>|open, scan <image file>, quit",
 		};
 		return (error == null ? "" : "! " + error + "\n") + await ShowAsync();
 	}

@@ -1,5 +1,5 @@
 // Stand-in for the phone's renderer: turns the current page into lines of text and finds the element
-// a command names (by its text, placeholder or row number).
+// a command names (by its text, placeholder, image name or row number).
 using System.Collections;
 using System.Reflection;
 using System.Text;
@@ -39,10 +39,12 @@ public sealed class Screen
 			Label label when string.IsNullOrWhiteSpace(LabelText(label)) => null,
 			Label label => Tappable(label) ? "[" + LabelText(label) + "]" : LabelText(label),
 			Button button => "[" + button.Text + "]",
-			ImageButton image => "[" + (image.AutomationId ?? image.Source?.ToString()) + "]",
+			ImageButton image => "[" + (image.AutomationId ?? ImageName(image.Source)) + "]",
+			// An image a finger taps for want of any text there (an icon, a photo button) shows by its image's name.
+			Image image when TapTarget(image) is { } target && !Descendants(target).Any(e => e is Button || e is Label label && !string.IsNullOrWhiteSpace(LabelText(label))) => "[" + (image.AutomationId ?? ImageName(image.Source) ?? "image") + "]",
 			Entry entry => Input(entry, entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text),
 			InputView input => Input(input, input.Text),
-			Picker picker => "<" + picker.Title + ": " + picker.SelectedItem + ">",
+			Picker picker => "<" + picker.Title + ": " + (picker.SelectedIndex >= 0 && picker.SelectedIndex < ((IPicker)picker).GetCount() ? ((IPicker)picker).GetItem(picker.SelectedIndex) : picker.SelectedItem) + ">",
 			DatePicker date => "<date: " + date.Date?.ToString("d") + ">",
 			TimePicker time => "<time: " + time.Time + ">",
 			CheckBox check => check.IsChecked ? "[x]" : "[ ]",
@@ -90,6 +92,23 @@ public sealed class Screen
 		label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text;
 
 	static bool Tappable(View view) => view.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
+
+	/// <summary>The view a tap on this element reaches: it, or the nearest view around it with a tap gesture.</summary>
+	static View TapTarget(Element element)
+	{
+		for (var e = element; e is View view; e = e.Parent)
+			if (Tappable(view)) return view;
+		return null;
+	}
+
+	/// <summary>An image's name: its file's, its address's last part or its glyph.</summary>
+	static string ImageName(ImageSource source) => source switch
+	{
+		FileImageSource file => file.File,
+		UriImageSource uri when uri.Uri != null => Path.GetFileName(uri.Uri.AbsolutePath),
+		FontImageSource font => font.Glyph,
+		_ => null,
+	};
 
 	/// <summary>A label a finger can tap: it, or a view around it on the page, has a tap gesture.</summary>
 	static bool Tappable(Label label)
@@ -139,13 +158,17 @@ public sealed class Screen
 		Items.Add(new Item(number.ToString(), view, number, item, list));
 	}
 
-	/// <summary>The element shown with this text: the exact text first, then one that contains it.</summary>
-	public Item Find(string text, Func<Item, bool> kind = null)
+	/// <summary>
+	/// The element shown with this text: the exact text first, then one that contains it; a control wins
+	/// over a label of the same text, unless <paramref name="nth"/> names the n-th of them in screen order.
+	/// </summary>
+	public Item Find(string text, Func<Item, bool> kind = null, int nth = 0)
 	{
 		var found = Items.Where(i => i.Text != null && (kind == null || kind(i))).ToList();
 		string Bare(string s) => s.Trim('[', ']', '<', '>', ' ');
-		return found.FirstOrDefault(i => string.Equals(Bare(i.Text), text, StringComparison.OrdinalIgnoreCase))
-			?? found.FirstOrDefault(i => i.Text.Contains(text, StringComparison.OrdinalIgnoreCase));
+		var matches = found.Where(i => string.Equals(Bare(i.Text), text, StringComparison.OrdinalIgnoreCase)).ToList();
+		if (matches.Count == 0) matches = found.Where(i => i.Text.Contains(text, StringComparison.OrdinalIgnoreCase)).ToList();
+		return nth > 0 ? matches.ElementAtOrDefault(nth - 1) : matches.OrderBy(i => i.Element is Label ? 1 : 0).FirstOrDefault();
 	}
 
 	/// <summary>Taps an element as a finger would: a button clicks, a check box toggles, otherwise the nearest tap gesture fires.</summary>
@@ -191,6 +214,20 @@ public sealed class Screen
 				return true;
 		}
 		return Tap(Descendants(row.Element).FirstOrDefault(e => e is View v && Tappable(v)) ?? row.Element);
+	}
+
+	/// <summary>A long press on a list row: the list reports it (ItemLongPress) as the platform list does.</summary>
+	public bool LongPress(int number)
+	{
+		var row = Items.LastOrDefault(i => i.Row == number && i.Text == number.ToString());
+		if (row?.Element is not Syncfusion.Maui.ListView.ListViewItem item) return false;
+		for (var e = item.Parent; e != null; e = e.Parent)
+			if (e is Syncfusion.Maui.ListView.SfListView list)
+			{
+				list.OnItemLongPress(item, Point.Zero);
+				return true;
+			}
+		return false;
 	}
 
 	static IEnumerable<Element> Descendants(Element element) =>
