@@ -50,7 +50,7 @@ public class MessagesTests
 	{
 		var phone = await Phones.SignInAsync("parent@school.example", "parent123");
 		await phone.TapAsync("Повідомлення");
-		Assert.Contains("1. Olena Kovalenko | Thank you, he will bring it tomorrow.", await phone.ShowAsync());
+		Assert.Contains("1. Olena Kovalenko | Thank you, he will bring it tomorrow.", await ShownAsync(phone, "1. Olena Kovalenko"));
 		await phone.PickAsync(1);
 		Assert.IsType<MessageListPage>(await phone.Ui.Invoke(() => phone.CurrentPage));
 		return (phone, await OnPageAsync<MessageListViewModel>(phone));
@@ -86,9 +86,11 @@ public class MessagesTests
 		var screen = await phone.ShowAsync();
 		Assert.Contains("Maksym did not hand in his mathematics homework.", screen);
 
-		await RunAsync(phone, () => vm.ReplyMessageCommand.Execute(vm.Messages.Single(x => x.Id == 1)));
+		// A long press on the teacher's message opens its menu.
+		Assert.Null(await phone.HoldAsync(1));
+		Assert.Null(await phone.TapAsync("Reply"));
 		await phone.TypeAsync("1", "He has done it now.");
-		await RunAsync(phone, () => vm.SendMessageCommand.Execute(null));
+		Assert.Null(await phone.TapAsync("send_icon"));
 
 		Assert.Contains("He has done it now.", await phone.ShowAsync());
 		var sent = (await TeacherThreadAsync()).First();
@@ -129,25 +131,37 @@ public class MessagesTests
 	{
 		var (phone, vm) = await OpenThreadAsync();
 
-		await RunAsync(phone, () => vm.EditMessageCommand.Execute(vm.Messages.Single(x => x.Id == 2)));
+		// Row 1 is the teacher's message, row 2 the parent's own: only an own message can be edited and deleted.
+		Assert.Null(await phone.HoldAsync(1));
+		Assert.DoesNotContain("[Edit]", await phone.ShowAsync());
+		await phone.BackAsync();
+		Assert.Null(await phone.HoldAsync(2));
+		Assert.Null(await phone.TapAsync("Edit"));
 		Assert.True(vm.IsEditingMode);
 		await phone.TypeAsync("1", "Thank you, he will bring it on Monday.");
-		await RunAsync(phone, () => vm.SendMessageCommand.Execute(null));
+		Assert.Null(await phone.TapAsync("send_icon"));
 		Assert.Contains("Thank you, he will bring it on Monday.", await phone.ShowAsync());
 		Assert.Equal("Thank you, he will bring it on Monday.", (string)(await TeacherThreadAsync()).Single(x => (int)x["ID"] == 2)["Message"]);
 
 		// A reaction; the same one again takes it back, another one replaces it.
-		await RunAsync(phone, () => vm.ReactToMessageCommand.Execute(new MessageReaction { MessageID = 1, ReactionID = 2 }));
+		async Task React(string reaction)
+		{
+			Assert.Null(await phone.HoldAsync(1));
+			Assert.Null(await phone.TapAsync(reaction));
+		}
+		await React("❤️");
+		Assert.Contains("[Maksym did not hand in his mathematics homework.] | [08.12.2026 | 15:00] | [❤️] | [1]", await phone.ShowAsync());
 		var reacted = vm.Messages.Single(x => x.Id == 1);
-		Assert.Equal("❤️", Assert.Single(reacted.VisibleReactions).Name);
-		await RunAsync(phone, () => vm.ReactToMessageCommand.Execute(new MessageReaction { MessageID = 1, ReactionID = 2 }));
+		await React("❤️");
 		Assert.Empty(reacted.VisibleReactions);
-		await RunAsync(phone, () => vm.ReactToMessageCommand.Execute(new MessageReaction { MessageID = 1, ReactionID = 1 }));
-		await RunAsync(phone, () => vm.ReactToMessageCommand.Execute(new MessageReaction { MessageID = 1, ReactionID = 3 }));
+		await React("👍");
+		await React("😂");
 		Assert.Equal("😂", Assert.Single(reacted.VisibleReactions).Name);
 
-		await RunAsync(phone, () => vm.DeleteMessageCommand.Execute(vm.Messages.Single(x => x.Id == 2)));
+		Assert.Null(await phone.HoldAsync(2));
+		Assert.Null(await phone.TapAsync("Delete"));
 		await ConfirmAsync(phone);
+		Assert.DoesNotContain("he will bring it on Monday", await phone.ShowAsync());
 		Assert.DoesNotContain(vm.Messages, x => x.Id == 2);
 
 		var thread = await TeacherThreadAsync();
@@ -178,9 +192,9 @@ public class MessagesTests
 		await phone.TapAsync("Message");
 		Assert.IsType<MessageListPage>(await phone.Ui.Invoke(() => phone.CurrentPage));
 		Assert.Contains("Maksym did not hand in his mathematics homework.", await phone.ShowAsync());
-		var vm = await OnPageAsync<MessageListViewModel>(phone);
 		await phone.TypeAsync("1", "Can we meet on Thursday?");
-		await RunAsync(phone, () => vm.SendMessageCommand.Execute(null));
+		Assert.Null(await phone.TapAsync("send_icon"));
+		Assert.Contains("[Can we meet on Thursday?]", await phone.ShowAsync());
 		Assert.Equal("Can we meet on Thursday?", (string)(await TeacherThreadAsync()).First()["Message"]);
 
 		// Only parents and pupils message teachers from this list.
@@ -209,13 +223,15 @@ public class MessagesTests
 		await phone.BackAsync();
 
 		await phone.TypeAsync("1", "We will come.");
-		await RunAsync(phone, () => vm.SendMessageCommand.Execute(null));
-		Assert.Contains("We will come.", await phone.ShowAsync());
-		var sent = vm.Messages.Last();
-		await RunAsync(phone, () => vm.EditMessageCommand.Execute(sent));
+		Assert.Null(await phone.TapAsync("send_icon"));
+		Assert.Contains("3. [Oksana Tkachenko] | [We will come.]", await phone.ShowAsync());
+		Assert.Null(await phone.HoldAsync(3));
+		Assert.Null(await phone.TapAsync("Edit"));
 		await phone.TypeAsync("1", "We will both come.");
-		await RunAsync(phone, () => vm.SendMessageCommand.Execute(null));
-		await RunAsync(phone, () => vm.ReactToMessageCommand.Execute(new ChatReaction { MessageID = 1, ReactionID = 1 }));
+		Assert.Null(await phone.TapAsync("send_icon"));
+		Assert.Contains("3. [Oksana Tkachenko] | [We will both come.]", await phone.ShowAsync());
+		Assert.Null(await phone.HoldAsync(1));
+		Assert.Null(await phone.TapAsync("👍"));
 		File.WriteAllText(Path.Combine(DataFolder(phone, "Documents"), "agenda.pdf"), "%PDF-1.4 agenda");
 		await RunAsync(phone, () => vm.SendFileCommand.Execute(null));
 		Assert.Equal("👍", Assert.Single(vm.Messages.Single(x => x.Id == 1).VisibleReactions).Name);
@@ -229,9 +245,10 @@ public class MessagesTests
 		// Reading the chat marked the teacher's message as seen.
 		Assert.Equal(0, (int)(await GetAsync(await ServerAs("parent@school.example", "parent123"), "api/ChatMessage/GetChatList"))["ChatModels"].Count(x => (bool)x["IsReceived"] && (int)x["MessageStatus"] != 2));
 
-		await RunAsync(phone, () => vm.DeleteMessageCommand.Execute(sent));
+		Assert.Null(await phone.HoldAsync(3));
+		Assert.Null(await phone.TapAsync("Delete"));
 		await ConfirmAsync(phone);
-		Assert.DoesNotContain(sent, vm.Messages);
+		Assert.DoesNotContain("We will both come.", await phone.ShowAsync());
 		chat = (JArray)await GetAsync(teacher, "api/ChatMessage/GetChatMessages?selectedChatID=1");
 		Assert.True((bool)chat[1]["IsRemoved"]);
 	}
@@ -260,7 +277,7 @@ public class MessagesTests
 		var vm = await OnPageAsync<MessageListViewModel>(phone);
 		Assert.Empty(vm.Messages);
 		await phone.TypeAsync("1", "Sofia will miss Friday's lesson.");
-		await RunAsync(phone, () => vm.SendMessageCommand.Execute(null));
+		Assert.Null(await phone.TapAsync("send_icon"));
 
 		var parent = await ServerAs("parent@school.example", "parent123");
 		var thread = (JArray)await GetAsync(parent, "api/UserMessage/GetMessageGroupMessages?selectedMessageGroupID=22&senderMessageGroupID=2");
@@ -274,7 +291,7 @@ public class MessagesTests
 		var count = vm.Messages.Count;
 
 		await phone.TypeAsync("1", "   ");
-		await RunAsync(phone, () => vm.SendMessageCommand.Execute(null));
+		await phone.TapAsync("send_icon");
 
 		// The school allows videos up to 50 MB (MaxVideoSizeMb); files may have 50 MB.
 		using (var video = File.Create(Path.Combine(DataFolder(phone, "Movies"), "long.mp4")))
@@ -294,27 +311,25 @@ public class MessagesTests
 	}
 
 	[Fact]
-	public async Task A_long_conversation_loads_older_messages_a_page_at_a_time()
+	public async Task A_long_conversation_loads_older_messages_when_scrolled_to_the_top()
 	{
+		// Seed: 24 messages with Olena Kovalenko about Sofia's physics project.
 		var phone = await Phones.SignInAsync("parent@school.example", "parent123");
-		var teacher = await ServerAs("teacher@school.example", "teacher123");
-		for (var i = 1; i <= 20; i++)
-		{
-			var body = JsonConvert.SerializeObject(new { Message = "Note " + i, MessageGroupFromID = 1, MessageGroupoToID = 21 });
-			(await teacher.PostAsync("api/UserMessage/SendMessage", new StringContent(body, Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
-		}
 		await phone.TapAsync("Повідомлення");
-		Assert.Contains("1. Olena Kovalenko | Note 20", await phone.ShowAsync());
-		await phone.PickAsync(1);
-		var vm = await OnPageAsync<MessageListViewModel>(phone);
+		await phone.TapAsync("Oksana Tkachenko (Maksym Tkachenko)");
+		await phone.PickAsync(2);
+		Assert.Contains("2. Olena Kovalenko | Thank you. I look forward to reading it.", await phone.ShowAsync());
+		await phone.PickAsync(2);
 
-		// The newest 20 first; the two seeded messages come with the next page.
-		Assert.Equal(20, vm.Messages.Count);
-		Assert.True(vm.HasMoreMessages);
-		await phone.Ui.Invoke(vm.GetModeItems);
-		await phone.SettleAsync();
-		Assert.Equal(22, vm.Messages.Count);
-		Assert.Equal(1, vm.Messages[0].Id);
-		Assert.False(vm.HasMoreMessages);
+		// The newest 20 first; the four older ones come when the reader reaches the top (a second after the list came).
+		var screen = await phone.ShowAsync();
+		Assert.Contains("20. [Olena Kovalenko] | [Thank you. I look forward to reading it.]", screen);
+		Assert.DoesNotContain("wind turbine", screen);
+		await Task.Delay(1000);
+		Assert.Null(await phone.ScrollAsync("top"));
+		screen = await phone.ShowAsync();
+		Assert.Contains("1. [Oksana Tkachenko] | [Sofia wants to build a small wind turbine for the physics project.]", screen);
+		Assert.Contains("24. [Olena Kovalenko] | [Thank you. I look forward to reading it.]", screen);
+		Assert.False((await OnPageAsync<MessageListViewModel>(phone)).HasMoreMessages);
 	}
 }
