@@ -55,6 +55,16 @@ public class MarksTests
 		Assert.Equal(new[] { "English", "Mathematics" }, diary.ItemsPeriod.Select(x => x.DisciplineName).OrderBy(x => x));
 		Assert.All(diary.ItemsPeriod, x => Assert.NotEmpty(x.AverageMark));
 
+		// The week tab's left arrow shows the week before, with the marks the server holds for that week.
+		var start = diary.LastFilteredWeekStart.Value;
+		Assert.Null(await phone.TapAsync("back.png"));
+		Assert.Equal(start.AddDays(-7), diary.LastFilteredWeekStart);
+		var marks = await ServerAsync("parent@school.example", "parent123", HttpMethod.Post, "api/Diary/GetPupilMarkList?pupilID=1");
+		var week = marks["PupilMarkList"].Where(x => (DateTime)x["Day"] >= start.AddDays(-7) && (DateTime)x["Day"] < start).ToList();
+		Assert.NotEmpty(week);
+		var screen = await phone.ShowAsync();
+		Assert.All(week, x => Assert.Contains((string)x["DisciplineName"] + "\n" + ((decimal)x["Mark"]).ToString("0") + "\n", screen));
+
 		// The shared filter: the child picker lists both children; the other one's subjects follow.
 		Assert.Contains("Sofia Tkachenko", await phone.DoAsync("tap Maksym Tkachenko"));
 		await phone.PickAsync(2);
@@ -84,17 +94,23 @@ public class MarksTests
 	}
 
 	[Fact]
-	public async Task Teacher_marks_a_pupil_present()
+	public async Task Teacher_marks_presence_on_the_next_day_with_an_absence_type()
 	{
 		var phone = await Phones.SignInAsync("teacher@school.example", "teacher123");
 		await phone.DoAsync("tap Присутність");
 		var presence = await ViewModel<PupilPresenceEditViewModel>(phone);
-		var maksym = presence.Items.Single(x => x.PupilFullName == "Maksym Tkachenko");
-		await phone.Ui.Invoke(() => { maksym.IsPresent = true; presence.SaveCommand.Execute(null); });
-		await phone.SettleAsync();
+		var day = presence.SelectedDate.Date;
+		// The right arrow moves a day on; picker 1 is the date, picker 2 Maksym's absence type.
+		Assert.Null(await phone.TapAsync("forward.png"));
+		Assert.True(presence.SelectedDate.Date > day);
+		Assert.Null(await phone.SetAsync("2", "Family reasons"));
+		Assert.Contains("[Maksym Tkachenko] | <: Family reasons>", await phone.ShowAsync());
+		Assert.Null(await phone.TapAsync("Save"));
 
 		var server = await ServerAsync("parent@school.example", "parent123", HttpMethod.Get, "api/PupilPresence2/GetPupilPresenceView?pupilID=1");
-		Assert.Contains(server["PupilPresenceList"], x => (DateTime)x["Day"] == presence.SelectedDate.Date && (bool)x["IsPresent"]);
+		var saved = server["PupilPresenceList"].Single(x => (DateTime)x["Day"] == presence.SelectedDate.Date);
+		Assert.False((bool)saved["IsPresent"]);
+		Assert.Equal("Family reasons", (string)saved["AbsenceTypeName"]);
 	}
 
 	[Fact]

@@ -163,8 +163,9 @@ public class MealsTests
 		Assert.Equal(new[] { "Museum trip", "Meals, December" }, schedule.Items.Select(x => x.Name));
 		Assert.Matches("^-730[.,]0 UAH$", schedule.CalculatedTotal);
 
+		// The open row shows a "Comment" caption and a "Comment" button: the button is tapped.
 		Assert.Null(await phone.TapAsync("Museum trip"));
-		await TapAsync<Button>(phone, x => x.Text == "Comment");
+		Assert.Null(await phone.TapAsync("Comment"));
 		Assert.Null(await phone.TypeAsync("1", "Paid in cash to the class teacher"));
 		Assert.Null(await phone.TapAsync("Save"));
 		var payments = await AskAsync<PupilPaymentData>(Parent, HttpMethod.Post, "api/PupilPayment/GetPupilPaymentList?pupilID=1");

@@ -202,12 +202,16 @@ public class ProfileTests
 		Shows(await phone.ShowAsync(), "Maksym Tkachenko", "Class: 5-A");
 
 		AddPicture(phone);
-		// The photo at the top of the page is a button.
-		await phone.Ui.Invoke(() => Screen.Tap(((Layout)((BasePage)page).InnerContent).Children.OfType<Syncfusion.Maui.Buttons.SfButton>().First()));
-		await phone.SettleAsync();
+		// The photo at the top of the page is a button; without a photo it shows as "[image]".
+		Assert.Null(await phone.TapAsync("image"));
 		Assert.Null(await phone.TapAsync("Select"));
 		var pupil = page.BindingContext.GetType().GetProperty("Pupil").GetValue(page.BindingContext);
-		Assert.StartsWith(Server.Url, ((SchoolApp.Models.Pupil)pupil).Photo?.StorageURL);
+		var url = ((SchoolApp.Models.Pupil)pupil).Photo?.StorageURL;
+		Assert.StartsWith(Server.Url, url);
+		// The button now shows the stored photo, which the server serves.
+		Shows(await phone.ShowAsync(), "[" + Path.GetFileName(new Uri(url).AbsolutePath) + "]");
+		using var http = new HttpClient();
+		Assert.NotEmpty(await http.GetByteArrayAsync(url));
 	}
 
 	/// <summary>Holds a picture of a QR code (an image file) before the phone's camera.</summary>

@@ -98,13 +98,14 @@ public class PushTests
 		var phone = await ParentAsync();
 		var page = Assert.IsType<SchoolApp.Pages.Workshops.WorkshopTimeTablePage>(await PushAndOpenAsync(phone, 0, new { CardListType = 7 }));
 
-		// Maksym's chess club is on Tuesdays.
-		await phone.Ui.Invoke(() =>
-		{
-			var day = page.GetVisualTreeDescendants().OfType<DatePicker>().First();
-			day.Date = SchoolApp.Base.Helpers.DatetimeHelper.StartOfWeek(day.Date.Value, DayOfWeek.Monday).AddDays(1);
-		});
-		await phone.SettleAsync();
+		// Maksym's chess club is on Tuesdays: the date picker takes this week's Tuesday, the arrows move a day back and on.
+		var shown = await phone.Ui.Invoke(() => page.GetVisualTreeDescendants().OfType<DatePicker>().First().Date.Value);
+		var tuesday = SchoolApp.Base.Helpers.DatetimeHelper.StartOfWeek(shown, DayOfWeek.Monday).AddDays(1);
+		Assert.Null(await phone.SetAsync("date", tuesday.ToString("yyyy-MM-dd")));
+		Assert.Contains("Chess club", await phone.ShowAsync());
+		Assert.Null(await phone.TapAsync("back.png"));
+		Assert.DoesNotContain("Chess club", await phone.ShowAsync());
+		Assert.Null(await phone.TapAsync("forward.png"));
 		Assert.Contains("Chess club", await phone.ShowAsync());
 	}
 

@@ -132,6 +132,17 @@ public class TimetableTests
 		var screen = await Do(phone, "tap Щоденник");
 		screen = await Until(phone, "[2. Physics] | [Olena Kovalenko] | [Lab 3] | [Newton's laws]");
 
+		// The right arrow moves the daybook a day on: that day's lessons are the server's.
+		var daybook = await phone.Ui.Invoke(() => (SchoolApp.ViewModels.PupilDaybook.PupilDaybookViewModel)phone.CurrentPage.BindingContext);
+		var day = daybook.SelectedDate.Date;
+		await Do(phone, "tap forward.png");
+		Assert.True(daybook.SelectedDate.Date > day);
+		var pupil = await ServerAsAsync("pupil@school.example", "pupil123");
+		var lessons = (await PostAsync(pupil, $"api/PupilDaybook/GetPupilDaybook?pupilID=2&date={daybook.SelectedDate:MM'/'dd'/'yyyy}"))["DaybookLessonList"].Where(x => (DateTime)x["Day"] == daybook.SelectedDate.Date).ToList();
+		Assert.NotEmpty(lessons);
+		screen = await Until(phone, lessons.Select(x => $"{x["DisciplineName"]}]").ToArray());
+		Assert.DoesNotContain("[2. Physics] | [Olena Kovalenko] | [Lab 3] | [Newton's laws]", screen);
+
 		screen = await Do(phone, "back", "tap Домашні завдання");
 		screen = await Until(phone, "Physics | Newton's laws | Available");
 		Assert.DoesNotContain("Decimals", screen);
