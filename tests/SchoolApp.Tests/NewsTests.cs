@@ -255,8 +255,7 @@ public class NewsTests
 		Assert.DoesNotContain("\uF067", screen);
 
 		// The list scrolled to its end asks for the posts before the oldest shown.
-		await phone.Ui.Invoke(() => phone.CurrentPage.GetVisualTreeDescendants().OfType<CollectionView>().Single().RemainingItemsThresholdReachedCommand.Execute(null));
-		await phone.SettleAsync();
+		Assert.Null(await phone.ScrollAsync("end"));
 		screen = await phone.ShowAsync();
 		Assert.Contains("21. [Olena Kovalenko] | [05.12.2026 | 14:00] | [Photos from the science fair.]", screen);
 		Assert.DoesNotContain("Notice 21", screen);
