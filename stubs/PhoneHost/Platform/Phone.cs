@@ -260,14 +260,13 @@ public sealed class Phone
 			IEnumerable<Element> Shown(Element e) => e is VisualElement { IsVisible: false } ? []
 				: ((IVisualTreeElement)e).GetVisualChildren().OfType<Element>().SelectMany(Shown).Prepend(e);
 			var views = page == null ? [] : Shown(page).ToList();
-			var list = views.FirstOrDefault(e => e is Syncfusion.Maui.ListView.SfListView or ItemsView) ?? views.FirstOrDefault(e => e is ScrollView);
-			switch (list)
+			switch (views.FirstOrDefault(e => e is Syncfusion.Maui.ListView.SfListView or ItemsView))
 			{
 				case Syncfusion.Maui.ListView.SfListView rows when where == "end":
 					if (rows.DataSource.DisplayItems.Count > 0) rows.ScrollTo(rows.DataSource.DisplayItems[^1], ScrollToPosition.End);
 					return null;
-				case ScrollView scroll:
-					((IScrollViewController)scroll).SetScrolledPosition(scroll.ScrollX, where == "top" ? 0 : Math.Max(scroll.ContentSize.Height - scroll.Height, scroll.ScrollY + 1));
+				case Syncfusion.Maui.ListView.SfListView rows:
+					((IScrollViewController)rows).SetScrolledPosition(0, 0);
 					return null;
 				case ItemsView items:
 					var count = items.ItemsSource?.Cast<object>().Count() ?? 0;
