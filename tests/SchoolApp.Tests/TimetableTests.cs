@@ -159,9 +159,8 @@ public class TimetableTests
 		// The class's weekly test, from two weeks back: its name, day, time and due date; the pupil
 		// handed it in (seed), so it opens for review.
 		screen = await Do(phone, "back", "tap Тести");
-		var day = FirstSince(DateTime.Today.AddDays(-14), DayOfWeek.Tuesday);
-		screen = await Until(phone, $"1. [Test: linear equations] | [Mathematics] | [{day:d MMMM}] | [10:20 - 11:05] | [{day:dd-MM}]");
-		var pupil = await ServerAsAsync("pupil@school.example", "pupil123");
+		var testDay = FirstSince(DateTime.Today.AddDays(-14), DayOfWeek.Tuesday);
+		screen = await Until(phone, $"1. [Test: linear equations] | [Mathematics] | [{testDay:d MMMM}] | [10:20 - 11:05] | [{testDay:dd-MM}]");
 		var test = (await PostAsync(pupil, "api/PupilDaybook/GetPupilTest?pupilID=2"))["TestList"][0];
 		Assert.NotEqual(0, (int)test["TestPupilID"]);
 		await Do(phone, "pick 1");
