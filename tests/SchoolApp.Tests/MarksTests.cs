@@ -35,15 +35,18 @@ public class MarksTests
 		await phone.PickAsync(2);
 		var day = (await ViewModel<DisciplineClassDiaryEditViewModel>(phone)).DiarySelected.Day.Value;
 		Assert.Matches(@"Dmytro Lysenko\n\[\.\.\.\]\nST\nSofia Tkachenko", await phone.ShowAsync());
-		// Dmytro's mark typed on the number popup; a Behaviour column (+) and its value picked on the value popup; saved (check).
-		foreach (var command in new[] { "tap ...", "tap 1", "tap 0", "tap OK", "tap \uF067", "pick 2", "tap ...", "tap Excellent", "tap \uF00C" })
+		// Dmytro's mark typed on the number popup; a Behaviour column (+) and its value picked on the value popup;
+		// a Remark column and its text picked on the text popup; saved (check).
+		foreach (var command in new[] { "tap ...", "tap 1", "tap 0", "tap OK", "tap \uF067", "pick 2", "tap ...", "tap Excellent", "tap \uF067", "pick 2", "tap ...", "tap Well done", "tap \uF00C" })
 			Assert.DoesNotContain("! ", await phone.DoAsync(command));
 
 		await phone.BackAsync();
 		await phone.PickAsync(2);
-		Assert.Contains("Mark\nBehaviour\nDL\nDmytro Lysenko\n[10]\n[Excellent]\nST", await phone.ShowAsync());
+		Assert.Contains("Mark\nBehaviour\nRemark\nDL\nDmytro Lysenko\n[10]\n[Excellent]\n[Well done]\nST", await phone.ShowAsync());
 		var marks = await ServerAsync("teacher@school.example", "teacher123", HttpMethod.Post, "api/Diary/GetPupilMarkList?pupilID=3");
 		Assert.Contains(marks["PupilMarkList"], x => (DateTime)x["Day"] == day.Date && (decimal)x["Mark"] == 10 && (string)x["DisciplineName"] == "Mathematics");
+		var progress = await ServerAsync("teacher@school.example", "teacher123", HttpMethod.Get, "api/Diary/GetPupilProgress?pupilID=3");
+		Assert.Contains(progress["DiaryDisciplinePeriodList"].SelectMany(x => x["Marks"]), x => (DateTime)x["Day"] == day.Date && (string)x["Mark"] == "Well done");
 	}
 
 	[Fact]
@@ -110,6 +113,9 @@ public class MarksTests
 		// The right arrow moves a day on; picker 1 is the date, picker 2 Maksym's absence type.
 		Assert.Null(await phone.TapAsync("forward.png"));
 		Assert.True(presence.SelectedDate.Date > day);
+		// On to a day with Maksym's lessons (5-A: Monday, Wednesday), whatever day today is.
+		while (presence.SelectedDate.DayOfWeek is not (DayOfWeek.Monday or DayOfWeek.Wednesday))
+			Assert.Null(await phone.TapAsync("forward.png"));
 		Assert.Null(await phone.SetAsync("2", "Family reasons"));
 		Assert.Contains("[Maksym Tkachenko] | <: Family reasons>", await phone.ShowAsync());
 		Assert.Null(await phone.TapAsync("Save"));
@@ -122,6 +128,12 @@ public class MarksTests
 		var saved = server["PupilPresenceList"].Single(x => (DateTime)x["Day"] == presence.SelectedDate.Date);
 		Assert.False((bool)saved["IsPresent"]);
 		Assert.Equal("Family reasons", (string)saved["AbsenceTypeName"]);
+		// "All Lessons" wrote the absence into each of his lessons that day.
+		var date = presence.SelectedDate.Date;
+		var lessons = (await ServerAsync("parent@school.example", "parent123", HttpMethod.Post, $"api/Timetable/GetPupilTimetable?pupilID=1&date={date:MM'/'dd'/'yyyy}"))
+			.Where(x => (DateTime)x["Date"] == date).ToList();
+		Assert.NotEmpty(lessons);
+		Assert.All(lessons, x => Assert.False((bool?)x["IsPresent"]));
 	}
 
 	[Fact]

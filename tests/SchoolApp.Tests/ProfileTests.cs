@@ -216,6 +216,9 @@ public class ProfileTests
 		Shows(await phone.ShowAsync(), "[" + Path.GetFileName(new Uri(url).AbsolutePath) + "]");
 		using var http = new HttpClient();
 		Assert.NotEmpty(await http.GetByteArrayAsync(url));
+		// The server gives the saved photo back with the pupil's.
+		var photos = await AskAsync(Parent, ParentPassword, "api/Pupil/GetPupilPhoto");
+		Assert.Equal(url, (string)photos.Single(x => (int)x["ID"] == 1)["Photo"]["StorageURL"]);
 	}
 
 	/// <summary>Holds a picture of a QR code (an image file) before the phone's camera.</summary>

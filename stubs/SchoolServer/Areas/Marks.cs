@@ -80,8 +80,12 @@ public static class MarksApi
         {
             lock (store.Sync)
             {
-                // The seed holds no photos: every pupil the user sees, without one.
-                return Json(store.PupilsOf(store.ActingUser(c)).Select(x => new PersonPhotoModel { ID = x.ID }).ToList());
+                // Every pupil the user sees, with the photo saved for it (api/User/UpdateUserPhoto), if any.
+                return Json(store.PupilsOf(store.ActingUser(c)).Select(x => new PersonPhotoModel
+                {
+                    ID = x.ID,
+                    Photo = store.Photos.GetValueOrDefault("pupil:" + x.ID) is { } photo ? new FileStorageReadonlyModel { StorageURL = photo.StorageURL, PreviewStorageURL = photo.PreviewStorageURL } : null,
+                }).ToList());
             }
         }).RequireAuthorization();
 
@@ -402,6 +406,7 @@ public static class MarksApi
                 }
                 store.Presence.RemoveAll(x => x.Day == day && list.Any(p => p.PupilID == x.PupilID));
                 store.Presence.AddRange(list.Select(x => new PresenceRecord { PupilID = x.PupilID, Day = day, IsPresent = x.IsPresent, AbsenceType = x.IsPresent ? 0 : x.AbsenceType, Comment = x.Comment }));
+                TimetableApi.RewriteLessonPresence(store, day, list, model.RewriteType);
                 return Json(true);
             }
         }).RequireAuthorization();

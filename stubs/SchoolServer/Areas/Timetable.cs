@@ -185,6 +185,42 @@ public static class TimetableApi
     static bool? IsPresent(Store store, Item item, int pupilID) =>
         Edit(store, item)?.Pupils?.FirstOrDefault(x => x.PupilID == pupilID)?.IsPresent;
 
+    /// <summary>
+    /// Writes a teacher's day presence into the pupils' lessons and workshops of that day, as the
+    /// rewrite type asks: only where a pupil has no presence yet, in every lesson, in the lessons not
+    /// started yet, or in none (OnlySelected).
+    /// </summary>
+    public static void RewriteLessonPresence(Store store, DateTime day, List<PresenceModel> list, PresenceRewriteType type)
+    {
+        if (type == PresenceRewriteType.OnlySelected)
+            return;
+        var items = Weeks(store.Lessons, day, day, false).Concat(Weeks(store.Workshops, day, day, true))
+            .Where(x => type != PresenceRewriteType.RewriteFutureLessonsPresence || x.Date + x.Record.Start > DateTime.Now);
+        foreach (var item in items)
+        {
+            var pupils = PupilIDsOf(store, item);
+            foreach (var presence in list.Where(x => pupils.Contains(x.PupilID)))
+            {
+                var edit = Edit(store, item);
+                if (edit == null)
+                {
+                    edit = new TimetableItemModel { TimetableID = item.ID, Pupils = new() };
+                    store.LessonEdits.Add(edit);
+                }
+                edit.Pupils ??= new();
+                var pupil = edit.Pupils.FirstOrDefault(x => x.PupilID == presence.PupilID);
+                if (pupil != null && type == PresenceRewriteType.LessonMissingPresence)
+                    continue;
+                if (pupil == null)
+                {
+                    pupil = new TimetablePupilModel { PupilID = presence.PupilID, FullName = store.FindPerson(UserGroupType.Pupil, presence.PupilID)?.FullName };
+                    edit.Pupils.Add(pupil);
+                }
+                pupil.IsPresent = presence.IsPresent;
+            }
+        }
+    }
+
     static TimetableModel Timetable(Store store, Item item, int pupilID) => new TimetableModel
     {
         ID = item.ID,
