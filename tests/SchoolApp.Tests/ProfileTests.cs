@@ -342,7 +342,8 @@ public class ProfileTests
 		// The parent's list then holds it confirmed.
 		phone = await Phones.SignInAsync(Parent, ParentPassword, keepServer: true);
 		Assert.Null(await phone.TapAsync("All"));
-		Shows(await phone.ShowAsync(), "Please send my child out: Maksym Tkachenko");
+		var screen = await phone.ShowAsync();
+		Assert.Contains("Please send my child out: Maksym Tkachenko\n[x]\n", screen);
 		Assert.True((bool)(await AskAsync(Parent, ParentPassword, "api/UserMessage/GetLatestNotifications"))[0]["IsApproved"]);
 	}
 
