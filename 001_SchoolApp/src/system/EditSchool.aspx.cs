@@ -2,37 +2,19 @@ using System;
 using MySql.Data.MySqlClient;
 using System.Configuration;
 using System.Web.UI;
-using System.Web.UI.HtmlControls;
-using System.Web.UI.WebControls;
 
 namespace SchoolApp.system
 {
-    // Edits the school schoolsList's Edit button opens (?schoolId=), as school/settings/Profile adds one;
-    // the logo stays as it is unless a new one is uploaded
-    public class EditSchool : Page
+    // Edits the school schoolsList's Edit button opens (?schoolId=), with the form and lists of school/settings/Profile,
+    // which adds one; the logo stays as it is unless a new one is uploaded
+    public class EditSchool : school.settings.Profile
     {
-        protected HtmlForm form1;
-        protected Panel SchoolForm;
-        protected TextBox txtSchoolName;
-        protected TextBox txtEmail;
-        protected DropDownList ddlDistrict;
-        protected TextBox txtAddress;
-        protected TextBox txtPhoneNumber;
-        protected TextBox txtExamCenterNumber;
-        protected DropDownList ddlLevel;
-        protected TextBox txtThemeColor;
-        protected TextBox txtWebsite;
-        protected TextBox txtHeadTeacher;
-        protected TextBox txtMotto;
-        protected FileUpload fuLogo;
-        protected Button btnSaveSchool;
-
-        protected void Page_Load(object sender, EventArgs e)
+        // Profile's Page_Load fills the district and level lists; the school is chosen in them after
+        protected override void OnLoad(EventArgs e)
         {
+            base.OnLoad(e);
             if (!IsPostBack)
             {
-                LoadDistricts();
-                LoadLevels();
                 LoadSchool();
             }
         }
@@ -68,7 +50,7 @@ namespace SchoolApp.system
             }
         }
 
-        protected void btnSaveSchool_Click(object sender, EventArgs e)
+        protected new void btnSaveSchool_Click(object sender, EventArgs e)
         {
             int districtId = int.Parse(ddlDistrict.SelectedValue);
             string logoPath = null;
@@ -118,49 +100,6 @@ namespace SchoolApp.system
             }
 
             Response.Redirect("schoolsList.aspx?districtId=" + districtId);
-        }
-
-        private void LoadDistricts()
-        {
-            string connString = ConfigurationManager.ConnectionStrings["connString"].ConnectionString;
-            using (MySqlConnection conn = new MySqlConnection(connString))
-            {
-                string query = "SELECT Id, Name FROM Districts";
-                using (MySqlCommand cmd = new MySqlCommand(query, conn))
-                {
-                    conn.Open();
-                    using (MySqlDataReader reader = cmd.ExecuteReader())
-                    {
-                        ddlDistrict.DataSource = reader;
-                        ddlDistrict.DataTextField = "Name";
-                        ddlDistrict.DataValueField = "Id";
-                        ddlDistrict.DataBind();
-                    }
-                }
-                ddlDistrict.Items.Insert(0, new ListItem("Select District", ""));
-            }
-        }
-
-        private void LoadLevels()
-        {
-            string connString = ConfigurationManager.ConnectionStrings["connString"].ConnectionString;
-            using (MySqlConnection conn = new MySqlConnection(connString))
-            {
-                string query = "SELECT Id, LevelName FROM Levels";
-                using (MySqlCommand cmd = new MySqlCommand(query, conn))
-                {
-                    conn.Open();
-                    using (MySqlDataReader reader = cmd.ExecuteReader())
-                    {
-                        ddlLevel.DataSource = reader;
-                        ddlLevel.DataTextField = "LevelName";
-                        ddlLevel.DataValueField = "Id";
-                        ddlLevel.DataBind();
-                    }
-                }
-            }
-
-            ddlLevel.Items.Insert(0, new ListItem("Select Level", ""));
         }
     }
 }

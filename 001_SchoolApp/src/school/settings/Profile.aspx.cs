@@ -96,7 +96,7 @@ namespace SchoolApp.school.settings
             ClearForm();
         }
 
-        private void LoadDistricts()
+        protected void LoadDistricts()
         {
             string connString = ConfigurationManager.ConnectionStrings["connString"].ConnectionString;
             using (MySqlConnection conn = new MySqlConnection(connString))
@@ -117,7 +117,7 @@ namespace SchoolApp.school.settings
             }
         }
 
-        private void LoadLevels()
+        protected void LoadLevels()
         {
             string connString = ConfigurationManager.ConnectionStrings["connString"].ConnectionString;
             using (MySqlConnection conn = new MySqlConnection(connString))
