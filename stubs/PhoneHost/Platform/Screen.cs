@@ -112,12 +112,7 @@ public sealed class Screen
 	};
 
 	/// <summary>A label a finger can tap: it, or a view around it on the page, has a tap gesture.</summary>
-	static bool Tappable(Label label)
-	{
-		for (Element e = label; e is View view; e = e.Parent)
-			if (Tappable(view)) return true;
-		return false;
-	}
+	static bool Tappable(Label label) => TapTarget(label) != null;
 
 	/// <summary>Makes a view for each item of a list, the way the platform list would, and shows it as a row.</summary>
 	void ShowRows(Element list)

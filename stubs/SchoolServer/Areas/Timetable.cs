@@ -199,15 +199,18 @@ public static class TimetableApi
         foreach (var item in items)
         {
             var pupils = PupilIDsOf(store, item);
-            foreach (var presence in list.Where(x => pupils.Contains(x.PupilID)))
+            var changes = list.Where(x => pupils.Contains(x.PupilID)).ToList();
+            if (changes.Count == 0)
+                continue;
+            var edit = Edit(store, item);
+            if (edit == null)
             {
-                var edit = Edit(store, item);
-                if (edit == null)
-                {
-                    edit = new TimetableItemModel { TimetableID = item.ID, Pupils = new() };
-                    store.LessonEdits.Add(edit);
-                }
-                edit.Pupils ??= new();
+                edit = new TimetableItemModel { TimetableID = item.ID };
+                store.LessonEdits.Add(edit);
+            }
+            edit.Pupils ??= new();
+            foreach (var presence in changes)
+            {
                 var pupil = edit.Pupils.FirstOrDefault(x => x.PupilID == presence.PupilID);
                 if (pupil != null && type == PresenceRewriteType.LessonMissingPresence)
                     continue;
