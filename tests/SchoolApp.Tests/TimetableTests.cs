@@ -25,16 +25,6 @@ public class TimetableTests
 	static async Task<JToken> PostAsync(HttpClient http, string path, object body = null) =>
 		JToken.Parse(await (await http.PostAsync(path, body == null ? null : new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json"))).Content.ReadAsStringAsync());
 
-	/// <summary>A second phone signed in on the same server (Phones.SignInAsync starts it afresh).</summary>
-	static async Task<Phone> SignInKeepingServerAsync(string email, string password)
-	{
-		var phone = await Phones.StartAsync(online: true);
-		var result = await phone.Ui.Invoke(() => SchoolApp.Synchronization.AccountManager.Instance.ManualLoginUser(email, password, SchoolApp.Shared.Models.LoginType.Teacher, email));
-		Assert.True(result.Message == null, result.Message);
-		await phone.SettleAsync();
-		return phone;
-	}
-
 	static string Today => DateTime.Today.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
 
 	static void Shows(string screen, params string[] texts)
@@ -117,7 +107,7 @@ public class TimetableTests
 		Assert.Equal(2, await TaskStatus()); // awaiting review
 
 		// The teacher finds the answer in its homework list and marks it verified.
-		phone = await SignInKeepingServerAsync("teacher@school.example", "teacher123");
+		phone = await Phones.SignInAsync("teacher@school.example", "teacher123", keepServer: true);
 		await Do(phone, "tap Задані завдання");
 		await Until(phone, "Physics | 8-B | Sofia Tkachenko | Newton's laws");
 		screen = await Do(phone, "tap Open");
@@ -284,8 +274,8 @@ public class TimetableTests
 		var screen = await Do(phone, "tap Заняття класу");
 		screen = await Until(phone, "== WorkshopClassPage ==", "[5-A]");
 		// The chess club meets on Tuesdays: the teacher picks next Tuesday.
-		var tuesday = DateTime.Today.AddDays(((int)DayOfWeek.Tuesday - (int)DateTime.Today.DayOfWeek + 7) % 7 + 7);
-		await phone.Ui.Invoke(() => phone.CurrentPage.GetVisualTreeDescendants().OfType<DatePicker>().Single().Date = tuesday);
+		var tuesday = FirstSince(DateTime.Today.AddDays(7), DayOfWeek.Tuesday);
+		await Do(phone, $"set date {tuesday:yyyy-MM-dd}");
 		// The club's teacher and the pupils of the class who attend it.
 		screen = await Until(phone, "Chess club | 15:00 | 16:00 | Teachers | Olena Kovalenko | Students | Maksym Tkachenko");
 		Assert.DoesNotContain("Robotics club", screen);
