@@ -1,4 +1,5 @@
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using PhoneHost.Platform;
 using SchoolApp.Shared.Models;
 using SchoolApp.Synchronization;
@@ -11,14 +12,19 @@ namespace SchoolApp.Tests;
 
 public static class Phones
 {
+	/// <summary>
+	/// No test reaches the servers the code names: the app calls the stand-in. The app's helpers read
+	/// its address once, the first time a test touches them (SchoolHelper before a phone starts), so it is set before any test runs.
+	/// </summary>
+	[ModuleInitializer]
+	internal static void PointAtServer() => Environment.SetEnvironmentVariable("SCHOOLAPP_SERVER_URL", Server.Url);
+
 	/// <summary>Starts the app on a phone with an empty data folder of its own.</summary>
 	public static Task<Phone> StartAsync(bool online) => StartAsync(online, Directory.CreateTempSubdirectory("schoolapp-phone-").FullName);
 
 	/// <summary>Starts the app on a phone whose data folder is given: what an earlier start kept there stays.</summary>
 	public static Task<Phone> StartAsync(bool online, string data)
 	{
-		// No test reaches the servers the code names: the app calls the stand-in.
-		Environment.SetEnvironmentVariable("SCHOOLAPP_SERVER_URL", Server.Url);
 		return Phone.StartAsync(() => { NewProcess(); return MauiProgram.CreateMauiApp(); }, data, online);
 	}
 
