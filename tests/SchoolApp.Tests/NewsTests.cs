@@ -198,7 +198,9 @@ public class NewsTests
 
 		await TapAsync(phone, "Sofia Tkachenko");
 		Assert.IsType<SchoolApp.Pages.Pupils.PupilProfilePage>(await phone.Ui.Invoke(() => phone.CurrentPage));
-		Assert.Contains("Sofia Tkachenko", await phone.ShowAsync());
+		screen = await phone.ShowAsync();
+		Assert.Contains("Sofia Tkachenko", screen);
+		Assert.Contains("Class: 8-B", screen);
 	}
 
 	[Fact]

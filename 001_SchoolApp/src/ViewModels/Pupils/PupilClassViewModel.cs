@@ -104,12 +104,14 @@ public class PupilClassViewModel : BasePageModel
             var selectedClassID = SelectedFilter.SelectedID;
             // If the selected class is missing, pupilList ends up null, and the loops below need a
             // non-null list.
-            var pupilList = classPupils.FirstOrDefault(x => x.ClassID == selectedClassID)?.PupilList.Select(x => new Pupil
+            var selectedClass = classPupils.FirstOrDefault(x => x.ClassID == selectedClassID);
+            var pupilList = selectedClass?.PupilList.Select(x => new Pupil
             {
                 Id = x.ID,
                 Birthday = x.Birthday,
                 FullName = x.FullName,
                 ClassId = x.ClassID,
+                Class = new Class { Id = selectedClass.ClassID, Name = selectedClass.Name },
                 ParentIds = x.Parents,
                 CustomData = x.CustomData?.Select(c => new PupilCustomData(c.Name, GetCustomDataValue(c.Value)))?.ToList() ?? new List<PupilCustomData>(),
                 Documents = x.Documents?.Select(d => new PupilDocument { Name = d.Name, Url = d.StorageURL })?.ToList() ?? new List<PupilDocument>(),
