@@ -76,6 +76,20 @@ public class CalendarTests
 		Assert.Null(await phone.TapAsync("Yes"));
 		Assert.DoesNotContain("16:00 - 16:20", await phone.ShowAsync());
 		Assert.Null(await Meeting());
+
+		// The teacher books another teacher's consultation, on its first free day.
+		phone = await Phones.SignInAsync("teacher@school.example", "teacher123", keepServer: true);
+		await Open(phone, "Календар", "School concert");
+		await phone.TapAsync("\uF067");
+		screen = await phone.ShowAsync();
+		Assert.Contains("Iryna Bondar", screen);
+		Assert.Contains("15:00 - 15:30", screen);
+		await phone.TapAsync("[ ]");
+		await phone.TapAsync("Save");
+		var booked = (await Get<CalendarData>(teacher, "api/Calendar/GetPersonCalendarList")).CalendarList.Single(x => x.Type == CalendarType.Meeting);
+		Assert.Equal("Iryna Bondar", booked.Name);
+		Assert.Equal(DateTime.Today.AddDays(1), booked.Day);
+		Assert.Equal("15:00 - 15:30", booked.MeetingTime);
 	}
 
 	[Fact]
