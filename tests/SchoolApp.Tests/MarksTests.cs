@@ -66,7 +66,7 @@ public class MarksTests
 		var week = marks["PupilMarkList"].Where(x => (DateTime)x["Day"] >= start.AddDays(-7) && (DateTime)x["Day"] < start).ToList();
 		Assert.NotEmpty(week);
 		var screen = await phone.ShowAsync();
-		Assert.All(week, x => Assert.Contains((string)x["DisciplineName"] + "\n" + ((decimal)x["Mark"]).ToString("0") + "\n", screen));
+		Assert.All(week.GroupBy(x => (string)x["DisciplineName"]), x => Assert.Contains(x.Key + "\n" + string.Concat(x.OrderBy(m => (DateTime)m["Day"]).Select(m => ((decimal)m["Mark"]).ToString("0") + "\n")), screen));
 
 		// The shared filter: the child picker lists both children; the other one's subjects follow.
 		Assert.Contains("Sofia Tkachenko", await phone.DoAsync("tap Maksym Tkachenko"));
@@ -116,8 +116,11 @@ public class MarksTests
 		// On to a day with Maksym's lessons (5-A: Monday, Wednesday), whatever day today is.
 		while (presence.SelectedDate.DayOfWeek is not (DayOfWeek.Monday or DayOfWeek.Wednesday))
 			Assert.Null(await phone.TapAsync("forward.png"));
+		// He is marked absent: his box (the second, after the whole class's) is unticked where the day holds him present.
+		if ((await phone.ShowAsync()).Contains("[x] | [MT] | [Maksym Tkachenko]"))
+			Assert.Null(await phone.TapAsync("[x] #2"));
 		Assert.Null(await phone.SetAsync("2", "Family reasons"));
-		Assert.Contains("[Maksym Tkachenko] | <: Family reasons>", await phone.ShowAsync());
+		Assert.Contains("[ ] | [MT] | [Maksym Tkachenko] | <: Family reasons>", await phone.ShowAsync());
 		Assert.Null(await phone.TapAsync("Save"));
 		// The school synchronises day presence to lessons: the save asks how to rewrite the lessons' presence first.
 		Assert.IsType<SchoolApp.Base.Popups.PresenceRewritePopupPage>(await phone.Ui.Invoke(() => phone.CurrentPage));
@@ -177,10 +180,13 @@ public class MarksTests
 		await phone.TypeAsync("1", "Sofia answered well today");
 		await phone.TapAsync("\uF00C");
 		await phone.BackAsync();
-		Assert.Contains("1. [" + DateTime.Today.ToString("dd MMMM") + " | Praise] | [Olena Kovalenko] | [Sofia answered well today]", await phone.ShowAsync());
+		// The list runs from the latest day: the new report's row follows any the seed dates after today.
+		var screen = await phone.ShowAsync();
+		var row = System.Text.RegularExpressions.Regex.Match(screen, @"(\d+)\. \[" + DateTime.Today.ToString("dd MMMM") + @" \| Praise\] \| \[Olena Kovalenko\] \| \[Sofia answered well today\]");
+		Assert.True(row.Success, screen);
 
 		// Edited from its row, saved and shown again.
-		await phone.TapAsync("\uF304");
+		await phone.TapAsync("\uF304 #" + row.Groups[1].Value);
 		await phone.TypeAsync("1", "Sofia answered very well today");
 		await phone.TapAsync("\uF00C");
 		await phone.BackAsync();
