@@ -148,6 +148,11 @@ public class MarksTests
 		Assert.Contains("Absent | Illness | Flu", screen);
 		Assert.Matches(@"\d\. \d\d\.\d\d \| Absent\r?\n", screen);
 		Assert.Contains("| Present", screen);
+
+		// The filter's Period row shows the whole period: every day the server holds.
+		Assert.Contains("[I semester]", await phone.DoAsync("tap \uF0B0") + await phone.DoAsync("pick 1"));
+		var days = (await ServerAsync("parent@school.example", "parent123", HttpMethod.Get, "api/PupilPresence2/GetPupilPresenceView?pupilID=1"))["PupilPresenceList"];
+		Assert.Equal(days.Count(), System.Text.RegularExpressions.Regex.Matches(await phone.DoAsync("back"), @"\d\. \d\d\.\d\d \|").Count);
 	}
 
 	[Fact]
