@@ -214,6 +214,10 @@ public class MarksTests
 		await phone.SettleAsync();
 		Assert.Null(await phone.TapAsync("Sign"));
 		await phone.SettleAsync();
+		// The educational report, signed, offers no Sign when opened again.
+		await phone.PickAsync(4);
+		Assert.Null(await phone.TapAsync("Sign"));
+		Assert.DoesNotContain("[Sign]", await phone.DoAsync("pick 4"));
 
 		var server = await ServerAsync("parent@school.example", "parent123", HttpMethod.Post, "api/PupilReport/GetPupilEvaluationList?pupilID=1");
 		Assert.True((bool)server["ReportList"][0]["IsSigned"]);
