@@ -1,6 +1,7 @@
 // Stand-in for Syncfusion.Maui.Inputs' SfComboBox: a Picker over ItemsSource that shows DisplayMemberPath
 // and raises SelectionChanged when the pick changes.
 using System.Collections;
+using System.Collections.Specialized;
 using Microsoft.Maui.Controls;
 
 namespace Syncfusion.Maui.Inputs
@@ -51,6 +52,13 @@ namespace Syncfusion.Maui.Inputs
                 };
                 lastSelected = added;
                 SelectionChanged?.Invoke(this, args);
+            };
+            // The Picker drops a SelectedItem it can't find among its items: once the items of a new ItemsSource
+            // hold it, it is selected among them.
+            ((INotifyCollectionChanged)Items).CollectionChanged += (s, e) =>
+            {
+                if (SelectedIndex == -1 && ItemsSource?.IndexOf(SelectedItem) is int index && index >= 0 && index < Items.Count)
+                    SelectedIndex = index;
             };
         }
 

@@ -137,6 +137,12 @@ public class MarksTests
 			.Where(x => (DateTime)x["Date"] == date).ToList();
 		Assert.NotEmpty(lessons);
 		Assert.All(lessons, x => Assert.False((bool?)x["IsPresent"]));
+
+		// Opened again, the day shows his absence type, and leaving it asks nothing.
+		await phone.BackAsync();
+		await phone.DoAsync("tap Присутність");
+		Assert.Contains("[ ] | [MT] | [Maksym Tkachenko] | <: Family reasons>", await phone.DoAsync($"set date {date:yyyy-MM-dd}"));
+		Assert.Contains("== MainPage ==", await phone.DoAsync("back"));
 	}
 
 	[Fact]
