@@ -66,7 +66,7 @@ public class MarksTests
 		var week = marks["PupilMarkList"].Where(x => (DateTime)x["Day"] >= start.AddDays(-7) && (DateTime)x["Day"] < start).ToList();
 		Assert.NotEmpty(week);
 		var screen = await phone.ShowAsync();
-		Assert.All(week, x => Assert.Contains((string)x["DisciplineName"] + "\n" + ((decimal)x["Mark"]).ToString("0") + "\n", screen));
+		Assert.All(week.GroupBy(x => (string)x["DisciplineName"]), x => Assert.Contains(x.Key + "\n" + string.Concat(x.OrderBy(m => (DateTime)m["Day"]).Select(m => ((decimal)m["Mark"]).ToString("0") + "\n")), screen));
 
 		// The shared filter: the child picker lists both children; the other one's subjects follow.
 		Assert.Contains("Sofia Tkachenko", await phone.DoAsync("tap Maksym Tkachenko"));
@@ -116,8 +116,11 @@ public class MarksTests
 		// On to a day with Maksym's lessons (5-A: Monday, Wednesday), whatever day today is.
 		while (presence.SelectedDate.DayOfWeek is not (DayOfWeek.Monday or DayOfWeek.Wednesday))
 			Assert.Null(await phone.TapAsync("forward.png"));
+		// He is marked absent: his box (the second, after the whole class's) is unticked where the day holds him present.
+		if ((await phone.ShowAsync()).Contains("[x] | [MT] | [Maksym Tkachenko]"))
+			Assert.Null(await phone.TapAsync("[x] #2"));
 		Assert.Null(await phone.SetAsync("2", "Family reasons"));
-		Assert.Contains("[Maksym Tkachenko] | <: Family reasons>", await phone.ShowAsync());
+		Assert.Contains("[ ] | [MT] | [Maksym Tkachenko] | <: Family reasons>", await phone.ShowAsync());
 		Assert.Null(await phone.TapAsync("Save"));
 		// The school synchronises day presence to lessons: the save asks how to rewrite the lessons' presence first.
 		Assert.IsType<SchoolApp.Base.Popups.PresenceRewritePopupPage>(await phone.Ui.Invoke(() => phone.CurrentPage));
@@ -134,6 +137,12 @@ public class MarksTests
 			.Where(x => (DateTime)x["Date"] == date).ToList();
 		Assert.NotEmpty(lessons);
 		Assert.All(lessons, x => Assert.False((bool?)x["IsPresent"]));
+
+		// Opened again, the day shows his absence type, and leaving it asks nothing.
+		await phone.BackAsync();
+		await phone.DoAsync("tap Присутність");
+		Assert.Contains("[ ] | [MT] | [Maksym Tkachenko] | <: Family reasons>", await phone.DoAsync($"set date {date:yyyy-MM-dd}"));
+		Assert.Contains("== MainPage ==", await phone.DoAsync("back"));
 	}
 
 	[Fact]
@@ -145,6 +154,11 @@ public class MarksTests
 		Assert.Contains("Absent | Illness | Flu", screen);
 		Assert.Matches(@"\d\. \d\d\.\d\d \| Absent\r?\n", screen);
 		Assert.Contains("| Present", screen);
+
+		// The filter's Period row shows the whole period: every day the server holds.
+		Assert.Contains("[I semester]", await phone.DoAsync("tap \uF0B0") + await phone.DoAsync("pick 1"));
+		var days = (await ServerAsync("parent@school.example", "parent123", HttpMethod.Get, "api/PupilPresence2/GetPupilPresenceView?pupilID=1"))["PupilPresenceList"];
+		Assert.Equal(days.Count(), System.Text.RegularExpressions.Regex.Matches(await phone.DoAsync("back"), @"\d\. \d\d\.\d\d \|").Count);
 	}
 
 	[Fact]
@@ -177,10 +191,13 @@ public class MarksTests
 		await phone.TypeAsync("1", "Sofia answered well today");
 		await phone.TapAsync("\uF00C");
 		await phone.BackAsync();
-		Assert.Contains("1. [" + DateTime.Today.ToString("dd MMMM") + " | Praise] | [Olena Kovalenko] | [Sofia answered well today]", await phone.ShowAsync());
+		// The list runs from the latest day: the new report's row follows any the seed dates after today.
+		var screen = await phone.ShowAsync();
+		var row = System.Text.RegularExpressions.Regex.Match(screen, @"(\d+)\. \[" + DateTime.Today.ToString("dd MMMM") + @" \| Praise\] \| \[Olena Kovalenko\] \| \[Sofia answered well today\]");
+		Assert.True(row.Success, screen);
 
 		// Edited from its row, saved and shown again.
-		await phone.TapAsync("\uF304");
+		await phone.TapAsync("\uF304 #" + row.Groups[1].Value);
 		await phone.TypeAsync("1", "Sofia answered very well today");
 		await phone.TapAsync("\uF00C");
 		await phone.BackAsync();
@@ -203,6 +220,10 @@ public class MarksTests
 		await phone.SettleAsync();
 		Assert.Null(await phone.TapAsync("Sign"));
 		await phone.SettleAsync();
+		// The educational report, signed, offers no Sign when opened again.
+		await phone.PickAsync(4);
+		Assert.Null(await phone.TapAsync("Sign"));
+		Assert.DoesNotContain("[Sign]", await phone.DoAsync("pick 4"));
 
 		var server = await ServerAsync("parent@school.example", "parent123", HttpMethod.Post, "api/PupilReport/GetPupilEvaluationList?pupilID=1");
 		Assert.True((bool)server["ReportList"][0]["IsSigned"]);
