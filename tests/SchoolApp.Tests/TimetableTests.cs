@@ -243,6 +243,8 @@ public class TimetableTests
 		screen = await Until(phone, "== TimetableItemEditPage ==", "Newton's laws");
 		// The save button (an icon) shows once something has changed.
 		await phone.TapAsync(screen.Split('\n', StringSplitOptions.RemoveEmptyEntries)[^1].Trim('[', ']'));
+		// Back on the timetable, the lesson still shows its homework badge.
+		await Until(phone, "[Lab 3] | [H.Z.]");
 
 		var teacher = await ServerAsAsync("teacher@school.example", "teacher123");
 		var physics = (await PostAsync(teacher, $"api/Timetable/GetTeacherTimetable?TeacherID=1&Date={Today}")).Single(x => (string)x["Name"] == "Physics");
