@@ -129,18 +129,25 @@ public class TimetableTests
 	{
 		var phone = await Phones.SignInAsync("pupil@school.example", "pupil123");
 		var screen = await Do(phone, "tap Щоденник");
-		screen = await Until(phone, "[2. Physics] | [Olena Kovalenko] | [Lab 3] | [Newton's laws]");
+		screen = await Until(phone, "== PupilDaybookPage ==");
 
-		// The right arrow moves the daybook a day on: that day's lessons are the server's.
+		// The daybook opens on today (Monday at a weekend) and the right arrow moves it a day on:
+		// each day's rows are the server's lessons of that day, numbered by their start.
 		var daybook = await phone.Ui.Invoke(() => (SchoolApp.ViewModels.PupilDaybook.PupilDaybookViewModel)phone.CurrentPage.BindingContext);
+		var pupil = await ServerAsAsync("pupil@school.example", "pupil123");
+		async Task<string[]> Rows() => (await PostAsync(pupil, $"api/PupilDaybook/GetPupilDaybook?pupilID=2&date={daybook.SelectedDate:MM'/'dd'/'yyyy}"))["DaybookLessonList"]
+			.Where(x => (DateTime)x["Day"] == daybook.SelectedDate.Date).OrderBy(x => (TimeSpan)x["StartTime"])
+			.Select((x, i) => $"[{i + 1}. {x["DisciplineName"]}] | [{x["TeacherFullName"]}] | [{x["ClassroomName"]}] | [{x["Topic"]}]").ToArray();
 		var day = daybook.SelectedDate.Date;
+		var rows = await Rows();
+		Assert.NotEmpty(rows);
+		await Until(phone, rows);
 		await Do(phone, "tap forward.png");
 		Assert.True(daybook.SelectedDate.Date > day);
-		var pupil = await ServerAsAsync("pupil@school.example", "pupil123");
-		var lessons = (await PostAsync(pupil, $"api/PupilDaybook/GetPupilDaybook?pupilID=2&date={daybook.SelectedDate:MM'/'dd'/'yyyy}"))["DaybookLessonList"].Where(x => (DateTime)x["Day"] == daybook.SelectedDate.Date).ToList();
-		Assert.NotEmpty(lessons);
-		screen = await Until(phone, lessons.Select(x => $"{x["DisciplineName"]}]").ToArray());
-		Assert.DoesNotContain("[2. Physics] | [Olena Kovalenko] | [Lab 3] | [Newton's laws]", screen);
+		var next = await Rows();
+		Assert.NotEmpty(next);
+		screen = await Until(phone, next);
+		Assert.DoesNotContain(rows[0], screen);
 
 		screen = await Do(phone, "back", "tap Домашні завдання");
 		screen = await Until(phone, "Physics | Newton's laws | Available");
@@ -215,12 +222,13 @@ public class TimetableTests
 	[Fact]
 	public async Task Pupil_rates_the_teacher_of_a_past_lesson_and_an_empty_rating_is_refused()
 	{
-		// Monday's first lesson of this week has ended (except on a Monday before 09:15).
+		// Last week's Monday's first lesson has ended: the button left of the week (it shows the
+		// weekday names) moves the timetable a week back.
 		var phone = await Phones.SignInAsync("pupil@school.example", "pupil123");
-		var screen = await Do(phone, "tap Розклад", "tap Ukrainian literature", "tap Teacher");
+		var screen = await Do(phone, "tap Розклад", "tap Mon", "tap Ukrainian literature", "tap Teacher");
 		screen = await Until(phone, "== TeacherRatingPopupPage ==", "[Andrii Melnyk] | [Clear explanations]");
 		var pupil = await ServerAsAsync("pupil@school.example", "pupil123");
-		var lessonID = (int)(await PostAsync(pupil, $"api/PupilDaybook/GetPupilDaybook?pupilID=2&date={Today}"))["DaybookLessonList"].First()["LessonID"];
+		var lessonID = (int)(await PostAsync(pupil, $"api/PupilDaybook/GetPupilDaybook?pupilID=2&date={DateTime.Today.AddDays(-7):MM'/'dd'/'yyyy}"))["DaybookLessonList"].First()["LessonID"];
 		async Task<int[]> Stars() => JToken.Parse(await pupil.GetStringAsync($"api/PupilDaybook/GetTeacherRating?lessonID={lessonID}&ratingType=0"))["TeacherRatings"][0]["Criterias"].Select(x => (int)x["Value"]).ToArray();
 
 		await Do(phone, "tap Save", "tap OK");
