@@ -386,6 +386,7 @@ public static class TimetableApi
                         FullName = store.FindPerson(UserGroupType.Pupil, id)?.FullName,
                         IsPresent = IsPresent(store, item, id) ?? true,
                         Mark = edit?.Pupils?.FirstOrDefault(x => x.PupilID == id)?.Mark ?? 0,
+                        Homework = item.Record.Homework,
                     }).ToList(),
                     ImageList = new(), VideoList = new(), FileList = new(), HomeworkImageList = new(), HomeworkFileList = new(),
                 },

@@ -206,14 +206,14 @@ namespace SchoolApp.Pages.AppTimetable
             {
                 // After a save, only the matching row's indicator flags are updated in place. The
                 // week is not fetched again. A row matches on both its ID and its type, because
-                // lessons and events can share an ID. The edit page sets no homework, so the
-                // homework flag keeps the value fetched with the week.
+                // lessons and events can share an ID.
                 var timetable = Items.FirstOrDefault(x => x.Id == model.TimetableID && x.TimetableType == model.Type);
 
                 if (timetable is not null)
                 {
                     timetable.HasFiles = model.ImageList?.Any() == true;
                     timetable.HasVideoConference = !String.IsNullOrEmpty(model.VideoConferenceLink);
+                    timetable.HasHomework = model.Pupils?.Any(x => !String.IsNullOrEmpty(x.Homework)) == true;
                     timetable.HasPresence = model.Pupils?.Any(x => x.IsPresent) == true;
                 }
             }

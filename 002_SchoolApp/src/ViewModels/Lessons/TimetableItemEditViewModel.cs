@@ -124,7 +124,8 @@ namespace SchoolApp.ViewModels.Lessons
                         FullName = x.FullName,
                         IsPresent = x.IsPresent,
                         PupilId = x.PupilID,
-                        Mark = x.Mark
+                        Mark = x.Mark,
+                        Homework = x.Homework
                     }).ToList();
                     TimetableItem.TeacherId = timetableModel.TimetableItemModel.TeacherID;
                     TimetableItem.Topic = timetableModel.TimetableItemModel.Topic;
@@ -196,7 +197,8 @@ namespace SchoolApp.ViewModels.Lessons
                         {
                             IsPresent = x.IsPresent,
                             PupilID = x.PupilId,
-                            Mark = x.Mark
+                            Mark = x.Mark,
+                            Homework = x.Homework
                         }).ToList(),
                         Topic = TimetableItem.Topic,
                         Type = TimetableItem.Type,
