@@ -133,6 +133,16 @@ public class MealsTests
 		var services = await AskAsync<SchoolServiceData>(Parent, HttpMethod.Get, "api/SchoolService/GetSchoolServicesList?pupilID=1");
 		Assert.Equal(new[] { "Until 18:00" }, services.SchoolServices.Single(x => x.ID == 1).Options.Where(x => x.IsSelected).Select(x => x.Name));
 		Assert.Equal(0, (await GeneralInfoAsync()).NumberOfNotViewedSchoolServices);
+
+		// A service of several choices keeps every ticked one.
+		Assert.Null(await phone.BackAsync());
+		Assert.Null(await phone.TapAsync("Open #2"));
+		Assert.Null(await phone.TapAsync("Wednesday"));
+		Assert.Null(await phone.TapAsync("Friday"));
+		Assert.Matches(@"\[x\] Wednesday .*\n\[x\] Friday ", await phone.ShowAsync());
+		Assert.Null(await phone.TapAsync("Save"));
+		services = await AskAsync<SchoolServiceData>(Parent, HttpMethod.Get, "api/SchoolService/GetSchoolServicesList?pupilID=1");
+		Assert.Equal(new[] { "Wednesday", "Friday" }, services.SchoolServices.Single(x => x.ID == 2).Options.Where(x => x.IsSelected).Select(x => x.Name));
 	}
 
 	[Fact]
@@ -175,7 +185,7 @@ public class MealsTests
 		await TapAsync<Button>(phone, x => x.Text == "Payments");
 		Assert.Matches("/Account/LoginWithToken\\?token=[0-9a-f]+&returnUrl=%2fPayment%3fid%3d2%26type%3d1$", phone.Device.Opened.Last());
 
-		// "Show only paid": the header's check box (shown as "[ ]") adds the paid payments to the list.
+		// "Show only paid": the header's check box (shown as "[ ] Show only paid") adds the paid payments to the list.
 		Assert.Null(await phone.TapAsync("[ ]"));
 		Assert.True(schedule.ShowAllPayments);
 		Assert.Equal(new[] { "Meals, November", "Museum trip", "Meals, December" }, schedule.Items.Select(x => x.Name));

@@ -47,7 +47,7 @@ public sealed class Screen
 			Picker picker => "<" + picker.Title + ": " + (picker.SelectedIndex >= 0 && picker.SelectedIndex < ((IPicker)picker).GetCount() ? ((IPicker)picker).GetItem(picker.SelectedIndex) : picker.SelectedItem) + ">",
 			DatePicker date => "<date: " + date.Date?.ToString("d") + ">",
 			TimePicker time => "<time: " + time.Time + ">",
-			CheckBox check => check.IsChecked ? "[x]" : "[ ]",
+			CheckBox check => (check.IsChecked ? "[x]" : "[ ]") + (check is Syncfusion.Maui.Buttons.ToggleButton { Text.Length: > 0 } box ? " " + box.Text : ""),
 			Switch toggle => toggle.IsToggled ? "(on)" : "(off)",
 			RadioButton radio => (radio.IsChecked ? "(*) " : "( ) ") + radio.Content,
 			ActivityIndicator busy => busy.IsRunning ? "(busy)" : null,
