@@ -56,7 +56,7 @@ public static class ServicesApi
         DateTime FirstEditableDay()
         {
             var timetable = store.School.SchoolSettings.TimetableSettings;
-            return DateTime.Now.GetMenuFirstEditableDay(new TimeSpan(15, 0, 0), true, true, timetable.TimetableLastDay, timetable.WorkDays);
+            return DateTime.Today.GetMenuFirstEditableDay(new TimeSpan(15, 0, 0), true, true, timetable.TimetableLastDay, timetable.WorkDays);
         }
         Tuple<DateTime, DateTime> MenuPeriod(bool getLimit) =>
             getLimit && store.School.MenuPeriod != null ? Tuple.Create(store.School.MenuPeriod.Start, store.School.MenuPeriod.End) : null;
