@@ -267,6 +267,18 @@ public class MessagesTests
 		Assert.DoesNotContain("We will both come.", await phone.ShowAsync());
 		chat = (JArray)await GetAsync(teacher, "api/ChatMessage/GetChatMessages?selectedChatID=1");
 		Assert.True((bool)chat[1]["IsRemoved"]);
+
+		// A long chat shows its newest 20; the two older ones come when the reader reaches the top (a second after the list came).
+		await phone.BackAsync();
+		await phone.PickAsync(2);
+		screen = await phone.ShowAsync();
+		Assert.Contains("20. [Oksana Tkachenko] | [See you on the day of the trip.]", screen);
+		Assert.DoesNotContain("The class is going to the planetarium.", screen);
+		await Task.Delay(1000);
+		Assert.Null(await phone.ScrollAsync("top"));
+		screen = await phone.ShowAsync();
+		Assert.Contains("1. [Olena Kovalenko] | [The class is going to the planetarium.]", screen);
+		Assert.Contains("22. [Oksana Tkachenko] | [See you on the day of the trip.]", screen);
 	}
 
 	[Fact]

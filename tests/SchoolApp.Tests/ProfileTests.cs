@@ -139,9 +139,9 @@ public class ProfileTests
 		Assert.True(model.HasMoreMessages);
 		Assert.DoesNotContain(model.Messages, x => x.Message == "Lesson 2 moved");
 
-		// Scrolling to the top asks for the ones before the oldest shown.
-		await phone.Ui.Invoke(model.GetModeItems);
-		await phone.SettleAsync();
+		// Scrolling to the top (a second after the list came) asks for the ones before the oldest shown.
+		await Task.Delay(1000);
+		Assert.Null(await phone.ScrollAsync("top"));
 		Assert.Equal(22, model.Messages.Count);
 		Assert.False(model.HasMoreMessages);
 		Assert.Equal("Lesson 1 moved", model.Messages[0].Message);

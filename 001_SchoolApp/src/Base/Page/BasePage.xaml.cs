@@ -17,6 +17,7 @@ using Acr.UserDialogs;
 
 namespace SchoolApp.Base.Page;
 
+[ContentProperty(nameof(InnerContent))]
 public partial class BasePage : ContentPage, INavigatePage
 {
     private PreventMultipleOpenLock _PreventMultipleOpenLock;
@@ -40,17 +41,6 @@ public partial class BasePage : ContentPage, INavigatePage
     {
         get => InnerContent;
         set => InnerContent = value;
-    }
-
-    // A page's XAML content is set as ContentPage.Content, past the property above: it goes into the frame too
-    protected override void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
-    {
-        base.OnPropertyChanged(propertyName);
-        if (propertyName == ContentProperty.PropertyName && base.Content is View view && view != PageGrid)
-        {
-            base.Content = PageGrid;
-            InnerContent = view;
-        }
     }
 
     public View HeaderInnerContent

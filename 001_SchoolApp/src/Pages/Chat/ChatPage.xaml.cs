@@ -458,6 +458,10 @@ public partial class ChatPage : global::SchoolApp.Base.Page.BasePage
     private void ListView_ScrollStateChanged(object sender, ScrollStateChangedEventArgs e)
     {
         ClosePopup();
+        if (e.ScrollState == ScrollState.Dragging)
+        {
+            isScrolled = true;
+        }
     }
 
     private void OnPopupItemSelected()

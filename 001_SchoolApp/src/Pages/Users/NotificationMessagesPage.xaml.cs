@@ -18,6 +18,7 @@ namespace SchoolApp.Pages.Users
         {
             InitializeComponent();
             listView.Loaded += ListView_Loaded;
+            listView.ScrollStateChanged += ListView_ScrollStateChanged;
             BaseContentHeightChanged = height => listView.HeightRequest = height;
             visualContainer = SfListViewHelper.GetVisualContainer(listView);
         }
@@ -45,13 +46,24 @@ namespace SchoolApp.Pages.Users
         }
 
         /// <summary>
+        /// The user's drag lets reaching the top load older messages; the list's own scrolls do not.
+        /// </summary>
+        private void ListView_ScrollStateChanged(object sender, ScrollStateChangedEventArgs e)
+        {
+            if (e.ScrollState == ScrollState.Dragging)
+            {
+                isScrolled = true;
+            }
+        }
+
+        /// <summary>
         /// Runs after a full refresh: brings the newest message, the last row, into view.
         /// </summary>
         private void OnItemsRefreshed() => listView.ScrollToLastItem();
 
         async void HeaderItem_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == "Visibility")
+            if (e.PropertyName == "IsVisible")
             {
                 if (BindingContext is NotificationMessagesViewModel viewModel)
                 {
