@@ -248,6 +248,7 @@ public class MessagesTests
 		Assert.Contains("3. [Oksana Tkachenko] | [We will both come.]", await phone.ShowAsync());
 		Assert.Null(await phone.HoldAsync(1));
 		Assert.Null(await phone.TapAsync("👍"));
+		Assert.Matches(@"1\. \[Olena Kovalenko\] \| \[The meeting is on Friday at 18:00\.\] \|.* \[👍\] \| \[1\]", await phone.ShowAsync());
 		File.WriteAllText(Path.Combine(DataFolder(phone, "Documents"), "agenda.pdf"), "%PDF-1.4 agenda");
 		await RunAsync(phone, () => vm.SendFileCommand.Execute(null));
 		Assert.Equal("👍", Assert.Single(vm.Messages.Single(x => x.Id == 1).VisibleReactions).Name);
