@@ -248,6 +248,7 @@ public class MessagesTests
 		Assert.Contains("3. [Oksana Tkachenko] | [We will both come.]", await phone.ShowAsync());
 		Assert.Null(await phone.HoldAsync(1));
 		Assert.Null(await phone.TapAsync("👍"));
+		Assert.Matches(@"1\. \[Olena Kovalenko\] \| \[The meeting is on Friday at 18:00\.\] \|.* \[👍\] \| \[1\]", await phone.ShowAsync());
 		File.WriteAllText(Path.Combine(DataFolder(phone, "Documents"), "agenda.pdf"), "%PDF-1.4 agenda");
 		await RunAsync(phone, () => vm.SendFileCommand.Execute(null));
 		Assert.Equal("👍", Assert.Single(vm.Messages.Single(x => x.Id == 1).VisibleReactions).Name);
@@ -267,6 +268,18 @@ public class MessagesTests
 		Assert.DoesNotContain("We will both come.", await phone.ShowAsync());
 		chat = (JArray)await GetAsync(teacher, "api/ChatMessage/GetChatMessages?selectedChatID=1");
 		Assert.True((bool)chat[1]["IsRemoved"]);
+
+		// A long chat shows its newest 20; the two older ones come when the reader reaches the top (a second after the list came).
+		await phone.BackAsync();
+		await phone.PickAsync(2);
+		screen = await phone.ShowAsync();
+		Assert.Contains("20. [Oksana Tkachenko] | [See you on the day of the trip.]", screen);
+		Assert.DoesNotContain("The class is going to the planetarium.", screen);
+		await Task.Delay(1000);
+		Assert.Null(await phone.ScrollAsync("top"));
+		screen = await phone.ShowAsync();
+		Assert.Contains("1. [Olena Kovalenko] | [The class is going to the planetarium.]", screen);
+		Assert.Contains("22. [Oksana Tkachenko] | [See you on the day of the trip.]", screen);
 	}
 
 	[Fact]
