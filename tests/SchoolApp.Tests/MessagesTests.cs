@@ -117,7 +117,6 @@ public class MessagesTests
 		Assert.Null(await phone.TapAsync("\uF03D"));
 		Assert.Null(await phone.TapAsync("\uF15B"));
 		File.WriteAllText(Path.Combine(DataFolder(phone, "Documents"), "answers.pdf"), "%PDF-1.4 answers");
-		File.SetLastWriteTimeUtc(Path.Combine(DataFolder(phone, "Documents"), "answers.pdf"), File.GetLastWriteTimeUtc(Path.Combine(DataFolder(phone, "Documents"), "homework.pdf")).AddMinutes(1));
 		Assert.Null(await phone.TapAsync("\uF15B"));
 
 		Assert.Equal(new[] { MessageType.Photo, MessageType.Video, MessageType.File, MessageType.File }, vm.Messages.TakeLast(4).Select(x => x.MessageType));
