@@ -78,6 +78,22 @@ public class MessagesTests
 
 	static string DataFolder(Phone phone, string name) => Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(phone.Device.AppDataDirectory), name)).FullName;
 
+	/// <summary>
+	/// A long conversation shows its newest 20 rows, without the oldest; the older ones come when the reader
+	/// reaches the top (a second after the list came): the oldest row is then the first, the newest the last.
+	/// </summary>
+	static async Task OlderRowsOnTopAsync(Phone phone, string newest, string oldestText, string oldest, int count)
+	{
+		var screen = await phone.ShowAsync();
+		Assert.Contains("20. " + newest, screen);
+		Assert.DoesNotContain(oldestText, screen);
+		await Task.Delay(1000);
+		Assert.Null(await phone.ScrollAsync("top"));
+		screen = await phone.ShowAsync();
+		Assert.Contains("1. " + oldest, screen);
+		Assert.Contains(count + ". " + newest, screen);
+	}
+
 	#endregion
 
 	[Fact]
@@ -268,17 +284,10 @@ public class MessagesTests
 		chat = (JArray)await GetAsync(teacher, "api/ChatMessage/GetChatMessages?selectedChatID=1");
 		Assert.True((bool)chat[1]["IsRemoved"]);
 
-		// A long chat shows its newest 20; the two older ones come when the reader reaches the top (a second after the list came).
+		// A long chat shows its newest 20; the two older ones come when the reader reaches the top.
 		await phone.BackAsync();
 		await phone.PickAsync(2);
-		screen = await phone.ShowAsync();
-		Assert.Contains("20. [Oksana Tkachenko] | [See you on the day of the trip.]", screen);
-		Assert.DoesNotContain("The class is going to the planetarium.", screen);
-		await Task.Delay(1000);
-		Assert.Null(await phone.ScrollAsync("top"));
-		screen = await phone.ShowAsync();
-		Assert.Contains("1. [Olena Kovalenko] | [The class is going to the planetarium.]", screen);
-		Assert.Contains("22. [Oksana Tkachenko] | [See you on the day of the trip.]", screen);
+		await OlderRowsOnTopAsync(phone, "[Oksana Tkachenko] | [See you on the day of the trip.]", "The class is going to the planetarium.", "[Olena Kovalenko] | [The class is going to the planetarium.]", 22);
 	}
 
 	[Fact]
@@ -349,15 +358,8 @@ public class MessagesTests
 		Assert.Contains("2. Olena Kovalenko | Thank you. I look forward to reading it.", await phone.ShowAsync());
 		await phone.PickAsync(2);
 
-		// The newest 20 first; the four older ones come when the reader reaches the top (a second after the list came).
-		var screen = await phone.ShowAsync();
-		Assert.Contains("20. [Olena Kovalenko] | [Thank you. I look forward to reading it.]", screen);
-		Assert.DoesNotContain("wind turbine", screen);
-		await Task.Delay(1000);
-		Assert.Null(await phone.ScrollAsync("top"));
-		screen = await phone.ShowAsync();
-		Assert.Contains("1. [Oksana Tkachenko] | [Sofia wants to build a small wind turbine for the physics project.]", screen);
-		Assert.Contains("24. [Olena Kovalenko] | [Thank you. I look forward to reading it.]", screen);
+		// The newest 20 first; the four older ones come when the reader reaches the top.
+		await OlderRowsOnTopAsync(phone, "[Olena Kovalenko] | [Thank you. I look forward to reading it.]", "wind turbine", "[Oksana Tkachenko] | [Sofia wants to build a small wind turbine for the physics project.]", 24);
 		Assert.False((await OnPageAsync<MessageListViewModel>(phone)).HasMoreMessages);
 	}
 }
