@@ -1,5 +1,6 @@
 // Stand-in for Syncfusion.Maui.Inputs' SfComboBox: a Picker over ItemsSource that shows DisplayMemberPath
-// and raises SelectionChanged when the pick changes.
+// and raises SelectionChanged when the pick changes; it keeps its bound
+// SelectedItem while it has no items.
 using System.Collections;
 using System.Collections.Specialized;
 using Microsoft.Maui.Controls;
@@ -34,6 +35,13 @@ namespace Syncfusion.Maui.Inputs
         public static readonly BindableProperty DropDownBackgroundProperty =
             BindableProperty.Create(nameof(DropDownBackground), typeof(Brush), typeof(SfComboBox), null);
 
+        // The combo's own SelectedItem, which follows the Picker's pick, but not the Picker's clearing of it when the combo
+        // loses its items (a list row's, whose ItemsSource is bound from its page, while the row is off the page): the
+        // bound item is left alone, and picked again when the items come back.
+        public static new readonly BindableProperty SelectedItemProperty =
+            BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(SfComboBox), null, BindingMode.TwoWay,
+                propertyChanged: (b, o, n) => ((Picker)b).SelectedItem = n);
+
         object lastSelected;
 
         public event EventHandler<SelectionChangedEventArgs> SelectionChanged;
@@ -42,7 +50,9 @@ namespace Syncfusion.Maui.Inputs
         {
             SelectedIndexChanged += (s, e) =>
             {
-                var added = SelectedItem;
+                if (ItemsSource == null)
+                    return;
+                var added = SelectedItem = base.SelectedItem;
                 if (Equals(added, lastSelected))
                     return;
                 var args = new SelectionChangedEventArgs
@@ -61,6 +71,8 @@ namespace Syncfusion.Maui.Inputs
                     SelectedIndex = index;
             };
         }
+
+        public new object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
 
         public string DisplayMemberPath { get => (string)GetValue(DisplayMemberPathProperty); set => SetValue(DisplayMemberPathProperty, value); }
 

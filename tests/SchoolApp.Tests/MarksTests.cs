@@ -108,32 +108,40 @@ public class MarksTests
 	{
 		var phone = await Phones.SignInAsync("teacher@school.example", "teacher123");
 		await phone.DoAsync("tap Присутність");
+		// 8-B, two pupils: Dmytro's row comes before Sofia's. Picker 1 is the date, picker 2 Dmytro's absence type.
+		await phone.DoAsync("tap 5-A");
+		await phone.PickAsync(2);
 		var presence = await ViewModel<PupilPresenceEditViewModel>(phone);
-		var day = presence.SelectedDate.Date;
-		// The right arrow moves a day on; picker 1 is the date, picker 2 Maksym's absence type.
+		// The seed holds him absent, unexcused, on this week's Tuesday; a save that leaves him alone (Sofia, present there,
+		// is unticked) keeps it.
+		var day = SchoolApp.Base.Helpers.DatetimeHelper.StartOfWeek(DateTime.Today, DayOfWeek.Monday).AddDays(1);
+		Assert.Contains("[ ] | [DL] | [Dmytro Lysenko] | <: Unexcused>", await phone.DoAsync($"set date {day:yyyy-MM-dd}"));
+		Assert.Null(await phone.TapAsync("[x]"));
+		Assert.Null(await phone.TapAsync("Save"));
+		Assert.Null(await phone.TapAsync("Only this lesson"));
+		var server = await ServerAsync("teacher@school.example", "teacher123", HttpMethod.Get, "api/PupilPresence2/GetPupilPresenceView?pupilID=3");
+		Assert.Equal("Unexcused", (string)server["PupilPresenceList"].Single(x => (DateTime)x["Day"] == day)["AbsenceTypeName"]);
+
+		// The right arrow moves a day on, to the Wednesday where the seed holds him present: his box (the second,
+		// after the whole class's) is unticked.
 		Assert.Null(await phone.TapAsync("forward.png"));
 		Assert.True(presence.SelectedDate.Date > day);
-		// On to a day with Maksym's lessons (5-A: Monday, Wednesday), whatever day today is.
-		while (presence.SelectedDate.DayOfWeek is not (DayOfWeek.Monday or DayOfWeek.Wednesday))
-			Assert.Null(await phone.TapAsync("forward.png"));
-		// He is marked absent: his box (the second, after the whole class's) is unticked where the day holds him present.
-		if ((await phone.ShowAsync()).Contains("[x] | [MT] | [Maksym Tkachenko]"))
-			Assert.Null(await phone.TapAsync("[x] #2"));
+		Assert.Null(await phone.TapAsync("[x] #2"));
 		Assert.Null(await phone.SetAsync("2", "Family reasons"));
-		Assert.Contains("[ ] | [MT] | [Maksym Tkachenko] | <: Family reasons>", await phone.ShowAsync());
+		Assert.Contains("[ ] | [DL] | [Dmytro Lysenko] | <: Family reasons>", await phone.ShowAsync());
 		Assert.Null(await phone.TapAsync("Save"));
 		// The school synchronises day presence to lessons: the save asks how to rewrite the lessons' presence first.
 		Assert.IsType<SchoolApp.Base.Popups.PresenceRewritePopupPage>(await phone.Ui.Invoke(() => phone.CurrentPage));
 		Assert.Null(await phone.TapAsync("All Lessons"));
 		Assert.Empty(await phone.Ui.Invoke(() => Mopups.Services.MopupService.Instance.PopupStack.ToList()));
 
-		var server = await ServerAsync("parent@school.example", "parent123", HttpMethod.Get, "api/PupilPresence2/GetPupilPresenceView?pupilID=1");
+		server = await ServerAsync("teacher@school.example", "teacher123", HttpMethod.Get, "api/PupilPresence2/GetPupilPresenceView?pupilID=3");
 		var saved = server["PupilPresenceList"].Single(x => (DateTime)x["Day"] == presence.SelectedDate.Date);
 		Assert.False((bool)saved["IsPresent"]);
 		Assert.Equal("Family reasons", (string)saved["AbsenceTypeName"]);
 		// "All Lessons" wrote the absence into each of his lessons that day.
 		var date = presence.SelectedDate.Date;
-		var lessons = (await ServerAsync("parent@school.example", "parent123", HttpMethod.Post, $"api/Timetable/GetPupilTimetable?pupilID=1&date={date:MM'/'dd'/'yyyy}"))
+		var lessons = (await ServerAsync("teacher@school.example", "teacher123", HttpMethod.Post, $"api/Timetable/GetPupilTimetable?pupilID=3&date={date:MM'/'dd'/'yyyy}"))
 			.Where(x => (DateTime)x["Date"] == date).ToList();
 		Assert.NotEmpty(lessons);
 		Assert.All(lessons, x => Assert.False((bool?)x["IsPresent"]));
@@ -141,7 +149,7 @@ public class MarksTests
 		// Opened again, the day shows his absence type, and leaving it asks nothing.
 		await phone.BackAsync();
 		await phone.DoAsync("tap Присутність");
-		Assert.Contains("[ ] | [MT] | [Maksym Tkachenko] | <: Family reasons>", await phone.DoAsync($"set date {date:yyyy-MM-dd}"));
+		Assert.Contains("[ ] | [DL] | [Dmytro Lysenko] | <: Family reasons>", await phone.DoAsync($"set date {date:yyyy-MM-dd}"));
 		Assert.Contains("== MainPage ==", await phone.DoAsync("back"));
 	}
 
