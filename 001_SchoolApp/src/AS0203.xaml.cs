@@ -84,6 +84,8 @@ namespace SchoolApp
                         await DisplayAlert("警告", "執行錯誤", "確定");
                         break;
                 }
+                BVM.IsBusy = false;
+                ((Button)sender).IsEnabled = true;
                 return;
             }
 
@@ -144,6 +146,8 @@ namespace SchoolApp
                         await DisplayAlert("警告", "執行錯誤", "確定");
                         break;
                 }
+                BVM.IsBusy = false;
+                ((Button)sender).IsEnabled = true;
                 return;
             }
 
