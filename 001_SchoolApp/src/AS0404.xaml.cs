@@ -52,6 +52,13 @@ namespace SchoolApp
                     }
                 }
 
+                if (sChild == null)
+                {
+                    BVM.IsBusy = false;
+                    lstView1.IsRefreshing = false;
+                    return;
+                }
+
                 pDataSet t_ds = new pDataSet();
                 t_ds.ParamAdd("人員序", sChild.user_no);
                 var ds = await ASApp.GetPostDataSet_UsedSchUrl(APIJson.getAPIReuslt(t_ds.DsParam), sChild.GetAPIUrl(), "EDD01R1");
