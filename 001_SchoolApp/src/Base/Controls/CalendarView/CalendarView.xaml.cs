@@ -103,7 +103,7 @@ public partial class CalendarView : ContentView
     {
         MonthView.SetPeriod(date.Year, date.Month);
         MonthView.SetDate(date);
-        
+        SetHeader(date);
     }
 
     #endregion
