@@ -6,9 +6,9 @@ namespace SchoolApp.Base.Controls;
 public class CornerRadiusFrame : Frame
 {
     public static readonly BindableProperty CornerRadiusProperty = BindableProperty.Create(
-        "CornerRadiusFrame",
+        nameof(CornerRadius),
         typeof(CornerRadius),
-        typeof(CustomDatePicker),
+        typeof(CornerRadiusFrame),
         defaultBindingMode: BindingMode.TwoWay);
 
     public CornerRadiusFrame()
