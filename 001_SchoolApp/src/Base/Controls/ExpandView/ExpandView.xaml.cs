@@ -31,6 +31,7 @@ public partial class ExpandView : ContentView
 	public ExpandView()
 	{
 		InitializeComponent();
+		UpdateTranslations();
 		SizeChanged += OnSizeChanged;
 	}
 
