@@ -43,7 +43,7 @@ public partial class MarkView : ContentView
         if (MarkType?.LastEditableDate == null || (TimetableDay >= MarkType?.LastEditableDate))
         {
             // A Type other than Category or Numeric opens no picker and shows no notice.
-            switch (MarkType.Type)
+            switch (MarkType?.Type)
             {
                 case MarkTypeType.Category:
                     await PopupPageNavigation.NavigateAsync(new MarkSelectionPopupPage(new MarkSelectionViewModel(
