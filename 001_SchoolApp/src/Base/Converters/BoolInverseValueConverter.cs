@@ -14,7 +14,7 @@ namespace SchoolApp.Base.Converters
 
         protected override bool ConvertBack(bool value, object parameter, System.Globalization.CultureInfo culture)
         {
-            return value;
+            return !value;
         }
     }
 }
