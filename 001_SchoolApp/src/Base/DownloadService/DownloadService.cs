@@ -89,9 +89,9 @@ namespace SchoolApp.Base.DownloadService
                 {
                     var filePath = GetFilePath(model);
 
-                    // OpenOrCreate does not truncate, so a longer leftover file keeps its tail.
-                    // The size check afterwards then fails and the status becomes Stopped.
-                    using (var fileStream = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None, BUFFER_SIZE))
+                    // Create truncates any leftover file, so no old tail survives the write.
+                    // The size check afterwards then compares only the newly written data.
+                    using (var fileStream = new FileStream(filePath, FileMode.Create, FileAccess.Write, FileShare.None, BUFFER_SIZE))
                     using (Stream stream = await response.Content.ReadAsStreamAsync())
                     {
                         var totalRead = 0L;
