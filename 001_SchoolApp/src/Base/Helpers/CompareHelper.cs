@@ -159,9 +159,9 @@ namespace SchoolApp.Base.Helpers
                 {
                     var element1 = enumerationValueA.ElementAt(i);
                     var element2 = enumerationValueB.ElementAt(i);
-                    var typeElement = element1.GetType();
+                    var typeElement = element1 == null ? null : element1.GetType();
                     //comparing simple types
-                    if (IsAssignableFrom(typeElement) || IsPrimitiveType(typeElement) || IsValueType(typeElement))
+                    if (typeElement != null && (IsAssignableFrom(typeElement) || IsPrimitiveType(typeElement) || IsValueType(typeElement)))
                     {
                         if (!CompareValues(element1, element2)) { return false; }
                     }
