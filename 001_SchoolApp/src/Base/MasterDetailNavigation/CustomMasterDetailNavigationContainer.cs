@@ -222,7 +222,8 @@ namespace SchoolApp.Base.MasterDetailNavigation
             {
                 detail = ResolvePage(page);
             }
-            _masterView.ListView.SelectedItem = detail;
+            Detail = detail;
+            _masterView.ListView.SelectedItem = page;
 
             return Task.FromResult(((Detail as NavigationPage).GetCurrentPage()).GetModel());
         }
