@@ -109,7 +109,16 @@ namespace SchoolApp.Base.Page
 
 
         public static readonly BindableProperty PageHeaderProperty =
-BindableProperty.Create(nameof(PageHeader), typeof(string), typeof(BaseHeaderView));
+BindableProperty.Create(nameof(PageHeader), typeof(string), typeof(BaseHeaderView), propertyChanged: (bindable, oldValue, newValue) =>
+{
+    ((BaseHeaderView)bindable).ApplyPageHeader(newValue as string);
+});
+
+        private void ApplyPageHeader(string value)
+        {
+            PageHeaderLabel.Text = value;
+            StorePageHeader = value;
+        }
 
         public static readonly BindableProperty TopMenuCommandsProperty =
 BindableProperty.Create(nameof(TopMenuCommands), typeof(List<TopMenuCommand>), typeof(BaseHeaderView), null, propertyChanged: (bindable, oldValue, newValue) =>
