@@ -95,6 +95,7 @@ namespace SchoolApp.Base.Popups
                 {
                     Configurations = SelectedPerson.Configurations.ToList();
                     if (Configurations.Any()) SelectedConfiguration = Configurations.First();
+                    else SelectedConfiguration = null;
                 }
                 else
                 {
@@ -136,6 +137,15 @@ namespace SchoolApp.Base.Popups
         /// </summary>
         async void FilterSelectedPerson(CalendarPersonConfiguration selectedPerson)
         {
+            if (selectedPerson == null)
+            {
+                selectedID = default;
+                _allDays = null;
+                _loadedDaysCount = 0;
+                Days.Clear();
+                return;
+            }
+
             // Skips the reload when the same configuration id is set again, since re-picking a
             // person re-selects its first configuration. selectedID starts at 0, so a
             // configuration with Id 0 is never loaded on first selection.
