@@ -24,8 +24,8 @@ public partial class PhotoViewerPopupPage : BasePopupPage
 
     private void SwipeGestureRecognizer_Swiped(object sender, SwipedEventArgs e)
     {
-        // Swipes are ignored unless the binding context is an ImageViewerViewModel.
-        var viewModel = BindingContext as ImageViewerViewModel;
+        // Swipes are ignored unless the binding context is a PhotoViewerViewModel.
+        var viewModel = BindingContext as PhotoViewerViewModel;
 		
         if (viewModel != null)
         {
