@@ -56,6 +56,10 @@ public partial class PushNotificationPopupPage : BasePopupPage
         var uiC = uiCommands.ToArray();
         var aCount = uiC.Length;
 
+        ActionButtonsContainer.Children.Clear();
+        ActionButtonsContainer.ColumnDefinitions.Clear();
+        ActionButtonsContainer.RowDefinitions.Clear();
+
         ActionButtonsContainer.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
         ActionButtonsContainer.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
