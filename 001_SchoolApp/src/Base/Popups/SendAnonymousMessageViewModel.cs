@@ -72,6 +72,8 @@ namespace SchoolApp.Base.Popups
         { 
             // Sending is skipped silently when either the title or the text is null or empty, so
             // no request is made and no alert is shown.
+            try
+            {
             if (!string.IsNullOrEmpty(this.Message) && !string.IsNullOrEmpty(this.Title))
             {
                 var message = new AnonymousMessageModel
@@ -98,6 +100,11 @@ namespace SchoolApp.Base.Popups
                         await UserDialogs.Instance.AlertAsync(ResourceStrings.ManyAnonymousMessagesFromIPAddress, null, ResourceStrings.OK);
                     }
                 }
+            }
+            }
+            catch (Exception ex)
+            {
+                SentrySdk.CaptureException(ex);
             }
         });
 
