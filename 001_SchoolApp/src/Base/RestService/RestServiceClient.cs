@@ -148,6 +148,7 @@ public class RestServiceClient : FormsAuthenticationExchangeService, IRestServic
                     {
                         SentrySdk.AddBreadcrumb("VerifyConnection.ConnectionMessage && Online", "Event", "Custom");
                         var message = state == ServerState.InternetConnectionMising ? ResourceStrings.SlowOrNoInternetConnectionCheckYourSettings : ResourceStrings.ServerIsTemporarilyUnavailableDueToScheduledMaintenancePleaseTryAgainLater;
+                        Acr.UserDialogs.UserDialogs.Instance.Toast(message, TimeSpan.FromSeconds(Session.Session.USERDIALOGS_TOAST_DURATION));
                     }
                 }
             });
@@ -260,7 +261,7 @@ public class RestServiceClient : FormsAuthenticationExchangeService, IRestServic
                     var local = videoConferenceLink.Replace("https://portal.example", "");
                     // The link becomes a relative returnUrl so the site signs in with the token
                     // and then forwards to it. If no token is returned, nothing opens.
-                    var forwardURL = $"{GetOriginalSiteURL()}/Account/LoginWithToken?token={tokenRequest.Content.Token}&returnUrl={local}";
+                    var forwardURL = $"{GetOriginalSiteURL()}/Account/LoginWithToken?token={tokenRequest.Content.Token}&returnUrl={Uri.EscapeDataString(local)}";
                     await Browser.Default.OpenAsync(forwardURL);
                 }
             }
