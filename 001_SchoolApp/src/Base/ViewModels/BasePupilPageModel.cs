@@ -238,9 +238,9 @@ namespace SchoolApp.Base.ViewModels
                             // A saved selection is kept only if an item with the same ID and type
                             // still exists. Otherwise a pupil who has been removed, or a type this
                             // page does not fetch, would leave the picker pointing at nothing.
-                            if (SelectedFilter != null && groupItems.Any(x => x.ItemID == SelectedFilter.SelectedID && x.FilterType == SelectedFilter.SelectedType))
+                            if (SelectedFilter != null && groupItems.Any(x => (x.FilterType == FilterType.Class ? x.GroupID : x.ItemID) == SelectedFilter.SelectedID && x.FilterType == SelectedFilter.SelectedType))
                             {
-                                selectedPupil = groupItems.FirstOrDefault(x => x.ItemID == SelectedFilter.SelectedID && x.FilterType == SelectedFilter.SelectedType);
+                                selectedPupil = groupItems.FirstOrDefault(x => (x.FilterType == FilterType.Class ? x.GroupID : x.ItemID) == SelectedFilter.SelectedID && x.FilterType == SelectedFilter.SelectedType);
                             }
                             else
                             {
@@ -252,8 +252,8 @@ namespace SchoolApp.Base.ViewModels
 
                                 // A class entry carries ItemID 0, so the stored selection uses its
                                 // GroupID, which is the class ID. Because of this, a saved class
-                                // selection whose class ID is not 0 will not match any item by
-                                // ItemID on the next visit and falls back to the first item.
+                                // selection is matched against the GroupID of class entries on
+                                // the next visit.
                                 if (selectedPupil.FilterType == FilterType.Class)
                                 {
                                     SelectedFilter = new SelectedFilter
