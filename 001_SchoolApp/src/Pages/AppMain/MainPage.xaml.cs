@@ -242,8 +242,8 @@ namespace SchoolApp.Pages.AppMain
 
         public View GetCurrentView()
         {
-            // Index 0 is excluded here, so the first tab never yields a view and null is returned.
-            if (tabView.SelectedIndex > 0 && tabView.Items.Count > tabView.SelectedIndex)
+            // Any valid index, including the first tab, yields that tab's content view.
+            if (tabView.SelectedIndex >= 0 && tabView.Items.Count > tabView.SelectedIndex)
             {
                 return tabView.Items[(Int32)tabView.SelectedIndex].Content;
             }
