@@ -60,7 +60,7 @@ namespace SchoolApp.Pages.AppWidgets
 				{
 					Homework = x.LastHomework.Homework,
 					LessonName = x.DisciplineName,
-					HomeworkStatus = x.LastHomework.HomeworkStatus == Shared.Models.HomeworkStatus.Marked ? HomeworkStatus.Marked : (x.LastHomework.HasAnswer ? HomeworkStatus.Completed : HomeworkStatus.Waiting)
+					HomeworkStatus = x.LastHomework.HomeworkStatus == Shared.Models.HomeworkStatus.Marked ? HomeworkStatus.Reviewed : (x.LastHomework.HasAnswer ? HomeworkStatus.NotReviewed : HomeworkStatus.NotAnswered)
 				}).ToList();
 
 				// Zero or a negative VisibleAmount means no cap; with a cap of 3 and 5 tasks, only
