@@ -156,14 +156,19 @@ namespace SchoolApp.Pages.AppWidgets
 							OnLoadFinished?.Invoke(Items?.Any() == true || LastNotification != null);
 						});
 					}
+					else
+					{
+						MainThread.BeginInvokeOnMainThread(() => OnLoadFinished?.Invoke(false));
+					}
 				});
 			}
 
 			catch (Exception ex)
 			{
 				// Failures are reported to Sentry and otherwise swallowed, so a failed reload
-				// never reaches the caller and OnLoadFinished is not raised.
+				// never reaches the caller; OnLoadFinished is raised with false.
 				SentrySdk.CaptureException(ex);
+				MainThread.BeginInvokeOnMainThread(() => OnLoadFinished?.Invoke(false));
 			}
 		}
 
