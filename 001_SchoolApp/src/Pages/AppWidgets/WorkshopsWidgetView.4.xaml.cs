@@ -30,7 +30,7 @@ public partial class WorkshopsWidgetView : ContentView, IWidgetView
         var colorSecondary = ConfigManager.AppSettings.CustomColorSecondary;
         if (colorSecondary != null)
         {
-            // The configured value is passed through HexConverterToString first; Color.FromArgb
+            // The configured value is passed through HexConverterToString first; Color.FromRgba
             // below then parses the result and appends an alpha suffix to it.
             colorSecondary = CommonRepository.HexConverterToString(colorSecondary);
             // The background image is used only when base URL plus relative path make a
@@ -43,9 +43,9 @@ public partial class WorkshopsWidgetView : ContentView, IWidgetView
 
                     // Appending "CC" adds an alpha byte of 0xCC, which is 204 of 255, about 80%
                     // opacity, so the background image shows through the tint.
-                    Primary25Color = Color.FromArgb(colorSecondary + "CC");
+                    Primary25Color = Color.FromRgba(colorSecondary + "CC");
 
-                    Primary100Color = Color.FromArgb(colorSecondary + "CC");
+                    Primary100Color = Color.FromRgba(colorSecondary + "CC");
                 }
                 else
                 {
