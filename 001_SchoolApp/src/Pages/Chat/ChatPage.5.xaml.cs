@@ -213,7 +213,7 @@ public partial class ChatPage : BasePage
                                     if (isLastChatMessage)
                                     {
                                         // Update the value with the new message
-                                        ViewModel.SelectedChatInfo.LastMessageSent = ViewModel.ChatMessages.OrderByDescending(x => x.ChatInformation.DateTime).FirstOrDefault()?.ChatInformation.DateTime ?? DateTime.Now;
+                                        ViewModel.SelectedChatInfo.LastMessageSent = ViewModel.ChatMessages.Except(chatInfo).OrderByDescending(x => x.ChatInformation.DateTime).FirstOrDefault()?.ChatInformation.DateTime ?? DateTime.Now;
                                         await ViewModel.SaveChatInfoAsync();
 
                                         //Refresh the chatInfo at the statues
@@ -376,7 +376,7 @@ public partial class ChatPage : BasePage
             {
                 ViewModel.SelectedChatInfo = ViewModel.ChatInformations.ToList().FirstOrDefault(x => x.RefId.Equals(chatUser.RefId));
 
-                return ViewModel.ShowInformation();
+                return chatUser;
             }
         }
 
