@@ -73,8 +73,9 @@ public partial class ChatPage : BasePage
 
                 foreach (var chatItem in chatItems)
                 {
-                    // No MessageId check, so each pull can append the same messages again.
-                    OnlineMessagesForChat.Add(chatItem);
+                    // Skip messages whose MessageId is already in the list.
+                    if (!OnlineMessagesForChat.Any(m => m.MessageId == chatItem.MessageId))
+                        OnlineMessagesForChat.Add(chatItem);
                 }
             }
             // Also reached on a null result, ending the loading state with nothing added.
