@@ -135,6 +135,7 @@ public partial class ChatPage : global::SchoolApp.Base.Page.BasePage
 
     private async Task LoadMoreOnTop()
     {
+        bool initPending = false;
         try
         {
             isLoading = true;
@@ -150,8 +151,10 @@ public partial class ChatPage : global::SchoolApp.Base.Page.BasePage
                 // BeginInit/EndInit batch the inserts so the list refreshes once instead of per
                 // added item.
                 listView.DataSource.BeginInit();
+                initPending = true;
                 await viewModel.GetModeItems();
                 listView.DataSource.EndInit();
+                initPending = false;
 
                 if (firstItem != null)
                 {
@@ -169,8 +172,7 @@ public partial class ChatPage : global::SchoolApp.Base.Page.BasePage
                 viewModel.IndicatorIsVisible = false;
             }
 
-            // isLoading is only reset on the success path. If an exception is thrown, it stays
-            // true and no further top loads happen on this page.
+            // isLoading is reset here on success and in the catch block on failure.
             isLoading = false;
         }
         catch (Exception ex)
@@ -178,6 +180,18 @@ public partial class ChatPage : global::SchoolApp.Base.Page.BasePage
             // Exceptions are reported rather than rethrown, because this runs from an async void
             // event handler where a throw would crash the app.
             Sentry.SentrySdk.CaptureException(ex);
+
+            if (initPending)
+            {
+                listView.DataSource.EndInit();
+            }
+
+            if (BindingContext is ChatViewModel viewModel)
+            {
+                viewModel.IndicatorIsVisible = false;
+            }
+
+            isLoading = false;
         }
     }
 
