@@ -72,6 +72,7 @@ public partial class MarkTextPopupPage : BasePopupPage
                     columnSpan = 1;
                 }
 
+                MarkTextItemModel model = batches[rowIndex][colIndex];
                 SfButton button = new SfButton()
                 {
                     Command = _ViewModel.SelectItemCommand,
@@ -83,18 +84,18 @@ public partial class MarkTextPopupPage : BasePopupPage
                     Background = (Color)Application.Current.Resources["PageBackgroundColor"],
                     Content = new DataTemplate(() =>
                     {
-                        // The DataTemplate factory runs after the loops, so rowIndex and colIndex
-                        // must not be changed by it; each iteration captures its own colIndex, but
-                        // rowIndex is shared and equals batches.Count by then.
+                        // The DataTemplate factory runs after the loops, so it reads the model taken
+                        // in its own iteration; rowIndex and colIndex are shared and hold their final
+                        // values by then.
                         Label item = new Label()
                         {
-                            Text = batches[rowIndex][colIndex].MarkTypeValueName,
+                            Text = model.MarkTypeValueName,
                             HorizontalOptions = LayoutOptions.Center,
                             VerticalOptions = LayoutOptions.Center,
                             HorizontalTextAlignment = TextAlignment.Center,
                             VerticalTextAlignment = TextAlignment.Center,
                             LineBreakMode = LineBreakMode.WordWrap,
-                            WidthRequest = batches[rowIndex][colIndex].Width,
+                            WidthRequest = model.Width,
                             Margin = new Thickness(0, 5),
                             FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label))
                         };
