@@ -168,8 +168,14 @@ namespace SchoolApp.Pages.Messages
                     // BeginInit/EndInit batch the view refresh so the prepended items are laid out
                     // once, not item by item. Keep the load between the two calls.
                     this.listView.DataSource.BeginInit();
-                    await viewModel.GetModeItems();
-                    this.listView.DataSource.EndInit();
+                    try
+                    {
+                        await viewModel.GetModeItems();
+                    }
+                    finally
+                    {
+                        this.listView.DataSource.EndInit();
+                    }
 
                     if (firstItem != null)
                     {
@@ -186,13 +192,18 @@ namespace SchoolApp.Pages.Messages
 
                     viewModel.IndicatorIsVisible = false;
                 }
-                // Cleared only on the success path. An exception goes to Sentry and skips this
-                // line.
+                // Cleared here on the success path. When an exception goes to Sentry, the catch
+                // clears it instead.
                 this.isMoreLoading = false;
             }
             catch (Exception ex)
             {
                 SentrySdk.CaptureException(ex);
+                if (this.BindingContext is MessageListViewModel failedViewModel)
+                {
+                    failedViewModel.IndicatorIsVisible = false;
+                }
+                this.isMoreLoading = false;
             }
         }
 
