@@ -31,9 +31,10 @@ public partial class NewsPage : BasePage
 
         if (BindingContext is NewsViewModel viewModel)
         {
-            // OnAppearing runs on every return to the page, so this handler and the file buttons
-            // are added again each time.
+            // OnAppearing runs on every return to the page, so this handler is added again each
+            // time and the file buttons are rebuilt.
             viewModel.ImagesPrepared += imagesPrepared;
+            FilesStack.Children.Clear();
             if (viewModel.ShowFiles && viewModel.Files != null)
                 foreach (var file in viewModel.Files)
                     FilesStack.Children.Add(new SfButton
