@@ -51,10 +51,9 @@ public class PeriodFilterViewModel : BaseEntityModel
 			var pickerModel = new ItemFilterPickerModel();
 			pickerModel.Init(SelectedItem.Items, SelectedItem.SelectedItem, SelectedItem.FilterName, SelectedItem.ItemsHeader, async (selectedItem) =>
 			{
-				// The picker choice runs SelectAction once inside UpdateFelters and again on the
-				// next line, so the owner is notified twice per pick.
+				// The picker choice runs SelectAction once, inside UpdateFelters.
 				UpdateFelters(selectedItem);
-				await (SelectedItem.SelectAction?.Invoke(selectedItem) ?? Task.CompletedTask);
+				await Task.CompletedTask;
 			});
 			await pickerModel.ShowPicker();
 		});
