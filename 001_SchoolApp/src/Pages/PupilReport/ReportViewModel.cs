@@ -53,7 +53,7 @@ namespace SchoolApp.Pages.PupilReport
                     _PupilReportEditModel = exchange.Content;
 
                     // Fields are filled only when the service returns a model; otherwise the form
-                    // stays blank and OnSave would fail on the null model.
+                    // stays blank and OnSave does not save.
                     if (_PupilReportEditModel.Model != null)
                     {
                         Message = _PupilReportEditModel.Model.Message;
@@ -229,7 +229,11 @@ namespace SchoolApp.Pages.PupilReport
             {
                 // The edit model's own object is filled in and sent, so its fields change even if
                 // the save fails and the popup stays open.
-                var pupilReportModel = _PupilReportEditModel.Model;
+                var pupilReportModel = _PupilReportEditModel?.Model;
+                if (pupilReportModel == null)
+                {
+                    return;
+                }
                 pupilReportModel.PupilID = _PupilID;
                 pupilReportModel.Day = Date;
                 // The subject is sent only for subject reports; otherwise it is cleared to null
