@@ -12,7 +12,7 @@ public partial class ClassWallView : BaseHeaderView
     /// </summary>
     public ClassWallView(ClassWall classrom, ObservableCollection<ClassWallPost> posts)
     {
-        new ClassWallViewModel(classrom, posts);
+        BindingContext = new ClassWallViewModel(classrom, posts);
         // Builds the controls declared in the page's XAML.
         InitializeComponent();
     }
