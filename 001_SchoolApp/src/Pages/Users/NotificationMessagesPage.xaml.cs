@@ -96,8 +96,14 @@ namespace SchoolApp.Pages.Users
                     // BeginInit/EndInit wrap the fetch so the list refreshes once after the older
                     // messages are inserted, not per item.
                     listView.DataSource.BeginInit();
-                    await viewModel.GetModeItems();
-                    listView.DataSource.EndInit();
+                    try
+                    {
+                        await viewModel.GetModeItems();
+                    }
+                    finally
+                    {
+                        listView.DataSource.EndInit();
+                    }
                     if (firstItem != null)
                     {
                         var index = listView.DataSource.DisplayItems.IndexOf(firstItem);
@@ -115,6 +121,11 @@ namespace SchoolApp.Pages.Users
             catch (Exception ex)
             {
                 Sentry.SentrySdk.CaptureException(ex);
+                if (BindingContext is NotificationMessagesViewModel failedViewModel)
+                {
+                    failedViewModel.IndicatorIsVisible = false;
+                }
+                isLoading = false;
             }
         }
     }
