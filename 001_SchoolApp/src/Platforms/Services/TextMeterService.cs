@@ -23,7 +23,7 @@ namespace SchoolApp.Platforms.Services
 
                 // Each pass counts one row. BreakText returns how many characters fit in width
                 // from index onwards.
-                while (index < max - 1)
+                while (index < max)
                 {
                     index += paint.BreakText(text, index, max, true, (float)width, null);
                     numberOfRows++;
