@@ -183,7 +183,7 @@ public class ChatService : IChatService
         {
             // The key prefix must match the key built in GetChatMessages. Only first pages are
             // updated; GetAdditionalChatMessages pages are left as they are.
-            var allKeys = (await CacheManager.Instance.Cache.Value.GetAllKeys()).Where(x => x.Contains($"{nameof(ChatService)}|{nameof(GetChatMessages)}|{model.ChatID}")).ToList();
+            var allKeys = (await CacheManager.Instance.Cache.Value.GetAllKeys()).Where(x => x.EndsWith($"{nameof(ChatService)}|{nameof(GetChatMessages)}|{model.ChatID}")).ToList();
             foreach (var key in allKeys)
             {
                 var messageList = await CacheManager.Instance.Cache.Value.GetObject<List<ChatMessageModel>>(key);
@@ -222,7 +222,7 @@ public class ChatService : IChatService
     {
         try
         {
-            var allKeys = (await CacheManager.Instance.Cache.Value.GetAllKeys()).Where(x => x.Contains($"{nameof(ChatService)}|{nameof(GetChatMessages)}|{model.ChatID}")).ToList();
+            var allKeys = (await CacheManager.Instance.Cache.Value.GetAllKeys()).Where(x => x.EndsWith($"{nameof(ChatService)}|{nameof(GetChatMessages)}|{model.ChatID}")).ToList();
             foreach (var key in allKeys)
             {
                 var messageList = await CacheManager.Instance.Cache.Value.GetObject<List<ChatMessageModel>>(key);
@@ -312,7 +312,8 @@ public class ChatService : IChatService
 
     /// <summary>
     /// Keeps each user in at most one reaction per message in the cache. The user is first removed
-    /// from every reaction, then added to the chosen one.
+    /// from every reaction, then added to the chosen one unless it had already chosen it, so a
+    /// second tap on the same reaction removes it, as on the server.
     /// </summary>
     private async Task ChangeReactionCache(ChatMessageChangeReactionModel model)
     {
@@ -332,10 +333,12 @@ public class ChatService : IChatService
 
                     if(message is not null && message.Reactions is not null)
                     {
+                        var wasSelected = message.Reactions.FirstOrDefault(r => r.ReactionID == model.Reaction)?.SelectedUsers?.Contains(userName) == true;
+
                         foreach(var reaction in message.Reactions)
                         {
-                            // A null SelectedUsers becomes an empty list, so the Contains and Add
-                            // calls below do not throw.
+                            // A null SelectedUsers becomes an empty list, so the Add call below
+                            // does not throw.
                             reaction.SelectedUsers = reaction.SelectedUsers?.Where(u => u != userName).ToList() ?? new List<string>();
                         }
 
@@ -344,7 +347,7 @@ public class ChatService : IChatService
                         if (reactionModel is not null)
                         {
                             bool add = true;
-                            if (reactionModel.SelectedUsers.Contains(userName))
+                            if (wasSelected)
                             {
                                 add = false;
                             }
