@@ -38,33 +38,32 @@ namespace SchoolApp.RestService
         }        
 
         /// <summary>
-        /// The key holds only disciplineID and id, not the dates, so requests for different date
-        /// ranges read and overwrite the same cache entry.
+        /// The key holds disciplineID, id and the dates, so each date range has its own cache entry.
         /// </summary>
         public async Task<DiaryLessonMarkData> GetDisciplineDiaryClassLessonList(int disciplineID, int id, DateTime startDate, DateTime endDate)
         {
             // The service is asked first and the cache is used as the fallback.
             // SaveClassDiaryListCache finds this entry by the "GetDisciplineDiaryClassLessonList"
             // prefix, so changing the key format breaks that update.
-            return await CacheManager.Instance.GetServiceOrCacheValue($"DiaryService|GetDisciplineDiaryClassLessonList|{disciplineID}|{id}", async () =>
+            return await CacheManager.Instance.GetServiceOrCacheValue($"DiaryService|GetDisciplineDiaryClassLessonList|{disciplineID}|{id}|{startDate.Ticks}|{endDate.Ticks}", async () =>
             {
                 return await GetDisciplineDiaryClassLessonListAsync(disciplineID, id,startDate,endDate);
             });
         }
         public async Task<DiaryLessonMarkData> GetDisciplineDiaryClassGroupLessonList(int disciplineID, int id , DateTime startDate,DateTime endDate)
         {
-            // Like the class lesson key, this one leaves out the dates, and the save-cache update
+            // Like the class lesson key, this one holds the dates, and the save-cache update
             // matches it by its prefix.
-            return await CacheManager.Instance.GetServiceOrCacheValue($"DiaryService|GetDisciplineDiaryClassGroupLessonList|{disciplineID}|{id}", async () =>
+            return await CacheManager.Instance.GetServiceOrCacheValue($"DiaryService|GetDisciplineDiaryClassGroupLessonList|{disciplineID}|{id}|{startDate.Ticks}|{endDate.Ticks}", async () =>
             {
                 return await GetDisciplineDiaryClassGroupLessonListAsync(disciplineID, id,startDate,endDate);
             });
         }
         public async Task<DiaryLessonMarkData> GetDisciplineDiaryClassCourseLessonList(int disciplineID, int id, int schoolPeriodID)
         {
-            // schoolPeriodID is not in the key, so different periods for the same discipline and
-            // id share one cache entry.
-            return await CacheManager.Instance.GetServiceOrCacheValue($"DiaryService|GetDisciplineDiaryClassCourseLessonList|{disciplineID}|{id}", async () =>
+            // schoolPeriodID is in the key, so each period for the same discipline and
+            // id has its own cache entry.
+            return await CacheManager.Instance.GetServiceOrCacheValue($"DiaryService|GetDisciplineDiaryClassCourseLessonList|{disciplineID}|{id}|{schoolPeriodID}", async () =>
             {
                 return await GetDisciplineDiaryClassCourseLessonListAsync(disciplineID, id, schoolPeriodID);
             });
