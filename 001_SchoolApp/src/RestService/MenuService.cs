@@ -16,11 +16,9 @@ namespace SchoolApp.RestService
 
         public async Task GetMenuClassOverviewByDay(int classId, DateTime date, Action<MenuClassOverviewModel> resultMethod)
         {
-            var weekStart = DatetimeHelper.StartOfWeek(date, DayOfWeek.Monday);
-            // The cache key uses the Monday of the week rather than the day, so every day in one
-            // week shares one cached entry and one key per class. The service is still asked for
-            // the exact date.
-            await Synchronization.CacheManager.Instance.GetCacheThenServiceValue("MealService|GetMenuClassOverviewByDay|" + classId + "|" + weekStart.ToFormattedString(), () => GetMenuClassOverviewByDayAsync(classId, date), resultMethod, true);
+            // The cache key uses the day itself, so every day has its own cached entry and key per
+            // class, like the date the service is asked for.
+            await Synchronization.CacheManager.Instance.GetCacheThenServiceValue("MealService|GetMenuClassOverviewByDay|" + classId + "|" + date.Date.ToFormattedString(), () => GetMenuClassOverviewByDayAsync(classId, date), resultMethod, true);
         }
         private async Task<ExchangeResult<MenuClassOverviewModel>> GetMenuClassOverviewByDayAsync(int classId, DateTime date)
         {
