@@ -41,6 +41,8 @@ public partial class MessageService
 
                     if (item != null && item.Reactions != null)
                     {
+                        var wasSelected = item.Reactions.FirstOrDefault(r => r.ReactionID == model.Reaction)?.SelectedUsers?.Contains(userName) == true;
+
                         // First strips the current user from every reaction, which leaves a user
                         // with at most one reaction per message.
                         foreach (var reaction in item.Reactions)
@@ -58,10 +60,9 @@ public partial class MessageService
                         {
                             var isSelected = true;
 
-                            // After the strip above this is always false, so choosing a reaction
-                            // always adds the user; tapping the same reaction again does not
-                            // remove it from the cache.
-                            if (remove.SelectedUsers.Contains(userName))
+                            // Uses the selection from before the strip above, so tapping the same
+                            // reaction again removes it from the cache.
+                            if (wasSelected)
                             {
                                 isSelected = false;
                             }
