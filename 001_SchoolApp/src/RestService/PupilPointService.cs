@@ -59,12 +59,12 @@ namespace SchoolApp.RestService
             try
             {
                 var cache = CacheManager.Instance.Cache.Value;
-                // Keys are matched with Contains, not equality, so a key for pupil 12 also matches
+                // Keys are matched on their ending, so a key for pupil 12 does not match
                 // pupils 120, 121 and so on; entries that do not hold the point type are left
                 // unchanged.
                 var keyList = (await cache.GetAllKeys()).ToList()
-                    .Where(x => x.Contains("PupilPointService|GetPupilPointList|" 
-                                           + model.PupilID.ToString()))
+                    .Where(x => x.EndsWith("PupilPointService|GetPupilPointList|" 
+                                           + model.PupilID.ToString(), StringComparison.Ordinal))
                     .ToList();
                 foreach (var key in keyList)
                 {
