@@ -170,10 +170,9 @@ namespace SchoolApp.RestService
             {
                 IBlobCache cache = CacheManager.Instance.Cache.Value;
                 // Only keys built by GetPupilReportList for this pupil are touched. The match uses
-                // Contains, not equality, so key "…|GetPupilReportList|1" also matches the cached
-                // lists for pupils 12, 13 and 100; a report with the same ID found there is
-                // overwritten.
-                var cacheKeys = (await cache.GetAllKeys()).Where(x => x.Contains($"{nameof(PupilReportService)}|{nameof(GetPupilReportList)}|{model.PupilID}")).ToList();
+                // EndsWith, not equality, so any prefix before the key is allowed, while key
+                // "…|GetPupilReportList|1" does not match the cached lists for pupils 12, 13 and 100.
+                var cacheKeys = (await cache.GetAllKeys()).Where(x => x.EndsWith($"{nameof(PupilReportService)}|{nameof(GetPupilReportList)}|{model.PupilID}")).ToList();
                 foreach (string key in cacheKeys)
                 {
                     var cacheData = await cache.GetObject<PupilReportData>(key);
