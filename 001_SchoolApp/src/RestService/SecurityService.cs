@@ -69,8 +69,8 @@ namespace SchoolApp.RestService
         public async Task<bool> DeactivateUser()
         {
             var response = await _ExchangeService.PostAsParams<bool>($"{GetBaseResource()}/DeactivateUser", new { }, ConnectionMissingAction.ConnectionMessage, false, 3);
-            // Always returns true; the server response is not inspected.
-            return true;
+            // Returns true only when the call succeeded and the server confirmed deactivation.
+            return response?.Response?.IsSuccessStatusCode == true && response.Content;
         }
 
         public async Task<ExchangeResult<ApiResult<UserSaveResult>>> CreateUserWithSecurity(UserSaveModel model)
