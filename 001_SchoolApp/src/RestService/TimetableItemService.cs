@@ -161,7 +161,7 @@ namespace SchoolApp.RestService
                 }
 
                 //TimetableItem
-                var itemSubkeys = keys.Where(x => x.Contains("TimetableItemService|GetTimetableItem|" + timetableID.ToString())).ToList();
+                var itemSubkeys = keys.Where(x => x.Contains("TimetableItemService|GetTimetableItem|" + timetableID.ToString() + "|")).ToList();
 
                 foreach (var subkey in itemSubkeys)
                 {
