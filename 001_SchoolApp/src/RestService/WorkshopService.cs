@@ -100,7 +100,7 @@ namespace SchoolApp.RestService
             try
             {
                 var blobCache = CacheManager.Instance.Cache.Value;
-                var keys = (await blobCache.GetAllKeys()).Where(x => x.Contains($"WorkshopService|GetWorkshopSelectList|{saveData.PupilID}")).ToList();
+                var keys = (await blobCache.GetAllKeys()).Where(x => x.EndsWith($"WorkshopService|GetWorkshopSelectList|{saveData.PupilID}", StringComparison.Ordinal)).ToList();
 
                 foreach (var key in keys)
                 {
