@@ -131,6 +131,7 @@ public class PushApiService
         };
         req.Headers.ConnectionClose = true;
         req.Headers.ExpectContinue = false;
+        req.Headers.TryAddWithoutValidation("X-API-Key", ApiKey);
         await AttachDbHeadersAsync(req).ConfigureAwait(false);
 
         try
