@@ -114,7 +114,7 @@ public sealed class SyncManager
             var serviceKeys = job.Key.Split('|');
             if (serviceKeys.Length > 1)
             {
-                _Jobs.RemoveAll(x => x.Key.StartsWith($"{serviceKeys[0]}|{serviceKeys[1]}"));
+                _Jobs.RemoveAll(x => x.Key == $"{serviceKeys[0]}|{serviceKeys[1]}" || x.Key.StartsWith($"{serviceKeys[0]}|{serviceKeys[1]}|"));
             }
             // After that removal, an exact key match is only possible for keys with no '|' in
             // them.
@@ -181,6 +181,11 @@ public sealed class SyncManager
                 {
                     _Jobs.Remove(job);
                 }
+            }
+            else
+            {
+                _delegateQueuedOrRunning = false;
+                break;
             }
         }
     }
