@@ -68,10 +68,10 @@ public partial class FeesHeadWiseViewModel : AdminReportViewModel
               CONVERT(decimal(10,2), Received) as Total
             FROM FeesGrid
             WHERE TransactionType = 'Fees Receipt' AND Received <> 0
-              AND EntryDate BETWEEN @fromDate AND @toDate";
+              AND EntryDate >= @fromDate AND EntryDate < @toDate";
 
-        // BETWEEN with date-only values covers toDate fully only if EntryDate has no time part.
-        var p = new Dictionary<string, object?> { ["fromDate"] = FromDate.Date, ["toDate"] = ToDate.Date };
+        // The upper bound is the start of the day after ToDate, so every time on ToDate is covered.
+        var p = new Dictionary<string, object?> { ["fromDate"] = FromDate.Date, ["toDate"] = ToDate.Date.AddDays(1) };
         AppendClassSectionFilter(ref sql, p);
 
         // A null selection, or the 0 "All Heads" entry, leaves the head filter off.
