@@ -29,14 +29,14 @@ public partial class ReceiptBookViewModel : AdminReportViewModel
               CONVERT(decimal(10,2), ON15+ON16+ON7+ON8) as [By Bank],
               PaymentMode as Mode{bankCols}
             FROM Voucher
-            WHERE EntryDate BETWEEN @fromDate AND @toDate
+            WHERE EntryDate >= @fromDate AND EntryDate < @toDate
               AND TransactionType = 'Fees Receipt'";
-        // Only the date part of each bound is passed, so with BETWEEN an EntryDate carrying a time
-        // later on the To day is left out.
+        // Only the date part of each bound is passed; the upper bound is the day after To and is
+        // exclusive, so an EntryDate carrying any time on the To day is kept.
         var p = new Dictionary<string, object?>
         {
             ["fromDate"] = FromDate.Date,
-            ["toDate"] = ToDate.Date
+            ["toDate"] = ToDate.Date.AddDays(1)
         };
         AppendClassSectionFilter(ref sql, p, " AND ");
         // VoucherID comes last to give a stable order when receipts share date, number and
