@@ -125,6 +125,13 @@ namespace SchoolApp.ViewModels.Calendar
                             if (!initial)
                             {
                                 Model?.Events?.Clear();
+                                Model?.CalendarEvents?.Clear();
+                                if (Model != null)
+                                {
+                                    Model.SelectedDateEvents = new List<CalendarEvent>();
+                                }
+
+                                _StatisticsStopDaysData = null!;
                             }
 
                             return;
