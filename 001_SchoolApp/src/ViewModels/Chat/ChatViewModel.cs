@@ -648,7 +648,7 @@ namespace SchoolApp.ViewModels.Chat
                                 ShowVideoCommand = new Command<ExtendedFileStorageModel>(OnShowVideo),
                                 ScrollToMessageCommand = ScrollToMessageCommand,
                                 HasReactions = HasTemplateReactions,
-                                AllReactions = AllTemplateReactions,
+                                AllReactions = CopyTemplateReactions(result.Content),
                                 User = AccountManager.Instance.CurrentUser.FullName,
                                 HasReply = ReplyMessageId != null,
                                 Reply = !ReplyMessageId.HasValue ? null : new ChatReply
@@ -669,6 +669,23 @@ namespace SchoolApp.ViewModels.Chat
                     _IsSending = false;
                 }
             }
+        }
+
+        /// <summary>
+        /// A sent message gets its own copy of the reaction template, with no users, so reacting to
+        /// it does not change the message the template was taken from.
+        /// </summary>
+        private List<ChatReaction> CopyTemplateReactions(int messageID)
+        {
+            return AllTemplateReactions?.Select(r => new ChatReaction
+            {
+                MessageID = messageID,
+                ReactionID = r.ReactionID,
+                Name = r.Name,
+                UserList = new List<string>(),
+                Count = 0,
+                Index = r.Index
+            }).ToList();
         }
 
         #region SelfMessages
@@ -739,7 +756,7 @@ namespace SchoolApp.ViewModels.Chat
                                     ShowVideoCommand = new Command<ExtendedFileStorageModel>(OnShowVideo),
                                     ScrollToMessageCommand = ScrollToMessageCommand,
                                     HasReactions = HasTemplateReactions,
-                                    AllReactions = AllTemplateReactions,
+                                    AllReactions = CopyTemplateReactions(result.Content),
                                     User = AccountManager.Instance.CurrentUser.FullName,
                                     HasReply = ReplyMessageId != null,
                                     Reply = !ReplyMessageId.HasValue ? null : new ChatReply
@@ -758,14 +775,18 @@ namespace SchoolApp.ViewModels.Chat
                                 OnItemsRefreshed?.Invoke();
                             }
                         }
-                        // Reached only when images were picked; an exception above skips this line
-                        // and leaves _IsSending set.
+                        // Reached only when images were picked; after an exception the finally
+                        // block clears _IsSending.
                         _IsSending = false;
                     }
                 }
                 catch (Exception ex)
                 {
                     Sentry.SentrySdk.CaptureException(ex);
+                }
+                finally
+                {
+                    _IsSending = false;
                 }
             }
         }
@@ -821,7 +842,7 @@ namespace SchoolApp.ViewModels.Chat
                                     ShowVideoCommand = new Command<ExtendedFileStorageModel>(OnShowVideo),
                                     ScrollToMessageCommand = ScrollToMessageCommand,
                                     HasReactions = HasTemplateReactions,
-                                    AllReactions = AllTemplateReactions,
+                                    AllReactions = CopyTemplateReactions(result.Content),
                                     User = AccountManager.Instance.CurrentUser.FullName,
                                     HasReply = ReplyMessageId != null,
                                     Reply = !ReplyMessageId.HasValue ? null : new ChatReply
@@ -846,6 +867,10 @@ namespace SchoolApp.ViewModels.Chat
             catch (Exception ex)
             {
                 Sentry.SentrySdk.CaptureException(ex);
+            }
+            finally
+            {
+                _IsSending = false;
             }
         }
 
@@ -935,7 +960,7 @@ namespace SchoolApp.ViewModels.Chat
                                     messageItem.ShowVideoCommand= new Command<ExtendedFileStorageModel>(OnShowVideo);
                                     messageItem.ScrollToMessageCommand= ScrollToMessageCommand;
                                     messageItem.HasReactions= HasTemplateReactions;
-                                    messageItem.AllReactions= AllTemplateReactions;
+                                    messageItem.AllReactions= CopyTemplateReactions(result.Content);
                                     messageItem.User= AccountManager.Instance.CurrentUser.FullName;
                                     messageItem.HasReply= ReplyMessageId != null;
                                     messageItem.Reply= !ReplyMessageId.HasValue ? null : new ChatReply
@@ -1035,7 +1060,7 @@ namespace SchoolApp.ViewModels.Chat
                                         ShowFileCommand = new Command<ExtendedFileStorageModel>(OnShowFile),
                                         ScrollToMessageCommand = ScrollToMessageCommand,
                                         HasReactions = HasTemplateReactions,
-                                        AllReactions = AllTemplateReactions,
+                                        AllReactions = CopyTemplateReactions(result.Content),
                                         User = AccountManager.Instance.CurrentUser.FullName,
                                         HasReply = ReplyMessageId != null,
                                         Reply = !ReplyMessageId.HasValue ? null : new ChatReply
@@ -1298,6 +1323,10 @@ namespace SchoolApp.ViewModels.Chat
                 {
                     Sentry.SentrySdk.CaptureException(ex);
                 }
+                finally
+                {
+                    _SelectedFileStorageModel = null;
+                }
             }
         }
 
@@ -1321,6 +1350,10 @@ namespace SchoolApp.ViewModels.Chat
                 catch (Exception ex)
                 {
                     Sentry.SentrySdk.CaptureException(ex);
+                }
+                finally
+                {
+                    _SelectedFileStorageModel = null;
                 }
             }
         }
