@@ -104,6 +104,7 @@ public class PupilCourseListViewModel : BasePupilPageModel
         {
             if (!initial)
             {
+                _PupilClassCourseData = null;
                 Items?.Clear();
             }
         }
@@ -134,6 +135,7 @@ public class PupilCourseListViewModel : BasePupilPageModel
             }
             else if (!initial)
             {
+                _PupilClassCourseData = null;
                 Items?.Clear();
             }
         });
