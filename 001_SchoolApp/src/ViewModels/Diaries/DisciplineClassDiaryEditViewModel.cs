@@ -102,6 +102,8 @@ namespace SchoolApp.ViewModels.Diaries
             LessonType = data.LessonType;
             AllMarkTypes = data.MarkTypes;
             _SelectedClassID = data.SelectedClassID;
+            if (!_DiaryDisciplineClassList.Any(x => x.ClassID == _SelectedClassID))
+                _SelectedClassID = _DiaryDisciplineClassList[0].ClassID;
             // Must run before DiarySelected is set, because the DiarySelected setter rebuilds the
             // grid from ClassMarkTypes.
             FilterClassMarkTypes();
