@@ -241,7 +241,11 @@ namespace SchoolApp.ViewModels.Diaries
             if (RequirePayment)
             {
                 if (!initial)
-                    Items?.Clear();
+                {
+                    _PupilDiaryData = null;
+                    Items = new List<PupilDisciplineDiary>();
+                    ItemsPeriod = new List<PupilDisciplineDiaryPeriod>();
+                }
 
                 return;
             }
@@ -316,7 +320,9 @@ namespace SchoolApp.ViewModels.Diaries
                     // previous pupil's rows are removed.
                     if (!initial)
                     {
-                        Items?.Clear();
+                        _PupilDiaryData = null;
+                        Items = new List<PupilDisciplineDiary>();
+                        ItemsPeriod = new List<PupilDisciplineDiaryPeriod>();
                         // The week bounds are recorded even without data, so paging inside this
                         // week does not trigger another filter.
                         LastFilteredWeekStart = DatetimeHelper.StartOfWeek(SelectedDate, DayOfWeek.Monday);
