@@ -134,11 +134,11 @@ namespace SchoolApp.ViewModels.ElectronicLibrary
                         DisciplineIDs = x.DisciplineIDs,
                         GradeIDs = x.GradeIDs,
                     })
-                .ToList();
+                .ToList() ?? new List<SchoolBook>();
 
             // The first call creates the collection; later calls refill the same instance so
-            // bindings to Items keep working. If SchoolBookList is null, schoolBookList is null
-            // and both branches throw.
+            // bindings to Items keep working. If SchoolBookList is null, schoolBookList is empty
+            // and the list is cleared.
             if (Items == null)
                 Items = new ObservableCollection<SchoolBook>(schoolBookList);
             else
