@@ -162,9 +162,11 @@ namespace SchoolApp.ViewModels.Lessons
 
                     else
                     {
-                        // For a week outside the period, the held data is cleared so the page
-                        // shows an empty day.
+                        // For a week outside the period, the held data is cleared and that week is
+                        // taken as the last filtered one, so the page shows an empty day and a step
+                        // back into the period reloads.
                         NotFilteredItems?.Clear();
+                        LastFilteredWeek = new Tuple<DateTime, DateTime>(DatetimeHelper.StartOfWeek(SelectedDate), DatetimeHelper.EndOfWeek(SelectedDate));
                         changeSelectedDayTimetableList(true);
                     }
                 }
