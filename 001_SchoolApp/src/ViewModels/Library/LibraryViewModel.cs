@@ -115,7 +115,7 @@ namespace SchoolApp.ViewModels.Library
 
                     _SelectedLibraryTagIDs = new List<int>();
 
-                    FilterList();
+                    await MainThread.InvokeOnMainThreadAsync(FilterList);
 
                     // Names are sorted so the warning lists the overdue items in a stable
                     // alphabetical order.
