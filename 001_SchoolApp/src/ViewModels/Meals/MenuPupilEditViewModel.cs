@@ -76,8 +76,8 @@ public class MenuPupilEditViewModel : BasePupilPageModel
 			value = limitDate(value);
 			_SelectedDate = value;
 			RaisePropertyChanged("SelectedDate");
-			// The week reload must run before the day list is rebuilt, or the list would be built
-			// from the previous week's items.
+			// A week reload, when needed, runs afterwards on the main thread and rebuilds the day
+			// list again once the new week's items arrive.
 			selectedDateChanged();
 			changeSelectedDayList();
 		}
@@ -328,15 +328,15 @@ public class MenuPupilEditViewModel : BasePupilPageModel
 		// Nothing is reloaded before the first load, while LastFilteredWeek is still null.
 		if (LastFilteredWeek != null && (SelectedDate < LastFilteredWeek.Item1 || SelectedDate > LastFilteredWeek.Item2))
 		{
-			using (new BusyHelper(this, ResourceStrings.Downloading))
+			// The load runs on the main thread without blocking this setter, and the busy
+			// indicator covers the whole download.
+			MainThread.BeginInvokeOnMainThread(async delegate
 			{
-				// The load runs on a worker thread and this setter blocks until it ends, so the
-				// busy indicator covers the whole download.
-				Task.Run(async delegate
+				using (new BusyHelper(this, ResourceStrings.Downloading))
 				{
 					await filterList(initial: false);
-				}).Wait();
-			}
+				}
+			});
 		}
 	}
 
@@ -604,7 +604,7 @@ public class MenuPupilEditViewModel : BasePupilPageModel
 					continue;
 				}
 				// Leaving the loaded week with unsaved changes asks first; the date changes after
-				// the answer, whether saved or discarded.
+				// the answer, unless saving fails.
 				if ((IsSaveEnabled || IsSaveButtonEnabled) && LastFilteredWeek != null && (value < LastFilteredWeek.Item1 || value > LastFilteredWeek.Item2))
 				{
 					MainThread.BeginInvokeOnMainThread(async delegate
@@ -612,6 +612,10 @@ public class MenuPupilEditViewModel : BasePupilPageModel
 						if (await DisplayAlert(ResourceStrings.UnsavedData, ResourceStrings.YouHaveUnsavedDataAndMoveOnToAnotherWeekWhatToDoWithTheData, ResourceStrings.Save, ResourceStrings.DoNotSave))
 						{
 							await Save();
+							if (IsSaveButtonEnabled)
+							{
+								return;
+							}
 						}
 						else
 						{
@@ -651,6 +655,10 @@ public class MenuPupilEditViewModel : BasePupilPageModel
 						if (await DisplayAlert(ResourceStrings.UnsavedData, ResourceStrings.YouHaveUnsavedDataAndMoveOnToAnotherWeekWhatToDoWithTheData, ResourceStrings.Save, ResourceStrings.DoNotSave))
 						{
 							await Save();
+							if (IsSaveButtonEnabled)
+							{
+								return;
+							}
 						}
 						else
 						{
@@ -729,6 +737,7 @@ public class MenuPupilEditViewModel : BasePupilPageModel
 				}
 				else
 				{
+					IsSaveButtonEnabled = true;
 					UserDialogs.Instance.Alert(ResourceStrings.UnableToSavePleaseTryAgain, ResourceStrings.UnsavedChanges, ResourceStrings.OK);
 				}
 			}
