@@ -575,6 +575,8 @@ namespace SchoolApp.ViewModels.Meals
                             }
                         }
                     }
+
+                    IsEmpty = !(Items?.Any() ?? false);
                 });
             }
 
