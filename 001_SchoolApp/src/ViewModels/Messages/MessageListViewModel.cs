@@ -562,8 +562,9 @@ namespace SchoolApp.ViewModels.Messages
 
                             // AllReactions is read with the null-forgiving operator. This relies
                             // on processMessages always setting a non-null list. Items created by
-                            // the send paths take AllTemplateReactions instead, which stays null
-                            // until a reply has been started.
+                            // the send paths take copies of AllTemplateReactions instead (their
+                            // own message id, no users), which are null until a reply has been
+                            // started.
                             foreach (var reaction in message.AllReactions!)
                             {
                                 reaction.IsMyReaction = reaction.UserList?.Contains(currentUser) ?? false;
@@ -860,7 +861,7 @@ namespace SchoolApp.ViewModels.Messages
                                 ShowVideoCommand = new Command<ExtendedFileStorageModel>(OnShowVideo),
                                 ScrollToMessageCommand = ScrollToMessageCommand,
                                 HasReactions = HasTemplateReactions,
-                                AllReactions = AllTemplateReactions,
+                                AllReactions = CopyTemplateReactions(answer.Content),
                                 User = AccountManager.Instance.CurrentUser.FullName,
                                 HasReply = this.ReplyMessageId != null,
                                 Reply = this.ReplyMessageId == null ? null : new MessageReply()
@@ -881,6 +882,23 @@ namespace SchoolApp.ViewModels.Messages
 
                 _IsSending = false;
             }
+        }
+
+        /// <summary>
+        /// A sent message gets its own copy of the reaction template, with no users, so reacting to
+        /// it does not change the message the template was taken from.
+        /// </summary>
+        private List<MessageReaction> CopyTemplateReactions(int messageID)
+        {
+            return AllTemplateReactions?.Select(r => new MessageReaction
+            {
+                MessageID = messageID,
+                ReactionID = r.ReactionID,
+                Name = r.Name,
+                UserList = new List<string>(),
+                Count = 0,
+                Index = r.Index
+            }).ToList();
         }
 
         private async Task OnSendPhoto()
@@ -955,7 +973,7 @@ namespace SchoolApp.ViewModels.Messages
                                         ShowVideoCommand = new Command<ExtendedFileStorageModel>(OnShowVideo),
                                         ScrollToMessageCommand = ScrollToMessageCommand,
                                         HasReactions = HasTemplateReactions,
-                                        AllReactions = AllTemplateReactions,
+                                        AllReactions = CopyTemplateReactions(answer.Content),
                                         User = AccountManager.Instance.CurrentUser.FullName,
                                         HasReply = this.ReplyMessageId != null,
                                         Reply = this.ReplyMessageId == null ? null : new MessageReply()
@@ -980,6 +998,7 @@ namespace SchoolApp.ViewModels.Messages
                     }
                     catch (Exception e)
                     {
+                        _IsSending = false;
                         Sentry.SentrySdk.CaptureException(e);
                     }
                 }
@@ -1049,7 +1068,7 @@ namespace SchoolApp.ViewModels.Messages
                                             ShowVideoCommand = new Command<ExtendedFileStorageModel>(OnShowVideo),
                                             ScrollToMessageCommand = ScrollToMessageCommand,
                                             HasReactions = HasTemplateReactions,
-                                            AllReactions = AllTemplateReactions,
+                                            AllReactions = CopyTemplateReactions(answer.Content),
                                             User = AccountManager.Instance.CurrentUser.FullName,
                                             HasReply = this.ReplyMessageId != null,
                                             Reply = this.ReplyMessageId == null ? null : new MessageReply()
@@ -1074,6 +1093,7 @@ namespace SchoolApp.ViewModels.Messages
                         }
                         catch (Exception e)
                         {
+                            _IsSending = false;
                             Sentry.SentrySdk.CaptureException(e);
                         }
                     }
@@ -1174,7 +1194,7 @@ namespace SchoolApp.ViewModels.Messages
                                         ShowVideoCommand = new Command<ExtendedFileStorageModel>(OnShowVideo),
                                         ScrollToMessageCommand = ScrollToMessageCommand,
                                         HasReactions = HasTemplateReactions,
-                                        AllReactions = AllTemplateReactions,
+                                        AllReactions = CopyTemplateReactions(answer.Content),
                                         User = AccountManager.Instance.CurrentUser.FullName,
                                         HasReply = this.ReplyMessageId != null,
                                         Reply = this.ReplyMessageId == null ? null : new MessageReply()
@@ -1199,6 +1219,7 @@ namespace SchoolApp.ViewModels.Messages
                     }
                     catch (Exception e)
                     {
+                        _IsSending = false;
                         Sentry.SentrySdk.CaptureException(e);
                     }
                 } 
@@ -1279,7 +1300,7 @@ namespace SchoolApp.ViewModels.Messages
                                             ShowFileCommand = new Command<ExtendedFileStorageModel>(OnShowFile),
                                             ScrollToMessageCommand = ScrollToMessageCommand,
                                             HasReactions = HasTemplateReactions,
-                                            AllReactions = AllTemplateReactions,
+                                            AllReactions = CopyTemplateReactions(answer.Content),
                                             User = AccountManager.Instance.CurrentUser.FullName,
                                             HasReply = this.ReplyMessageId != null,
                                             Reply = this.ReplyMessageId == null ? null : new MessageReply()
@@ -1496,8 +1517,7 @@ namespace SchoolApp.ViewModels.Messages
         private async void OnViewMessage(MessageListItem message)
         {
             // When no attachment was tapped first, the message's first file is used.
-            // _SelectedFileStorageModel is not cleared afterwards, so a later view or share falls
-            // back to this earlier file.
+            // _SelectedFileStorageModel is cleared afterwards.
             if (_SelectedFileStorageModel == null) _SelectedFileStorageModel = message?.Files?.FirstOrDefault();
             if (message != null && _SelectedFileStorageModel != null)
             {
@@ -1516,6 +1536,7 @@ namespace SchoolApp.ViewModels.Messages
                     await ShowFile(_SelectedFileStorageModel);
                 }
             }
+            _SelectedFileStorageModel = null;
             OnPopupItemSelected?.Invoke();
         }
 
@@ -1538,6 +1559,7 @@ namespace SchoolApp.ViewModels.Messages
                 }
             }
 
+            _SelectedFileStorageModel = null;
             OnPopupItemSelected?.Invoke();
         }
 
