@@ -187,6 +187,10 @@ namespace SchoolApp.ViewModels.Messages
                         {
                             existing.MessageGroupName = group.MessageGroupName;
                             existing.MessageModels = group.MessageModels;
+                            if (includeMessageGroupFilter)
+                            {
+                                existing.MessageGroupFilter = group.MessageGroupFilter;
+                            }
                         }
                         else
                         {
@@ -231,6 +235,7 @@ namespace SchoolApp.ViewModels.Messages
                         if (this.selectMessageGroupFromID != null)
                         {
                             var message = this.MessageGroupModels
+                                              .Where(x => x.MessageGroupID == this.SelectedFilter.SelectedID)
                                               .SelectMany(x => x.MessageModels)
                                               .FirstOrDefault(x => x.MessageGroupFromID == this.selectMessageGroupFromID.Value);
 
