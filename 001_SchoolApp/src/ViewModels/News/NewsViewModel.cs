@@ -118,8 +118,9 @@ public class NewsViewModel : BasePageModel
 	{
 		base.ViewIsAppearing(sender, e);
 
-		// The images are appended on every appearance without clearing first, so a page that
-		// appears again shows the same images twice.
+		// The images are reloaded on every appearance, clearing first, so a page that
+		// appears again shows each image once.
+		TimetableImages.Clear();
 		if (NewsItem.AllImages != null)
 		{
 			foreach (var item in NewsItem.AllImages)
