@@ -188,6 +188,7 @@ namespace SchoolApp.ViewModels.PupilDaybook
         {
             if (RequirePayment)
             {
+                _PupilLessonTaskData = null;
                 if (!initial)
                 {
                     Items?.Clear();
@@ -204,6 +205,7 @@ namespace SchoolApp.ViewModels.PupilDaybook
             {
                 if (pupilLessonTaskData == null)
                 {
+                    _PupilLessonTaskData = null;
                     if (!initial)
                     {
                         Items?.Clear();
