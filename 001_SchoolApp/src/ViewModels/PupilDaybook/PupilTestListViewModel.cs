@@ -154,7 +154,7 @@ namespace SchoolApp.ViewModels.PupilDaybook
                 // _PeriodID, e.g. -1) and its subject name equals the name of the selected
                 // discipline; -1 means all subjects. Matching is by name because discipline IDs
                 // are local indexes built on the initial load, not server IDs.
-                List<PupilTest> pupilTests = _PupilTestData.TestList.Where(l => (selectedPeriod == null || (selectedPeriod.StartDate <= l.Day && l.Day <= selectedPeriod.EndDate)) && (_DisciplineID == -1 || l.DisciplineName == _Disciplines.FirstOrDefault(d => d.Id == _DisciplineID)?.Name))
+                List<PupilTest> pupilTests = _PupilTestData.TestList?.Where(l => (selectedPeriod == null || (selectedPeriod.StartDate <= l.Day && l.Day <= selectedPeriod.EndDate)) && (_DisciplineID == -1 || l.DisciplineName == _Disciplines.FirstOrDefault(d => d.Id == _DisciplineID)?.Name))
                         .OrderBy(x => x.Day)
                         .ThenBy(x => x.StartTime)
                         .Select(x => new PupilTest
@@ -188,7 +188,7 @@ namespace SchoolApp.ViewModels.PupilDaybook
                                 }
                             })
                         })
-                        .ToList();
+                        .ToList() ?? new List<PupilTest>();
 
                 // Items is refilled in place rather than replaced so bound views keep the same
                 // collection instance.
