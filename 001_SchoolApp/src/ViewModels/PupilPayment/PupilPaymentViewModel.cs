@@ -88,7 +88,7 @@ namespace SchoolApp.ViewModels.PupilPayment
                 if (!initial)
                 {
                     _AllItems?.Clear();
-                    Items?.Clear();
+                    Items = new List<PupilPaymentModel>();
                 }
                 return;
 			}
@@ -173,7 +173,7 @@ namespace SchoolApp.ViewModels.PupilPayment
             }
             else if (!initial)
             {
-                Items?.Clear();
+                Items = new List<PupilPaymentModel>();
             }
         }
 
