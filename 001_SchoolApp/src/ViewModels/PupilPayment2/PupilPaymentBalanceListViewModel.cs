@@ -49,7 +49,7 @@ namespace SchoolApp.ViewModels.PupilPayment2
             {
                 if (!initial)
                 {
-                    Items?.Clear();
+                    Items = new List<PupilPaymentBalanceModel>();
                 }
 
                 return;
@@ -157,7 +157,7 @@ namespace SchoolApp.ViewModels.PupilPayment2
             }
             else if (!initial)
             {
-                Items?.Clear();
+                Items = new List<PupilPaymentBalanceModel>();
             }
         }
 
