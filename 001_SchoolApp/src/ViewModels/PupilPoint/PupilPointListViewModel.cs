@@ -99,7 +99,7 @@ public class PupilPointListViewModel : BasePupilPageModel
                 if (pupilPointData != null)
                 {
                     _PupilPointData = pupilPointData;
-                    _PupilPointTypes = _PupilPointData.TypePointList.Select(x =>
+                    _PupilPointTypes = _PupilPointData.TypePointList?.Select(x =>
                        {
                            return new PupilPointType()
                            {
