@@ -223,6 +223,7 @@ namespace SchoolApp.ViewModels.PupilPresence
                     {
                         // No data for the class and date: the list is emptied and the all-absent
                         // switch is turned off and hidden.
+                        _PupilPresenceData = null;
                         if (Items == null)
                         {
                             Items = new ObservableCollection<PupilPresenceEdit>();
@@ -303,8 +304,8 @@ namespace SchoolApp.ViewModels.PupilPresence
                         IsSaveButtonEnabled = true;
                     });
                     // Mirrors the saved marks into the loaded week's data, so moving to another
-                    // day of the same week and back shows them without a refetch. Only the comment
-                    // and present flag are copied here.
+                    // day of the same week and back shows them without a refetch. The comment,
+                    // present flag and absence type are copied here.
                     var presence = _PupilPresenceData.PupilPresenceList.FirstOrDefault(x => x.PupilID == item.PupilId && x.Day == SelectedDate.Date);
                     if (presence == null)
                     {
@@ -317,6 +318,7 @@ namespace SchoolApp.ViewModels.PupilPresence
                     }
                     presence.Comment = item.Comment;
                     presence.IsPresent = item.IsPresent;
+                    presence.AbsenceType = item.AbsenceType?.Id ?? 0;
                 }
                 await ServiceHelper.GetService<IPupilPresence2Service>().SavePupilPresence(model, SelectedFilter.SelectedID, SelectedDate.Date);
             }
