@@ -137,9 +137,9 @@ public class ProgressCertificateViewModel: BasePageModel
 
     protected override async void OnSave()
     {
-        // ProgressCertificate must already be loaded; saving before ViewIsAppearing fills it
-        // throws. With no pupil part nothing is sent.
-        if (ProgressCertificate.CertificatePupilPart != null)
+        // Nothing is sent before ViewIsAppearing fills ProgressCertificate.
+        // With no pupil part nothing is sent.
+        if (ProgressCertificate?.CertificatePupilPart != null)
         {
             using (new BusyViewModelHelper())
             {
