@@ -126,6 +126,7 @@ namespace SchoolApp.ViewModels.PupilReport
             // because on the first call it is still the empty collection created in Init.
             if (RequirePayment)
             {
+                _PupilReportData = null;
                 if (!initial)
                 {
                     Items?.Clear();
@@ -181,6 +182,7 @@ namespace SchoolApp.ViewModels.PupilReport
                 }
                 else if (!initial)
                 {
+                    _PupilReportData = null;
                     Items?.Clear();
                 }
             });
