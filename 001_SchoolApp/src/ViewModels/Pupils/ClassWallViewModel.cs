@@ -382,6 +382,10 @@ namespace SchoolApp.ViewModels.Pupils
                     int classID = SelectedFilter.SelectedID;
                     await ServiceHelper.GetService<IClassMessageService>().GetAdditionalClassMessages(classID, lastTicks.Value, async (messages) =>
                     {
+                        if (SelectedFilter?.SelectedID != classID)
+                        {
+                            return;
+                        }
                         await processMessages(messages, false);
                     });
                 }
@@ -401,6 +405,7 @@ namespace SchoolApp.ViewModels.Pupils
         {
             if (messageData?.Messages != null)
             {
+                var filter = SelectedFilter;
                 // A refresh resets the paging cursor and empties the wall before the new first
                 // page is added; a load-more keeps both.
                 if (refresh)
@@ -528,6 +533,11 @@ namespace SchoolApp.ViewModels.Pupils
                     }
                 }
 
+                if (!refresh && !ReferenceEquals(filter, SelectedFilter))
+                {
+                    return;
+                }
+
                 // Items are added only after all awaited downloads and checks, so the wall grows
                 // in one batch after the media work is done.
                 foreach (var item in messageList)
@@ -611,6 +621,10 @@ namespace SchoolApp.ViewModels.Pupils
                 {
                     List<ClassMessage> messageList = _ClassMessages[item.ItemID];
                     lastTicks = null;
+                    NoPupilSubscription = false;
+                    NoParentSubscription = false;
+                    RequirePayment = false;
+                    IsEmpty = !messageList.Any();
 
                     if (Messages == null)
                     {
@@ -642,6 +656,8 @@ namespace SchoolApp.ViewModels.Pupils
                 }
                 else
                 {
+                    lastTicks = null;
+                    Messages?.Clear();
                     await refreshItems();
                 }
             }
