@@ -145,7 +145,7 @@ namespace SchoolApp.ViewModels.Schools
             if (SelectedRegion != null)
             {
                 // A null region name is matched as an empty string.
-                this.Schools = _SchoolModels.Where(x => x.Region == (SelectedRegion.Name ?? "")).Select(x => new School { Region = x.Region, Name = x.Name, Id = x.SchoolID }).ToList();
+                this.Schools = _SchoolModels.Where(x => (x.Region ?? "") == (SelectedRegion.Name ?? "")).Select(x => new School { Region = x.Region, Name = x.Name, Id = x.SchoolID }).ToList();
                 SelectedSchool = this.Schools.FirstOrDefault(x => x.Id == schoolID);
                 if (SelectedSchool == null)
                 {
