@@ -41,7 +41,7 @@ public partial class TeacherDashboardViewModel : BaseViewModel
         TeacherName = _session.AccountName;
         Initials = _session.Initials;
 
-        // The inner TOP 5 clauses each cap one table at five rows, and the outer ORDER BY picks
+        // The inner TOP 5 clauses each take the five newest rows of one table, and the outer ORDER BY picks
         // the five newest of those ten. The same mobile number goes in twice under two names, one
         // for each branch of the union.
         await RunAsync(async () =>
@@ -49,9 +49,9 @@ public partial class TeacherDashboardViewModel : BaseViewModel
             // Live data: recent circulars/homework created by this teacher.
             var dt = await _db.QueryAsync(@"
                 SELECT TOP 5 * FROM (
-                    SELECT TOP 5 'Circular' as Type, Title as Title, CreatedOn FROM Circulars WHERE CreatedBy = @mobile1
+                    SELECT * FROM (SELECT TOP 5 'Circular' as Type, Title as Title, CreatedOn FROM Circulars WHERE CreatedBy = @mobile1 ORDER BY CreatedOn DESC) c
                     UNION ALL
-                    SELECT TOP 5 'Homework' as Type, Subject as Title, CreatedOn FROM Homework WHERE CreatedBy = @mobile2
+                    SELECT * FROM (SELECT TOP 5 'Homework' as Type, Subject as Title, CreatedOn FROM Homework WHERE CreatedBy = @mobile2 ORDER BY CreatedOn DESC) h
                 ) t ORDER BY CreatedOn DESC",
                 new Dictionary<string, object?>
                 {
