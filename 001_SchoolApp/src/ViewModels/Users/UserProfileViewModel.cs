@@ -115,7 +115,7 @@ class UserProfileViewModel : BasePageModel
                 SelectedLanguageName = _Languages.FirstOrDefault(x => x.Id == 2).Name;
                 break;
             case "ru":
-                SelectedLanguageName = _Languages.FirstOrDefault(x => x.Id == 3).Name;
+                SelectedLanguageName = _Languages.FirstOrDefault(x => x.Id == 3)?.Name;
                 break;
         }
 
