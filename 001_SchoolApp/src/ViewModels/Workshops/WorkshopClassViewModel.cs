@@ -133,8 +133,10 @@ namespace SchoolApp.ViewModels.Workshops
                     }
                     else
                     {
-                        // A null response clears the list but keeps the previous
-                        // _WorkshopClassData, and IsEmpty is not set here.
+                        // A null response clears the list and the previous
+                        // _WorkshopClassData, and sets IsEmpty.
+                        _WorkshopClassData = null;
+                        IsEmpty = true;
                         if(Items == null)
                         {
                             Items = new ObservableCollection<WorkshopClass>();
