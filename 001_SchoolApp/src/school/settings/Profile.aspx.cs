@@ -38,7 +38,8 @@ namespace SchoolApp.school.settings
         {
             string schoolName = txtSchoolName.Text;
             string email = txtEmail.Text;
-            int districtId = int.Parse(ddlDistrict.SelectedValue);
+            int districtId;
+            if (!int.TryParse(ddlDistrict.SelectedValue, out districtId)) return;
             string address = txtAddress.Text;
             string phoneNumber = txtPhoneNumber.Text;
             string examCenterNumber = txtExamCenterNumber.Text;
@@ -47,11 +48,14 @@ namespace SchoolApp.school.settings
             string headTeacher = txtHeadTeacher.Text;
             string motto = txtMotto.Text;
             string logoPath = "";
-            int levelId = int.Parse(ddlLevel.SelectedValue);
+            int levelId;
+            if (!int.TryParse(ddlLevel.SelectedValue, out levelId)) return;
 
             if (fuLogo.HasFile)
             {
-                string fileName = System.IO.Path.GetFileName(fuLogo.FileName);
+                string extension = System.IO.Path.GetExtension(fuLogo.FileName).ToLowerInvariant();
+                if (extension != ".png" && extension != ".jpg" && extension != ".jpeg" && extension != ".gif" && extension != ".bmp" && extension != ".webp") return;
+                string fileName = Guid.NewGuid().ToString("N") + extension;
                 string directory = Server.MapPath("~/img/logos/");
                 logoPath = "~/img/logos/" + fileName;
 
