@@ -192,6 +192,10 @@ namespace SchoolApp
         {
             if (RestServiceClient.GetNetworkAndServerState() == ServerState.ServerAccessible)
             {
+                if (!(MainPage is CustomMasterDetailNavigationContainer))
+                {
+                    MainPageInitialization();
+                }
                 SessionInitialization();
             }
         }
