@@ -21,7 +21,7 @@ namespace SchoolApp.Base.Controls.CardView
         /// </summary>
         public static readonly BindableProperty CardProperty =
             BindableProperty.Create(nameof(Card), typeof(Card), typeof(CardView), null,
-                propertyChanged: (bindable, oldValue, newValue) => { ((CardView)bindable).Initialize((Card)newValue); },
+                propertyChanged: (bindable, oldValue, newValue) => { if (newValue == null) { ((CardView)bindable).Content = null; return; } ((CardView)bindable).Initialize((Card)newValue); },
                 defaultBindingMode: BindingMode.TwoWay);
 
         public Card Card
