@@ -55,11 +55,11 @@ namespace SchoolApp.Base.PushNotifications.Messages
 
                 // This relies on OpenPage having already made the message list the detail's
                 // current page. If the view model is not a MessageMainListViewModel, the
-                // null-conditional chain gives null, awaiting that null task throws, and the
-                // popups then stay open.
+                // null-conditional chain gives null, no conversation is opened, and the
+                // popups are still closed.
                 await ((((Application.Current.MainPage as CustomMasterDetailNavigationContainer)?.Detail as NavigationPage)
                     ?.CurrentPage?.BindingContext as MessageMainListViewModel)
-                    ?.OpenMessage(ctx.CommandParameter.MessageGroupFromId, ctx.CommandParameter.MessageGroupToId));
+                    ?.OpenMessage(ctx.CommandParameter.MessageGroupFromId, ctx.CommandParameter.MessageGroupToId) ?? Task.CompletedTask);
 
                 // Reached only after the conversation has opened, so the popup covers the change
                 // until then.
