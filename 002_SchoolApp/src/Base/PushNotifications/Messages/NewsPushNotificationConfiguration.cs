@@ -48,11 +48,10 @@ namespace SchoolApp.Base.PushNotifications.Messages
                     ?.OpenPage(typeof(NewsListPage));
 
                 // The detail's current page must already be the news list after OpenPage.
-                // Otherwise the chain yields null, awaiting null throws, and PopAllPopupAsync
-                // below is skipped.
+                // Otherwise the chain yields null and no news item is opened.
                 await ((((Application.Current.MainPage as CustomMasterDetailNavigationContainer)?.Detail as NavigationPage)
                         ?.CurrentPage?.BindingContext as NewsListViewModel)
-                    ?.OpenNews(ctx.CommandParameter.NewsId));
+                    ?.OpenNews(ctx.CommandParameter.NewsId) ?? Task.CompletedTask);
 
                 await Application.Current.MainPage.Navigation.PopAllPopupAsync(true);
             }
