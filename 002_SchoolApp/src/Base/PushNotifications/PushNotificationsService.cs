@@ -41,10 +41,9 @@ namespace SchoolApp.Base.PushNotifications
                     notificationType = (PushNotificationMessageType)Convert.ToInt32(notificationTypeString);
                 }
 
-                // SingleOrDefault throws if two handlers share a type, so subscribing the same
-                // type twice (for example by calling Configure twice) makes every notification of
-                // that type fail.
-                var handler = _Handlers.SingleOrDefault(x => x.NotificationType == notificationType);
+                // When several handlers share a type (for example after calling Configure twice),
+                // the most recently subscribed one is used.
+                var handler = _Handlers.LastOrDefault(x => x.NotificationType == notificationType);
 
                 if (handler == null)
                 {
