@@ -75,16 +75,22 @@ namespace SchoolApp.Base.Session
 
                 if (result.Success)
                 {
-                    // The user must be fetched before saving, because saving may redirect to the
-                    // main page, which reads the signed-in state.
+                    // The user must be fetched before the page change below, because the main
+                    // page reads the signed-in state.
                     await updateUserInformationInSession();
-                    await SaveUserToSession(true);
+                    await SaveUserToSession(false);
                 }
                 else
                 {
                     Task.Run(async () => await ClearUserDataFromSession()).Wait();
                 }
             }).Wait();
+
+            if (result.Success)
+            {
+                var page = Application.Current.MainPage as CustomMasterDetailNavigationContainer;
+                page.ChangeUserState(true);
+            }
 
             return result;
         }
@@ -150,7 +156,7 @@ namespace SchoolApp.Base.Session
                 }).Wait();
 
 
-                // A null result falls through to the else branch, which then reads result.Content.
+                // A null result falls through to the else branch and is reported as a failure.
                 if (result != null && !result.Content.ContainErrors)
                 {
                     // Rebuilds the login as email and password, keeping the token typed at
@@ -187,7 +193,7 @@ namespace SchoolApp.Base.Session
                     return new ExecuteResult()
                     {
                         Success = false,
-                        Message = result.Content.Message
+                        Message = result?.Content.Message
                     };
                 }
             }
