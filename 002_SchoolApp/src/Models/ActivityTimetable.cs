@@ -76,11 +76,11 @@ namespace SchoolApp.Models
 
         /// <summary>
         /// The setter passes an explicit property name to SetField, so the change notification
-        /// carries that name rather than the caller's member name.
+        /// carries that name, which is "ActivityType".
         /// </summary>
         private ActivityType _ActivityType;
         [Validation(Base.ViewModels.ValidationType.NotEmptyEntity, "Діяльність")]
-        public ActivityType ActivityType { get { return _ActivityType; } set { SetField(ref _ActivityType, value , "Discipline"); } }
+        public ActivityType ActivityType { get { return _ActivityType; } set { SetField(ref _ActivityType, value , "ActivityType"); } }
 
     }
 }
