@@ -13,12 +13,12 @@ namespace SchoolApp.Models
         public int MealGroupId { get { return _MealGroupId; } set { SetField(ref _MealGroupId, value); } }
 
         /// <summary>
-        /// The setter passes an explicit name to SetField, so the notification carries that string
-        /// and not "Name".
+        /// The setter passes an explicit name to SetField, so the notification carries that string,
+        /// which is "Name".
         /// </summary>
         private string _Name;
         [Validation(ValidationType.NotEmpty, "Назва")]
-        public string Name { get { return _Name; } set { SetField(ref _Name, value, "_Name"); } }
+        public string Name { get { return _Name; } set { SetField(ref _Name, value, "Name"); } }
 
     }
 }
