@@ -18,11 +18,10 @@ namespace SchoolApp.Models
         public int MealGroupTimeId { get { return _MealGroupTimeId; } set { SetField(ref _MealGroupTimeId, value); } }
 
         /// <summary>
-        /// The setter passes an explicit name to SetField, so the notification carries that string
-        /// and not "Name".
+        /// The setter lets SetField take the caller's name, so the notification carries "Name".
         /// </summary>
         private string _Name;
-        public string Name { get { return _Name; } set { SetField(ref _Name, value, "_Name"); } }
+        public string Name { get { return _Name; } set { SetField(ref _Name, value); } }
 
         private DateTime _Date;
         public DateTime Date { get { return _Date; } set { SetField(ref _Date, value); } }
