@@ -65,12 +65,13 @@ namespace SchoolApp.Pages.Lessons
         }
 
         /// <summary>
-        /// Reloads the lessons when the pupil filter changes; the null-conditional skips the call
-        /// while no view model is bound.
+        /// Reloads the lessons when the pupil filter changes; the type check skips the call while
+        /// no view model is bound.
         /// </summary>
         protected override async void OnChangeFilter()
         {
-            await (BindingContext as TimeTableViewModel)?.SelectPupils();
+            if (BindingContext is TimeTableViewModel viewModel)
+                await viewModel.SelectPupils();
         }
 
         /// <summary>
