@@ -92,9 +92,9 @@ namespace SchoolApp.ViewModels.Connection
                    }
                }
                else
-                   setDescription();
+                   Device.BeginInvokeOnMainThread(setDescription);
 
-               IsBusy = false;
+               Device.BeginInvokeOnMainThread(() => IsBusy = false);
                isRefreshing = false;
            });
         }
