@@ -40,8 +40,8 @@ namespace SchoolApp.ViewModels.Lessons
             {
                 _SelectedDate = value;
                 RaisePropertyChanged(nameof(SelectedDate));
-                // Order matters: the week may need reloading before the day filter runs, or Items
-                // would come from the old week.
+                // The week reload, when needed, is started first; it filters the day again once the
+                // new week has arrived.
                 selectedDateChanged();
                 changeSelectedDayTimetableList();
             }
@@ -77,7 +77,7 @@ namespace SchoolApp.ViewModels.Lessons
         /// Reloads only when the new date falls outside LastFilteredWeek; while that is null, no
         /// reload happens here.
         /// </summary>
-        private void selectedDateChanged()
+        private async void selectedDateChanged()
         {
             if (LastFilteredWeek != null)
             {
@@ -85,14 +85,12 @@ namespace SchoolApp.ViewModels.Lessons
                 {
                     using (UserDialogs.Instance.Loading("Завантаження"))
                     {
-                        // Blocks the calling thread until the load finishes, so the day filter
-                        // that follows sees the new week's items.
-                        Task.Run(async () =>
-                        {
-                            await filterTimetableList();
-                            SelectedItem = null;
-                        }).Wait();
+                        // Awaits the load without blocking, then filters the day again so Items
+                        // come from the new week's items.
+                        await filterTimetableList();
+                        SelectedItem = null;
                     }
+                    changeSelectedDayTimetableList();
                 }
             }
         }
