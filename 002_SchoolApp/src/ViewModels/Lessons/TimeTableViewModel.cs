@@ -75,11 +75,11 @@ namespace SchoolApp.ViewModels.Lessons
                     //Teachers to pupils and classes
                     if (UserGroup == UserGroupType.Root || UserGroup == UserGroupType.Teacher)
                     {
-                        // Teachers.Content is used without a null check below, so a failed teacher
-                        // call throws here.
+                        // A failed teacher call leaves Teachers.Content null, and the teacher group
+                        // is then skipped.
                         var teachers = await FreshIOC.Container.Resolve<ITeacherService>().GetAll();
 
-                        if (UserGroup == UserGroupType.Root)
+                        if (UserGroup == UserGroupType.Root && teachers.Content != null)
                         {
                             // Root users get the teacher group last, so the first class stays the
                             // default selection.
@@ -98,25 +98,30 @@ namespace SchoolApp.ViewModels.Lessons
                             });
                         }
 
-                        if (UserGroup == UserGroupType.Teacher)
+                        if (UserGroup == UserGroupType.Teacher && teachers.Content != null)
                         {
                             var user = FreshIOC.Container.Resolve<ISession>().Account.CurrentUser;
 
+                            var ownTeachers = teachers.Content.Where(x => x.UserID == user.ID).Select(x => new GroupFilterItemModel
+                            {
+                                ItemId = x.ID,
+                                Name = x.FullName,
+                                GroupFilterType = GroupFilterType.Teacher
+                            }).ToList();
+
                             // Teachers get their own group at index 0, so the default selection
                             // below picks the teacher's own entry.
-                            ClassPupils.Insert(0, new GroupFilterModel
+                            if (ownTeachers.Any())
                             {
-                                GroupId = 0,
-                                GroupFilterType = GroupFilterType.None,
-                                GroupType = 0,
-                                Name = "Вчителі",
-                                GroupFilterItemModels = teachers.Content.Where(x => x.UserID == user.ID).Select(x => new GroupFilterItemModel
+                                ClassPupils.Insert(0, new GroupFilterModel
                                 {
-                                    ItemId = x.ID,
-                                    Name = x.FullName,
-                                    GroupFilterType = GroupFilterType.Teacher
-                                }).ToList()
-                            });
+                                    GroupId = 0,
+                                    GroupFilterType = GroupFilterType.None,
+                                    GroupType = 0,
+                                    Name = "Вчителі",
+                                    GroupFilterItemModels = ownTeachers
+                                });
+                            }
                         }
                     }
                 }
@@ -364,7 +369,7 @@ namespace SchoolApp.ViewModels.Lessons
         /// Callback from the popup; reloads only when the id or type differs from the current
         /// selection.
         /// </summary>
-        private void applyClassPupils(List<GroupFilterModel> items)
+        private async void applyClassPupils(List<GroupFilterModel> items)
         {
             IsBusy = true;
 
@@ -383,8 +388,8 @@ namespace SchoolApp.ViewModels.Lessons
                         Name = selected.Name
                     };
 
-                    // Blocks the calling thread until the reload finishes.
-                    Task.Run(async () => await filterTimetableList()).Wait();
+                    // Waits for the reload to finish before clearing the busy flag.
+                    await filterTimetableList();
                 }
             }
 
