@@ -36,8 +36,8 @@ namespace SchoolApp.ViewModels.Meals
         }
 
         /// <summary>
-        /// Setting the date first reloads the week if the new date falls outside it, then filters
-        /// to the new day. This order keeps FilteredItems drawn from the right week.
+        /// Setting the date starts reloading the week if the new date falls outside it, then filters
+        /// to the new day. The reload filters again once the new week has arrived.
         /// </summary>
         private DateTime _SelectedDate;
         public DateTime SelectedDate
@@ -118,12 +118,12 @@ namespace SchoolApp.ViewModels.Meals
                 var apiCall = await FreshIOC.Container.Resolve<IMealService>().GetMealGroupWithTypes();
                 // The service returns one row per group type. Grouping by MealGroupID turns these
                 // into distinct groups, each taking its name from the first row.
-                MealGroups = apiCall.Content.GroupBy(x => x.MealGroupID).Select(x => new MealGroup
+                MealGroups = apiCall.Content?.GroupBy(x => x.MealGroupID).Select(x => new MealGroup
                 {
                     Id = x.Key,
                     Name = x.First().MealGroupName
                 }).ToList();
-                MealGroupTypes = apiCall.Content.Select(x => new MealGroupType
+                MealGroupTypes = apiCall.Content?.Select(x => new MealGroupType
                 {
                     Id = x.MealGroupTypeID,
                     Name = x.MealGroupTypeName,
@@ -137,23 +137,33 @@ namespace SchoolApp.ViewModels.Meals
                 await filterList();
             }
         }
-        private void selectedDateChanged()
+        private async void selectedDateChanged()
         {
             if (LastFilteredWeek != null)
             {
                 if (SelectedDate < LastFilteredWeek.Item1 || SelectedDate > LastFilteredWeek.Item2)
                 {
                     IsBusy = true;
-                    // Blocks the calling thread until the week is fetched, so the setter returns
-                    // with data already loaded.
-                    Task.Run(async () => await filterList()).Wait();
-                    IsBusy = false;
+                    // Fetches the week without blocking the calling thread; filterList refilters
+                    // when the data arrives.
+                    try
+                    {
+                        await filterList();
+                    }
+                    catch (Exception)
+                    {
+                    }
+                    finally
+                    {
+                        IsBusy = false;
+                    }
                 }
             }
         }
         private async Task filterList()
         {
-            var apiCall = await FreshIOC.Container.Resolve<IMealService>().GetMenuForEdit(SelectedDate);
+            var date = SelectedDate;
+            var apiCall = await FreshIOC.Container.Resolve<IMealService>().GetMenuForEdit(date);
             NotFilteredItems = apiCall.Content?.Select(x => new MenuEdit
             {
                 MealGroupId = x.MenuGroupID,
@@ -165,7 +175,7 @@ namespace SchoolApp.ViewModels.Meals
             // LastFilteredWeek is set only after loading succeeds. If the call throws, the next
             // date change tries again.
             changeSelectedDayList();
-            LastFilteredWeek = new Tuple<DateTime, DateTime>(DatetimeHelper.StartOfWeek(SelectedDate, DayOfWeek.Monday), DatetimeHelper.EndOfWeek(SelectedDate, DayOfWeek.Monday));
+            LastFilteredWeek = new Tuple<DateTime, DateTime>(DatetimeHelper.StartOfWeek(date, DayOfWeek.Monday), DatetimeHelper.EndOfWeek(date, DayOfWeek.Monday));
         }
         private void changeSelectedDayList()
         {
@@ -225,6 +235,8 @@ namespace SchoolApp.ViewModels.Meals
         {
             using (UserDialogs.Instance.Loading("Збереження", null, null, true, MaskType.Black))
             {
+                if (NotFilteredItems == null)
+                    return;
                 var items = NotFilteredItems.Where(x => !string.IsNullOrWhiteSpace(x.Name)).Select(x => new MenuEditModel
                 {
                     Date = x.Date,
