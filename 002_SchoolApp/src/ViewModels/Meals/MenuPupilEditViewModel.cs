@@ -210,7 +210,7 @@ namespace SchoolApp.ViewModels.Meals
         /// until the first load has set LastFilteredWeek, which is why Init only sets the date and
         /// ViewIsAppearing does the first load.
         /// </summary>
-        private void selectedDateChanged()
+        private async void selectedDateChanged()
         {
             if (LastFilteredWeek != null)
             {
@@ -218,9 +218,9 @@ namespace SchoolApp.ViewModels.Meals
                 {
                     using (Acr.UserDialogs.UserDialogs.Instance.Loading("Завантаження"))
                     {
-                        // This blocks the calling thread until the reload finishes, so the day
-                        // list built next from NotFilteredItems already belongs to the new week.
-                        Task.Run(async () => await filterList()).Wait();
+                        // The reload runs without blocking the calling thread, and filterList
+                        // rebuilds the day list once the new week has loaded.
+                        await filterList();
                     }
                 }
             }
@@ -230,9 +230,8 @@ namespace SchoolApp.ViewModels.Meals
         {
             if (SelectedViewType == GroupFilterType.Pupil)
             {
-                // Only pupil view loads a menu. In class view NotFilteredItems and
-                // MenuFirstEditableDay keep whatever they held before, and FilteredItems is
-                // rebuilt from those old items.
+                // Only pupil view loads a menu. In class view NotFilteredItems is cleared and
+                // MenuFirstEditableDay keeps whatever it held before.
                 var menuList = (await FreshIOC.Container.Resolve<IMealService>().GetMenuPupilForEdit(SelectedClassPupilId, SelectedDate)).Content;
 
                 NotFilteredItems = menuList?.MenuPupilModels?.Select(x => new MenuPupilEdit
@@ -244,10 +243,9 @@ namespace SchoolApp.ViewModels.Meals
                     MealGroupTypeId = x.MenuGroupTypeID,
                     IsSelected = x.IsSelected,
                     IsEditable = x.Date >= menuList.MenuFirstEditableDay
-                }).ToList();
-                // This reads menuList even though the lines above guard it with ?., so an empty
-                // Content throws here.
-                MenuFirstEditableDay = menuList.MenuFirstEditableDay;
+                }).ToList() ?? new List<MenuPupilEdit>();
+                // An empty Content leaves MenuFirstEditableDay at its default value.
+                MenuFirstEditableDay = menuList?.MenuFirstEditableDay ?? default(DateTime);
                 // Every loaded item gets change tracking, and any edit enables saving.
                 // IsSaveEnabled is what triggers the unsaved-data prompt when moving to another
                 // week.
@@ -259,6 +257,10 @@ namespace SchoolApp.ViewModels.Meals
                         IsSaveEnabled = true;
                     };
                 });
+            }
+            else
+            {
+                NotFilteredItems = new List<MenuPupilEdit>();
             }
 
             // Caches the Monday-based week that the current item list covers. selectedDateChanged
@@ -316,6 +318,10 @@ namespace SchoolApp.ViewModels.Meals
                                 if (isSave)
                                 {
                                     await Save();
+                                    if (IsSaveEnabled)
+                                    {
+                                        return;
+                                    }
                                 }
                                 else
                                 {
@@ -361,6 +367,10 @@ namespace SchoolApp.ViewModels.Meals
                                 if (isSave)
                                 {
                                     await Save();
+                                    if (IsSaveEnabled)
+                                    {
+                                        return;
+                                    }
                                 }
                                 else
                                 {
@@ -402,8 +412,8 @@ namespace SchoolApp.ViewModels.Meals
 
         /// <summary>
         /// Sends only the selected items of the whole loaded week, not just the shown day. Nothing
-        /// is saved in class view. Tracking is set up again afterwards, so later edits enable
-        /// saving once more.
+        /// is saved in class view. A failed save leaves IsSaveEnabled set; after a successful one
+        /// tracking is set up again, so later edits enable saving once more.
         /// </summary>
         private async Task Save()
         {
@@ -420,7 +430,11 @@ namespace SchoolApp.ViewModels.Meals
                         MenuGroupTypeID = x.MealGroupTypeId
                     }).ToList();
 
-                    await FreshIOC.Container.Resolve<IMealService>().SaveMenuPupilEdit(saveItems, SelectedClassPupilId, SelectedDate);
+                    var result = await FreshIOC.Container.Resolve<IMealService>().SaveMenuPupilEdit(saveItems, SelectedClassPupilId, SelectedDate);
+                    if (result?.Content != true)
+                    {
+                        return;
+                    }
 
                     IsSaveEnabled = false;
                     NotFilteredItems.ForEach(x =>
@@ -452,7 +466,7 @@ namespace SchoolApp.ViewModels.Meals
         /// pupil wins and the list is loaded twice. Each branch reloads only when the view type or
         /// ID actually changes.
         /// </summary>
-        private void applyClassPupils(List<GroupFilterModel> items)
+        private async void applyClassPupils(List<GroupFilterModel> items)
         {
             IsBusy = true;
 
@@ -468,7 +482,7 @@ namespace SchoolApp.ViewModels.Meals
                         Id = firstGroup.GroupId,
                         Name = firstGroup.Name
                     };
-                    Task.Run(async () => await filterList()).Wait();
+                    await filterList();
                 }
             }
 
@@ -484,7 +498,7 @@ namespace SchoolApp.ViewModels.Meals
                         Id = firstPupil.ItemId,
                         Name = firstPupil.Name
                     };
-                    Task.Run(async () => await filterList()).Wait();
+                    await filterList();
                 }
             }
             IsBusy = false;
