@@ -45,8 +45,7 @@ namespace SchoolApp.ViewModels.Meals
             {
                 _SelectedDate = value;
                 RaisePropertyChanged(nameof(this.SelectedDate));
-                // Setting the date can trigger a synchronous reload, so GetFirstDate and the week
-                // buttons all pay the fetch cost here.
+                // Setting the date can start a reload, which runs without blocking the caller.
                 selectedDateChanged();
             }
         }
@@ -111,6 +110,10 @@ namespace SchoolApp.ViewModels.Meals
                     // keeps one entry per group, named after its first row.
                     this.MealGroups = mealGroupRes.Content.GroupBy(x => x.MealGroupID).Select(x => new MealGroup { Id = x.Key, Name = x.First().MealGroupName }).ToList();
                 }
+                else if (this.MealGroups == null)
+                {
+                    this.MealGroups = new List<MealGroup>();
+                }
 
                 var classPupilsRes = await FreshIOC.Container.Resolve<IPupilService>().GetAllByClass(false);
                 if (classPupilsRes.Content != null)
@@ -134,7 +137,15 @@ namespace SchoolApp.ViewModels.Meals
                     PageHeaderFilterList = ClassPupils.Select(x => new PageHeaderFilter { Id = x.GroupId, Name = x.Name }).ToList<IPageHeaderFilter>();
                     // A pupil account is expected to receive its own class first with itself as
                     // the first pupil. The view starts on that pupil rather than on the class.
-                    if (this.UserGroup == UserGroupType.Pupil)
+                    // A selection made earlier is kept and marked again in the reloaded list.
+                    if (this.SelectedClassPupilId != 0)
+                    {
+                        if (this.SelectedViewType == GroupFilterType.Class)
+                            ClassPupils.Where(x => x.GroupId == SelectedClassPupilId).ToList().ForEach(x => x.IsSelected = true);
+                        else
+                            ClassPupils.SelectMany(x => x.GroupFilterItemModels).Where(p => p.ItemId == SelectedClassPupilId).ToList().ForEach(p => p.IsSelected = true);
+                    }
+                    else if (this.UserGroup == UserGroupType.Pupil)
                     {
                         PageHeaderFilterSelected = new PageHeaderFilter() { Name = ClassPupils[0].GroupFilterItemModels[0].Name };
                         SelectedClassPupilId = ClassPupils[0].GroupFilterItemModels[0].ItemId;
@@ -177,7 +188,7 @@ namespace SchoolApp.ViewModels.Meals
                 SelectedPupilID = this.SelectedClassPupilId
             });
         }
-        private void selectedDateChanged()
+        private async void selectedDateChanged()
         {
             if (this.LastFilteredWeekStart != null && this.LastFilteredWeekEnd != null)
             {
@@ -185,10 +196,7 @@ namespace SchoolApp.ViewModels.Meals
                 if (this.SelectedDate < this.LastFilteredWeekStart || this.SelectedDate > this.LastFilteredWeekEnd)
                 {
                     using (var loading = Acr.UserDialogs.UserDialogs.Instance.Loading("Завантаження", cancelText: null, onCancel: null, maskType: Acr.UserDialogs.MaskType.Black))
-                        Task.Run(async () =>
-                        {
-                            await filterList();
-                        }).Wait();
+                        await filterList();
                 }
             }
         }
@@ -318,7 +326,7 @@ namespace SchoolApp.ViewModels.Meals
 
             this.IsBusy = false;
         }
-        private void applyClassPupils(List<GroupFilterModel> items)
+        private async void applyClassPupils(List<GroupFilterModel> items)
         {
             IsBusy = true;
             var selectedClass = items.FirstOrDefault(x => x.IsSelected);
@@ -331,10 +339,7 @@ namespace SchoolApp.ViewModels.Meals
                     this.SelectedClassPupilId = selectedClass.GroupId;
                     this.SelectedViewType = GroupFilterType.Class;
                     PageHeaderFilterSelected = new PageHeaderFilter() { Id = selectedClass.GroupId, Name = selectedClass.Name };
-                    Task.Run(async () =>
-                    {
-                        await this.filterList();
-                    }).Wait();
+                    await this.filterList();
                 }
             }
             // This is checked after the class, so when a class and a pupil are both selected the
@@ -347,10 +352,7 @@ namespace SchoolApp.ViewModels.Meals
                     this.SelectedClassPupilId = selectedPupil.ItemId;
                     this.SelectedViewType = GroupFilterType.Pupil;
                     PageHeaderFilterSelected = new PageHeaderFilter() { Id = selectedPupil.ItemId, Name = selectedPupil.Name };
-                    Task.Run(async () =>
-                    {
-                        await this.filterList();
-                    }).Wait();
+                    await this.filterList();
                 }
             }
 
