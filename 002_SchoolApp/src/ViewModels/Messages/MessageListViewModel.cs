@@ -229,7 +229,7 @@ namespace SchoolApp.ViewModels.Messages
             IsBusy = false;
         }
 
-        private void applySelectedResult(Base.Popups.SelectionGroupedIntItemModel selectedItem)
+        private async void applySelectedResult(Base.Popups.SelectionGroupedIntItemModel selectedItem)
         {
             IsBusy = true;
 
@@ -239,12 +239,9 @@ namespace SchoolApp.ViewModels.Messages
                 Name = selectedItem.Name
             };
 
-            // The refresh runs on a worker thread and this callback blocks until it ends, so
-            // IsBusy is cleared only after Cards and Header are replaced.
-            Task.Run(async () =>
-            {
-                await refreshItems();
-            }).Wait();
+            // The refresh is awaited on the calling thread, so IsBusy is cleared only after
+            // Cards and Header are replaced.
+            await refreshItems();
 
             IsBusy = false;
         }
