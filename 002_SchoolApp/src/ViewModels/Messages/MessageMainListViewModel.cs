@@ -112,6 +112,10 @@ namespace SchoolApp.ViewModels.Messages
                     if (messageGroup != null)
                     {
                         messageGroup.MessageModels = group.MessageModels;
+                        if (includeMessageGroupFilter)
+                        {
+                            messageGroup.MessageGroupFilter = group.MessageGroupFilter;
+                        }
                     }
                     else
                     {
@@ -132,8 +136,15 @@ namespace SchoolApp.ViewModels.Messages
                                             .Cast<IPageHeaderFilter>()
                                             .ToList();
 
+                if (!PageHeaderFilterList.Any())
+                {
+                    Cards = new List<MessageCard>();
+                    Header = string.Format("Адресатів: {0}", Cards.Count);
+                    return;
+                }
+
                 // Falls back to the first group when no target is pending or the target is gone;
-                // an empty group list makes the indexer throw.
+                // an empty group list leaves the cards empty.
                 _SelectedMessageGroupID = (PageHeaderFilterList.FirstOrDefault(x => x.Id == selectMessageGroupToID) ?? PageHeaderFilterList[0]).Id;
 
                 PageHeaderFilterSelected = (PageHeaderFilterList.FirstOrDefault(x => x.Id == selectMessageGroupToID) ?? PageHeaderFilterList[0]);
@@ -150,6 +161,7 @@ namespace SchoolApp.ViewModels.Messages
                 {
 
                     var messageGroup = MessageGroupModels
+                                            .Where(x => x.MessageGroupID == _SelectedMessageGroupID)
                                             .SelectMany(x => x.MessageModels)
                                             .FirstOrDefault(x => x.MessageGroupFromID == selectMessageGroupFromID.Value);
 
