@@ -73,6 +73,11 @@ namespace SchoolApp.ViewModels.Messages
         /// </summary>
         private async void OnSend()
         {
+            if (_SelectedMessageGroup == null)
+            {
+                await DisplayAlert("Валідація", "Оберіть адресата", "ОК");
+                return;
+            }
             if (!string.IsNullOrWhiteSpace(MessageItem.Message))
             {
                 using (UserDialogs.Instance.Loading("Надсилання", null, null, true, MaskType.Black))
