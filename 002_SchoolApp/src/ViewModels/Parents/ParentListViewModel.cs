@@ -54,6 +54,11 @@ namespace SchoolApp.ViewModels.Parents
                 // Class and pupil data has to be loaded before refreshItems, which uses
                 // ClassPupils to turn pupil ids into names and to filter.
                 var classPupilsResponse = await FreshIOC.Container.Resolve<IPupilService>().GetAllByClass();
+                if (classPupilsResponse.Content == null)
+                {
+                    Acr.UserDialogs.UserDialogs.Instance.Alert("Помилка завантаження");
+                    return;
+                }
                 ClassPupils = classPupilsResponse.Content.Select(x => new GroupFilterModel
                 {
                     GroupId = x.ClassID,
@@ -67,9 +72,8 @@ namespace SchoolApp.ViewModels.Parents
                     }).ToList()
                 }).ToList();
 
-                // Select and ToList never return null, so this check always passes; an empty class
-                // list still throws on ClassPupils[0].
-                if(ClassPupils != null)
+                // Select and ToList never return null, so only an empty class list is skipped here.
+                if(ClassPupils.Count > 0)
                 {
                     this.PageHeaderFilterList = ClassPupils.Select(x => new PageHeaderFilter { Id = x.GroupId, Name = x.Name }).Cast<IPageHeaderFilter>().ToList();
 
@@ -96,8 +100,7 @@ namespace SchoolApp.ViewModels.Parents
             // children known to ClassPupils; ids not found there are left out of the names.
             var pupils = ClassPupils.SelectMany(x => x.GroupFilterItemModels).ToList();
             var parentsResponse = await FreshIOC.Container.Resolve<IParentService>().GetAll();
-            // If the response has no content, NotFilteredItems is null and the Where calls below
-            // throw.
+            // If the response has no content, NotFilteredItems is an empty list.
             NotFilteredItems = parentsResponse.Content?.Select(x => new Parent
             {
                 Id = x.ID,
@@ -106,7 +109,7 @@ namespace SchoolApp.ViewModels.Parents
                 Pupils = pupils.Where(p => x.Pupils.Contains(p.ItemId)).Select(p => p.Name).ToList(),
                 Code = x.Code,
                 HasAccess = x.HasAccess
-            }).ToList();
+            }).ToList() ?? new List<Parent>();
 
             if(SelectedViewType == GroupFilterType.Class)
             {
@@ -133,7 +136,7 @@ namespace SchoolApp.ViewModels.Parents
             IsBusy = false;
         }
 
-        private void applyClassPupils(List<GroupFilterModel> items)
+        private async void applyClassPupils(List<GroupFilterModel> items)
         {
             IsBusy = true;
             // A class choice is applied first and a pupil choice second. When both are marked, the
@@ -149,9 +152,9 @@ namespace SchoolApp.ViewModels.Parents
                     SelectedClassPupilId = selectedClass.GroupId;
                     SelectedViewType = GroupFilterType.Class;
                     PageHeaderFilterSelected = new PageHeaderFilter { Id = selectedClass.GroupId, Name = selectedClass.Name };
-                    // The caller blocks until the parents have been fetched and filtered again, so
+                    // The parents are fetched and filtered again before continuing, so
                     // IsBusy stays true during the reload.
-                    Task.Run(async () => await refreshItems()).Wait();
+                    await refreshItems();
                 }
             }
 
@@ -164,7 +167,7 @@ namespace SchoolApp.ViewModels.Parents
                     SelectedClassPupilId = selectedPupil.ItemId;
                     SelectedViewType = GroupFilterType.Pupil;
                     PageHeaderFilterSelected = new PageHeaderFilter { Id = selectedPupil.ItemId, Name = selectedPupil.Name };
-                    Task.Run(async () => await refreshItems()).Wait();
+                    await refreshItems();
                 }
             }
 
