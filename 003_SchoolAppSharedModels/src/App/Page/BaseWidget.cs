@@ -117,11 +117,11 @@ namespace SchoolApp.Shared.Models.App.Page
                     }
                 default:
                     {
-                        // Unlike the type lookup, placement is read only under the exact name
-                        // WidgetPlacement, and its value must be a number.
+                        // Like the type lookup, placement is read as WidgetPlacement or
+                        // widgetPlacement, and its value must be a number.
                         string propertyCaseSensetiveWidgetPlacementName = nameof(BaseWidget.WidgetPlacement);
 
-                        WidgetPlacement widgetPlacement = (WidgetPlacement)(jObject[propertyCaseSensetiveWidgetPlacementName].Value<int>());
+                        WidgetPlacement widgetPlacement = (WidgetPlacement)((jObject.ContainsKey(propertyCaseSensetiveWidgetPlacementName) ? jObject[propertyCaseSensetiveWidgetPlacementName] : jObject[propertyCaseSensetiveWidgetPlacementName.ToCamelCaseString()]).Value<int>());
 
                         // Unknown widgets keep only their type and placement; any other JSON
                         // properties are dropped.
