@@ -1046,11 +1046,10 @@ namespace SchoolApp.Shared.Models
         public List<FileStorageModel> Files { get; set; }
 
         /// <summary>
-        /// HasAnswer looks only at Files when Files is non-null, so an empty list gives false even
-        /// if Homework has text. Homework text is consulted only when Files is null. Answer text
-        /// and HomeworkAnswerFiles are never checked.
+        /// HasAnswer is true when HomeworkAnswer has text or HomeworkAnswerFiles holds at least one
+        /// file. The assignment fields Homework and Files are not consulted.
         /// </summary>
-        public bool HasAnswer => Files?.Any() ?? !string.IsNullOrEmpty(Homework);
+        public bool HasAnswer => !string.IsNullOrEmpty(HomeworkAnswer) || (HomeworkAnswerFiles?.Any() ?? false);
     }
 
     public class AddPupilToWorkshopModel
