@@ -47,11 +47,12 @@ namespace SchoolApp.Web.Core.Extensions
             do
             {
                 // The +1 keeps the break character on the current line. When the rest of the text
-                // fits, it is taken whole.
+                // fits, it is taken whole. A space right after the limit may be the break, since the
+                // trim drops it; a punctuation mark must fall within the limit.
                 next = i + maxLineLength > text.Length
                     ? text.Length
-                    : text.LastIndexOfAny(new[] { ' ', ',', '.', '?', '!', ':', ';', '-', '\n', '\r', '\t' },
-                        Math.Min(text.Length - 1, i + maxLineLength)) + 1;
+                    : Math.Max(text.LastIndexOfAny(new[] { ' ', '\n', '\r', '\t' }, Math.Min(text.Length - 1, i + maxLineLength)),
+                        text.LastIndexOfAny(new[] { ',', '.', '?', '!', ':', ';', '-' }, Math.Min(text.Length - 1, i + maxLineLength - 1))) + 1;
                 // No break point at or after i; without this cut the loop would not advance.
                 if (next <= i)
                     next = Math.Min(i + maxLineLength, text.Length);
