@@ -251,8 +251,12 @@ namespace SchoolApp.ViewModels.PupilReport
             {
                 // This writes into the loaded model rather than a new one, so any fields this
                 // screen does not edit are sent back unchanged. If the load returned no Model,
-                // this is null.
+                // this is null and nothing is saved.
                 var model = this._PupilReportEditModel.Model;
+                if (model == null)
+                {
+                    return;
+                }
                 model.PupilID = this._PupilID;
                 model.Day = this.Date;
                 // A discipline picked earlier is dropped when the final type is not a discipline
