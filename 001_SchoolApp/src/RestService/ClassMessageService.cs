@@ -174,11 +174,15 @@ public class ClassMessageService : IClassMessageService
                     var message = data.Messages.FirstOrDefault(x => x.ID == model.MessageID);
                     if (message is not null)
                     {
+                        var wasSelected = message.Reactions.FirstOrDefault(x => x.ReactionID == model.Reaction)?.SelectedUsers.Contains(userID) == true;
+
                         // Drop this user from every reaction first, so that after the next step
-                        // the user is listed under one reaction only: the one in the request.
+                        // the user is listed under one reaction only: the one in the request,
+                        // unless the user had chosen it already, which takes it back as on the server.
                         message.Reactions.ForEach(x => x.SelectedUsers = x.SelectedUsers.Where(u => u != userID).ToList());
 
-                        message.Reactions.FirstOrDefault(x => x.ReactionID == model.Reaction).SelectedUsers.Add(userID);
+                        if (!wasSelected)
+                            message.Reactions.FirstOrDefault(x => x.ReactionID == model.Reaction).SelectedUsers.Add(userID);
 
                         await cache.InsertObject(key, data);
                     }
@@ -199,7 +203,7 @@ public class ClassMessageService : IClassMessageService
             // Only pages cached for the message's own class are updated. The edit, publish, delete
             // and reaction paths scan every class's pages, because their models are matched by
             // message ID alone.
-            var keys = (await cache.GetAllKeys()).Where(x => x.Contains(ClassMessagesCacheKey + model.ClassID) || x.Contains(AdditionalClassMessagesCacheKey + model.ClassID));
+            var keys = (await cache.GetAllKeys()).Where(x => x.EndsWith(ClassMessagesCacheKey + model.ClassID) || x.Contains(AdditionalClassMessagesCacheKey + model.ClassID + "|"));
 
             foreach (var key in keys.ToList())
             {
