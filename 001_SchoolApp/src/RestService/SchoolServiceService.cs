@@ -49,9 +49,9 @@ namespace SchoolApp.RestService
             try
             {
                 var cache = CacheManager.Instance.Cache.Value;
-                // The match is by substring, so every cached list whose key contains this pupil's
-                // key prefix is patched, not only an exact key.
-                var keys = (await cache.GetAllKeys()).Where(x => x.Contains($"SchoolService|GetSchoolServiceList|{saveModel.PupilID}")).ToList();
+                // The match is on the key's ending, so only this pupil's cached lists are patched,
+                // not those of pupils whose ID starts with this one.
+                var keys = (await cache.GetAllKeys()).Where(x => x.EndsWith($"SchoolService|GetSchoolServiceList|{saveModel.PupilID}")).ToList();
                 foreach (var key in keys)
                 {
                     var data = await cache.GetObject<SchoolServiceData>(key);
