@@ -113,9 +113,9 @@ public class UserTaskService : IUserTaskService
 
 						var allKeys = await cache.GetAllKeys();
 
-						// Contains, not equality: a userID that is a prefix of another (e.g. "12"
-						// vs "123") also matches that user's cached list, so both get patched.
-						List<string> cachKeys = allKeys.Where(x => x.Contains($"UserTaskService|GetUserTaskList|{userID}")).ToList();
+						// EndsWith, not Contains: a userID that is a prefix of another (e.g. "12"
+						// vs "123") does not match that user's cached list.
+						List<string> cachKeys = allKeys.Where(x => x.EndsWith($"UserTaskService|GetUserTaskList|{userID}")).ToList();
 						foreach (var cachKey in cachKeys)
 						{
 								var currentCache = await cache.GetObject<UserTaskListModel>(cachKey);
@@ -172,7 +172,7 @@ public class UserTaskService : IUserTaskService
 
 						var allKeys = await cache.GetAllKeys();
 
-						List<string> cachKeys = allKeys.Where(x => x.Contains($"UserTaskService|GetUserTaskList|{userID}")).ToList();
+						List<string> cachKeys = allKeys.Where(x => x.EndsWith($"UserTaskService|GetUserTaskList|{userID}")).ToList();
 						foreach (var cachKey in cachKeys)
 						{
 								var currentCache = await cache.GetObject<UserTaskListModel>(cachKey);
