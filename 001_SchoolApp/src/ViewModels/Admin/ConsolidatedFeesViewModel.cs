@@ -24,11 +24,10 @@ public class ConsolidatedFeesViewModel : AdminReportViewModel
               CONVERT(decimal(10,2), SUM(Balance))  as Bal
             FROM FeesGrid
             WHERE TransactionType = 'Fees Receipt' AND Received <> 0
-              AND EntryDate BETWEEN @fromDate AND @toDate";
+              AND EntryDate >= @fromDate AND EntryDate < @toDate";
 
-        // BETWEEN on the date-only values includes the whole of fromDate but only rows stamped at
-        // midnight on toDate if EntryDate carries a time part.
-        var p = new Dictionary<string, object?> { ["fromDate"] = FromDate.Date, ["toDate"] = ToDate.Date };
+        // The upper bound is the start of the day after ToDate, so every time on ToDate is covered.
+        var p = new Dictionary<string, object?> { ["fromDate"] = FromDate.Date, ["toDate"] = ToDate.Date.AddDays(1) };
         AppendClassSectionFilter(ref sql, p);
         // GROUP BY is appended after the class/section filter so those conditions stay inside the
         // WHERE clause.
