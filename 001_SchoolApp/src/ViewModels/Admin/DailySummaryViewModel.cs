@@ -34,17 +34,17 @@ public class DailySummaryViewModel : AdminReportViewModel
               CONVERT(decimal(10,2), SUM(ON14))                 as ByCash,
               CONVERT(decimal(10,2), SUM(ON15+ON16+ON7+ON8))    as ByBank
             FROM Voucher
-            WHERE EntryDate BETWEEN @fromDate AND @toDate
+            WHERE EntryDate >= @fromDate AND EntryDate < @toDate
               AND TransactionType = 'Fees Receipt'
             GROUP BY EntryDate
             ORDER BY EntryDate";
 
         return Task.FromResult((sql, (IDictionary<string, object?>)new Dictionary<string, object?>
         {
-            // BETWEEN with date-only values includes the whole of fromDate but only rows at
-            // midnight on toDate if EntryDate holds a time.
+            // The upper bound is the start of the day after ToDate, so every time on ToDate is
+            // covered.
             ["fromDate"] = FromDate.Date,
-            ["toDate"] = ToDate.Date
+            ["toDate"] = ToDate.Date.AddDays(1)
         }));
     }
 }
