@@ -155,6 +155,7 @@ namespace SchoolApp.Services
             };
             req.Headers.ConnectionClose = true;
             req.Headers.ExpectContinue = false;
+            req.Headers.TryAddWithoutValidation("X-API-Key", ApiKey);
             AttachDbHeaders(req);
 
             using var res = await _http.SendAsync(req).ConfigureAwait(false);
