@@ -110,6 +110,6 @@ namespace SchoolApp.Base.Helpers
         public int Id { get { return _Id; } set { SetField(ref _Id, value); } }
 
         private string _Name;
-        public string Name { get { return _Name; } set { SetField(ref _Name, value, "_Name"); } }
+        public string Name { get { return _Name; } set { SetField(ref _Name, value, "Name"); } }
     }
 }
