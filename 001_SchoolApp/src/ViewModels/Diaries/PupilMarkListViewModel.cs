@@ -85,6 +85,7 @@ namespace SchoolApp.ViewModels.Diaries
             {
                 if (!initial)
                 {
+                    _PupilMarkData = null;
                     Items?.Clear();
                 }
             }
@@ -96,8 +97,8 @@ namespace SchoolApp.ViewModels.Diaries
 
         async Task fetchAndFilterList(bool initial)
         {
-            // Marks are fetched for the pupil currently selected in the filter. A null result
-            // keeps the loaded data, and on a pupil change it also clears the list.
+            // Marks are fetched for the pupil currently selected in the filter. A null result on a
+            // pupil change drops the loaded data and clears the list.
             await ServiceHelper.GetService<IDiaryService>().GetPupilMarkList(SelectedFilter.SelectedID, (pupilMarkData) =>
             {
                 if (pupilMarkData != null)
@@ -116,6 +117,7 @@ namespace SchoolApp.ViewModels.Diaries
                 {
                     if (!initial)
                     {
+                        _PupilMarkData = null;
                         Items?.Clear();
                     }
                 }
