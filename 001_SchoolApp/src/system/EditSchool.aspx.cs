@@ -52,12 +52,17 @@ namespace SchoolApp.system
 
         protected new void btnSaveSchool_Click(object sender, EventArgs e)
         {
-            int districtId = int.Parse(ddlDistrict.SelectedValue);
+            int districtId;
+            if (!int.TryParse(ddlDistrict.SelectedValue, out districtId)) return;
+            int levelId;
+            if (!int.TryParse(ddlLevel.SelectedValue, out levelId)) return;
             string logoPath = null;
 
             if (fuLogo.HasFile)
             {
-                string fileName = System.IO.Path.GetFileName(fuLogo.FileName);
+                string extension = System.IO.Path.GetExtension(fuLogo.FileName).ToLowerInvariant();
+                if (extension != ".png" && extension != ".jpg" && extension != ".jpeg" && extension != ".gif" && extension != ".bmp" && extension != ".webp") return;
+                string fileName = Guid.NewGuid().ToString("N") + extension;
                 string directory = Server.MapPath("~/img/logos/");
                 logoPath = "~/img/logos/" + fileName;
 
@@ -90,7 +95,7 @@ namespace SchoolApp.system
                     cmd.Parameters.AddWithValue("@HeadTeacher", txtHeadTeacher.Text);
                     cmd.Parameters.AddWithValue("@Motto", txtMotto.Text);
                     cmd.Parameters.AddWithValue("@Logo", (object)logoPath ?? DBNull.Value);
-                    cmd.Parameters.AddWithValue("@LevelId", int.Parse(ddlLevel.SelectedValue));
+                    cmd.Parameters.AddWithValue("@LevelId", levelId);
                     cmd.Parameters.AddWithValue("@SchoolId", Request.QueryString["schoolId"]);
 
                     conn.Open();
