@@ -59,6 +59,8 @@ namespace SchoolApp.student
 
             if (fuPicture.HasFile)
             {
+                string extension = System.IO.Path.GetExtension(fuPicture.FileName).ToLowerInvariant();
+                if (extension != ".png" && extension != ".jpg" && extension != ".jpeg" && extension != ".gif" && extension != ".bmp" && extension != ".webp") return;
                 string fileName = System.IO.Path.GetFileName(fuPicture.FileName);
                 string directory = Server.MapPath("~/img/students/");
                 picturePath = "~/img/students/" + fileName;
