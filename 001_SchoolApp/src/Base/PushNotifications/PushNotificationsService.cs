@@ -29,9 +29,9 @@ public class PushNotificationsService : IPushNotificationsService
         try
         {
             var notificationType = GetNotificationType(e.Notification);
-            // SingleOrDefault throws when two handlers share a type; the outer catch then drops
-            // the tap completely.
-            var handler = _Handlers.SingleOrDefault(x => x.NotificationType == notificationType);
+            // When several handlers share a type (for example after calling Configure twice),
+            // the most recently subscribed one is used.
+            var handler = _Handlers.LastOrDefault(x => x.NotificationType == notificationType);
             // Fallback to the default handler.
             if (handler == null)
             {
@@ -156,7 +156,7 @@ public class PushNotificationsService : IPushNotificationsService
 
     /// <summary>
     /// Duplicates are not checked, so subscribing the same handler twice makes Received handlers
-    /// run twice and makes the lookup on open throw.
+    /// run twice, while on open only the last one runs.
     /// </summary>
     public PushNotificationSubscription Subscribe(IPushNotificationHandler handler)
     {
