@@ -284,6 +284,20 @@ public class MessagesTests
 		chat = (JArray)await GetAsync(teacher, "api/ChatMessage/GetChatMessages?selectedChatID=1");
 		Assert.True((bool)chat[1]["IsRemoved"]);
 
+		// A reply to the reacted message starts with no reactions of its own: a 👍 on it leaves the first one's.
+		Assert.Null(await phone.HoldAsync(1));
+		Assert.Null(await phone.TapAsync("Reply"));
+		await phone.TypeAsync("1", "Thank you.");
+		Assert.Null(await phone.TapAsync("send_icon"));
+		Assert.Null(await phone.HoldAsync(4));
+		Assert.Null(await phone.TapAsync("👍"));
+		screen = await phone.ShowAsync();
+		Assert.Matches(@"1\. \[Olena Kovalenko\] \| \[The meeting is on Friday at 18:00\.\] \|.* \[👍\] \| \[1\]", screen);
+		Assert.Matches(@"4\. \[Oksana Tkachenko\] \|.* \[Thank you\.\] \|.* \[👍\] \| \[1\]", screen);
+		chat = (JArray)await GetAsync(teacher, "api/ChatMessage/GetChatMessages?selectedChatID=1");
+		Assert.Equal("Thank you.", (string)chat[0]["Message"]);
+		Assert.All(new[] { chat[0], chat.Single(x => (int)x["ID"] == 1) }, m => Assert.Equal(new[] { "Oksana Tkachenko" }, m["Reactions"].Single(x => (int)x["ReactionID"] == 1)["SelectedUsers"].Values<string>()));
+
 		// A long chat shows its newest 20; the two older ones come when the reader reaches the top.
 		await phone.BackAsync();
 		await phone.PickAsync(2);
