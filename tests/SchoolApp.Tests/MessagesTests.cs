@@ -117,6 +117,17 @@ public class MessagesTests
 		// Opening the conversation read the teacher's message: only the English teacher's is unread.
 		var info = await (await ServerAs("parent@school.example", "parent123")).PostAsync("api/General/GetUserGeneralInfo?fetchDayLimits=false", null);
 		Assert.Equal(1, (int)JToken.Parse(await info.Content.ReadAsStringAsync())["NumberOfUnreadMessages"]);
+
+		// The reply has reactions of its own: a 👍 on it and one on the teacher's message count once each.
+		Assert.Null(await phone.HoldAsync(3));
+		Assert.Null(await phone.TapAsync("👍"));
+		Assert.Null(await phone.HoldAsync(1));
+		Assert.Null(await phone.TapAsync("👍"));
+		screen = await phone.ShowAsync();
+		Assert.Contains("[Maksym did not hand in his mathematics homework.] | [08.12.2026 | 15:00] | [👍] | [1]", screen);
+		Assert.Matches(@"3\. .*\[He has done it now\.\] \| \[👍\] \| \[1\]", screen);
+		var thread = await TeacherThreadAsync();
+		Assert.All(new[] { thread[0], thread.Single(x => (int)x["ID"] == 1) }, m => Assert.Equal(new[] { "Oksana Tkachenko" }, m["Reactions"].Single(x => (string)x["ReactionName"] == "👍")["SelectedUsers"].Values<string>()));
 	}
 
 	[Fact]
