@@ -154,6 +154,13 @@ public class MessagesTests
 		using var http = new HttpClient();
 		Assert.Equal("%PDF-1.4 homework", await http.GetStringAsync((string)thread[1]["Files"][0]["StorageURL"]));
 		Assert.Equal(photo, await http.GetByteArrayAsync((string)thread[3]["Files"][0]["StorageURL"]));
+		// Open, from each file's menu, opens that message's own file.
+		Assert.Null(await phone.HoldAsync(5));
+		Assert.Null(await phone.TapAsync("Open"));
+		Assert.Equal((string)thread[1]["Files"][0]["StorageURL"], phone.Device.Opened.Last());
+		Assert.Null(await phone.HoldAsync(6));
+		Assert.Null(await phone.TapAsync("Open"));
+		Assert.Equal((string)thread[0]["Files"][0]["StorageURL"], phone.Device.Opened.Last());
 
 		// The teacher's received video row: its sender, its player on the uploaded video and its time.
 		var teacher = await Phones.StartAsync(true);
