@@ -145,6 +145,10 @@ public class MarksTests
 			.Where(x => (DateTime)x["Date"] == date).ToList();
 		Assert.NotEmpty(lessons);
 		Assert.All(lessons, x => Assert.False((bool?)x["IsPresent"]));
+		// A day back and on again, inside the week already loaded, shows the saved absence type.
+		Assert.Null(await phone.TapAsync("back.png"));
+		Assert.Null(await phone.TapAsync("forward.png"));
+		Assert.Contains("[ ] | [DL] | [Dmytro Lysenko] | <: Family reasons>", await phone.ShowAsync());
 
 		// Opened again, the day shows his absence type, and leaving it asks nothing.
 		await phone.BackAsync();
