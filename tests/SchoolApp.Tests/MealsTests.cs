@@ -99,6 +99,13 @@ public class MealsTests
 		var screen = await phone.ShowAsync();
 		Assert.NotEmpty(day.Groups);
 		Assert.All(day.Groups.SelectMany(x => x.Types), x => Assert.Contains(x.GroupTypeName + " | " + string.Join(" | ", x.PupilFullNames), screen));
+
+		// The class chosen is kept: the page opened again shows 8-B.
+		Assert.Null(await phone.BackAsync());
+		await ChooseAsync<MenuPupilOverviewViewModel>(phone, "8-B", "Entire class");
+		Assert.Null(await phone.BackAsync());
+		Assert.Null(await phone.TapAsync("Харчування"));
+		Assert.Contains("Menu review\n[8-B]\n", await phone.ShowAsync());
 	}
 
 	[Fact]
