@@ -68,8 +68,22 @@ public class MarksTests
 		var screen = await phone.ShowAsync();
 		Assert.All(week.GroupBy(x => (string)x["DisciplineName"]), x => Assert.Contains(x.Key + "\n" + string.Concat(x.OrderBy(m => (DateTime)m["Day"]).Select(m => ((decimal)m["Mark"]).ToString("0") + "\n")), screen));
 
-		// The shared filter: the child picker lists both children; the other one's subjects follow.
+		// The shared filter: the child picker lists both children. Sofia picked offline, with
+		// no diary of hers loaded yet, neither tab shows the first child's subjects.
 		Assert.Contains("Sofia Tkachenko", await phone.DoAsync("tap Maksym Tkachenko"));
+		await phone.DoAsync("net off");
+		await phone.PickAsync(2);
+		var offline = await phone.ShowAsync();
+		Assert.Contains("[Sofia Tkachenko]", offline);
+		Assert.All(week, x => Assert.DoesNotContain((string)x["DisciplineName"], offline));
+		offline = await phone.DoAsync("tap Period");
+		Assert.DoesNotContain("English", offline);
+		Assert.DoesNotContain("Mathematics", offline);
+		// Online again, the first child and then Sofia picked: her subjects follow.
+		await phone.DoAsync("net on");
+		Assert.Contains("Maksym Tkachenko", await phone.DoAsync("tap Sofia Tkachenko"));
+		await phone.PickAsync(1);
+		await phone.DoAsync("tap Maksym Tkachenko");
 		await phone.PickAsync(2);
 		await phone.SettleAsync();
 		Assert.Contains(diary.ItemsPeriod, x => x.DisciplineName == "Physics");
