@@ -19,7 +19,7 @@ public partial class CalendarView : ContentView
 
     public static readonly BindableProperty FilterModelProperty = BindableProperty.Create(nameof(FilterModel), typeof(BaseFilterPickerModel), typeof(CalendarView), null);
 
-    // taken from CalendarView.2.xaml.cs (left out), with false as the default of a bool
+    // taken from CalendarView.OtherVersion.xaml.cs (left out), with false as the default of a bool
     public static readonly BindableProperty IsBusyProperty = BindableProperty.Create(nameof(IsBusy), typeof(bool), typeof(CalendarView), false);
 
     #endregion
