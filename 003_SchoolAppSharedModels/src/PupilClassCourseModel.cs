@@ -50,9 +50,10 @@ namespace SchoolApp.Shared.Models
     {
         public int ClassCourseID { get; set; }
         /// <summary>
-        /// The JSON key is this property name exactly as written, letters included.
+        /// The attribute keeps the server's JSON key (its C is Cyrillic), which is also the cached key, byte for byte.
         /// </summary>
-        public bool IsСonsecutive { get; set; }
+        [Newtonsoft.Json.JsonProperty("IsСonsecutive")]
+        public bool IsConsecutive { get; set; }
         public System.Collections.Generic.List<PupilCourseLessonModel> CourseLessonList { get; set; }
     }
 

@@ -447,15 +447,6 @@ namespace SchoolApp.Resx {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Awaiting confirmation.
-        /// </summary>
-        internal static string AwaitingСonfirmation {
-            get {
-                return ResourceManager.GetString("AwaitingСonfirmation", resourceCulture);
-            }
-        }
-        
-        /// <summary>
         ///   Looks up a localized string similar to Balance.
         /// </summary>
         internal static string Balance {
@@ -2413,9 +2404,9 @@ namespace SchoolApp.Resx {
         /// <summary>
         ///   Looks up a localized string similar to My library.
         /// </summary>
-        internal static string MyLіbrary {
+        internal static string MyLibrary {
             get {
-                return ResourceManager.GetString("MyLіbrary", resourceCulture);
+                return ResourceManager.GetString("MyLibrary", resourceCulture);
             }
         }
         

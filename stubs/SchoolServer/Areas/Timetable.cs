@@ -707,7 +707,7 @@ public static class TimetableApi
             return Json(new PupilClassCourseData
             {
                 ClassCourseID = course.ID,
-                IsСonsecutive = true,
+                IsConsecutive = true,
                 CourseLessonList = course.Lessons.Select(x => new PupilCourseLessonModel
                 {
                     ID = x.ID, LessonID = x.ID, Index = x.CourseIndex, Topic = x.Name, IsCompleted = store.CompletedCourseLessons.Contains((x.ID, pupilID)),

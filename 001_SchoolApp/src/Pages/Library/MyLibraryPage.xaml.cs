@@ -30,7 +30,7 @@ public partial class MyLibraryPage : ContentPage
     protected override async void OnAppearing()
     {
         base.OnAppearing();
-        LibraryViewContent.PageHeader = ResourceStrings.MyLіbrary;
+        LibraryViewContent.PageHeader = ResourceStrings.MyLibrary;
         LibraryViewContent.ShowBackButton = true;
         // This runs on every appearance, reloading data. With async void, a failure here can't
         // reach a caller.

@@ -60,7 +60,7 @@ namespace SchoolApp.ViewModels.Course
         /// Copied from the loaded data on each refresh. IsLessonEditable reads the loaded data
         /// directly, not this field.
         /// </summary>
-        bool _IsСonsecutive;
+        bool _IsConsecutive;
 
         bool _ShowMarkComment;
 
@@ -109,7 +109,7 @@ namespace SchoolApp.ViewModels.Course
         {
             if (_PupilClassCourseData != null)
             {
-                _IsСonsecutive = _PupilClassCourseData.IsСonsecutive;
+                _IsConsecutive = _PupilClassCourseData.IsConsecutive;
                 // Topic gets its number as a prefix. For example, Index 3 with topic "Fractions"
                 // becomes "3. Fractions". Marks keep the plain topic.
                 var pupilLessons = _PupilClassCourseData.CourseLessonList.OrderBy(x => x.Index).Select(x =>
@@ -433,7 +433,7 @@ namespace SchoolApp.ViewModels.Course
         /// </summary>
         Boolean IsLessonEditable(PupilCourseLessonModel item)
         {
-            if(!_PupilClassCourseData.IsСonsecutive)
+            if(!_PupilClassCourseData.IsConsecutive)
             {
                 return true;
             }

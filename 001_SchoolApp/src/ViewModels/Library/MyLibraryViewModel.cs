@@ -154,7 +154,7 @@ namespace SchoolApp.ViewModels.Library
             }
             else if (libraryResourceInfo.Status == LibraryResourceStatus.Awaiting)
             {
-                libraryResourceInfo.InfoMessage = ResourceStrings.AwaitingСonfirmation;
+                libraryResourceInfo.InfoMessage = ResourceStrings.AwaitingConfirmation;
             }
             else
             {
