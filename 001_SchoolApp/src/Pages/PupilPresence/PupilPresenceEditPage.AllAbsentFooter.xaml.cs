@@ -9,7 +9,7 @@ namespace SchoolApp.Pages.PupilPresence
 {
     public partial class PupilPresenceEditPage : BasePage
     {
-        private sealed partial class bhc
+        private sealed partial class AllAbsentFooterTemplate
         {
             /// <summary>
             /// Builds the list footer afresh on each call: a one-unit separator row above an
@@ -21,7 +21,6 @@ namespace SchoolApp.Pages.PupilPresence
                 RowDefinition rowDefinition = new RowDefinition();
                 RowDefinition rowDefinition2 = new RowDefinition();
                 BoxView boxView = new BoxView();
-                string time = ResourceStrings.AreAllAbsent;
                 SfCheckBox sfCheckBox = new SfCheckBox();
                 Grid result = new Grid();
                 // The 100-unit bottom margin leaves empty space below the checkbox at the end of
@@ -49,7 +48,7 @@ namespace SchoolApp.Pages.PupilPresence
                 // read-only.
                 sfCheckBox.SetBinding(ToggleButton.IsEnabledProperty, new Binding("IsEditable"));
                 sfCheckBox.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsVisibleAreAllAbsent"));
-                sfCheckBox.SetValue(ToggleButton.TextProperty, time);
+                sfCheckBox.SetValue(ToggleButton.TextProperty, ResourceStrings.AreAllAbsent);
                 sfCheckBox.SetDynamicResource(ToggleButton.UncheckedColorProperty, "Neutral500Color");
                 sfCheckBox.SetDynamicResource(ToggleButton.CheckedColorProperty, "Primary400Color");
                 sfCheckBox.SetValue(ToggleButton.FontFamilyProperty, "RegularFontFamily");
