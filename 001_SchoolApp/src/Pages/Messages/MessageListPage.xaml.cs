@@ -406,7 +406,7 @@ namespace SchoolApp.Pages.Messages
                         // giving 260. Adding children changes this height.
                         this.popupLayout.HeightRequest = (mainStack.Children.Count * 50) - 40;
                         // Fixed width of 212.5, which every placement branch below uses.
-                        this.popupLayout.WidthRequest = 150 + 62.5;
+                        this.popupLayout.WidthRequest = emojiSize * emojiCount;
                         this.popupLayout.Padding = 0;
                         this.popupLayout.PopupStyle.CornerRadius = 10;
 
