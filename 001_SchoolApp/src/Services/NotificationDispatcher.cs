@@ -84,8 +84,8 @@ namespace SchoolApp.Services
                         ["title"] = TrimToMax(title, 200),
                         ["body"] = TrimToMax(body, 1000),
                         ["refId"] = refId,
-                        ["cid"] = (object)(classId.HasValue && classId.Value > 0 ? classId : (long?)null),
-                        ["sid"] = (object)(sectionId.HasValue && sectionId.Value > 0 ? sectionId : (long?)null),
+                        ["cid"] = classId.HasValue && classId.Value > 0 ? classId : (long?)null,
+                        ["sid"] = sectionId.HasValue && sectionId.Value > 0 ? sectionId : (long?)null,
                         ["createdBy"] = TrimToMax(createdBy, 50)
                     });
             }

@@ -29,7 +29,7 @@ public class CopyToClipboardEffect : RoutingEffect
 
 	public static object GetCommandParameter(BindableObject view)
 	{
-		return (object)view.GetValue(CommandParameterProperty);
+		return view.GetValue(CommandParameterProperty);
 	}
 
 	public static void SetCommandParameter(BindableObject view, object value)

@@ -41,7 +41,7 @@ public class ExtendedFileStorageEffect : RoutingEffect
 
 	public static object GetClickCommandParameter(BindableObject view)
 	{
-		return (object)view.GetValue(ClickCommandParameterProperty);
+		return view.GetValue(ClickCommandParameterProperty);
 	}
 
 	public static void SetClickCommandParameter(BindableObject view, object value)
@@ -59,7 +59,7 @@ public class ExtendedFileStorageEffect : RoutingEffect
 
 	public static object GetFileStorage(BindableObject view)
 	{
-		return (object)view.GetValue(FileStorageProperty);
+		return view.GetValue(FileStorageProperty);
 	}
 
 	public static void SetFileStorage(BindableObject view, object value)

@@ -24,7 +24,7 @@ namespace SchoolApp.Base.Effects
      #region Properties
 
         public static readonly BindableProperty ClickCommandProperty =
-            BindableProperty.CreateAttached("ClickCommand", typeof(ICommand), typeof(FileStorageEffect), (object)null);
+            BindableProperty.CreateAttached("ClickCommand", typeof(ICommand), typeof(FileStorageEffect), null);
 
         public static ICommand GetClickCommand(BindableObject view)
         {

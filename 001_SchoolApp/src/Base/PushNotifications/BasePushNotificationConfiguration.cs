@@ -82,12 +82,12 @@ public abstract class BasePushNotificationConfiguration<T>: BasePushNotification
     }
 
     /// <summary>
-    /// Casts from T to the base message type, which the where-constraint guarantees always
-    /// succeeds.
+    /// Returns Map's result as the base message type. The where-constraint makes every T one,
+    /// so no cast is needed.
     /// </summary>
     public override PushNotificationMessage MapBase(OSNotification rawNotification)
     {
-        return (PushNotificationMessage)this.Map(rawNotification);
+        return this.Map(rawNotification);
     }
 
     public override IPushNotificationHandler HandlerBase()

@@ -6,7 +6,7 @@ public partial class DefaultersPage : Microsoft.Maui.Controls.ContentPage {
   public DefaultersPage(SchoolApp.ViewModels.Admin.DefaultersViewModel vm) {
     this.InitializeComponent();
     this._vm = vm;
-    base.BindingContext = ((object)(vm));
+    base.BindingContext = vm;
   }
 
   protected override async void OnAppearing() {
