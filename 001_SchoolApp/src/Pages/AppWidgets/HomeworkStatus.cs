@@ -7,11 +7,6 @@ namespace SchoolApp.Pages.AppWidgets
     {
         NotAnswered,
         NotReviewed,
-        Reviewed,
-
-        // The widget's names for the same states.
-        Waiting = NotAnswered,
-        Completed = NotReviewed,
-        Marked = Reviewed
+        Reviewed
     }
 }
