@@ -12,7 +12,7 @@ using SchoolApp.ViewModels.Library;
 namespace SchoolApp.Tests;
 
 /// <summary>
-/// Calendar and meetings, polls, staff tasks, the libraries and loyalty points (jobs 73-78, 93-98).
+/// Calendar and meetings, polls, staff tasks, the libraries and loyalty points.
 /// </summary>
 public class CalendarTests
 {

@@ -8,7 +8,7 @@ using SchoolApp.ViewModels.PupilReport;
 namespace SchoolApp.Tests;
 
 /// <summary>
-/// Marks, diaries, points, presence, reports and certificates (issue 6, jobs 43-55).
+/// Marks, diaries, points, presence, reports and certificates.
 /// </summary>
 public class MarksTests
 {

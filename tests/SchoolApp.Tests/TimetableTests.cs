@@ -8,7 +8,7 @@ using PhoneHost.Platform;
 namespace SchoolApp.Tests;
 
 /// <summary>
-/// Timetable, lessons, homework, tests, workshops and courses (issue 5): each job from MainPage as
+/// Timetable, lessons, homework, tests, workshops and courses: each job from MainPage as
 /// its user, then what the school server stand-in holds.
 /// </summary>
 public class TimetableTests
