@@ -135,7 +135,6 @@ public partial class ChatPage : global::SchoolApp.Base.Page.BasePage
 
     private async Task LoadMoreOnTop()
     {
-        bool initPending = false;
         try
         {
             isLoading = true;
@@ -151,10 +150,14 @@ public partial class ChatPage : global::SchoolApp.Base.Page.BasePage
                 // BeginInit/EndInit batch the inserts so the list refreshes once instead of per
                 // added item.
                 listView.DataSource.BeginInit();
-                initPending = true;
-                await viewModel.GetModeItems();
-                listView.DataSource.EndInit();
-                initPending = false;
+                try
+                {
+                    await viewModel.GetModeItems();
+                }
+                finally
+                {
+                    listView.DataSource.EndInit();
+                }
 
                 if (firstItem != null)
                 {
@@ -180,11 +183,6 @@ public partial class ChatPage : global::SchoolApp.Base.Page.BasePage
             // Exceptions are reported rather than rethrown, because this runs from an async void
             // event handler where a throw would crash the app.
             Sentry.SentrySdk.CaptureException(ex);
-
-            if (initPending)
-            {
-                listView.DataSource.EndInit();
-            }
 
             if (BindingContext is ChatViewModel viewModel)
             {

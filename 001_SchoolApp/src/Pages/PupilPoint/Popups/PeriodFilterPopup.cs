@@ -49,11 +49,11 @@ public class PeriodFilterViewModel : BaseEntityModel
 		get => new Command(async () =>
 		{
 			var pickerModel = new ItemFilterPickerModel();
-			pickerModel.Init(SelectedItem.Items, SelectedItem.SelectedItem, SelectedItem.FilterName, SelectedItem.ItemsHeader, async (selectedItem) =>
+			pickerModel.Init(SelectedItem.Items, SelectedItem.SelectedItem, SelectedItem.FilterName, SelectedItem.ItemsHeader, (selectedItem) =>
 			{
 				// The picker choice runs SelectAction once, inside UpdateFelters.
 				UpdateFelters(selectedItem);
-				await Task.CompletedTask;
+				return Task.CompletedTask;
 			});
 			await pickerModel.ShowPicker();
 		});
