@@ -263,6 +263,9 @@ namespace SchoolApp.Web.Tests
             Assert.Equal("Director", browser.Label("lblRole"));
             Assert.NotEmpty(browser.Label("lblCreated"));
             Assert.Equal("/Dashboard/Dashboard.aspx", browser.Submit("/Dashboard/user/my-profile.aspx?id=" + id, ("btnBack", "Back")).Location);
+            var visitor = new Browser(site).Get("/Dashboard/user/my-profile.aspx?id=" + id);
+            Assert.Equal("/login.aspx", visitor.Location);
+            Assert.DoesNotContain("admin@localhost", visitor.Html);
         }
 
         [Fact]
@@ -377,6 +380,12 @@ namespace SchoolApp.Web.Tests
             Assert.Equal(renamed, browser.Label("lblUsername"));
             Assert.Equal("0733", browser.Label("lblPhone"));
             Assert.Equal(renamed + "@school.test", SiteFixture.Sql($"SELECT Email FROM Users WHERE Id = {id}"));
+
+            string adminId = SiteFixture.Sql("SELECT Id FROM Users WHERE LoginCode = 'DIR1.50001'");
+            Assert.Equal("/Dashboard/Dashboard.aspx", browser.Get("/Dashboard/user/my-profile.aspx?id=" + adminId).Location);
+            Assert.DoesNotContain("admin@localhost", browser.Html);
+            Assert.DoesNotContain("admin@localhost", browser.Get("/Dashboard/user/edit-profile.aspx?id=" + adminId).Html);
+            Assert.DoesNotContain(renamed + "@school.test", new Browser(site).Get("/Dashboard/user/edit-profile.aspx?id=" + id).Html);
         }
 
         [Fact]

@@ -20,7 +20,16 @@ namespace SchoolApp.Dashboard.user
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!IsPostBack)
+            // Only the signed-in user's own profile is loaded or saved
+            if (Session["UserId"] == null)
+            {
+                Response.Redirect("../../login.aspx");
+            }
+            else if (Request.QueryString["id"] != Session["UserId"].ToString())
+            {
+                Response.Redirect("../Dashboard.aspx");
+            }
+            else if (!IsPostBack)
             {
                 LoadUserProfile();
             }

@@ -32,7 +32,11 @@ namespace SchoolApp.Dashboard.user
         {
             string userId = Request.QueryString["id"];
 
-            if (!string.IsNullOrEmpty(userId))
+            if (Session["UserId"] == null)
+            {
+                Response.Redirect("../../login.aspx");
+            }
+            else if (userId == Session["UserId"].ToString())
             {
                 using (MySqlConnection conn = new MySqlConnection(connString))
                 {
