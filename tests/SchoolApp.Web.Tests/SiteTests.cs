@@ -247,6 +247,7 @@ namespace SchoolApp.Web.Tests
             browser.Get("/school/academics/classes.aspx");
             Assert.Contains($"<tr><td>{byForm}</td><td>F1</td>", browser.Html);
             Assert.Contains($"<tr><td>{byPost}</td><td>P1</td>", browser.Html);
+            Assert.Matches($"(?s)<table.*<tr><td>{byForm}</td>.*</table>.*</html>", browser.Html);
             Assert.Equal(schoolId, SiteFixture.Sql($"SELECT SchoolId FROM Classes WHERE ClassName = '{byPost}'"));
         }
 

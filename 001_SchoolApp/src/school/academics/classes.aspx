@@ -1,2 +1,10 @@
 <%@ Page Language="C#" AutoEventWireup="true" CodeBehind="classes.aspx.cs" Inherits="SchoolApp.school.academics.classes" %>
-<form id="form1" runat="server"></form>
+<!DOCTYPE html>
+<html>
+<head><title>Classes</title></head>
+<body>
+    <%-- The table stands before the form: the dashboard's class list takes what comes before '<form' --%>
+    <table><asp:Literal ID="litRows" runat="server" /></table>
+    <form id="form1" runat="server"></form>
+</body>
+</html>

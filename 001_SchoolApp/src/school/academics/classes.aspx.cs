@@ -3,6 +3,7 @@ using System.Data.SqlClient;
 using System.Configuration;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
 using MySql.Data.MySqlClient;
 
 namespace SchoolApp.school.academics
@@ -10,6 +11,7 @@ namespace SchoolApp.school.academics
     public class classes : Page
     {
         protected HtmlForm form1;
+        protected Literal litRows;
 
         protected void Page_Load(object sender, EventArgs e)
         {
@@ -26,13 +28,13 @@ namespace SchoolApp.school.academics
                     {
                         while (reader.Read())
                         {
-                            Response.Write("<tr>");
-                            Response.Write("<td>" + Server.HtmlEncode(Convert.ToString(reader["ClassName"])) + "</td>");
-                            Response.Write("<td>" + Server.HtmlEncode(Convert.ToString(reader["ShortName"])) + "</td>");
-                            Response.Write("<td>");
-                            Response.Write("<button type='button' class='btn btn-danger' onclick='deleteClass(" + Convert.ToInt32(reader["Id"]) + ")'>Delete</button>");
-                            Response.Write("</td>");
-                            Response.Write("</tr>");
+                            litRows.Text += "<tr>";
+                            litRows.Text += "<td>" + Server.HtmlEncode(Convert.ToString(reader["ClassName"])) + "</td>";
+                            litRows.Text += "<td>" + Server.HtmlEncode(Convert.ToString(reader["ShortName"])) + "</td>";
+                            litRows.Text += "<td>";
+                            litRows.Text += "<button type='button' class='btn btn-danger' onclick='deleteClass(" + Convert.ToInt32(reader["Id"]) + ")'>Delete</button>";
+                            litRows.Text += "</td>";
+                            litRows.Text += "</tr>";
                         }
                     }
                 }
