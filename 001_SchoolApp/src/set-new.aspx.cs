@@ -33,12 +33,15 @@ namespace SchoolApp
                 using (MySqlConnection conn = new MySqlConnection(connString))
                 {
                     conn.Open();
-                    string updateQuery = "UPDATE Users SET Password = @password, Attempts = 0, Locked = 0 WHERE Username = @username";
+                    // Only with the unexpired token forgot-password.aspx mailed to the user, which it then clears (single use)
+                    string updateQuery = "UPDATE Users SET Password = @password, Attempts = 0, Locked = 0, ResetToken = NULL, ResetExpires = NULL " +
+                        "WHERE Username = @username AND ResetToken = @token AND ResetExpires > NOW()";
 
                     using (MySqlCommand cmd = new MySqlCommand(updateQuery, conn))
                     {
                         cmd.Parameters.AddWithValue("@password", passwordHash);
                         cmd.Parameters.AddWithValue("@username", username);
+                        cmd.Parameters.AddWithValue("@token", Request.QueryString["token"]);
 
                         int rowsAffected = cmd.ExecuteNonQuery();
                         if (rowsAffected > 0)

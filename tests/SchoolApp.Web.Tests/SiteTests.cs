@@ -65,6 +65,15 @@ namespace SchoolApp.Web.Tests
         static string RowButton(string html, string id, string button) =>
             Regex.Match(html, $"<td>{id}</td>.*?name=\"([^\"]*{button})\"", RegexOptions.Singleline).Groups[1].Value;
 
+        // The set-new link of the reset mail to this address, read from the mail pickup folder (Web.config); deletes the mail.
+        static string ResetLink(string email)
+        {
+            string mail = Directory.GetFiles("/tmp", "*.eml").Single(f => File.ReadAllText(f).Contains("\nTo: " + email + "\r"));
+            string link = Regex.Match(File.ReadAllText(mail), @"http\S*/set-new\.aspx\?\S*").Value;
+            File.Delete(mail);
+            return link;
+        }
+
         static int Figure(Browser browser, string name) =>
             System.Text.Json.JsonDocument.Parse(browser.Get("/Dashboard/indexValues.aspx").Html).RootElement.GetProperty(name).GetInt32();
 
@@ -105,13 +114,13 @@ namespace SchoolApp.Web.Tests
         }
 
         [Fact]
-        public void ForgotPassword_ByEmailOrUsername_OpensSetNewForThatUser()
+        public void ForgotPassword_ByEmailOrUsername_MailsTheSetNewLinkOfThatUser()
         {
             string user = Unique("forgot");
             AddUser(Admin(), SiteFixture.Sql("SELECT Id FROM Schools WHERE SchoolCode = '50001'"), user, "Old#Pass1");
             var browser = new Browser(site).Submit("/forgot-password.aspx", ("txtUsernameOrEmail", user + "@school.test"), ("btnRequestReset", "Reset password"));
-            Assert.Equal(HttpStatusCode.Found, browser.Status);
-            Assert.Equal("/set-new.aspx?user=" + user, browser.Location);
+            Assert.Equal("A link to reset your password has been sent to your email.", browser.Label("lblMessage"));
+            Assert.Matches($"^{site.BaseUrl}/set-new.aspx\\?user={user}&token=[0-9a-f]{{64}}$", ResetLink(user + "@school.test"));
             browser.Submit("/forgot-password.aspx", ("txtUsernameOrEmail", "nobody-" + user), ("btnRequestReset", "Reset password"));
             Assert.Equal("User not found.", browser.Label("lblMessage"));
         }
@@ -122,12 +131,19 @@ namespace SchoolApp.Web.Tests
             string user = Unique("reset");
             string code = AddUser(Admin(), SiteFixture.Sql("SELECT Id FROM Schools WHERE SchoolCode = '50001'"), user, "Old#Pass1");
             SiteFixture.Sql($"UPDATE Users SET Locked = 1 WHERE LoginCode = '{code}'");
-            var browser = new Browser(site).Submit("/set-new.aspx?user=" + user, ("txtNewPassword", "weakpass"), ("btnSetPassword", "Set password"));
+            var browser = new Browser(site).Submit("/set-new.aspx?user=" + user, ("txtNewPassword", "New#Pass2"), ("btnSetPassword", "Set password"));
+            Assert.Equal("Error resetting password. Please try again.", browser.Label("lblMessage"));
+            Assert.Equal("1", SiteFixture.Sql($"SELECT Password = SHA2('Old#Pass1', 256) FROM Users WHERE LoginCode = '{code}'"));
+            browser.Submit("/forgot-password.aspx", ("txtUsernameOrEmail", user), ("btnRequestReset", "Reset password"));
+            string link = new Uri(ResetLink(user + "@school.test")).PathAndQuery;
+            browser.Submit(link, ("txtNewPassword", "weakpass"), ("btnSetPassword", "Set password"));
             Assert.StartsWith("Password must be at least 8 characters", browser.Label("lblMessage"));
-            browser.Submit("/set-new.aspx?user=" + user, ("txtNewPassword", "New#Pass2"), ("btnSetPassword", "Set password"));
+            browser.Submit(link, ("txtNewPassword", "New#Pass2"), ("btnSetPassword", "Set password"));
             Assert.Equal("Password has been successfully reset.", browser.Label("lblMessage"));
             Assert.Equal("0", SiteFixture.Sql($"SELECT Locked FROM Users WHERE LoginCode = '{code}'"));
             LogIn(code, "New#Pass2");
+            browser.Submit(link, ("txtNewPassword", "Other#Pass3"), ("btnSetPassword", "Set password"));
+            Assert.Equal("Error resetting password. Please try again.", browser.Label("lblMessage"));
             Assert.Equal("/forgot-password.aspx", new Browser(site).Get("/set-new.aspx").Location);
         }
 
