@@ -48,7 +48,7 @@
         }
         function loadClasses() {
             fetch('../school/academics/classes.aspx').then(function (r) { return r.text(); }).then(function (t) {
-                document.getElementById('classRows').innerHTML = t.substring(0, t.indexOf('<form'));
+                document.getElementById('classRows').innerHTML = t.substring(t.indexOf('<table>') + 7, t.indexOf('</table>'));
             });
         }
         function addClass() {

@@ -3,7 +3,6 @@
 <html>
 <head><title>Classes</title></head>
 <body>
-    <%-- The table stands before the form: the dashboard's class list takes what comes before '<form' --%>
     <table><asp:Literal ID="litRows" runat="server" /></table>
     <form id="form1" runat="server"></form>
 </body>
