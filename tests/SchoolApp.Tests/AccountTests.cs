@@ -1,6 +1,7 @@
 using System.Net.Http.Json;
 using PhoneHost.Platform;
 using SchoolApp.Base.Helpers;
+using SchoolApp.Base.RestService;
 using SchoolApp.Pages;
 using SchoolApp.Pages.AppMain;
 using SchoolApp.Pages.Connection;
@@ -155,6 +156,16 @@ public class AccountTests
 	}
 
 	[Fact]
+	public async Task A_request_the_server_refuses_reports_the_refusal_after_its_retry()
+	{
+		await Phones.SignInAsync("parent@school.example", "parent123");
+		// A get is tried twice; the second try is a new copy of the request, sent to the server too.
+		var result = await ServiceHelper.GetService<IRestServiceClient>().Get<SchoolApp.Shared.Models.SchoolDataModel>("api/App/GetSchoolData", new { schoolID = 999 }, ConnectionMissingAction.ConnectionMessage);
+
+		Assert.Equal(System.Net.HttpStatusCode.NotFound, result.Response.StatusCode);
+	}
+
+	[Fact]
 	public async Task Sign_out_returns_to_the_loading_page()
 	{
 		var phone = await Phones.SignInAsync("parent@school.example", "parent123");
@@ -214,6 +225,10 @@ public class AccountTests
 
 		Assert.IsType<MainPage>(await Current(again));
 		Assert.Equal("parent@school.example", AccountManager.Instance.CurrentUser.Email);
-		Assert.Matches(@"\[Новини\]\n\[\d+\]", await Do(again, "show"));
+		// The news badge shows once the notification numbers have loaded.
+		var screen = "";
+		for (var i = 0; i < 50 && !System.Text.RegularExpressions.Regex.IsMatch(screen = await Do(again, "show"), @"\[Новини\]\n\[\d+\]"); i++)
+			await Task.Delay(100);
+		Assert.Matches(@"\[Новини\]\n\[\d+\]", screen);
 	}
 }

@@ -288,14 +288,14 @@ namespace SchoolApp.Base.RestService
         /// </summary>
         protected async Task<ExchangeResult<T>> HandleRequest<T>(HttpRequestMessage originalRequest, bool hasRedirected = false, TimeSpan? timeoutOverride = null, int maxRetries = 3)
         {
-            // The same cloned request is sent on every attempt.
-            var request = Clone(originalRequest);
             HandleRequestResult result = null;
 
             for (int i = 0; i < 1 + maxRetries; i++)
             {
                 CustomDebug.WriteLine($"retrycount: {i}");
 
+                // Each attempt sends a new clone: a request message can be sent only once.
+                var request = Clone(originalRequest);
                 result = await _HandleRequest<T>(originalRequest, request, hasRedirected, timeoutOverride);
 
                 if (result.Response.IsSuccessStatusCode)
