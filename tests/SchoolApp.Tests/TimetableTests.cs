@@ -249,8 +249,15 @@ public class TimetableTests
 
 		screen = await Do(phone, "tap Physics", "type 2 Bring a ruler", "tap [x]");
 		screen = await Until(phone, "== TimetableItemEditPage ==", "Newton's laws");
-		// The save button (an icon) shows once something has changed.
+		// The save button (an icon) shows once something has changed. Saved offline, the
+		// lesson stays open with what was typed.
+		await phone.DoAsync("net off");
 		await phone.TapAsync(screen.Split('\n', StringSplitOptions.RemoveEmptyEntries)[^1].Trim('[', ']'));
+		await Until(phone, "== TimetableItemEditPage ==", "<2. : Bring a ruler>", "No internet connection");
+		await phone.DoAsync("net on");
+		// Back with the changes unsaved asks first, and Yes saves them.
+		Shows(await Do(phone, "back"), "Save changes?");
+		await Do(phone, "tap Yes");
 		// Back on the timetable, the lesson still shows its homework badge.
 		await Until(phone, "[Lab 3] | [H.Z.]");
 

@@ -364,7 +364,7 @@ namespace SchoolApp.Base.Page
             {
                 VerifyViewSave();
                 // Returning true stops the platform's own back navigation. Any leaving then
-                // happens only through the dialog's Yes branch.
+                // happens only through the dialog's No branch.
                 return true;
             }
 
@@ -392,9 +392,13 @@ namespace SchoolApp.Base.Page
 
                 var response = await UserDialogs.Instance.ConfirmAsync(confirmConfig);
 
-                // Only a Yes answer leaves the page. No, or dismissing the dialog, keeps the user
-                // on the current page with its state unchanged.
+                // A Yes answer saves and keeps the user on the page. No, or dismissing the
+                // dialog, leaves the page without saving.
                 if (response)
+                {
+                    (BindingContext as BasePageModel)?.SaveCommand.Execute(null);
+                }
+                else
                 {
                     await PageNavigation.BackAsync();
                 }

@@ -227,8 +227,8 @@ public partial class BasePage : ContentPage, INavigatePage
         {
             if (baseModel.IsSaveEnabled || baseModel.IsSaveButtonEnabled)
             {
-                // The dialog and the pop run later on the main thread; answering No leaves the
-                // page open.
+                // The dialog runs later on the main thread; answering Yes saves and keeps the page
+                // open, No closes it without saving.
                 MainThread.BeginInvokeOnMainThread(async () =>
                 {
                     ConfirmConfig confirmConfig = new ConfirmConfig()
@@ -240,12 +240,13 @@ public partial class BasePage : ContentPage, INavigatePage
                     };
                     if (await UserDialogs.Instance.ConfirmAsync(confirmConfig))
                     {
-                        if (Application.Current.MainPage is NavigationPage navigationPage)
-                            await navigationPage.PopAsync();
+                        baseModel.SaveCommand.Execute(null);
                     }
+                    else if (Application.Current.MainPage is NavigationPage navigationPage)
+                        await navigationPage.PopAsync();
                 });
-                // True tells the platform the back press was handled, so nothing is popped unless
-                // the user confirms.
+                // True tells the platform the back press was handled, so nothing is popped until
+                // the user answers.
                 return true;
             }
         }
@@ -275,12 +276,13 @@ public partial class BasePage : ContentPage, INavigatePage
                     Message = ResourceStrings.WouldYouLikeToSaveChanges,
                     Title = ResourceStrings.UnsavedChanges
                 };
-                // Only Yes pops the page; No keeps the user on the page with changes intact.
+                // Yes saves and keeps the user on the page; No pops it without saving.
                 if (await UserDialogs.Instance.ConfirmAsync(confirmConfig))
                 {
-                    if (Application.Current.MainPage is NavigationPage navigationPage)
-                        await navigationPage.PopAsync();
+                    baseModel.SaveCommand.Execute(null);
                 }
+                else if (Application.Current.MainPage is NavigationPage navigationPage)
+                    await navigationPage.PopAsync();
             }
             else
             {

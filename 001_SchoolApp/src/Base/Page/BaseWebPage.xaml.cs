@@ -127,7 +127,7 @@ namespace SchoolApp.Base.Page
 
         /// <summary>
         /// Hardware back with unsaved changes asks first and returns true so the system does not
-        /// pop the page; the pop then happens only after the user answers Yes.
+        /// pop the page; Yes then saves, and the pop happens only after the user answers No.
         /// </summary>
         protected override bool OnBackButtonPressed()
         {
@@ -148,13 +148,15 @@ namespace SchoolApp.Base.Page
                             Title = ResourceStrings.UnsavedChanges
                         };
 
-                        // Answering No keeps the user on the page; Yes leaves without saving.
+                        // Answering Yes saves and keeps the user on the page; No leaves without
+                        // saving.
                         if (await UserDialogs.Instance.ConfirmAsync(confirmConfig))
                         {
-                            if (Application.Current.MainPage is NavigationPage)
-                            {
-                                await (Application.Current.MainPage as NavigationPage).PopAsync();
-                            }
+                            basePageModel.SaveCommand.Execute(null);
+                        }
+                        else if (Application.Current.MainPage is NavigationPage)
+                        {
+                            await (Application.Current.MainPage as NavigationPage).PopAsync();
                         }
                     });
                     return true;
@@ -189,9 +191,10 @@ namespace SchoolApp.Base.Page
         {
             if (e.Url.StartsWith("http") && e.Url != _Url)
             {
-                await OpenUrl(e.Url);
-
+                // Set before the await: the web view reads the flag when the handler returns.
                 e.Cancel = true;
+
+                await OpenUrl(e.Url);
             }
         }
 
@@ -326,10 +329,11 @@ namespace SchoolApp.Base.Page
 
                     if (await UserDialogs.Instance.ConfirmAsync(confirmConfig))
                     {
-                        if (Application.Current.MainPage is NavigationPage)
-                        {
-                            await (Application.Current.MainPage as NavigationPage).PopAsync();
-                        }
+                        basePageModel.SaveCommand.Execute(null);
+                    }
+                    else if (Application.Current.MainPage is NavigationPage)
+                    {
+                        await (Application.Current.MainPage as NavigationPage).PopAsync();
                     }
                     // Returning here prevents the unconditional pop below from running after the
                     // dialog.

@@ -208,15 +208,18 @@ namespace SchoolApp.ViewModels.Lessons
 
                     var response = await ServiceHelper.GetService<ITimetableItemService>().SaveTimetableItem(model);
 
-                    // Stored images are deleted only after the save request, so removed photos
-                    // stay in storage until the teacher saves.
+                    // A save the server did not confirm keeps the page, its edits and the removed
+                    // photos in storage.
+                    if (response?.Content != true)
+                        return;
+
+                    // Stored images are deleted only after the save, so removed photos stay in
+                    // storage until the teacher saves.
                     foreach (var img in ImageForRemoving)
                     {
                         await new StoreImagesHelper().DeleteImage(TimetableItem.Type == TimetableType.Lesson ? StoreImageType.Photo : StoreImageType.Home, TimetableItem.Id.ToString(), img);
                     }
 
-                    // Deletions run regardless of the response content; the caller hears of the
-                    // save only when the server confirms it.
                     if (response?.Content == true)
                         _OnSuccessfulSave?.Invoke(model);
                     await PageNavigation.BackAsync();
