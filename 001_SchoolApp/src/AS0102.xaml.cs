@@ -197,7 +197,9 @@ namespace SchoolApp
 
             if(ds_User.Tables.Count > 0 && ds_User.Tables[0].Rows.Count > 0)
             {
-                await this.Navigation.PushAsync(await AS0103.asyncAS0103("http://192.168.10.27/SCH_AS/API/EAB01R1?" + sch.Sch_code + "&" + ds_User.Tables[0].Rows[0]["身份"].ToString() + "&" + et_user_code.Text));
+                // The same encrypted, named parameters a scanned QR code carries; its time is
+                // a minute ahead, so the code is still valid when AS0103 reads it.
+                await this.Navigation.PushAsync(await AS0103.asyncAS0103("http://192.168.10.27/SCH_AS/API/EAB01R1?" + ASParam.Encrypt("school_code=" + sch.Sch_code + "&user_type=" + ds_User.Tables[0].Rows[0]["身份"].ToString() + "&user_code=" + et_user_code.Text + "&time=" + DateTime.Now.AddMinutes(1).ToString("yyyyMMddHHmmss"))));
             }
             BVM.IsBusy = false;
             ((Button)sender).IsEnabled = true;
