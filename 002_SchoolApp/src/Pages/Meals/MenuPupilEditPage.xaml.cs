@@ -92,9 +92,9 @@ namespace SchoolApp.Pages.Meals
         private void OnGroupLoaded()
         {
             var groups = ViewModel.MealGroups;
-            // With no groups, the method returns before clearing, so the cards from the previous
-            // load stay on screen.
-            if (groups == null || !groups.Any())
+            // Only a missing list returns before clearing; an empty one clears the cards from the
+            // previous load.
+            if (groups == null)
                 return;
 
             // The whole screen is rebuilt from scratch. The dictionaries are recreated here so
