@@ -11,9 +11,9 @@ public partial class ChatPage : BasePage
 {
     /// <summary>
     /// Static, so all ChatPage instances share this list and keep messages appended by earlier
-    /// pulls.
+    /// pulls. Observable, so the bound list view shows the messages a pull adds.
     /// </summary>
-    private static readonly List<OnlineMessage> OnlineMessagesForChat =
+    private static readonly System.Collections.ObjectModel.ObservableCollection<OnlineMessage> OnlineMessagesForChat =
     [
         new OnlineMessage
         {
