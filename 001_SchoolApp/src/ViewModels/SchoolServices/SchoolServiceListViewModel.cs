@@ -86,12 +86,13 @@ public class SchoolServiceListViewModel : BasePupilPageModel
             {
                 if (schoolServiceData != null)
                 {
-                    // A single key is shared by the options of all services in this load.
-                    var groupKey = new SfRadioGroupKey();
                     var today = DateTime.Today;
 
                     _AllItems = schoolServiceData.SchoolServices.Select(x =>
                     {
+                        // Each service's options share a key of their own, so picking an option
+                        // of one service leaves the other services' options alone.
+                        var groupKey = new SfRadioGroupKey();
                         // Both ends count as active. A service ending today is active, not past.
                         bool isActive = (x.StartDate <= today && today <= x.EndDate);
 
