@@ -220,8 +220,7 @@ namespace SchoolApp.ViewModels.Lessons
                         await new StoreImagesHelper().DeleteImage(TimetableItem.Type == TimetableType.Lesson ? StoreImageType.Photo : StoreImageType.Home, TimetableItem.Id.ToString(), img);
                     }
 
-                    if (response?.Content == true)
-                        _OnSuccessfulSave?.Invoke(model);
+                    _OnSuccessfulSave?.Invoke(model);
                     await PageNavigation.BackAsync();
                 }
                 else
