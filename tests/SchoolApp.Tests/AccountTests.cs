@@ -59,6 +59,10 @@ public class AccountTests
 		await Do(phone, "tap ОК", "type 2 wrong", "tap [ ]");
 		Assert.Contains("The e-mail or the password is incorrect.", await Do(phone, "tap Увійти"));
 		Assert.IsNotType<MainPage>(await Current(phone));
+
+		// A server that can't be reached is a failure, not an empty answer.
+		Server.Stop();
+		Assert.Contains("Not OK", await Do(phone, "tap ОК", "type 2 parent123", "tap Увійти"));
 	}
 
 	[Fact]
@@ -163,6 +167,26 @@ public class AccountTests
 		var result = await ServiceHelper.GetService<IRestServiceClient>().Get<SchoolApp.Shared.Models.SchoolDataModel>("api/App/GetSchoolData", new { schoolID = 999 }, ConnectionMissingAction.ConnectionMessage);
 
 		Assert.Equal(System.Net.HttpStatusCode.NotFound, result.Response.StatusCode);
+	}
+
+	[Fact]
+	public async Task A_request_the_server_does_not_answer_reports_a_timeout()
+	{
+		await Phones.SignInAsync("parent@school.example", "parent123");
+		Server.Stop();
+		// The port takes the connection and the request, and nothing answers.
+		var silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, Server.Port);
+		silent.Start();
+		try
+		{
+			var result = await ServiceHelper.GetService<IRestServiceClient>().Get<SchoolApp.Shared.Models.SchoolDataModel>("api/App/GetSchoolData", new { schoolID = 1 }, ConnectionMissingAction.ConnectionMessage, false, 0);
+
+			Assert.Equal(System.Net.HttpStatusCode.RequestTimeout, result.Response.StatusCode);
+		}
+		finally
+		{
+			silent.Stop();
+		}
 	}
 
 	[Fact]

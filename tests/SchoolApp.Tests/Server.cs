@@ -47,7 +47,8 @@ public static class Server
 		throw new TimeoutException("the school server did not start");
 	}
 
-	static void Stop()
+	/// <summary>Stops the running server: its port refuses connections.</summary>
+	public static void Stop()
 	{
 		if (_process is { HasExited: false }) _process.Kill(true);
 		_process?.WaitForExit();

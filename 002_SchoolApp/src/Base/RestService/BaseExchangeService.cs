@@ -325,7 +325,7 @@ namespace SchoolApp.Base.RestService
 
                 jsonContent = await response.Content.ReadAsStringAsync();
             }
-            catch (TaskCanceledException ex) when (ex.Task.Exception == null)
+            catch (TaskCanceledException ex) when (ex.Task?.Exception == null)
             {
                 response = new HttpResponseMessage
                 {
@@ -348,7 +348,7 @@ namespace SchoolApp.Base.RestService
                 properties.Add("Place", "_HandleRequest");
                 TrackError(ex, properties);
 
-                response = new HttpResponseMessage();
+                response = new HttpResponseMessage(HttpStatusCode.InternalServerError);
             }
 
             // Cookies are read for the request URI after every send, including failed ones, so
@@ -383,6 +383,7 @@ namespace SchoolApp.Base.RestService
             switch (ex.Status)
             {
                 case WebExceptionStatus.ConnectFailure:
+                case WebExceptionStatus.NameResolutionFailure:
                     message.StatusCode = HttpStatusCode.ServiceUnavailable;
                     break;
                 case WebExceptionStatus.MessageLengthLimitExceeded:
@@ -392,20 +393,22 @@ namespace SchoolApp.Base.RestService
                     message.StatusCode = HttpStatusCode.RequestTimeout;
                     break;
                 case WebExceptionStatus.RequestCanceled:
+                case WebExceptionStatus.Timeout:
                     message.StatusCode = HttpStatusCode.RequestTimeout;
                     break;
                 case WebExceptionStatus.SendFailure:
                     message.StatusCode = HttpStatusCode.RequestTimeout;
                     break;
-                // Success and every status not listed throw instead of returning, and that
-                // exception leaves _HandleRequest.
+                // Success throws instead of returning, and that exception leaves _HandleRequest;
+                // every status not listed is an unknown error.
                 case WebExceptionStatus.Success:
                     throw new InvalidOperationException($"{nameof(WebException)} has unexpected status.", ex);
                 case WebExceptionStatus.UnknownError:
                     message.StatusCode = HttpStatusCode.InternalServerError;
                     break;
                 default:
-                    throw new InvalidOperationException($"{nameof(WebException)} has unexpected status.", ex);
+                    message.StatusCode = HttpStatusCode.InternalServerError;
+                    break;
             }
 
             return message;
