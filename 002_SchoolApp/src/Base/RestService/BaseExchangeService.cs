@@ -403,10 +403,8 @@ namespace SchoolApp.Base.RestService
                 // every status not listed is an unknown error.
                 case WebExceptionStatus.Success:
                     throw new InvalidOperationException($"{nameof(WebException)} has unexpected status.", ex);
-                case WebExceptionStatus.UnknownError:
-                    message.StatusCode = HttpStatusCode.InternalServerError;
-                    break;
                 default:
+                case WebExceptionStatus.UnknownError:
                     message.StatusCode = HttpStatusCode.InternalServerError;
                     break;
             }
